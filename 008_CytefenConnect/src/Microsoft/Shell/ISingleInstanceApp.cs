@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using Cytefen.LocationData.Abstraction.HandlerFunctions;
+using Cytefen.Context.Abstraction;
+using IWshRuntimeLibrary;
+
+
+
+namespace Microsoft.Shell
+{
+    /// <summary>
+    /// Lets a running instance receive the command-line arguments of a later launch.
+    /// </summary>
+    public interface ISingleInstanceApp
+    {
+        Boolean SignalExternalCommandLineArgs(IList<String> args);
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
+{
+	/// <summary>
+	/// Replacing ContactFileResults notifies bindings; changes inside the collection are reported
+	/// by the collection itself.
+	/// </summary>
+	public class ContactFileDetailsViewModel : BaseViewModel
+	{
+		private ObservableCollection<ContactFileDetails> _contactFileResults;
+
+		public ObservableCollection<ContactFileDetails> ContactFileResults
+		{
+			get => this._contactFileResults;
+			set
+			{
+				if(object.Equals((object)this._contactFileResults, (object)value))
+					return;
+				this._contactFileResults = value;
+				this.SignalPropertyChanged(nameof (ContactFileResults));
+			}
+		}
+   }
+}

@@ -1,0 +1,9 @@
+namespace Cytefen.LocationData.SharePoint.Schema.List
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	internal class SupportedFieldFilters
+	{
+	}
+}

@@ -1,0 +1,4 @@
+namespace Cytefen.LocationData.SharePoint.Search.Refiners.RefinerValues.DateNameTokenizer
+{
+    internal class DateValueToken : BaseToken { }
+}

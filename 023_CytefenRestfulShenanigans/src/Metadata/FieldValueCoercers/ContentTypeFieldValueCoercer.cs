@@ -1,0 +1,6 @@
+namespace Cytefen.Restful.Shenanigans.Metadata.FieldValueCoercers
+{
+    public partial class ContentTypeFieldValueCoercer : IMetadataSetterJsonFieldValueCoercer
+    {
+    }
+}
