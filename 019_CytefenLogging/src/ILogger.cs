@@ -27,6 +27,8 @@ namespace Cytefen.Logging
         Information = 1,
         Warning = 1 << 1,
         Error = 1 << 2,
-        Critical = 1 << 3
+        Critical = 1 << 3,
+        Info = Information,
+        Fatality = Critical
     }
 }

@@ -163,9 +163,9 @@ namespace Cytefen.Office.AddinGuard
 
                         if (addinsKey != null)
                         {
-                            // The match is case-sensitive and ordinal by culture rules, unlike the
-                            // file-name match used for deletion.
-                            foreach (var addInKey in addinsKey.GetSubKeyNames().Where(k => k.StartsWith("Cytefen AS")))
+                            // Registry key names ignore case (Mono's registry even stores them in
+                            // lower case), so the match ignores case like the file-name match used for deletion.
+                            foreach (var addInKey in addinsKey.GetSubKeyNames().Where(k => k.StartsWith("Cytefen AS", StringComparison.OrdinalIgnoreCase)))
                             {
 
                                 UpdateLoadBehavior(addinsKey.Name + @"\" + addInKey);

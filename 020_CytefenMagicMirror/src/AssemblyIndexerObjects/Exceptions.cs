@@ -47,6 +47,13 @@ namespace Cytefen.MagicMirror.AssemblyIndexerObjects
 
     public class UnambiguousTypeException : AssemblyIndexerException
     {
+        public UnambiguousTypeException(string targetTypeIdentifier, IReadOnlyList<TypeDetails> possibleMatches)
+            : base($"\"{targetTypeIdentifier}\" matches {possibleMatches?.Count ?? 0} types; no definitive match can be returned.")
+        {
+            TargetTypeIdentifier = targetTypeIdentifier;
+            PossibleMatches = possibleMatches;
+        }
+
         public string TargetTypeIdentifier { get; }
         
         public IReadOnlyList<TypeDetails> PossibleMatches { get; }
