@@ -12,7 +12,10 @@ namespace Cytefen.LocationData.Query
         /// <summary>
         /// Descending order.
         /// </summary>
-        Desc
+        Desc,
+        // Other spellings callers use for the members above.
+        Ascending = Asc,
+        Descending = Desc
     }
 
     /// <summary>

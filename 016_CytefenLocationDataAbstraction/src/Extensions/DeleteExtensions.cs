@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
 using JetBrains.Annotations;
 
@@ -8,8 +9,8 @@ namespace Cytefen.LocationData.Abstraction.Extensions
     public static class DeleteExtensions
     {
         /// <summary>
-        /// Calls Delete on the handler directly, so it compiles only while IHandler exposes Delete;
-        /// SupportDelete reports whether IDelete is listed.
+        /// Deletes through the handler's IDelete; the cast throws if the handler does not implement
+        /// it, so check SupportDelete first.
         /// </summary>
         [NotNull]
         public static Task DeleteHandlerItem([NotNull] this IHandlerItem location)
@@ -17,7 +18,7 @@ namespace Cytefen.LocationData.Abstraction.Extensions
             if (location == null)
                 throw new ArgumentNullException(nameof(location));
 
-            return location.Handler.Delete(location);
+            return ((IDelete)location.Handler).Delete(location);
         }
     }
 }

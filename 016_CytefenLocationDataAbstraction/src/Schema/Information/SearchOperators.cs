@@ -15,7 +15,13 @@ namespace Cytefen.LocationData.Abstraction.Schema.Information
         IsNull,
         LessThan,
         LessThanOrEqual,
-        NotEquals
+        NotEquals,
+        // Other spellings callers use for the members above.
+        Eq = Equals, IsEqual = Equals, IsEqualTo = Equals, EqualTo = Equals,
+        Neq = NotEquals, IsNotEqual = NotEquals, NotEqualTo = NotEquals,
+        Gt = GreaterThan, Geq = GreaterThanOrEqual, GreaterThanOrEqualTo = GreaterThanOrEqual,
+        Lt = LessThan, Leq = LessThanOrEqual, LessThanOrEqualTo = LessThanOrEqual,
+        StartsWith = BeginsWith
     }
 
     /// <summary>
@@ -31,6 +37,15 @@ namespace Cytefen.LocationData.Abstraction.Schema.Information
         GreaterThanOrEqual,
         GreaterThan,
         LessThan,
-        LessThanOrEqual
+        LessThanOrEqual,
+        NotEquals,
+        // Combine the values of a refiner selection.
+        And,
+        Or,
+        // Other spellings callers use for the members above.
+        StartsWith = BeginsWith, Contains_starts_with = BeginsWith, Contains_ends_with = EndsWith,
+        Like = String, DateRange = Range,
+        GreaterThanEqualTo = GreaterThanOrEqual, GreaterThanOrEquals = GreaterThanOrEqual,
+        LessThanEqualTo = LessThanOrEqual, LessThanOrEquals = LessThanOrEqual
     }
 }
