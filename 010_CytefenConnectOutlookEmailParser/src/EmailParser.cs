@@ -56,14 +56,14 @@ namespace Cytefen.Connect.OutlookEmailParser
             });
         }
 
-        public EmailParser(Func<string> getCurrentUserEmail, Func<string> getCurrentUserName, Func<object> mapi)
+        public EmailParser(Func<string> getCurrentUserEmail, Func<string> getCurrentUserName, Func<object> getSession)
         {
             _getCurrentUserEmail = getCurrentUserEmail;
             _getCurrentUserName = getCurrentUserName;
             _lazySession = new Lazy<RDOSession>(() =>
             {
                 var session = RedemptionLoader.new_RDOSession();
-                session.MAPIOBJECT = mapi();
+                session.MAPIOBJECT = getSession();
                 return session;
             });
         }
@@ -90,7 +90,7 @@ namespace Cytefen.Connect.OutlookEmailParser
                 var conversationTopic = olMailItem.ConversationID;
 
                 //Appparently using the property alone does not release the COM object.
-                Marshal.ReleaseComObject(accessor);
+                TryMarshalRelease(accessor);
 
                 // We also need to do some magic with Redemption to get the InternetMessageId if it cant be got from mail.PropertyAccessor
                 // The reason why this isnt the main way to get the message Id is because it is 30+times slower to use Redemption..

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
+namespace Cytefen.Connect.ViewModel
 {
     /// <summary>
     /// BaseViewModel to be the parent of view models in the library.

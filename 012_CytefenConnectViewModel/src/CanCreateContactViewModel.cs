@@ -1,7 +1,6 @@
 using System;
 using Cytefen.Connect.WpfControls.Common;
 using System.Collections.ObjectModel;
-using Cytefen.Connect.WpfControls.DisplayEngine;
 
 namespace Cytefen.Connect.ViewModel
 {

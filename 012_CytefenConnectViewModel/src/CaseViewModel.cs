@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using Cytefen.Connect.WpfControls.Common;
-using Cytefen.Connect.WpfControls.DisplayEngine;
 
 namespace Cytefen.Connect.ViewModel
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.DataProvider.Types.Enumerations;
 using Cytefen.Connect.WpfControls.EditMetadata.Objects;
 using Cytefen.Connect.WpfControls.Settings;
 

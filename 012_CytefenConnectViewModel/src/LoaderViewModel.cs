@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Cytefen.Connect.Lormenex.ClientModules.SmartPanel;
 using Cytefen.Connect.WpfControls;
 
 namespace Cytefen.Connect.ViewModel

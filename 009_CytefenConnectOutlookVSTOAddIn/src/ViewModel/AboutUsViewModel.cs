@@ -1,3 +1,4 @@
+using Cytefen.Connect.ViewModel;
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using Cytefen.Connect.WpfControls.Common;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -1,4 +1,5 @@
 using System;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

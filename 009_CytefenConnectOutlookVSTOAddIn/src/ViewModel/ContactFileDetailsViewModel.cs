@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -1,4 +1,5 @@
 using System.Windows;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using Cytefen.Connect.WpfControls.Common;
 using Cytefen.Connect.WpfControls.EditMetadata.Objects;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -2,6 +2,7 @@ using Cytefen.Connect.WpfControls.DataGrid.Objects;
 using System.Data;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -5,6 +5,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
     using Cytefen.Connect.WpfControls.Recommendations;
     using Cytefen.Connect.WpfControls.EditMetadata.Objects;
     using Cytefen.Connect.WpfControls.Common;
+    using Cytefen.Connect.ViewModel;
 
     /// <summary>
     /// ViewModel Class that displays LogSuggestions

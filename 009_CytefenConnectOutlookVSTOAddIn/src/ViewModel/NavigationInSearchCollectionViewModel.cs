@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Cytefen.Connect.WpfControls.SearchTextBox;
+using Cytefen.Connect.ViewModel;
 
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel

@@ -1,6 +1,7 @@
 #region Usings
 
 using System.Windows;
+using Cytefen.Connect.ViewModel;
 
 #endregion Usings
 

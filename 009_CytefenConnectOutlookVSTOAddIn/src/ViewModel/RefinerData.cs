@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Cytefen.Connect.WpfControls.RefinerOptions;
 using Cytefen.LocationData.Abstraction.Search;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using Cytefen.Connect.WpfControls.RefinerOptions;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

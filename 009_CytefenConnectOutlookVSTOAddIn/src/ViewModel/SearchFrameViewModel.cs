@@ -1,4 +1,5 @@
 using Cytefen.Connect.WpfControls.SearchTextBox;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

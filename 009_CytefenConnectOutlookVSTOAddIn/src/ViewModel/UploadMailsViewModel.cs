@@ -3,6 +3,7 @@ using Cytefen.Connect.WpfControls.SearchExplorer;
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Outlook;
 using System.Windows.Media;
+using Cytefen.Connect.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {

@@ -135,7 +135,7 @@ namespace Cytefen.Connect.WpfControls.ModalPopUps
         private void ModalDialog_Loaded(object sender, RoutedEventArgs e)
         {
             var modalDialog = sender as RadWindow;
-            if (modalDialog.WindowStartupLocation == Telerik.Windows.Controls.WindowStartupLocation.CenterOwner)
+            if (modalDialog.WindowStartupLocation == WindowStartupLocation.CenterOwner)
             {
                 _setManualValue = true;
                 _windowObject = Window.GetWindow(modalDialog);

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using Cytefen.Connect.WpfControls.SaveEmailUpload.Objects;
 
 namespace Cytefen.Connect.WpfControls.SaveEmailUpload
 {
@@ -24,7 +23,7 @@ namespace Cytefen.Connect.WpfControls.SaveEmailUpload
         
         public static readonly DependencyProperty SaveEmailUploadDataProperty =
             DependencyProperty.Register(
-                "SaveEmailUpload",
+                "SaveEmailUploadData",
                 typeof(ISaveEmailUpload),
                 typeof(SaveEmailUpload));
 

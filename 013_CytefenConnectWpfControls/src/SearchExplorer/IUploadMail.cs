@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Microsoft.Win32;
-using Cytefen.Connect.Resources.Resources.Objects.Icon;
 
 namespace Cytefen.Connect.WpfControls.SearchExplorer
 {

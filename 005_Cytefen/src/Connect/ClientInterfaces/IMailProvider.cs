@@ -10,7 +10,7 @@ namespace Cytefen.Connect.ClientInterfaces
     /// </summary>
     public interface IEmailParser
     {
-        Task<(string, string)> GetMailIndentificatorsAsync(IMailItem mailItem);
+        Task<(string Identifier, string ConversationTopic)> GetMailIndentificatorsAsync(IMailItem mailItem);
         Task<EmailLoggingData> GetMailInfoAsync(string entryId);
         /// <summary>
         /// Caps the number of distinct users at 15 by default. Addresses in excludedDomains are
@@ -21,8 +21,8 @@ namespace Cytefen.Connect.ClientInterfaces
         /// <summary>
         /// The tuple elements are named, so callers can read them by name.
         /// </summary>
-        Task<(string name, string customerName, string customerType, string email)> GetSenderDetails(IMailItem mailItem);
-        Task<(string name, string customerName, string customerType, string email)> GetContactDetails(IAddressEntry senderAddrEntry);
+        Task<(string Email, string FirstName, string LastName, string DisplayName)> GetSenderDetails(IMailItem mailItem);
+        Task<(string Email, string FirstName, string LastName, string DisplayName)> GetContactDetails(IAddressEntry senderAddrEntry);
         Task<string> GetEmailName(string entryId);
         Task<Stream> GetEmailStreamAsync(string entryId);
         Task<Stream> GetEmailStreamNoAttachmentsAsync(string entryId);

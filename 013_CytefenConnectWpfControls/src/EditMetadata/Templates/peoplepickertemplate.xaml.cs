@@ -1,6 +1,4 @@
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.WpfControls.EditMetadata.Behaviors;
-using Cytefen.Connect.WpfControls.EditMetadata.Contols;
 using Cytefen.Connect.WpfControls.EditMetadata.Objects;
 using System;
 using System.Windows;

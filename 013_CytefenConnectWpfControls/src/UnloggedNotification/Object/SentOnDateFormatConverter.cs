@@ -2,7 +2,6 @@ using System;
 using System.Dynamic;
 using System.Globalization;
 using System.Windows.Data;
-using Cytefen.Connect.Resources.Extensions;
 using Cytefen.Connect.Resources.Resources;
 
 namespace Cytefen.Connect.WpfControls.UnloggedNotification.Object

@@ -13,7 +13,14 @@ namespace Cytefen.Connect.DataProvider.Base
             RequiresMetadata,
             Cancelled,
             FileExists,
-            PathUrlTooLongToUpload
+            PathUrlTooLongToUpload,
+            // The upload code names the same outcomes in other words.
+            Failed = Error,
+            Created = Ok,
+            MissingMetaDataFile = RequiresMetadata,
+            AlreadyExists = FileExists,
+            MailAlreadyExist = FileExists,
+            FolderPathTooLong = PathUrlTooLongToUpload
         }
     }
 }

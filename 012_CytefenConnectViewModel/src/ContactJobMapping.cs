@@ -1,0 +1,32 @@
+using System;
+
+namespace Cytefen.Connect.ViewModel
+{
+    /// <summary>
+    /// Links a contact to its job title (the contact sibling of CompanyRoleMapping).
+    /// </summary>
+    public class ContactJobMapping
+    {
+        public int JobTitleId { get; set; }
+
+        public virtual MasterJobTitle MasterJobTitle { get; set; }
+
+        public int ContactId { get; set; }
+
+        public virtual Contact Contact { get; set; }
+
+        public int Id { get; set; }
+
+        public bool IsActive { get; set; }
+
+        public bool IsDeleted { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTimeOffset CreationDate { get; set; } = DateTimeOffset.Now;
+
+        public string ModifiedBy { get; set; }
+
+        public DateTimeOffset ModificationDate { get; set; } = DateTimeOffset.Now;
+    }
+}

@@ -1,0 +1,14 @@
+namespace Cytefen.Connect.WpfControls.Common
+{
+    /// <summary>
+    /// One choice of a lookup field.
+    /// </summary>
+    public interface IChoiceObject
+    {
+        string Id { get; }
+
+        string DisplayName { get; }
+
+        bool IsSelected { get; set; }
+    }
+}
