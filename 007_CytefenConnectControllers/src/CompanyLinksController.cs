@@ -56,9 +56,9 @@ namespace Cytefen.Connect.Controllers
 
                 Setting companyLinkSetting = await SettingsController.Instance.GetAdminSettingsAsync(userDetail.ClientId);
 
-                XDocument settingXmldocument = XDocument.Parse(companyLinkSetting.SettingXml);
+                XDocument settingXmldocument = string.IsNullOrEmpty(companyLinkSetting.SettingXml) ? null : XDocument.Parse(companyLinkSetting.SettingXml);
                 // A missing Settings or CompanyLinks element yields null here instead of throwing.
-                var companyLinks = GetSettingValue(settingXmldocument.Element("Settings")?.Element("CompanyLinks"));
+                var companyLinks = GetSettingValue(settingXmldocument?.Element("Settings")?.Element("CompanyLinks"));
 
                 // When the admin setting carries no XML, the CompanyLinks tag value is read from
                 // the user's settings instead.

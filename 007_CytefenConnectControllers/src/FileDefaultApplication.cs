@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
-using Cytefen.Connect.Common.LogHelpers;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Azure.Base;
 using Cytefen.Connect.Context;

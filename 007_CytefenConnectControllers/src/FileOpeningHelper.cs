@@ -6,11 +6,8 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Connect.Lormenex.Tools;
 using Cytefen.Connect.Common;
-using Cytefen.Connect.Context.UI;
 using Cytefen.Connect.Controllers.UtilityFunctions;
-using Cytefen.Connect.Resources.Nls.EntityControllerForms;
 using Cytefen.Connect.ViewModel;
-using Cytefen.Connect.WpfControls.ParentWindows;
 
 namespace Cytefen.Connect.Controllers
 {
@@ -207,7 +204,7 @@ namespace Cytefen.Connect.Controllers
             string idUrl = fileUrl.Replace(tenantUrl, string.Empty);
             string parentUrl = folderUrl.Replace(tenantUrl, string.Empty);
             string fileExtension = fileUrl.Substring(fileUrl.LastIndexOf('.') + 1).ToLower();
-            string previewDocumentUrl = fullWebUrl + "/" + docLibraryUrl + "/Forms/AllItems.aspx?id=" + idUrl + "&parent=" + parentUrl + "&action = interactivepreview";//open file in DMS
+            string previewDocumentUrl = fullWebUrl + "/" + docLibraryUrl + "/Forms/AllItems.aspx?id=" + idUrl + "&parent=" + parentUrl + "&action=interactivepreview";//open file in DMS
             string connectedSPTenantURL = fullWebUrl.Remove(0, tenantUrl.Length);
             string openWithOffice;
             switch (fileExtension)

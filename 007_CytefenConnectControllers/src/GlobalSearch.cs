@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using Cytefen.Connect.ViewModel;
-using Cytefen.Connect.Context.UI;
 using System.Net.Http;
 using Cytefen.Connect.Common;
 using Cytefen.Connect.LoggerHelp;

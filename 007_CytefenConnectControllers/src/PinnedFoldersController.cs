@@ -18,6 +18,7 @@ using Cytefen.Connect.WpfControls.EditMetadata.Objects;
 using Cytefen.ServiceModel.Emails;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
+using Configuration = Cytefen.Connect.Azure.Base.Configuration;
 
 namespace Cytefen.Connect.Controllers
 {

@@ -5,7 +5,6 @@ using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls.Settings.CompanyLinks;
 using Cytefen.Connect.WpfControls.Settings.MyLinks;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.ViewModel.Xml;
 using Cytefen.Connect.WpfControls.EditMetadata.Objects;
 
 namespace Cytefen.Connect.Controllers

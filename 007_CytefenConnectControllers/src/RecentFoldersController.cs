@@ -20,6 +20,7 @@ using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.Controllers.UtilityFunctions;
+using Configuration = Cytefen.Connect.Azure.Base.Configuration;
 
 namespace Cytefen.Connect.Controllers
 {

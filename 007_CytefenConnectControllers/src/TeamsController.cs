@@ -252,7 +252,7 @@ namespace Cytefen.Connect.Controllers
                                 // Cuts the trimmed URL at the last '/' of the untrimmed one. For
                                 // example, ".../sites/T/Shared Documents" gives ".../sites/T". A
                                 // URL with a trailing slash keeps its last segment.
-                                var teamUrlToBeDecoded = teamLibraryUrlToBeDecoded.TrimEnd(trimChar: '/').Substring(startIndex: 0, length: teamLibraryUrlToBeDecoded.LastIndexOf(value: '/'));
+                                var teamUrlToBeDecoded = teamLibraryUrlToBeDecoded.TrimEnd('/').Substring(startIndex: 0, length: teamLibraryUrlToBeDecoded.LastIndexOf(value: '/'));
                                 team.LibraryUrl = HttpUtility.UrlDecode(str: teamLibraryUrlToBeDecoded);
                                 team.WebUrl = HttpUtility.UrlDecode(str: teamUrlToBeDecoded);
 

@@ -71,7 +71,7 @@ namespace Cytefen.UrlUtilities
         }
 
         [NotNull]
-        public static string GetFileOrLastFolder([NotNull] string url)
+        public static string GetFileOrLastFolder([NotNull] this string url)
         {
             Guard.IsNotNullOrWhiteSpace(url, nameof(url));
 
@@ -147,7 +147,7 @@ namespace Cytefen.UrlUtilities
         }
 
         [NotNull, Pure]
-        public static string CombineUrls(string baseUrl, string url, params string[] additionalUrls)
+        public static string CombineUrls(this string baseUrl, string url, params string[] additionalUrls)
         {
             if (url is null) throw new ArgumentNullException(nameof(url));
             if (baseUrl is null) throw new ArgumentNullException(nameof(baseUrl));
@@ -215,7 +215,7 @@ namespace Cytefen.UrlUtilities
         }
 
         [NotNull, Pure]
-        public static string EnsureEndsWithSlash([NotNull] string url)
+        public static string EnsureEndsWithSlash([NotNull] this string url)
         {
             Guard.IsNotNull(url, nameof(url));
 
@@ -230,7 +230,7 @@ namespace Cytefen.UrlUtilities
 
 
         [NotNull, Pure]
-        public static string TrimTrailingSlash([NotNull] string url)
+        public static string TrimTrailingSlash([NotNull] this string url)
         {
             Guard.IsNotNull(url, nameof(url));
 
@@ -244,7 +244,7 @@ namespace Cytefen.UrlUtilities
         }
 
         [NotNull, Pure]
-        public static string GetFullHost([NotNull] string url)
+        public static string GetFullHost([NotNull] this string url)
         {
             Guard.IsNotNullOrWhiteSpace(url, nameof(url));
 
@@ -297,7 +297,7 @@ namespace Cytefen.UrlUtilities
         }
 
         [NotNull]
-        public static string EnsureAbsoluteUrl([NotNull] string absoluteUrlContainingHostToBeUsedIfMissing,
+        public static string EnsureAbsoluteUrl([NotNull] this string absoluteUrlContainingHostToBeUsedIfMissing,
                                                string urlToEnsureHasAsFull)
         {
             Guard.IsNotNullOrWhiteSpace(urlToEnsureHasAsFull, nameof(urlToEnsureHasAsFull));

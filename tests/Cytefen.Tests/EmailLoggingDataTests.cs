@@ -11,7 +11,7 @@ namespace Cytefen.Tests
             {
                 MailId = "<id@a.com>",
                 FromUser = "sender@b.com",
-                ToUsers = "zed@c.com;amy@d.com,bob@c.com",
+                ToUsers = "zed@c.com; amy@d.com, bob@c.com",
                 EmailDirection = direction
             },
             LogUserEmail = "me@a.com",

@@ -22,17 +22,17 @@ namespace Cytefen.Connect.LoggerHelp
 
         public static LoggerHelpSingleton Instance => LazyInstance.Value;
 
-        public void LogVerbose(string messageTemplate, params object[] propertyValues) => _logger.LogTrace(messageTemplate, propertyValues);
+        public void LogVerbose(string message, params object[] args) => _logger.LogTrace(message, args);
 
-        public void LogDebug(string messageTemplate, params object[] propertyValues) => _logger.LogDebug(messageTemplate, propertyValues);
+        public void LogDebug(string message, params object[] args) => _logger.LogDebug(message, args);
 
-        public void LogInformation(string messageTemplate, params object[] propertyValues) => _logger.LogInformation(messageTemplate, propertyValues);
+        public void LogInformation(string message, params object[] args) => _logger.LogInformation(message, args);
 
-        public void LogWarning(string messageTemplate, params object[] propertyValues) => _logger.LogWarning(messageTemplate, propertyValues);
+        public void LogWarning(string message, params object[] args) => _logger.LogWarning(message, args);
 
-        public void LogError(string messageTemplate, params object[] propertyValues) => _logger.LogError(messageTemplate, propertyValues);
+        public void LogError(string message, params object[] args) => _logger.LogError(message, args);
 
-        public void LogError(Exception exception, string messageTemplate, params object[] propertyValues) => _logger.LogError(exception, messageTemplate, propertyValues);
+        public void LogError(Exception exception, string message, params object[] args) => _logger.LogError(exception, message, args);
 
         /// <summary>
         /// "Member (File.cs:line)" of the caller, or of the member, line and file handed in.

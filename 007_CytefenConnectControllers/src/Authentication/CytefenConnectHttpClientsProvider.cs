@@ -19,8 +19,9 @@ using Cytefen.UrlUtilities;
 using Microsoft.Extensions.Logging;
 using Microsoft.Graph;
 using Microsoft.Identity.Client.Extensions.Msal;
-using Microsoft.VisualStudio.Threading;
 using Nito.AsyncEx;
+using Configuration = Cytefen.Connect.Azure.Base.Configuration;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace Cytefen.Connect.Controllers.Authentication
 {

@@ -169,7 +169,7 @@ public class MsalPublicAccessTokenProvider : IAccessTokenProvider
             if (result != null)
             {
                 // Runs only after a token was obtained, with the account that produced it.
-                await EnsureConsent.EnsureMeStaticallyOnceAsync(_cacheHelper, _account)
+                await EnsureConsent.EnsureMeStaticallyOnceAsync(_cacheHelper, _account, _logger)
                                    .ConfigureAwait(false);
 
                 return result.AccessToken;

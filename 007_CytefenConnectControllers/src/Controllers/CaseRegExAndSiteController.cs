@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cytefen.Connect.WpfControls.Settings.Case;
-using Cytefen.HttpClient;
 using Newtonsoft.Json;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Query;
@@ -17,7 +16,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Connect.Azure.Base;
 using Cytefen.Connect.Context;
-using Cytefen.Connect.Controllers.Utilities;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Query;
 using Microsoft.Extensions.Logging;

@@ -122,7 +122,7 @@ namespace Cytefen.Connect.Controllers.DataSource
 
             try
             {
-                var userDetails = UtilityFunctions.GetUserDetails(CytefenConnectContext.Instance.UserEmailId);
+                var userDetails = Utility.UtilityFunctions.GetUserDetails(CytefenConnectContext.Instance.UserEmailId);
                 userDetails.ClientId = CytefenConnectContext.Instance.CustomerId;
 
                 var tagValue = await SettingsController.Instance

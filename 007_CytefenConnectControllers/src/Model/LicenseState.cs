@@ -7,5 +7,11 @@ public enum LicenseState
 {
     Unknown = 0,
     Valid   = 1,
-    Invalid = 2
+    Invalid = 2,
+    ValidButExpired = 3,
+    NearingExpiry = 4,
+
+    // Names the add-in uses for the result of its licence check; the same states as Valid/Invalid.
+    ValidLicense = Valid,
+    InvalidLicense = Invalid
 }

@@ -27,11 +27,11 @@ namespace Cytefen.Connect.Controllers.UtilityFunctions
             }
         }
 
-        public static void DeleteFileIgnoreExceptions(string filePath)
+        public static void DeleteFileIgnoreExceptions(string path)
         {
             try
             {
-                DeleteFile(filePath);
+                DeleteFile(path);
             }
             catch
             {
@@ -48,11 +48,11 @@ namespace Cytefen.Connect.Controllers.UtilityFunctions
             }
         }
 
-        public static string ReadTextFileOrNullOnException(string filePath)
+        public static string ReadTextFileOrNullOnException(string path)
         {
             try
             {
-                return ReadTextFile(filePath);
+                return ReadTextFile(path);
             }
             catch
             {
@@ -71,11 +71,11 @@ namespace Cytefen.Connect.Controllers.UtilityFunctions
             }
         }
 
-        public static void WriteTextFileIgnoreExceptions(string filePath, string fileContent)
+        public static void WriteTextFileIgnoreExceptions(string path, string content)
         {
             try
             {
-                WriteTextFile(filePath, fileContent);
+                WriteTextFile(path, content);
             }
             catch
             {

@@ -1,4 +1,4 @@
-namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.MailUpload
+namespace Cytefen.Connect.ViewModel
 {
     using System.Windows.Media;
     using Cytefen.Connect.WpfControls.SaveEmailUpload;

@@ -34,6 +34,7 @@ using Cytefen.Restful.Shenanigans.Information.Item.Objects;
 using Cytefen.Restful.Shenanigans.Information.File;
 using Cytefen.Restful.Shenanigans.Information.Query;
 using JetBrains.Annotations;
+using BuiltInFields = Cytefen.LocationData.SharePoint.Schema.List.BuiltInFields;
 
 namespace Cytefen.LocationData.SharePoint.List
 {

@@ -18,7 +18,7 @@ namespace Cytefen.LocationData.SharePoint.List
   /// Item of a SharePoint list; field values are built once from the list schema and read from
   /// SourceItem.
   /// </summary>
-  internal abstract class SharePointBaseListItem : IHandlerItem, IFieldValuesItem
+  internal abstract class SharePointBaseListItem : IHandlerItem, IFieldValuesItem, IContainerLocationItem
   {
     [NotNull]
     private readonly CacheSyncWithExpiryConcurrentImplementation<int, Task>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Cytefen.LocationData.Abstraction.Fields;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
+using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Cytefen.LocationData.SharePoint.Search.FieldValues;
 
@@ -11,7 +12,7 @@ namespace Cytefen.LocationData.SharePoint.Search
     /// Shared base for search items. It holds the result row and builds field values from the
     /// fields it is given.
     /// </summary>
-    public class SharePointSearchBaseItem
+    public class SharePointSearchBaseItem : ISearchItem
     {
         protected readonly SharePointSearchHandler SearchHandler;
         public readonly SharePointLocationInformation SearchLocationInformation;

@@ -1,10 +1,5 @@
-using Cytefen.LocationData.Abstraction.ItemAttributes;
 using Cytefen.LocationData.Abstraction.Search;
-using Cytefen.LocationData.Abstraction.Search.Filtering;
-using Cytefen.LocationData.SharePoint.Json.SiteSearch;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.Model.Interfaces;
-using Cytefen.Restful.Shenanigans.Rest;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 

@@ -16,12 +16,13 @@ using Cytefen.LocationData.SharePoint.LocationInfo.Extensions;
 using Cytefen.LocationData.SharePoint.Query.Builders.SearchBuilder;
 using Cytefen.LocationData.SharePoint.Schema;
 using Cytefen.LocationData.SharePoint.Schema.Search;
-using Cytefen.LocationData.SharePoint.Search.Collections;
 using Cytefen.LocationData.SharePoint.Search.Refiners;
 using Cytefen.LocationData.SharePoint.Tools;
 using Cytefen.Logging;
 using Cytefen.Restful.Shenanigans.Information.Search;
 using Cytefen.Restful.Shenanigans.Information.Search.Result;
+using SearchQuery = Cytefen.Restful.Shenanigans.Information.Search.SearchQuery;
+using SearchResult = Cytefen.Restful.Shenanigans.Information.Search.SearchResult;
 
 namespace Cytefen.LocationData.SharePoint.Search
 {
@@ -77,7 +78,7 @@ namespace Cytefen.LocationData.SharePoint.Search
 
                         // Rows whose type cannot be worked out are logged and dropped by the Where
                         // below instead of failing the whole page.
-                        if (searchLocationInformation == null || searchLocationInformation.LocationType == SharePointLocationType.None)
+                        if (searchLocationInformation == null || searchLocationInformation.LocationType == SharePointLocationType.Unknown)
                         {
                             _logger.Log("Unable to determine search item type", Severity.Warning);
                             return (ISearchItem)null;

@@ -1,6 +1,5 @@
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Search;
-using Cytefen.SharePoint.Abstractions.Data;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 
 namespace Cytefen.LocationData.SharePoint.Search

@@ -6,13 +6,11 @@ using Cytefen.HttpClients;
 using Cytefen.LocationData.Abstraction.Fields;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.Location.Information;
 using Cytefen.LocationData.Abstraction.Query;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.SharePoint.Abstraction;
 using Cytefen.LocationData.SharePoint.Exceptions;
-using Cytefen.LocationData.SharePoint.Extensions;
 using Cytefen.LocationData.SharePoint.List.Query;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Cytefen.LocationData.SharePoint.Query.Builders.UserSearchBuilder;
@@ -24,7 +22,6 @@ using Cytefen.Restful.Shenanigans.Information.Context;
 using Cytefen.Restful.Shenanigans.Information.Search;
 using Cytefen.Restful.Shenanigans.Information.User;
 using Cytefen.Restful.Shenanigans.Information.Web;
-using Cytefen.Restful.Shenanigans.OperationException.ErrorResponse;
 
 namespace Cytefen.LocationData.SharePoint.User
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cytefen.Restful.Shenanigans.Information.SharePoint.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -34,7 +34,7 @@ namespace Cytefen.Restful.Shenanigans.Tools
         }
 
         [PureAttribute, NotNull]
-        public static string EncodeCharactersForResourcePath(string url)
+        public static string EncodeCharactersForResourcePath(this string url)
         {
             url = url ?? string.Empty;
             // "%" must be replaced first, or the escapes added afterwards would be encoded again.
@@ -47,7 +47,7 @@ namespace Cytefen.Restful.Shenanigans.Tools
         /// Encodes a value (usually a string), so it's safe to use as a decodedUrl parameter in a RestApi path (SharePoint rules for path must be applied)
         /// </summary>
         [PureAttribute]
-        public static string EncodeValueForRestDecodedUrlParameter(string value)
+        public static string EncodeValueForRestDecodedUrlParameter(this string value)
         {
             // Quotes are doubled before percent-encoding, and the trailing slash is trimmed last.
             // "/sites/O'Neil/" becomes "/sites/O''Neil". Null stays null.
@@ -62,7 +62,7 @@ namespace Cytefen.Restful.Shenanigans.Tools
         /// Encodes a value (usually a string), so it's safe to use as a parameter in a RestApi/Rest-like url (SharePoint rules for parameters in query string arguments or in /ParamName(ParamValue) syntax must be applied)
         /// </summary>
         [PureAttribute]
-        public static string EncodeValueForRestStringParameter(string value)
+        public static string EncodeValueForRestStringParameter(this string value)
         {
             if (value == null)
             {

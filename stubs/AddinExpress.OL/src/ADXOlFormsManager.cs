@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -197,7 +198,7 @@ namespace AddinExpress.OL
 
         /// <summary>
         /// Starts the manager for the add-in: raises OnInitialize, then creates each item's form for the active
-        /// explorer of the add-in's Outlook Application (its "Application" property) and shows it.
+        /// explorer of the add-in's Outlook Application (its "Application" member) and shows it.
         /// </summary>
         public void Initialize(object addinModule)
         {
@@ -207,7 +208,7 @@ namespace AddinExpress.OL
             }
             _initialized = true;
             OnInitialize?.Invoke();
-            var application = addinModule?.GetType().GetProperty("Application")?.GetValue(addinModule) as Outlook.Application;
+            var application = FindApplication(addinModule);
             var explorer = application?.ActiveExplorer();
             if (explorer == null)
             {
@@ -286,6 +287,21 @@ namespace AddinExpress.OL
                 }
                 return null;
             }
+        }
+
+        /// <summary>The Outlook Application the add-in keeps in a member named Application (property or field, most derived first).</summary>
+        private static Outlook.Application FindApplication(object addinModule)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (var type = addinModule?.GetType(); type != null; type = type.BaseType)
+            {
+                object value = type.GetField("Application", flags)?.GetValue(addinModule) ?? type.GetProperty("Application", flags)?.GetValue(addinModule);
+                if (value is Outlook.Application application)
+                {
+                    return application;
+                }
+            }
+            return null;
         }
 
         private static Type FindType(string fullName)

@@ -123,10 +123,11 @@ namespace Cytefen.ServiceModel.Emails
                     return null;
                 }
 
-                // Sorting makes the result independent of recipient order, so "b@x;a@y" and
-                // "a@y,b@x" both give "a@y,b@x".
+                // Sorting makes the result independent of recipient order, so "b@x; a@y" (as the
+                // mail parser lists recipients) and "a@y,b@x" both give "a@y,b@x".
                 return targetEmails
                     .Split(new[] { ",", ";" }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(em => em.Trim())
                     .ToList()
                     .OrderBy(em => em)
                     .Aggregate("", (current, agg) => current + agg + ",")

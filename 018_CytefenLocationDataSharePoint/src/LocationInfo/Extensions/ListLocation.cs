@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Cytefen.LocationData.SharePoint.Tools;
 using Cytefen.Restful.Shenanigans.Information.List;
+using BaseType = Cytefen.SharePoint.Abstractions.Model.Lists.ListBaseType;
 
 namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
 {
@@ -63,7 +64,7 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
             var listUrl = UrlHelperMethods.GetAuthority(locationInformation.WebUrl) + listInformation.RootFolder.ServerRelativeUrl;
             var parentListUrl = locationInformation.WebUrl;
             SharePointLocationType type;
-            if (listInformation.BaseType == BaseType.DocumentLibrary)
+            if ((BaseType)listInformation.BaseType == BaseType.DocumentLibrary)
             {
                 type = SharePointLocationType.Library;
             }

@@ -4,7 +4,7 @@ using Cytefen.LocationData.SharePoint.Search;
 
 namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
 {
-    internal class SearchLocation
+    internal static class SearchLocation
     {
         private const string ContentTypeFolder = "0x0120";
         private const string ListsPrefix = "/lists/";
@@ -13,7 +13,7 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
         /// Maps a search result row to a location; rows without a content class give null and
         /// unmatched classes give Unknown.
         /// </summary>
-        public static SharePointLocationInformation CreateNewBySearchInformation(SearchResultRow row)
+        public static SharePointLocationInformation CreateNewBySearchInformation(this SearchResultRow row)
         {
             if (string.IsNullOrWhiteSpace(row.ContentClass))
             {

@@ -16,7 +16,7 @@ namespace Cytefen.LocationData.SharePoint.Schema.List
 	/// Wraps one field's settings for a list location and maps custom auto-complete fields to the
 	/// type name "CytefenLookup".
 	/// </summary>
-	internal class SharePointListField : BaseSharePointField
+	internal class SharePointListField : BaseSharePointField, Abstraction.ISharePointField
 	{
 		[NotNull]
 		private readonly FieldInformation _fieldInformation;

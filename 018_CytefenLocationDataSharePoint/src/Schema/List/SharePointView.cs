@@ -3,7 +3,7 @@ using System.Linq;
 using Cytefen.Logging;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.SharePoint.Query.Builders;
+using CamlBuilder = Cytefen.LocationData.SharePoint.Query.Builders.CamlBuilder;
 using Cytefen.Restful.Shenanigans.Information.Extended.List;
 using JetBrains.Annotations;
 

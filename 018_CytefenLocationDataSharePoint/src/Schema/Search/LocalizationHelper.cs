@@ -11,7 +11,7 @@ namespace Cytefen.LocationData.SharePoint.Schema.Search
     using System.Linq;
     using System.Xml.Linq;
 
-    class LocalizationHelper
+    static class LocalizationHelper
     {
         #region Internal Methods
         /// <summary>
@@ -20,7 +20,7 @@ namespace Cytefen.LocationData.SharePoint.Schema.Search
         /// resource lookup by Name. Missing values become "" and never null, except through the
         /// final lookup.
         /// </summary>
-        internal static string GetLocalizedTitle(XElement fieldXml, CultureInfo culture = null)
+        internal static string GetLocalizedTitle(this XElement fieldXml, CultureInfo culture = null)
         {
             // Default value is the fields title or displayname
             var titleOrDisplayName = fieldXml.GetElementOrAttributeValueAsString(XmlNames.Title) ?? "";

@@ -98,7 +98,7 @@ namespace Cytefen.LocationData.SharePoint.Site.FieldValues
         /// <summary>
         /// This does not trigger loading, so it returns null before the first read.
         /// </summary>
-        public (bool IsReadOnly, object Value) GetSharePointWritableValue()
+        public (bool CanBeWritten, object Value) GetSharePointWritableValue()
         {
             return (false, _value);
         }

@@ -91,7 +91,7 @@ namespace Cytefen.LocationData.SharePoint.Site.FieldValues
         /// <summary>
         /// Unlike the list variant, this throws instead of reporting the value as read-only.
         /// </summary>
-        public (bool IsReadOnly, object Value) GetSharePointWritableValue()
+        public (bool CanBeWritten, object Value) GetSharePointWritableValue()
         {
             throw new NotImplementedException();
         }

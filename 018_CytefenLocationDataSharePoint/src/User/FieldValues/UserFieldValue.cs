@@ -54,7 +54,7 @@ namespace Cytefen.LocationData.SharePoint.User.FieldValues
 			}
 		}
 
-		public (bool HasValue, object Value) GetSharePointWritableValue()
+		public (bool CanBeWritten, object Value) GetSharePointWritableValue()
 		{
 			throw new NotSupportedException();
 		}

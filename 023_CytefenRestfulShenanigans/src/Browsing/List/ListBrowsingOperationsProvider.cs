@@ -355,7 +355,7 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List
             // Remove trailing slash from the list URL
             listOrFolderUrl = UrlTools.TrimTrailingSlash(listOrFolderUrl);
 
-            string sharePointRootUrl = new Uri(listOrFolderUrl).Authority;
+            string sharePointRootUrl = new Uri(listOrFolderUrl).GetLeftPart(UriPartial.Authority);
 
             // Compute page size.
             // Explicit pageSize overrides everything, otherwise use queryOptions, otherwise use 50 as default

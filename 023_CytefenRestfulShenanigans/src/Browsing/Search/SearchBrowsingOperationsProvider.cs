@@ -95,10 +95,10 @@ namespace Cytefen.Restful.Shenanigans.Browsing.Search
         {
             if (searchQuery == null) throw new ArgumentNullException(nameof(searchQuery));
 
-            SearchQueryProperties searchQueryProperties = searchQuery.CreatePagedSearchExpression();
+            SearchQueryProperties searchQueryProperties = SearchQueryBuilder.CreatePagedSearchExpression(searchQuery);
             // Built again separately because the schema needs the validated field list, including
             // the added "Title".
-            IReadOnlyList<string> selectFields = searchQuery.CreateSelectFieldList();
+            IReadOnlyList<string> selectFields = SearchQueryBuilder.CreateSelectFieldList(searchQuery);
 
             SearchOperationProvider searchOperationProvider = new SearchOperationProvider(_clientProvider, SiteUrl, logger);
             PostQueryResultPage pageResult = await searchOperationProvider.SearchPaged(searchQueryProperties).ConfigureAwait(false);

@@ -41,8 +41,8 @@ namespace Cytefen.Restful.Shenanigans.Extensions.Parsing
             if (a != null && Convert.ToBoolean(a.Value))
                 return null;
 
-            // Uses the obsolete helper, so a present but whitespace-only element comes back as an
-            // empty string.
+            // Binds to Cytefen.Xml.Tools (the using of this namespace block), not the obsolete helper,
+            // so the element text comes back as it is, whitespace included.
             return element.GetElementValueAsString(elementName);
         }
 
@@ -94,7 +94,7 @@ namespace Cytefen.Restful.Shenanigans.Extensions.Parsing
         /// Returns default(T), usually the zero value, for an integer that is not a declared
         /// member.
         /// </summary>
-        public static T SafeToEnumValue<T>(int value) where T : Enum
+        public static T SafeToEnumValue<T>(this int value) where T : Enum
         {
             var enumType = typeof(T);
 

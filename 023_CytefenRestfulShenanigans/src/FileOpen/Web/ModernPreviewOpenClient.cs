@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Cytefen.Extensions.Caching.Memory;
-using Cytefen.Extensions.Caching.Memory.Cytefen;
 using Cytefen.HttpClients;
 using Cytefen.Logging;
 using Cytefen.Restful.Shenanigans.FileOpen.Extensions;
@@ -409,7 +408,7 @@ namespace Cytefen.Restful.Shenanigans.FileOpen.Web
             // This await has no ConfigureAwait(false), unlike the others here, so StartProcess
             // runs on the caller's captured context when one exists.
             var link = await GenerateOpenUrlAsync( fileUrl, logger );
-            link.StartProcess(); //let error be visible directly
+            ProcessStarter.StartProcess(link); //let error be visible directly
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Extensions.Caching.Memory;
-using Cytefen.Extensions.Caching.Memory.Cytefen;
 using Cytefen.HttpClients;
 using Cytefen.HttpClients.Exceptions;
 using Cytefen.Logging;

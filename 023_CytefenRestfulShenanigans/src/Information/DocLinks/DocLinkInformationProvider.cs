@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Cytefen.Authentication.AzureContextProviders;
 using Cytefen.Extensions.Caching.Memory;
 using Cytefen.HttpClients;
 using Cytefen.Logging;

@@ -33,7 +33,7 @@ internal class FileDocLinkFactory
         return string.Format(DocLinkTemplate, WebUtility.HtmlEncode(fileRef), webId, libraryId, id, WebUtility.HtmlEncode(weburl), isMainDoc, WebUtility.HtmlEncode(fileName));
     }
 
-    [return: NotNull]
+    [NotNull]
     private static string GetFileNameByUrl(string url)
     {
         // A document without FileRef cannot give a link text, so this throws instead of writing an

@@ -7,7 +7,6 @@ using Cytefen.Restful.Shenanigans.Information.List;
 using Cytefen.Restful.Shenanigans.Tools;
 using Cytefen.SharePoint.Abstractions.Model;
 using Cytefen.SharePoint.Abstractions.Model.ContextInformation;
-using Cytefen.SharePoint.Abstractions.Model.ListsData;
 using Cytefen.UrlUtilities;
 
 using JetBrains.Annotations;

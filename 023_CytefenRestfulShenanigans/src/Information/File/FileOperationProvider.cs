@@ -29,7 +29,6 @@ using Cytefen.Restful.Shenanigans.Information.RegionalSettings;
 using Cytefen.Restful.Shenanigans.Information.RequiredInfo;
 using Cytefen.Restful.Shenanigans.Metadata;
 using Cytefen.Restful.Shenanigans.Metadata.Objects;
-using Cytefen.Restful.Shenanigans.Options.RestOptions;
 using Cytefen.Restful.Shenanigans.Tools;
 using Cytefen.SharePoint.Abstractions.Exceptions;
 using Cytefen.SharePoint.Abstractions.Model;

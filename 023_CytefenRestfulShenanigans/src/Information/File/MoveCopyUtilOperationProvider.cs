@@ -90,7 +90,7 @@ namespace Cytefen.Restful.Shenanigans.Information.File
       // posted to, or the service rejects the POST.
       String requestDigest = targetContextInfo.FormDigestValue;
 
-      CytefenHttpClientCapabilities sharepointSupportInformation = await this._clientProvider.GetCapabilitiesAsync().ConfigureAwait(false);
+      var sharepointSupportInformation = await this._clientProvider.GetCapabilitiesAsync().ConfigureAwait(false);
 
       String copyMovePayload;
 

@@ -819,7 +819,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Item
 					?.Element(ItemInformation.RestXmlFactory.XmlNames.RootNameSpace + "entry");
 
 				var file = FileInformation.RestXmlFactory.Create(xml);
-				return ItemInformationWithMetadata.RestXmlFactory.Create(item, file: file);
+				return ItemInformationWithMetadata.RestXmlFactory.Create(item, fileInformation: file);
 			}
 		}
 

@@ -3,8 +3,6 @@ using Cytefen.Extensions.Caching.Memory;
 using Cytefen.HttpClients;
 using Cytefen.HttpClients.Exceptions;
 using Cytefen.Migrator.SharePoint.Common.Tools;
-using Cytefen.Restful.Shenanigans.Extensions.Core;
-using Cytefen.Restful.Shenanigans.Extensions.Xml;
 using Cytefen.Restful.Shenanigans.Information.Capabilities;
 using Cytefen.Restful.Shenanigans.Information.Context;
 using Cytefen.Restful.Shenanigans.Information.Folder;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Cytefen.HttpClients;
 using Cytefen.Restful.Shenanigans.Information.Context;
 using Cytefen.Restful.Shenanigans.Information.Item;
-using Cytefen.Restful.Shenanigans.Information.RenderList.Extensions;
 using Cytefen.Restful.Shenanigans.Information.RenderList.Objects;
 using Cytefen.Restful.Shenanigans.JsonObjectStructures;
 using Cytefen.Restful.Shenanigans.Tools;

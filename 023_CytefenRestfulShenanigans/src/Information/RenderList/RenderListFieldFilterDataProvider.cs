@@ -11,7 +11,6 @@ using Cytefen.HttpClients;
 using Cytefen.Logging;
 using Cytefen.Restful.Shenanigans.Information.Context;
 
-using Cytefen.Restful.Shenanigans.Information.RenderList.Extensions;
 using Cytefen.Restful.Shenanigans.Information.RenderList.Objects;
 using Cytefen.Restful.Shenanigans.Tools;
 using Cytefen.UrlUtilities;

@@ -11,6 +11,5 @@ namespace Cytefen.SharePoint.Abstractions.Model.ContextInformation
         /// <summary>
         /// The time zone of the SharePoint site
         /// </summary>
-        [NotNull] ITimeZone ITimeZone { get; }
     }
 }

@@ -49,6 +49,21 @@ namespace Cytefen.SharePoint.Abstractions.Model.CytefenUrlInformation
         /// <summary>
         /// Generic Solution (other lists in the CytefenSite with no specific treatment)
         /// </summary>
-        Generic
+        Generic,
+
+        /// <summary>
+        /// A site list whose web names no known Cytefen module
+        /// </summary>
+        Other,
+
+        /// <summary>
+        /// Case Solution whose case list is named in the web or site property bag
+        /// </summary>
+        CustomCase,
+
+        /// <summary>
+        /// Document Center Solution set up as a site list
+        /// </summary>
+        DocumentCenterLite
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;
 using Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions;
+using Cytefen.Restful.Shenanigans.Browsing.Web.Query.Builders.RestBuilder;
 
 namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.SharePoint.Abstraction;
+using SharePointFieldType = Cytefen.SharePoint.Abstractions.Model.SharePointFieldType;
 
 namespace Cytefen.LocationData.SharePoint.Schema.List.BuiltInFields
 {

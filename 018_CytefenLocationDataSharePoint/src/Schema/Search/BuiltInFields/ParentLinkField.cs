@@ -22,5 +22,6 @@ namespace Cytefen.LocationData.SharePoint.Schema.Search.BuiltInFields
 
         public IReadOnlyList<FilterOperator> SupportedFilterOperators { get; }
         public IReadOnlyList<RefinerOperator> SupportedRefinerOperators { get; }
+        public System.Threading.Tasks.Task<IContainerLocation> GetLookupContainer() { throw new System.NotImplementedException(); }
     }
 }

@@ -4,9 +4,8 @@ using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.Query.Criteria;
 using Cytefen.LocationData.SharePoint.Schema.Search.Query;
-using Cytefen.LocationData.SharePoint.Search.Refiners.SearchRefiner;
 using Cytefen.Restful.Shenanigans.Information.Search.Result;
-using Cytefen.Xml.Tools.ExtensionMethods.XElementExtensions;
+using Cytefen.Xml.Tools.ExtensionMethods;
 using JetBrains.Annotations;
 
 namespace Cytefen.LocationData.SharePoint.Search.Refiners.RefinerValues
@@ -18,7 +17,7 @@ namespace Cytefen.LocationData.SharePoint.Search.Refiners.RefinerValues
     internal class PredefinedFilterRefinerValue : BaseSearchRefinerValue
     {
         public PredefinedFilterRefinerValue(SearchRefinerEntry entry)
-            :base(entry)
+            :base()
         {
             RefinerEntry = entry;
         }

@@ -1,4 +1,3 @@
-using Cytefen.LocationData.SharePoint.Search.Refiners.SearchRefiner;
 using Cytefen.Restful.Shenanigans.Information.Search.Result;
 
 namespace Cytefen.LocationData.SharePoint.Search.Refiners.RefinerValues

@@ -3,6 +3,7 @@ using JetBrains.Annotations;
 using Cytefen.HttpClients;
 using Cytefen.Logging;
 using Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder;
+using Cytefen.Restful.Shenanigans.Browsing.List.Query;
 using Cytefen.Restful.Shenanigans.Browsing.List.Schema;
 using Cytefen.Restful.Shenanigans.Information.RenderList;
 using Cytefen.Restful.Shenanigans.Information.RenderList.Objects;
@@ -84,8 +85,8 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Operations
 
             // Both Recursive and RecursiveAll count, so any recursive scope triggers the switch to
             // the list URL.
-            return viewInfo.Scope == ListViewScopes.RecursiveAll ||
-                   viewInfo.Scope == ListViewScopes.Recursive;
+            return viewInfo.Scope == (int)ListViewScopes.RecursiveAll ||
+                   viewInfo.Scope == (int)ListViewScopes.Recursive;
         }
     }
 }

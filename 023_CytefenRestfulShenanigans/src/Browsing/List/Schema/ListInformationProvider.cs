@@ -13,7 +13,6 @@ using Cytefen.Restful.Shenanigans.Information.Context;
 using Cytefen.Restful.Shenanigans.Information.Extended.List;
 using Cytefen.Restful.Shenanigans.Information.Field;
 using Cytefen.Restful.Shenanigans.Information.List;
-using Cytefen.Restful.Shenanigans.Information.Tools;
 using Cytefen.Restful.Shenanigans.Tools;
 using JetBrains.Annotations;
 

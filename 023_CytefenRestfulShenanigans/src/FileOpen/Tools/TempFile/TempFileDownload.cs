@@ -5,7 +5,6 @@ using Cytefen.HttpClients;
 using Cytefen.Logging;
 using Cytefen.Restful.Shenanigans.FileOpen.Tools.TempFolder;
 using Cytefen.Restful.Shenanigans.Information.File;
-using Cytefen.SharePoint.Abstractions.ApiClients.File.Objects;
 using JetBrains.Annotations;
 
 namespace Cytefen.Restful.Shenanigans.FileOpen.Tools.TempFile

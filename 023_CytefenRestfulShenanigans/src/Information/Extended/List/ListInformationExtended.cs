@@ -1,4 +1,5 @@
 using Cytefen.Restful.Shenanigans.Information.Field;
+using Cytefen.Restful.Shenanigans.Information.ContentType;
 using Cytefen.Restful.Shenanigans.Information.List;
 using Cytefen.Restful.Shenanigans.Information.View;
 

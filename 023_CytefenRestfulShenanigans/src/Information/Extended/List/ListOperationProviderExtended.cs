@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Cytefen.Authentication.AzureContextProviders;
 using Cytefen.Extensions.Caching.Memory;
 using Cytefen.HttpClients;
 using Cytefen.HttpClients.Exceptions;
 using Cytefen.MagicMirror;
 using Cytefen.Migrator.SharePoint.Common.Tools;
 using Cytefen.Restful.Shenanigans.Information.Capabilities;
-using Cytefen.Restful.Shenanigans.Information.Content;
 using Cytefen.Restful.Shenanigans.Information.Context;
-using Cytefen.Restful.Shenanigans.Information.Exceptions;
 using Cytefen.Restful.Shenanigans.Information.Field;
 using Cytefen.Restful.Shenanigans.Information.List;
 using Cytefen.Restful.Shenanigans.Information.View;
@@ -148,7 +145,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Extended.List
                       .ConfigureAwait (false)) {
                 string requestUrl;
 
-                SharePointCapabilities capabilities = await this._contextProvider.GetCapabilitiesAsync (webUrl)
+                var capabilities = await this._contextProvider.GetCapabilitiesAsync (webUrl)
                    .ConfigureAwait (false);
 
                 // Servers with resource path support need the characters that path handling would

@@ -1,5 +1,4 @@
 using Cytefen.Restful.Shenanigans.Exceptions;
-using Cytefen.Restful.Shenanigans.Extensions.Core;
 using Cytefen.Restful.Shenanigans.Extensions.Parsing;
 using Cytefen.Restful.Shenanigans.Information.Metadata;
 using Cytefen.Restful.Shenanigans.Information.Web;

@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about a boolean, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class BooleanParser : IRestXmlMetadataParser<bool>
+	public class BooleanParser : IRestXmlMetadataParser<bool>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A boolean as described by MetadataParserProvider.BooleanTypes</returns>

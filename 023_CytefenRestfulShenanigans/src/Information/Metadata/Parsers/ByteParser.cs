@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about Bytes, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class ByteParser : IRestXmlMetadataParser<byte>
+	public class ByteParser : IRestXmlMetadataParser<byte>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A Byte as described by MetadataParserProvider.ByteTypes</returns>

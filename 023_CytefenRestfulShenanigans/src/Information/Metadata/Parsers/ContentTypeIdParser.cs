@@ -11,7 +11,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// </summary>
 	/// <inheritdoc cref="IRestXmlMetadataParser"/>
 	[PublicAPI]
-	public class ContentTypeIdParser : IRestXmlMetadataParser<string>
+	public class ContentTypeIdParser : IRestXmlMetadataParser<string>, IRestXmlMetadataParser
 	{
 		/// <inheritdoc/>
 		/// <returns>A string representation of the ContentType ID.</returns>

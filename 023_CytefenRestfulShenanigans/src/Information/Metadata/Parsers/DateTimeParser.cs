@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about a DateTime, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class DateTimeParser : IRestXmlMetadataParser<DateTime>
+	public class DateTimeParser : IRestXmlMetadataParser<DateTime>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A DateTime as described by MetadataParserProvider.DateTimeTypes</returns>

@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about Doubles, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class DoubleParser : IRestXmlMetadataParser<double>
+	public class DoubleParser : IRestXmlMetadataParser<double>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A Double as described by MetadataParserProvider.DoubleTypes</returns>

@@ -8,7 +8,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about Guids, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class GuidParser : IRestXmlMetadataParser<Guid>
+	public class GuidParser : IRestXmlMetadataParser<Guid>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A Guid as described by MetadataParserProvider.GuidTypes</returns>

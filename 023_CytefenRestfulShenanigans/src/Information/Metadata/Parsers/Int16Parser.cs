@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about 16 bit integers, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class Int16Parser : IRestXmlMetadataParser<short>
+	public class Int16Parser : IRestXmlMetadataParser<short>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A 16 bit integer as described by MetadataParserProvider.Int16Types</returns>

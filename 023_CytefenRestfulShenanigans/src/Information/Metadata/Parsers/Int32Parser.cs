@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about 32 bit integers, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class Int32Parser : IRestXmlMetadataParser<int>
+	public class Int32Parser : IRestXmlMetadataParser<int>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A 32 bit integer as described by MetadataParserProvider.Int32Types</returns>

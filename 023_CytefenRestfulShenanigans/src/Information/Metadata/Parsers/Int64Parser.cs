@@ -9,7 +9,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about 64 bit integers, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class Int64Parser : IRestXmlMetadataParser<long>
+	public class Int64Parser : IRestXmlMetadataParser<long>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A 64 bit integer as described by MetadataParserProvider.Int64Types</returns>

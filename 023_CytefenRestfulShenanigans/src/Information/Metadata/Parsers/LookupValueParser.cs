@@ -11,7 +11,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parser for Sharepoint Lookup fields
 	/// </summary>
 	/// <inheritdoc cref="IRestXmlMetadataParser"/>
-	internal class LookupValueParser : IRestXmlMetadataParser<LookupValueInfo>
+	internal class LookupValueParser : IRestXmlMetadataParser<LookupValueInfo>, IRestXmlMetadataParser
 	{
 		// Reference to the "&lt;metadata:LookupId /&gt;"-element's full name, with namespace part
 		private static readonly XName LookupIdElement = MetadataProvider.XmlNames.PropertyNameSpace + "LookupId";

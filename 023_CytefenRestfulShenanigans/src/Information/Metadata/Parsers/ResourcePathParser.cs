@@ -10,7 +10,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// </summary>
 	/// <inheritdoc cref="IRestXmlMetadataParser"/>
 	[PublicAPI]
-	public class ResourcePathParser : IRestXmlMetadataParser<string>
+	public class ResourcePathParser : IRestXmlMetadataParser<string>, IRestXmlMetadataParser
 	{
 		/// <inheritdoc/>
 		/// <returns>A string representation of the ResourcePath.</returns>

@@ -8,7 +8,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
 	/// Parses infordmation about a string, as returned by Sharepoint.
 	/// </summary>
 	/// <inheritDoc cref="IRestXmlMetadataParser"/>
-	public class StringParser : IRestXmlMetadataParser<string>
+	public class StringParser : IRestXmlMetadataParser<string>, IRestXmlMetadataParser
 	{
 		/// <inheritDoc/>
 		/// <returns>A string as described by MetadataParserProvider.StringTypes</returns>

@@ -10,7 +10,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
     /// Parser for Taxonomy fields.
     /// </summary>
     /// <inheritdoc cref="IRestXmlMetadataParser"/>
-    public class TaxonomyParser : IRestXmlMetadataParser<Guid?>
+    public class TaxonomyParser : IRestXmlMetadataParser<Guid?>, IRestXmlMetadataParser
 	{
 		// Reference to the "&lt;metadata:Label /&gt;"-element's full name, with namespace part
 		private static readonly XName LabelElement = MetadataProvider.XmlNames.PropertyNameSpace + "Label";

@@ -10,7 +10,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
     /// <summary>
     /// Converts a link property into a UrlValue holding the address and its description.
     /// </summary>
-    public class UrlValueParser : IRestXmlMetadataParser<UrlValue>
+    public class UrlValueParser : IRestXmlMetadataParser<UrlValue>, IRestXmlMetadataParser
     {
         private static readonly XName DescriptionElement = MetadataProvider.XmlNames.PropertyNameSpace + nameof(UrlValue.Description);
         private static readonly XName UrlElement         = MetadataProvider.XmlNames.PropertyNameSpace + nameof(UrlValue.Url);

@@ -11,7 +11,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
     /// Converts a user identity property into a UserIdInfo from its NameId and NameIdIssuer
     /// children.
     /// </summary>
-    public class UserIdInfoParser : IRestXmlMetadataParser<UserIdInfo>
+    public class UserIdInfoParser : IRestXmlMetadataParser<UserIdInfo>, IRestXmlMetadataParser
     {
         private static readonly XName NameIdElement       = MetadataProvider.XmlNames.PropertyNameSpace + nameof(UserIdInfo.NameId);
         private static readonly XName NameIdIssuerElement = MetadataProvider.XmlNames.PropertyNameSpace + nameof(UserIdInfo.NameIdIssuer);

@@ -13,7 +13,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Metadata.Parsers
     /// Converts a user reference property into a UserValue with its lookup id, display value and
     /// email.
     /// </summary>
-    public class UserValueParser : IRestXmlMetadataParser<UserValue>
+    public class UserValueParser : IRestXmlMetadataParser<UserValue>, IRestXmlMetadataParser
     {
         private static readonly XName LookupIdElement    = MetadataProvider.XmlNames.PropertyNameSpace + nameof(UserValue.LookupId);
         private static readonly XName LookupValueElement = MetadataProvider.XmlNames.PropertyNameSpace + nameof(UserValue.LookupValue);

@@ -4,7 +4,7 @@ namespace Cytefen.Restful.Shenanigans.Browsing.Web.Query.Builders.RestBuilder
     /// OData system query option names and the descending sort keyword used to build the query
     /// string.
     /// </summary>
-    internal static class RestNames
+    public static class RestNames
     {
         // https://services.odata.org/V4/OData/OData.svc/
         public static string Filter = "$filter";

@@ -10,6 +10,7 @@ using Cytefen.Restful.Shenanigans.Information.UrlInformation.Solutions;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Solutions.SiteList;
 using Cytefen.Restful.Shenanigans.Information.Web;
 using Cytefen.Restful.Shenanigans.Tools;
+using Cytefen.SharePoint.Abstractions.Model.CytefenUrlInformation;
 using Cytefen.SharePoint.Abstractions.Model.ContextInformation;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Primitives;

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using Cytefen.Connect.Azure.Base;
+using Cytefen.Connect.Context;
+
+namespace Cytefen.Connect.Controllers.Tests
+{
+    /// <summary>
+    /// Signs in a test user on the shared context and points the controllers' per-user cache
+    /// folder at a temporary folder, so cached answers are read instead of the servers.
+    /// </summary>
+    internal static class UserCache
+    {
+        internal const string Email = "ann@contoso.com";
+        internal const string CustomerId = "I0000042";
+
+        static UserCache()
+        {
+            Configuration.UserAppDataFolder = Path.Combine(Path.GetTempPath(), "cytefen-controllers-tests-" + Guid.NewGuid().ToString("N"));
+            CytefenConnectContext.Instance.UserEmailId = Email;
+            CytefenConnectContext.Instance.CustomerId = CustomerId;
+        }
+
+        /// <summary>
+        /// Writes a cache file where the controllers look for it (user folder + "\" + file name).
+        /// </summary>
+        internal static void Write(string fileNameTemplate, string content, string type = null)
+        {
+            var folder = Path.Combine(Configuration.UserAppDataFolder, Email);
+            Directory.CreateDirectory(folder);
+            var fileName = fileNameTemplate.Replace("{{customerId}}", CustomerId).Replace("{{type}}", type ?? string.Empty);
+            File.WriteAllText(folder + "\\" + fileName, content);
+        }
+    }
+}
