@@ -1,3 +1,5 @@
+using Cytefen.Location;
+
 namespace Cytefen.Logging.BaseInterfaces
 {
     /// <summary>
@@ -8,5 +10,7 @@ namespace Cytefen.Logging.BaseInterfaces
         string Loglocation { get; }
 
         int TimesLoggedToLocation { get; }
+
+        LocationObject LocationData { get; }
     }
 }
