@@ -171,7 +171,7 @@ namespace Cytefen.Connect.Controllers
             return userDetails;
         }
 
-        public async Task<(List<Company>, string)> GetCompanyAsync(string companyname)
+        public async Task<(List<Company> listObject, string errorMessage)> GetCompanyAsync(string companyname)
         {
             var message = string.Empty;
 

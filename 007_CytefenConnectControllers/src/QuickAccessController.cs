@@ -100,6 +100,44 @@ namespace Cytefen.Connect.Controllers
         /// Gets the list of my links
         /// </summary>
         /// <returns>A <see cref="IMyLinkList"/> list</returns>
+        /// <summary>
+        /// The most-used folders. The tracking API keeps no separate count, so, as the explorer's
+        /// "Most used" list does, they are the user's recent logging folders, given as locations.
+        /// </summary>
+        public async Task<List<global::Cytefen.Connect.ViewModel.Location>> GetMostUsedFoldersAsync(bool refresh = false)
+        {
+            var folders = refresh
+                ? await RecentFoldersController.Instance.InvalidateGetSaveRecentFolderCacheAsync()
+                : await RecentFoldersController.Instance.GetRecentFoldersAsync();
+
+            var locations = new List<global::Cytefen.Connect.ViewModel.Location>();
+            foreach (var folder in folders)
+            {
+                if (folder == null)
+                {
+                    continue;
+                }
+
+                var parentUrl = folder.PinnedFolderData?.ParentLocation;
+                locations.Add(new global::Cytefen.Connect.ViewModel.Location
+                {
+                    ObjectName = folder.LogLocationName,
+                    DisplayName = string.IsNullOrEmpty(folder.PinnedFolderData?.FolderName) ? folder.LogLocationName : folder.PinnedFolderData.FolderName,
+                    Url = folder.LogLocationPath,
+                    WebUrl = folder.RootFolderPath,
+                    RowKey = folder.PinnedFolderData?.Rowkey,
+                    Icon = folder.PinnedFolderData?.Icon,
+                    Type = LocationType.Folder,
+                    LocationType = nameof(LocationType.Folder),
+                    ParentLocation = string.IsNullOrEmpty(parentUrl)
+                        ? null
+                        : new global::Cytefen.Connect.ViewModel.Location { Url = parentUrl, DisplayName = parentUrl.TrimEnd('/').Substring(parentUrl.TrimEnd('/').LastIndexOf('/') + 1) }
+                });
+            }
+
+            return locations;
+        }
+
         public async Task<IMyLinkList> GetMyLinksAsync()
         {
             try

@@ -12,17 +12,12 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using AddinExpress.OL;
 using Cytefen.Connect.Lormenex.Tools;
-using Cytefen.Connect.Common.Common;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.Outlook.VSTOAddIn;
-using Cytefen.Connect.Outlook.VSTOAddIn.SharePoint.Controller;
-using Cytefen.Connect.Outlook.VSTOAddIn.UserManagement.ViewModel;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.UIEventArgs;
 using Cytefen.Connect.ViewModel.Model;
-using Cytefen.Connect.WpfControls.UserControls;
 using Telerik.Windows.Controls;
 using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 

@@ -269,7 +269,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
-                var client = CytefenConnectHttpClientsProvider.Instance.GetAuthenticatedHttpClient(Common.Constants.CytefenCommonConstants.ApiName.CytefenIntelligentApi);
+                var client = CytefenConnectHttpClientsProvider.Instance.GetAuthenticatedHttpClient(Connect.Common.Constants.CytefenCommonConstants.ApiName.CytefenIntelligentApi);
 
 
                 var request = new HttpRequestMessage(HttpMethod.Get, restUrl);
@@ -1126,17 +1126,25 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // 0 tells the dialog, and later the Closed handler, that this is a new entry.
             Globals.ThisAddIn.ContactCompanyId = 0;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddContact)
             var addContactWindow = new AddContact(){ Title = CytefenResource.NewContact, TxtTitle = { Text = CytefenResource.NewContact }
             };
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.ContactCreatedNotificationMessageEvent += ContactCreatedNotificationEvent; 
             addContactWindow.ContactCreatedNotificationFailureEvent += ContactCreatedNotificationFailureEvent;
             addContactWindow.ContactExistsNotificationMessageEvent += ContactExistsNotificationMessageEvent;
             addContactWindow.ContactActivatedNotificationMessageEvent += ContactActivatedNotificationMessageEvent;
             addContactWindow.Closed += ObjAddContactWindow_Closed;
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (WpfDialogHelper)
             WpfDialogHelper.CenterDialogOnProcessWindow(addContactWindow, sender as FrameworkElement);
+#endif
             // ShowDialog blocks until the dialog closes, and the Closed handler then reloads the
             // listing.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.ShowDialog();
+#endif
         }
 
         private async void BtnEditContactCompany_Click(object sender, RoutedEventArgs e)
@@ -1151,6 +1159,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             // "False" opens the contact editor; every other value, including an empty one, opens
             // the company editor.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddCompany, AddContact, WpfDialogHelper)
             if (selectedIsCompany == "False")
             {
                 var addContactWindow = new AddContact()
@@ -1182,24 +1191,33 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 WpfDialogHelper.CenterDialogOnProcessWindow(addContactWindow, sender as FrameworkElement);
                 addContactWindow.ShowDialog();
             }
+#endif
         }
 
         private void BtnNewCompany_Click(object sender, RoutedEventArgs e)
         {
             Globals.ThisAddIn.ContactCompanyId = 0;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddCompany)
             var addContactWindow = new AddCompany()
             {
 
                 Title = CytefenResource.NewCompany,
                 TxtTitle = { Text = CytefenResource.NewCompany }
             };
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.CompanyCreatedNotificationMessageEvent += CompanyCreatedNotificationEvent;
             addContactWindow.CompanyCreatedNotificationFailureEvent += CompanyCreatedNotificationFailureEvent;
             addContactWindow.CompanyExistsNotificationMessageEvent += CompanyExistsNotificationMessageEvent;
             addContactWindow.CompanyActivatedNotificationMessageEvent += CompanyActivatedNotificationMessageEvent;
             addContactWindow.Closed += ObjAddContactWindow_Closed;
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (WpfDialogHelper)
             WpfDialogHelper.CenterDialogOnProcessWindow(addContactWindow, sender as FrameworkElement);
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.ShowDialog();
+#endif
         }
 
         private void BtnExportContact_Click(object sender, RoutedEventArgs e)

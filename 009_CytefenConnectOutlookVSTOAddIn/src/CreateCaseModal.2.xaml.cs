@@ -1,8 +1,4 @@
-using Cytefen.Connect.Lormenex.Base;
-using Cytefen.Connect.Lormenex.Common;
-using Cytefen.Connect.Lormenex.Helpers;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.Helpers;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.WpfControls.Common;
 using Cytefen.Connect.WpfControls.Common.Templates;
@@ -32,15 +28,12 @@ using Cytefen.Connect.Controllers.UtilityFunctions;
 using Cytefen.Connect.DataProvider.Base;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
-using Cytefen.Connect.Outlook.VSTOAddIn.Extension;
-using Cytefen.Connect.Outlook.VSTOAddIn.Mapper;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.CreateCase;
 using Cytefen.Connect.ViewModel;
 using Cytefen.LocationData.Abstraction;
-using Cytefen.LocationData.Abstraction.DefaultFieldValues;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
+using IField = Cytefen.LocationData.Abstraction.Schema.Information.IField;
 using Cytefen.LocationData.Query;
 using Cytefen.UrlUtilities;
 using Telerik.Windows.Controls;
@@ -249,6 +242,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // Stopping here makes each armed timer fire once instead of repeating every 500 ms.
             StopCompanySearch();
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (FindCompanies)
             if (_companyRadAutobox != null)
             {
                 // Company results reuse the contact template, so the box must carry a
@@ -300,6 +294,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     this.Dispatcher.Invoke(() => { contactSearchObject.IsSearching = false; });
                 }
             }
+#endif
         }
 
         private void StopCompanySearch()
@@ -389,6 +384,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 autobox.Populate(string.Empty);
             }
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (IPeoplePickerObject, LocationDataField)
             else
             {
                 try
@@ -420,6 +416,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     _logger.LogError(ex.ToString(), "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
                 }
             }
+#endif
         }
         /// <summary>
         /// A null result is treated as empty, so the target collection is always cleared. The
@@ -503,8 +500,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             };
             // Only the page returned by QueryPaged is used, so the suggestion list is limited to
             // that page.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (IHandler, QueryPaged)
             var pagedResult = await locationContainer.Handler.QueryPaged(query, null);
+#endif
             var userSuggestions = new List<IUserSuggestion>();
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (pagedResult)
             foreach (var userItem in pagedResult.Items)
             {
                 var suggestion = new UserSuggestion
@@ -521,6 +521,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 userSuggestions.Add(suggestion);
             }
+#endif
 
             return userSuggestions;
         }

@@ -11,17 +11,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
     using System.Windows.Controls;
     using System.Windows.Media;
     using Cytefen.Connect.Controllers;
-    using Cytefen.Connect.Controllers.IntegrationControllers;
     using Cytefen.Connect.LoggerHelp;
     using Cytefen.Connect.Context;
     using Cytefen.Connect.Controllers.UtilityFunctions;
     using DataProvider.Base;
     using Controller;
     using Cytefen.Connect.Controllers.DataSource;
-    using Cytefen.Connect.Controllers.Enums;
     using Cytefen.Connect.Controllers.Utility;
     using Cytefen.Connect.DataProvider.Base;
-    using Cytefen.Connect.NotificationModal.Messages;
     using Cytefen.Connect.ViewModel.Common;
     using Cytefen.Connect.WpfControls.Common;
     using Cytefen.Connect.WpfControls.ModalPopUps;
@@ -39,8 +36,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
     using Cytefen.LocationData.Query;
     using Cytefen.LocationData.Query.Criteria;
     using Cytefen.LocationData.Abstraction.Extensions;
-    using Request;
-    using Response;
     using Telerik.Windows.Controls;
     using JetBrains.Annotations;
 
@@ -134,11 +129,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <summary>
         /// The controller returns JSON text, which is deserialized into the search result list.
         /// </summary>
+#if OLDER_VERSION // left out of the build: needs CompanyController.FindCompanyAsync, which exists nowhere
         private static async Task<List<SearchCompany>> FindCompanies(string searchText)
         {
             var companies = await CompanyController.FindCompanyAsync(searchText);
             return JsonConvert.DeserializeObject<List<SearchCompany>>(companies);
         }
+#endif
 
 
         internal class PeoplePickerSearchTask
@@ -220,6 +217,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private object GetOutlookSession() => Globals.ThisAddIn.Application.Session.MAPIOBJECT;
 
+#if false // repeat of HideLoader/ShowLoader: the ones built are in CreateCaseModal.2.xaml.cs (they go through the Dispatcher; the callers call them off the UI thread after ConfigureAwait(false))
         private void HideLoader()
         {
             ItemGridPanel.Visibility = Visibility.Visible;
@@ -247,6 +245,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ItemGridPanel.Visibility = Visibility.Hidden;
         }
 
+#endif
         private bool IsContactCompanyField(IFieldObject co) => co.Name == _contactPersonCompanyFieldName;
 
         /// <summary>
@@ -293,10 +292,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // The handlers are wired before the box is added to CaseObjects, so the box reacts
                 // to input as soon as it is shown.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (TextBox_OnGotFocus, TextBox_OnKeyDown, TextBox_OnKeyUp, TextBox_OnLostFocus)
                 fieldValueTextBox.OnKeyDown += TextBox_OnKeyDown;
                 fieldValueTextBox.OnKeyUp += TextBox_OnKeyUp;
                 fieldValueTextBox.OnGotFocus += TextBox_OnGotFocus;
                 fieldValueTextBox.OnLostFocus += TextBox_OnLostFocus;
+#endif
 
                 ObjCaseViewModel.CaseObjects.Add(fieldValueTextBox);
             }

@@ -320,7 +320,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // For outgoing mail, the default contact is the first To recipient whose resolved full
             // name is non-empty. CC and BCC recipients are skipped. If no To recipient resolves to
             // a name, both values stay empty.
-            if (emailData.EmailData.EmailDirection == Cytefen.ServiceModel.Emails.EmailDirection.Out)
+            if (emailData.EmailData.EmailDirection == Cytefen.ServiceModel.Emails.EmailDirection.Outgoing)
             {
                 if (mailItem.Recipients.Count > 0)
                 {
@@ -328,7 +328,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     {
                         if (recipient.Type == (int)OlMailRecipientType.olTo)
                         {
-                            (string fullName, _, _, string emailAddress) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(recipient.AddressEntry)).ConfigureAwait(false);
+                            (string emailAddress, _, _, string fullName) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(recipient.AddressEntry)).ConfigureAwait(false);
                             if (!string.IsNullOrEmpty(fullName))
                             {
                                 emailFromDetails = emailAddress;
@@ -341,7 +341,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             else
             {
-                (string fullName, _, _, string emailAddress) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(mailItem.Sender)).ConfigureAwait(false);
+                (string emailAddress, _, _, string fullName) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(mailItem.Sender)).ConfigureAwait(false);
                 emailFromDetailsContactName = fullName;
                 emailFromDetails = emailAddress;
             }

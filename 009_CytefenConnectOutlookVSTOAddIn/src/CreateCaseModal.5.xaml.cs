@@ -28,7 +28,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
 	public partial class CreateCaseModal : UserControl, System.Windows.Markup.IComponentConnector
 	{
-		private async Task<ValueTuple<string, string>> btnCreate_Click(object sender, RoutedEventArgs e)
+		internal async Task<ValueTuple<string, string>> btnCreate_Click(object sender, RoutedEventArgs e)
 		{
 			CreateCaseModal.LoggerNew.LogInformation("Entered in {Method}", new object[]
 			{
@@ -81,6 +81,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 						});
 						return new ValueTuple<string, string>(string.Empty, "Empty Field");
 					}
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CreateCaseModal, GetFiledValues)
 					else
 					{
 						this.ShowLoader();
@@ -127,6 +128,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 							return new ValueTuple<string, string>(caseNumber.ToString(), caseFolderBaseUrl);
 						}
 					}
+#endif
 				}
 				catch (Exception ex)
 				{
@@ -266,6 +268,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 					});
 					this.ShowLoader();
 					object item = (sender as ComboBox)?.SelectedItem;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CreateCaseModal, GetDefaultValuesContext, LoadCaseObjects)
 					if (item != null)
 					{
 						IView tmpCaseView = item as IView;
@@ -291,6 +294,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 							});
 						}
 					}
+#endif
 				}
 				catch (Exception ex)
 				{

@@ -149,11 +149,13 @@ public partial class CreateCaseModal : UserControl
             // to the catch block or gives null, so no contact task is started and
             // _contactCreationTask stays null.
             objMailItem = Globals.ThisAddIn.Application.ActiveExplorer().Selection[1] as Microsoft.Office.Interop.Outlook.MailItem;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddOrGetContactDetailsAsync, EmailController)
             if (objMailItem != null)
             {
                 //Contact creation task
                 _contactCreationTask = EmailController.AddOrGetContactDetailsAsync(objMailItem);
             }
+#endif
 
             IsButtonsVisible = true;
         }
@@ -309,6 +311,7 @@ public partial class CreateCaseModal : UserControl
       try
         {
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddAutoCompleteField, AddCompanySearchField, AddContactSearchField, AddLookupField, AddNumberField, AddPeoplePickerField, ConvertFieldsAsync, CreateCa)
             if (objCaseListView != null)
             {
                 var hideFields = SelectedCaseBucket.CaseContainer.DefaultView?.HideFields?.Fields;
@@ -401,6 +404,7 @@ public partial class CreateCaseModal : UserControl
                     }
                 }
             }
+#endif
         }
         catch (Exception ex)
         {
@@ -446,11 +450,13 @@ public partial class CreateCaseModal : UserControl
         // Only a required field that starts empty gets the orange-red border. Fields that already
         // have a value, and optional fields, get a neutral border.
         textboxField.BorderBrush = string.IsNullOrEmpty(currencyVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CheckNumericalInput, CreateCaseModal, TextBox_OnGotFocus, TextBox_OnKeyDown, TextBox_OnKeyUp, TextBox_OnLostFocus)
         textboxField.OnKeyDown += TextBox_OnKeyDown;
         textboxField.OnKeyUp += TextBox_OnKeyUp;
         textboxField.OnGotFocus += TextBox_OnGotFocus;
         textboxField.OnLostFocus += TextBox_OnLostFocus;
         textboxField.PreviewTextInput += this.CheckNumericalInput;
+#endif
         ObjCaseViewModel.CaseObjects.Add(textboxField);
     }
 
@@ -488,10 +494,12 @@ public partial class CreateCaseModal : UserControl
             }
 
             textboxField.BorderBrush = string.IsNullOrEmpty(noteVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (TextBox_OnGotFocus, TextBox_OnKeyDown, TextBox_OnKeyUp, TextBox_OnLostFocus)
             textboxField.OnKeyDown += TextBox_OnKeyDown;
             textboxField.OnKeyUp += TextBox_OnKeyUp;
             textboxField.OnGotFocus += TextBox_OnGotFocus;
             textboxField.OnLostFocus += TextBox_OnLostFocus;
+#endif
             ObjCaseViewModel.CaseObjects.Add(textboxField);
         }
         catch (Exception ex)
@@ -533,8 +541,10 @@ public partial class CreateCaseModal : UserControl
             }
 
             datePickerField.BorderBrush = string.IsNullOrEmpty(dateTimeVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (DatePicker_OnGotFocus, DatePicker_OnLostFocus)
             datePickerField.OnGotFocus += DatePicker_OnGotFocus;
             datePickerField.OnLostFocus += DatePicker_OnLostFocus;
+#endif
             ObjCaseViewModel.CaseObjects.Add(datePickerField);
         }
         catch (Exception ex)
@@ -597,8 +607,10 @@ public partial class CreateCaseModal : UserControl
             }
 
             comboboxField.BorderBrush = string.IsNullOrEmpty(val) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ComboBox_OnGotFocus, ComboBox_OnLostFocus)
             comboboxField.OnGotFocus += ComboBox_OnGotFocus;
             comboboxField.OnLostFocus += ComboBox_OnLostFocus;
+#endif
             ObjCaseViewModel.CaseObjects.Add(comboboxField);
         }
         catch (Exception ex)

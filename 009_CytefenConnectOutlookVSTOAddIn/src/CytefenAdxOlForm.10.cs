@@ -45,9 +45,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             LoadCompanyLinksData();
             LoadMyLinksData();
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView();
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             this.mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(fileCountForUpload: 5);
+#endif
 
-            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(logEmailDetails.LoggedEmailViewModel.EmailDataContainer.Location, logEmailDetails.LoggedEmailViewModel.LogLocationName, null, true);
+            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(((LoggedEmailViewModel)logEmailDetails.LoggedEmailViewModel).EmailDataContainer.Location, ((LoggedEmailViewModel)logEmailDetails.LoggedEmailViewModel).LogLocationName, null, true);
         }
 
 
@@ -59,7 +61,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             this.mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView();
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             this.mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(fileCountForUpload: 5);
+#endif
             var locationLink = ((OpenNavButtonArgs)e).LocationLink;
 
             // Strips the list's default view page so the address names the library itself; for
@@ -110,14 +114,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 this.mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(fileCountForUpload: 5);
+#endif
 
                 IMyLink vm = null;
 
                 vm = (IMyLink)((FrameworkElement)((RoutedEventArgs)eventArgs).OriginalSource).DataContext;
 
                 var favoriteToUpdate = new Favorite(title: vm.Title, icon: vm.Icon, location: vm.Location,
-                               settings: vm.Settings, type: vm.Type, byQuery: null, showSitesType: vm.ShowSitesType);
+                               settings: vm.Settings, type: vm.Type, list: null, showSites: vm.ShowSitesType);
                 var vmlocation = vm.Location.Element("LocationUrl")?.Value;
 
                 // The link's stored location is an XML element; only its LocationUrl child is used
@@ -170,7 +176,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var img = (Image)((RoutedEventArgs)e).OriginalSource;
                     var vm2 = (img?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
                     var favoriteData2 = new Favorite(title: vm2.Title, icon: vm2.Icon, location: vm2.Location,
-                                        settings: vm2.Settings, type: vm2.Type, byQuery: null, showSitesType: vm2.ShowSitesType);
+                                        settings: vm2.Settings, type: vm2.Type, list: null, showSites: vm2.ShowSitesType);
                     var xElement = vm2.Location.Element("LocationUrl");
                     // Absent LocationUrl element gives a null URL, which is handed on unchanged.
                     var locationUrl = xElement == null ? null : xElement.Value;
@@ -183,7 +189,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var txtBlock = (TextBlock)((RoutedEventArgs)e).OriginalSource;
                     var vm3 = (txtBlock?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
                     var favoriteData3 = new Favorite(title: vm3.Title, icon: vm3.Icon, location: vm3.Location,
-                                        settings: vm3.Settings, type: vm3.Type, byQuery: null, showSitesType: vm3.ShowSitesType);
+                                        settings: vm3.Settings, type: vm3.Type, list: null, showSites: vm3.ShowSitesType);
                     var locationUrlTxtBlock = vm3.Location.Element("LocationUrl")?.Value;
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlTxtBlock,
                         vm3.Title, favoriteData3);
@@ -193,7 +199,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var grd = (Grid)((RoutedEventArgs)e).OriginalSource;
                     var vm4 = (grd?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
                     var favoriteData4 = new Favorite(title: vm4.Title, icon: vm4.Icon, location: vm4.Location,
-                                        settings: vm4.Settings, type: vm4.Type, byQuery: null, showSitesType: vm4.ShowSitesType);
+                                        settings: vm4.Settings, type: vm4.Type, list: null, showSites: vm4.ShowSitesType);
                     var locationUrlGrd = vm4.Location.Element("LocationUrl")?.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlGrd,
@@ -205,7 +211,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                     var vm = (drawingPath?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
                     var favoriteData = new Favorite(title: vm.Title, icon: vm.Icon, location: vm.Location,
-                                        settings: vm.Settings, type: vm.Type, byQuery: null, showSitesType: vm.ShowSitesType);
+                                        settings: vm.Settings, type: vm.Type, list: null, showSites: vm.ShowSitesType);
                     var locationUrlPath = vm.Location.Element("LocationUrl")?.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlPath,
@@ -217,7 +223,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var brd = (Border)((RoutedEventArgs)e).OriginalSource;
                     var vm5 = (brd?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
                     var favoriteData5 = new Favorite(title: vm5.Title, icon: vm5.Icon, location: vm5.Location,
-                                        settings: vm5.Settings, type: vm5.Type, byQuery: null, showSitesType: vm5.ShowSitesType);
+                                        settings: vm5.Settings, type: vm5.Type, list: null, showSites: vm5.ShowSitesType);
                     var locationUrlBrd = vm5.Location.Element("LocationUrl")?.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlBrd,

@@ -1,4 +1,3 @@
-using AddinExpress.Forms;
 using AddinExpress.OL;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
@@ -40,7 +39,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			// gives null and throws on FolderNameDetails.
 			var folderName = (((MenuItem)((RoutedEventArgs)e).OriginalSource).DataContext as FolderNameMenu).FolderNameDetails;
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+#endif
 			await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(folderName.LogLocationPath, folderName.LogLocationName);
 		}
 
@@ -70,7 +71,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			// A null list, meaning a plain click with nothing wrapped, is passed on as is, so the
 			// upload view shows no multi-mail selection.
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+#endif
 			var displayName = string.Empty;
 			// The click can land on any element of the item template. Each supported element type
 			// carries the same FolderName DataContext, and clicks on other element types open
@@ -123,7 +126,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			LoadCompanyLinksData();
 			LoadMyLinksData();
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+#endif
 			var path = string.Empty;
 			switch (((RoutedEventArgs)e).OriginalSource.GetType().Name)
 			{
@@ -189,12 +194,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			var team = (Team)((TextBlock)((RoutedEventArgs)eventArgs).OriginalSource).DataContext;
 
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+#endif
 
 			// The library URL is passed twice: once as the location to open, and once so the
 			// container knows it was opened from a team.
-			await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(team.LibraryUrl, team.Name, isOpenedFromTeam: true,
-																			   teamLibraryUrl: team.LibraryUrl);
+			await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(team.LibraryUrl, team.Name, isFromTeams: true,
+																			   teamLocationUrl: team.LibraryUrl);
 		}
 
 		/// <summary>
@@ -211,7 +218,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			LoadCompanyLinksData();
 			LoadMyLinksData();
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+#endif
 			switch (((RoutedEventArgs)e).OriginalSource.GetType().Name)
 			{
 				case nameof(TextBlock):

@@ -2,9 +2,7 @@ using Cytefen.Connect.DataProvider.Base;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.BottomBar;
 using Cytefen.Connect.WpfControls.Recommendations;
-using Cytefen.Connect.WpfControls.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,16 +28,11 @@ using Point = System.Drawing.Point;
 using View = Microsoft.Office.Interop.Outlook.View;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Telerik.Windows.Controls;
-using TaskBottomBarDrag = Cytefen.Connect.Outlook.VSTOAddIn.Helpers.TaskBottomBarDrag;
-using TaskExplorerDra = Cytefen.Connect.Outlook.VSTOAddIn.Helpers.TaskExplorerDrag;
-using Cytefen.Connect.Outlook.VSTOAddIn.Interface;
-using Cytefen.Connect.OutlookEmailParser.Model;
 using ListView = System.Windows.Controls.ListView;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
     using AddinExpress.OL;
-    using AddinExpress.Extensions;
     using DataProvider;
     using Dispatcher = System.Windows.Threading.Dispatcher;
     using Button = System.Windows.Controls.Button;
@@ -82,7 +75,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             LoadCompanyLinksData();
             LoadMyLinksData();
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+#endif
             var location = string.Empty;
             // Only these four element types are handled; a click whose original source is any
             // other element leaves location empty and opens nothing.
@@ -296,9 +291,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             var mailItem = outlookNameSpace.GetItemFromID(emailId, Type.Missing) as MailItem;
                             var uploadResult = await EmailController.UploadMailAndAttachmentAsync(mailItem,
                                 WebUrl, FolderUrl, mailItem.Subject + ".eml",
-                                attachmentModels: null,
-                                activeCrmLookupUploaded: CytefenConnectSettings.Instance.SettingUploadAttachments,
-                                contentTypeId: "");
+                                uploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments,
+                                selectedAttachments: null);
                             uploadStatusResults.AddRange(uploadResult);
                             // A failure while processing one result is logged and the loop goes on
                             // with the next email.
@@ -324,7 +318,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         {
                             try
                             {
-                                Globals.ThisAddIn.TpControl.ListUnloggedMaildIds = refreshUnloggedMaill;
+                                Globals.ThisAddIn.TpControl.RefreshUnloggedMails = refreshUnloggedMaill;
                                 var trial = NotificationController.GetUnloggedMailsXmlToList();
                             }
                             catch (Exception ex)
@@ -362,9 +356,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             MailItem mailItem = outlookNameSpace.GetItemFromID(mailId, Type.Missing) as MailItem;
                             List<IUploadStatus> uploadResult = await EmailController.UploadMailAndAttachmentAsync(mailItem,
                             WebUrl, FolderUrl, mailItem.Subject + ".eml",
-                            attachmentModels: null,
-                            activeCrmLookupUploaded: CytefenConnectSettings.Instance.SettingUploadAttachments,
-                            contentTypeId: "");
+                            uploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments,
+                            selectedAttachments: null);
                             uploadStatusResults.AddRange(uploadResult);
 
                             EmailLogEventArgs _event = new EmailLogEventArgs(mailId, false);
@@ -381,9 +374,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                     continue;
                                 List<IUploadStatus> uploadResult = await EmailController.UploadMailAndAttachmentAsync(mailItem,
                                 WebUrl, FolderUrl, mailItem.Subject + ".eml",
-                                attachmentModels: null,
-                                activeCrmLookupUploaded: CytefenConnectSettings.Instance.SettingUploadAttachments,
-                                contentTypeId: "");
+                                uploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments,
+                                selectedAttachments: null);
                                 uploadStatusResults.AddRange(uploadResult);
 
                                 EmailLogEventArgs _event = new EmailLogEventArgs(mailItem.EntryID, false);

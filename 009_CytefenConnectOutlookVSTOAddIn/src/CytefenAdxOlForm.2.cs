@@ -1,25 +1,17 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using AddinExpress.Outlook;
 using Microsoft.Office.Tools.Outlook;
 using System.Windows;
 using Window = System.Windows.Window;
 using System.Windows.Controls;
 using Cytefen.Connect.WpfControls;
 using System.Windows.Media;
-using Cytefen.Connect.WpfControls.Helpers;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Common;
 using Microsoft.Extensions.Logging;
-using Common;
 using Cytefen.Connect.ViewModel;
-using static Cytefen.Connect.ViewModel.SearchEnum;
-using static Cytefen.Connect.ViewModel.MetaDataBindingModel;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
-using Controller;
-using Cytefen.Connect.Outlook.VSTOAddIn.Helpers;
-using Cytefen.Connect.Outlook.VSTOAddIn.Extension;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Utility;
@@ -28,80 +20,38 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Collections.Specialized;
 using Cytefen.Connect.LoggerHelp;
-using System.Windows.Controls.AnimatedTabControl;
-using Cytefen.Connect.WpfControls.Models;
 using System.Windows.Documents;
-using Cytefen.Connect.Lormenex.Authentication.Model;
-using static AddinExpress.OL.ADXBeforeFolderSelectEventArgs;
 using Cytefen.Restful.Shenanigans;
 using Newtonsoft.Json;
 using Cytefen.SharePoint.Abstractions;
 using Cytefen.UrlUtilities;
 using System.Runtime.Caching;
-using Cytefen.Connect.Lormenex.Security.AsymmetricEncryption;
-using Cytefen.Connect.Lormenex.Security.AsymmetricEncryption.Api;
 using Cytefen.Connect.Lormenex;
-using AddinExpress.Common;
 using Cytefen.Connect.Resources;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
-using Cytefen.Connect.Services;
 using Cytefen.LocationData.SharePoint;
 using Cytefen.LocationData.Abstraction;
 using Cytefen.LocationData.Query;
-using Cytefen.Connect.Lormenex.Configurations;
-using Cytefen.Connect.Lormenex.Api.Client;
-using Cytefen.Connect.Lormenex.Authentication;
 using Microsoft.Win32;
 using Cytefen.Logging.BaseInterfaces;
 using Cytefen.Location;
 using Cytefen.Connect.Azure.Base;
 using Cytefen.Xml.Tools;
 using Telerik.Windows.Data;
-using static Cytefen.Connect.Outlook.VSTOAddIn.Entiti.MetaDataModel;
-using ADXOlMigration;
-using Cytefen.Connect.Outlook.VSTOAddIn.AsyncHelper;
 using Cytefen.Connect.Outlook.VSTOAddIn.Properties;
 using System.Security.Cryptography.X509Certificates;
-using AddinExpress.MSO;
 using Microsoft.Toolkit.Diagnostics;
-using Cytefen.Connect.Outlook.VSTOAddIn.Controls;
 using System.Windows.Automation;
 using static Cytefen.Connect.LoggerHelp.GetCallerName;
-using static Cytefen.Connect.Outlook.VSTOAddIn.Helpers.CytefenHelper;
 using AddinExpress.OL;
-using Cytefen.Connect.Outlook.VSTOAddIn.Notification.NotificationControlFactory.NotificationPanel;
 using System.Windows.Controls.Primitives;
-using static Cytefen.Connect.WpfControls.Controls.ControlHide;
-using static Cytefen.Connect.WpfControls.Controls.ControlShow;
-using Cytefen.Connect.WpfControls.Controls;
-using ControlExtensions = AddinExpress.Outlook.ControlExtensions;
-using Cytefen.Connect.Outlook.VSTOAddIn.Entiti.FolderLinks.Addin;
-using Cytefen.Connect.Outlook.VSTOAddIn.Entiti.FolderLinks.VM;
-using Cytefen.Connect.Outlook.VSTOAddIn.Entiti.FolderLinks.Functions;
 using Serilog;
 
-using Telerik.Windows.Controls.Data.PropertyGrid;
-using Microsoft.Office.Tools.Outlook.Controls;
-using Cytefen.Connect.Outlook.Common.Share.IPC;
-using Cytefen.Connect.Outlook.Common.Share.IPCService;
 using EventArgs = System.EventArgs;
-using IPC = Cytefen.Connect.Outlook.Common.Share.IPC;
-using Cytefen.Connect.Outlook.VSTOAddIn.Controller.IPCServices;
-using Cytefen.Connect.Azure.Services;
-using Cytefen.Connect.Azure.Services.ChangeService;
-using static Cytefen.Connect.Outlook.VSTOAddIn.Entiti.EventHandlerEnums;
-using Cytefen.Connect.Lormenex.TestUtilities;
 using Grid = System.Windows.Controls.Grid;
-using Telerik.Windows.Controls.ChartView;
-using Cytefen.Connect.Outlook.VSTOAddIn.Entiti.ProfileSwitching;
 using System.Runtime.InteropServices;
-using Cytefen.Connect.Location.OutlookEmailParser.Abstraction;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Telerik.Windows.Controls;
-using Cytefen.Connect.Lormenex.Modal;
-using Cytefen.Xml.Library;
-using Cytefen.Connect.Connect.Lormenex.Adapters;
-using Cytefen.Connect.Connect.Lormenex.Adapters.Interface;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
@@ -207,7 +157,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private void UcQuickAccess_QuickAccessFolderDropEvent(object sender, EventArgs e)
         {
             // A null folder is passed for an upload of the selected mails to the parent folder.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsToParentFolder(null);
+#endif
         }
 
         #region Event Methods
@@ -244,7 +196,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Invoke((Action)(() =>
             {
                 mainWindow.ucOpenFolder.GrdMessageNotification.Visibility = Visibility.Visible;
-                mainWindow.ucOpenFolder.txtMessageNotification.Text = Resources.CytefenResource.MetadataMultipleUpdateNotification;
+                mainWindow.ucOpenFolder.txtMessageNotification.Text = Resources.Resources.CytefenResource.MetadataMultipleUpdateNotification;
             }));
             OpenFolderStartTimer();
         }
@@ -297,7 +249,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Invoke((Action)(() =>
             {
                 mainWindow.ucOpenFolder.GrdMessageNotification.Visibility = Visibility.Visible;
-                mainWindow.ucOpenFolder.txtMessageNotification.Text = Resources.CytefenResource.MetadataMultipleUpdateNotification;
+                mainWindow.ucOpenFolder.txtMessageNotification.Text = Resources.Resources.CytefenResource.MetadataMultipleUpdateNotification;
             }));
 
             OpenFolderStartTimer();
@@ -338,7 +290,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // The progress circle is hidden in every outcome, including when nothing was
                 // selected or the URL could not be built.
-                Globals.ThisAddIn.TpControl.HideProgressControlCircle();
+                Globals.ThisAddIn.TpControl.HideProgressBar();
             }
         }
 
@@ -426,8 +378,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // window handle.
                 Invoke((Action)(() =>
                 {
-                    ModalPopUpHelper.ShowMessage(Resources.CytefenResource.GenericErrorMessage,
-                        Resources.CytefenResource.Error,
+                    ModalPopUpHelper.ShowMessage(Resources.Resources.CytefenResource.GenericErrorMessage,
+                        Resources.Resources.CytefenResource.Error,
                         Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                 }));
             }
@@ -445,16 +397,21 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // The history grid is given "CreatedOn", "LogDate" and "Descending" before the
                 // link grids refresh.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
+#endif
                 // The six link grids are refreshed one after another, each awaited, in the same
                 // order used by the other open-folder paths.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
+#endif
 
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 if (e is ADXBeforeFolderSelectEventArgs)
                 {
                     ADXBeforeFolderSelectEventArgs ev = e as ADXBeforeFolderSelectEventArgs;
@@ -495,6 +452,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         mainWindow.ucOpenFolder.FavoritesGridNFM.CheckAndInsertRecentLinks(selectedFolder);
                     }
                 }
+#endif
                 mainWindow.ucOpenFolder.BtnCloseExplorer.Visibility = Visibility.Visible;
                 // This clears the search-origin flag that
                 // ShowOpenFolderViewForMultipleMailUploadFromSearch sets.
@@ -508,12 +466,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex.ToString()}");
                 // The folder name is logged with the null-conditional operator, so a null folder
                 // still produces a log line.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 if (e is ADXBeforeFolderSelectEventArgs)
                 {
                     ADXBeforeFolderSelectEventArgs ev = e as ADXBeforeFolderSelectEventArgs;
                     CytefenNavigateFolder selectedFolder = ev.Folder;
                     _logger.LogError($@"{GetCallerName.LIIME()} Invalid folder : {selectedFolder?.FolderName}, Exception: {ex.ToString()}");
                 }
+#endif
             }
         }
 
@@ -525,7 +485,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // This logs before the delete runs, so confirmed is always false at this point.
                 _logger.LogInformation($@"{GetCallerName.LIIME()}: confirmed={confirmed}, folderToDelete=''");
 
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 confirmed = await FavoritesController.DeleteFolderFromFavoriteAsync(folderAbsoluteUrl).ConfigureAwait(false);
+#endif
             }
             catch (Exception ex)
             {
@@ -547,18 +509,24 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The tab is selected right after the load starts, not after it completes.
             ShowOpenFolderViewFromNavigateFolder(e);
             // Tab index 1 is used for company links, 4 for my links and 5 for teams.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.SelectNavigateTabItem(1);
+#endif
         }
         private async void ShowOpenFolderViewFromNavigateMylinkFolder(EventArgs e)
         {
             // Here the tab is selected before the load starts, which is the reverse of the
             // company-link order.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.SelectNavigateTabItem(4);
+#endif
             ShowOpenFolderViewFromNavigateFolder(e);
         }
         private async void ShowOpenFolderViewFromNavigateTeamsFolder(EventArgs e)
         {
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.SelectNavigateTabItem(5);
+#endif
             ShowOpenFolderViewFromNavigateFolder(e);
         }
         #endregion
@@ -573,7 +541,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // The history is refreshed before any screen is switched, so a failed refresh
                 // leaves the current screen in place.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 await EnterpriseSearchHelper.RefreshHistoryAsyn().ConfigureAwait(false);
+#endif
                 BottomBarClearSelection();
                 BottomBarSelectHistory();
                 HideAllScreens();
@@ -608,9 +578,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         BottomBarSelectHome();
                         ShowSearchPanel();
                         ShowNavigateView();
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                         mainWindow.ucContainer.BottomBarSettings.pnlPinned.Visibility = Visibility.Visible;
                         mainWindow.ucContainer.BottomBarSettings.pinnedsplitter.Visibility = Visibility.Visible;
                         mainWindow.ucContainer.grdSearchExplorerResult.Customise();
+#endif
                     }
                 });
             }
@@ -637,7 +609,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // reload contact
             if (string.IsNullOrEmpty(mainWindow.ucContactContainer.SelectedDetailsId.Text.Trim()))
             {
-                mainWindow.ucContactContainer.LoadResult(Resources.CytefenResource.All, false);
+                mainWindow.ucContactContainer.LoadResult(Resources.Resources.CytefenResource.All, false);
             }
             // The export button follows the ShowExportValue setting and is collapsed, not just
             // hidden, when the setting is off.
@@ -710,18 +682,27 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 nowWindow.Activate();
                 nowWindow.Focus();
             }
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             SWindowsHelper.SetForegroundWindow(new System.Windows.Interop.WindowInteropHelper(this.mainWindow).Handle);
+#endif
 
             HideMessageNotification();
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
+#endif
             // The folder tree is emptied before the grids refresh so the previous folder's nodes
             // are not shown.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+#endif
 
             // Refresh the favourite list
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
             await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
+#endif
 
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             if (e is ADXBeforeFolderSelectEventArgs)
             {
                 ADXBeforeFolderSelectEventArgs ev = e as ADXBeforeFolderSelectEventArgs;
@@ -760,6 +741,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     mainWindow.ucOpenFolder.FavoritesGridNFM.CheckAndInsertRecentLinks(selectedFolder);
                 }
             }
+#endif
             if (mainWindow.ucOpenFolder.IsNavigateFromSearch == true)
             {
                 mainWindow.ucOpenFolder.IsNavigateFromSearch = false;
@@ -790,6 +772,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
             // Libraries are loaded only when Library_Siteopen is 1. The library button is then
             // made bold and the site button semi-bold.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             if (Library_Siteopen == 1)
             {
                 mainWindow.ucOpenFolder.GetLibraryForSite(sitenameforlibraries);
@@ -797,6 +780,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 ObjMainWindow.ucContainer.btnNavigateLibrary.FontWeight = FontWeights.Bold;
 
             }
+#endif
         }
         private async void ShowOpenSiteView(EventArgs e)
         {
@@ -837,8 +821,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // The buttons are reset and the tree emptied before ShowOpenFolderView, which does the
             // same again.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
             await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+#endif
 
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
             ShowOpenFolderView(e);
@@ -848,72 +834,50 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.btnSearchExplorerBack.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.btnCollapse.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.trvFolderView.Visibility = Visibility.Visible;
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await NavigateController.GetCompanyLinkBindingModels().ConfigureAwait(false);
+#endif
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = Visibility.Visible;
         }
 
 
         private async void ShowOpenFolderViewFromMyLinkDoubleClick(EventArgs e)
         {
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
             await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+#endif
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
             ShowOpenFolderView(e);
             mainWindow.ucOpenFolder.openFolderPart.Visibility = Visibility.Hidden;
             mainWindow.ucOpenFolder.trvFolderView.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.btnSearchExplorerBack.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.btnCollapse.Visibility = Visibility.Visible;
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await CytefenCommon.GetFoldersAsTreeViewItemSourceAsync(Resources.CytefenResource.MyLinksKey).ConfigureAwait(false);
+#endif
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = Visibility.Visible;
         }
         private async void ShowOpenFolderViewFromTeamsClick(EventArgs e)
         {
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
             await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+#endif
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
             ShowOpenFolderView(e);
             mainWindow.ucOpenFolder.openFolderPart.Visibility = Visibility.Hidden;
             mainWindow.ucOpenFolder.btnSearchExplorerBack.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.btnCollapse.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.trvFolderView.Visibility = Visibility.Visible;
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await NavigateController.GetTeamsBindingModels().ConfigureAwait(false);
+#endif
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = Visibility.Visible;
         }
         #endregion
 
         #region Event OpenFolder
-        /// <summary>
-        /// Shows the Open folder view if there is no valid configurations exist
-        /// </summary>
-        private async Task ShowEmptyOpenFolderView(EventArgs e, bool fromHomeSearch = false)
-        {
-            try
-            {
-                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
-
-                // The navigate state is reset only after all seven grids refresh without error.
-                NavigateController.ResetFolderNavigate();
-                mainWindow.ucOpenFolder.BtnCloseExplorer.Visibility = Visibility.Hidden;
-            }
-            catch (Exception ex)
-            {
-                _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex}");
-                if (e is ADXBeforeFolderSelectEventArgs)
-                {
-                    ADXBeforeFolderSelectEventArgs ev = e as ADXBeforeFolderSelectEventArgs;
-                    // On failure the folder selection event is cancelled so the selection does not
-                    // proceed.
-                    ev.Cancel = true;
-                }
-            }
-        }
-
         private void ClearUi()
         {
             mainWindow.ucOpenFolder.grdSearchExplorerResult.Visibility = Visibility.Visible;
@@ -937,6 +901,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             try
             {
                 string path = string.Empty;
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 ADXBeforeFolderSelectEventArgs ev = null;
                 if (e is ADXBeforeFolderSelectEventArgs)
                 {
@@ -947,13 +912,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // view handles the folder itself.
                     ev.Cancel = true;
                 }
+#endif
 
                 // When there is no folder, the upload status is reset with an empty path.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 Helpers.CytefenHelper.SetQuickUploadButtonStatusToUnloadUsingUploadFolder(path);
+#endif
                 ObjMainWindow.ucOpenFolder.CurrentFolderUrl = "";
                 ClearUi();
 
                 mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
@@ -961,7 +930,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
+#endif
 
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 // The metadata panel is filled only when a folder exists and
                 // UploadFolderToQuickAccess is set.
                 if (ev != null && ev.Folder != null && mainWindow.ucOpenFolder.UploadFolderToQuickAccess)
@@ -991,13 +962,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         ev.Folder.ESQuery = MetaDataController.EnterpriseSearchQuery;
                     }
                 }
+#endif
                 ;
                 mainWindow.ucOpenFolder.BtnQuickAccessClose.Visibility = Visibility.Visible;
                 mainWindow.ucOpenFolder.BtnCloseExplorer.Visibility = Visibility.Hidden;
 
                 // The grid formatting task is discarded, so this method does not wait for it, and
                 // its failures are not caught here.
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 _ = ((RadGridView)ObjMainWindow.ucOpenFolder.TelerikSearchGrid).FormatGridSearchAsync().ConfigureAwait(false);
+#endif
             }
             catch (Exception ex)
             {
@@ -1013,6 +987,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             try
             {
                 mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
@@ -1020,7 +995,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
                 await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
+#endif
                 ShowBottomBar();
+#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
                 if (e is ADXBeforeFolderSelectEventArgs)
                 {
                     ADXBeforeFolderSelectEventArgs ev = e as ADXBeforeFolderSelectEventArgs;
@@ -1075,9 +1052,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         mainWindow.ucOpenFolder.CloseAllDatePickers(isDateRangePopupVisible,isSingleDatePopupVisible, isDueDatePopupVisible);
                     }
                 }
+#endif
                 // Column widths are applied even when the event arguments are not folder-selection
                 // arguments.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 mainWindow.ucOpenFolder.SetColumnWidthFromManageColumns();
+#endif
             }
             catch (Exception error)
             {

@@ -13,36 +13,18 @@ using System.Windows.Forms.Integration;
 using System.Windows.Media;
 using AddinExpress.OL;
 using Telerik.Windows.Controls;
-using AddinExpress.Shared.ADXLogging;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.Outlook.OutlookEmailParser;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Cytefen.Connect.Outlook.VSTOAddIn.Properties;
-using Cytefen.Connect.Outlook.VSTOAddIn.UCContainer;
-using Cytefen.Connect.Outlook.VSTOAddIn.UcMetadata;
-using Cytefen.Connect.Outlook.VSTOAddIn.UserControlPopoutManagers;
 using Cytefen.Connect.WpfControls.EditMetadata;
 using Cytefen.Connect.WpfControls.EditMetadata.Objects;
-using Cytefen.Connect.WpfControls.EditMetadataMultiple;
-using Cytefen.Connect.WpfControls.SearchControl.DataModel;
-using Cytefen.Connect.WpfControls.SearchControl.Utility;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
-using CreatableEntity = Cytefen.Connect.WpfControls.SearchControl.Objects.CreatableEntity;
-using ExplorerNotifications = Cytefen.Connect.WpfControls.SearchControl.Objects.ExplorerNotifications;
-using SavedSearch = Cytefen.Connect.WpfControls.SearchControl.Objects.SavedSearch;
-using Filter = Cytefen.Connect.WpfControls.SearchControl.Objects.Filter;
-using SearchResult = Cytefen.Connect.WpfControls.SearchControl.Objects.SearchResult;
-using SortProperty = Cytefen.Connect.WpfControls.SearchControl.Objects.SortProperty;
-using Cytefen.Connect.OutlookEmailParser.Conversations;
-using Cytefen.Connect.OutlookEmailParser.MessagePreprocessing;
-using Cytefen.Connect.WpfControls.EditMetadataMultiple.Objects;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using Cytefen.Connect.WpfControls.EditMetadataMultiple.View;
 
 #endregion
 
@@ -314,7 +296,9 @@ public partial class CytefenAdxOlForm : ADXOlForm
                 // called below already do.
                 await ProcessEmailStatus(((EmailLogEventArgs)e).MailId).ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(((EmailLogEventArgs)e).MailId);
+#endif
             }
             // When only attachments were uploaded, the toast text changes from the default success
             // message to the file upload message.
@@ -329,7 +313,9 @@ public partial class CytefenAdxOlForm : ADXOlForm
             // empty id goes to the suggestions below.
             await ProcessEmailStatus("").ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
             mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions("");
+#endif
             mainWindow.ucHistory.LoadLogHistory();
         }
 
@@ -408,7 +394,9 @@ public partial class CytefenAdxOlForm : ADXOlForm
                 {
                     await ProcessEmailStatus(((EmailLogEventArgs)e).MailId).ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                     mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(((EmailLogEventArgs)e).MailId);
+#endif
 
                 }
             }
@@ -416,7 +404,9 @@ public partial class CytefenAdxOlForm : ADXOlForm
             {
                 await ProcessEmailStatus("").ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions("");
+#endif
             }
         }
         catch (Exception)
@@ -459,7 +449,9 @@ public partial class CytefenAdxOlForm : ADXOlForm
                 else
                 {
                     await ProcessEmailStatus(((EmailLogEventArgs)e).MailId).ConfigureAwait(false);
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                     mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(((EmailLogEventArgs)e).MailId);
+#endif
                 }
             }
             else
@@ -467,7 +459,9 @@ public partial class CytefenAdxOlForm : ADXOlForm
 
                 await ProcessEmailStatus("").ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions("");
+#endif
             }
 
             CollapseRecommendation();

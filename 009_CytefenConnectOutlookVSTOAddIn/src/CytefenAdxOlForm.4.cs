@@ -10,16 +10,11 @@ using System.Windows.Threading;
 
 using AddinExpress.OL;
 
-using Cytefen.Connect.Cache;
-using Cytefen.Connect.Collaboration.Shared;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Model;
-using Cytefen.Connect.Graph;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
-using Cytefen.Connect.Outlook.VSTOAddIn.OfficeFormsUtilities;
-using Cytefen.Connect.Outlook.VSTOAddIn.Ribbon;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.ViewModel.Enums;
@@ -29,7 +24,6 @@ using Cytefen.Connect.WpfControls.EditMetadata.Objects;
 using Cytefen.Connect.WpfControls.SearchExplorer;
 using Cytefen.LocationData.Abstraction;
 using Cytefen.LocationData.SharePoint;
-using Cytefen.LocationData.SharePoint.Model;
 using Cytefen.ServiceModel.Emails;
 
 using Microsoft.Extensions.Logging;
@@ -309,7 +303,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private async Task ProcessEmailStatus(string mailId = "")
         {
-            await ProcessEmailStatus(CancellationToken.None, mailId);
+            await UpdateEmailDetails(mailId, cancellationToken: CancellationToken.None);
         }
 
         /// <summary>
@@ -429,7 +423,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             // For outgoing mail the recipients are shown in place of the sender, since the sender
             // is the user.
-            if (emailDataContainer.EmailStatusData.EmailDirection == EmailDirection.Out)
+            if (emailDataContainer.EmailStatusData.EmailDirection == EmailDirection.Outgoing)
             {
                 loggedEmailViewModel.FromUser = emailDataContainer.EmailStatusData.ToUsers.Trim();
             }
@@ -471,12 +465,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // The status is processed before suggestions are requested, so both refer to the
                 // same mail.
                 await ProcessEmailStatus((e as EmailLogEventArgs).MailId).ConfigureAwait(false);
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions((e as EmailLogEventArgs).MailId);
+#endif
             }
             else
             {
                 await ProcessEmailStatus().ConfigureAwait(false);
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions();
+#endif
             }
         }
 
@@ -527,7 +525,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 Task.Run(() => { mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(cancellationToken); });
+#endif
 
                 // The home screen is only switched to here when the sidebar is not visible.
                 if (!IsSideBarVisible())
@@ -565,7 +565,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     {
                         // Single-mail status runs in the background; exceptions from this task are
                         // not observed here and do not reach the catch below.
-                        Task.Run(async () => await ProcessEmailStatus(cancellationToken));
+                        Task.Run(async () => await UpdateEmailDetails(string.Empty, cancellationToken: cancellationToken));
                     }
 
                     if (LicenseStateHolder.LicenseState == LicenseState.NearingExpiry)
@@ -749,7 +749,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ShowEmptyOpenFolderView(e, false);
             // A navigation opens a fresh folder view, so back-button history from an earlier
             // folder is dropped.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ResetBackButtonData();
+#endif
         }
 
         private void Sidebar_NavigateEvent(object sender, EventArgs e)
@@ -757,7 +759,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             HideAllScreens();
             ShowEmptyOpenFolderView(e, false);
             HideSideBar();
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ResetBackButtonData();
+#endif
             ShowBottomBar();
         }
 

@@ -15,27 +15,18 @@ using Cytefen.Connect.Common;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Utility;
-using Cytefen.Connect.CoreDM.Models;
 using Cytefen.Connect.DataProvider.Base;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.ADXTools;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
-using Cytefen.Connect.Outlook.VSTOAddIn.IntegrationController;
 using Cytefen.Connect.Outlook.VSTOAddIn.Properties;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls;
 using Microsoft.Extensions.Logging;
-using Microsoft.WindowsAPICodePack.Shell;
-using Cytefen.Connect.Lormenex.Http.Controllers.Ngates;
-using Cytefen.Connect.DataProvider.Queries;
-using Cytefen.HttpClient.Ngates;
-using Cytefen.Connect.Outlook.VSTOAddIn.Model;
-using static Cytefen.Connect.Outlook.VSTOAddIn.Common.CytefenConstants;
-using MetadataHelper = Cytefen.Connect.Controllers.Utility.MetadataHelper;
 using File = System.IO.File;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
@@ -140,6 +131,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         #endregion
 
+#if OLDER_VERSION // left out of the build: an older version of the drop on a logged mail's folder (ExplorerUtilities, ItemUploadController and the drop-folder fields exist nowhere); the built handler for TopBarAndContainer.FolderDrop is GrdRecommendedFolderDrop_OnDrop (CytefenAdxOlForm.8)
         async private void LoggedEmailDetails_OnFolderDrop(object sender, System.Windows.DragEventArgs e)
         {
             try
@@ -255,7 +247,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 throw;
             }
         }
+#endif
 
+#if OLDER_VERSION // left out of the build: an older version of the recommendation-tree upload (ItemUploadController exists nowhere); the built upload for a drop on a suggested folder is GrdRecommendedFolderDrop_OnDrop (CytefenAdxOlForm.13), attached to TopBarAndContainer.TreeViewDrop/TreeViewUploadButtonClick
         async private void TreeView_EmailUploadHandler(object sender, EventArgs e)
         {
             try
@@ -281,6 +275,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 throw;
             }
         }
+#endif
 
         private void ProcessUploadResults(List<IUploadStatus> uploadResults, EmailLogEventArgs emailLogEventArgs)
         {
@@ -354,7 +349,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             List<UnloggedEmails> refreshUnloggedMaill = NotificationController.GetUnloggedMailsXmlToList();
             Invoke(new Action(() =>
             {
-                CytefenCommon.ReloadUnloggedMail(refreshUnloggedMaill);
+                CytefenCommon.ReloadUnloggedMail(refreshUnloggedMaill, false);
                 // The count is read before the null check below, so a null list throws here inside
                 // the Invoke.
                 Globals.ThisAddIn.TpControl.ObjMainWindow.ucContainer.txtNotificationLog.Text = string.Format(CytefenResource.NotificationLog, refreshUnloggedMaill.Count.ToString());
@@ -410,7 +405,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // Invoke can fail when the form's handle is gone, for example during shutdown; the
                 // error is logged instead of being thrown.
-                ex.LogError("ThisAddIn", nameof(HideNotificationBar), _localFileLogger, _logger);
+                LoggerUtility.LogError(ex, "ThisAddIn", nameof(HideNotificationBar), _localFileLogger, _logger);
             }
         }
 
@@ -656,11 +651,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.StackLocation.Visibility = System.Windows.Visibility.Visible;
             mainWindow.ucOpenFolder.trvFolderView.Visibility = System.Windows.Visibility.Visible;
             mainWindow.ucOpenFolder.grdSearchExplorerResult.Visibility = System.Windows.Visibility.Collapsed;
-        }
-
-        private void LoadPinned()
-        {
-            mainWindow.ucOpenFolder.LoadPinned(true);
         }
 
         private void ShowLoggingHistoryView()

@@ -35,7 +35,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             ICompanyLink companyLink = ((FrameworkElement)((RoutedEventArgs)e).Source).DataContext as ICompanyLink;
             var companyLinkFavorite = new Favorite(companyLink.Title, companyLink.Icon, companyLink.Location,
-                companyLink.Settings, companyLink.Type, showSitesType: companyLink.ShowSitesType);
+                companyLink.Settings, companyLink.Type, null, companyLink.ShowSitesType);
 
             // LocationUrl is read from the link's Location XML. When the element is missing,
             // OpenContainer receives null.
@@ -82,7 +82,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Invoke(new Action(() =>
             {
                 // Reloads the pinned list so the removed folder disappears from the panel.
-                mainWindow.ucOpenFolder.LoadPinned(true);
+                LoadPinned(true);
             }));
 
             return true;
@@ -341,37 +341,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
         }
 
-        private async Task GetConversationHistory(MailItem selectedMail)
-        {
-            try
-            {
-                var loggedEmailViewModel = new LoggedEmailViewModel();
-                // The selected search-result row, converted to a string, becomes the parent case
-                // key. Null gives an empty string.
-                loggedEmailViewModel.ParentCasePK = Convert.ToString(mainWindow.ucOpenFolder.grdSearchExplorerResult.SelectedItem);
-
-                loggedEmailViewModel.LogId = mainWindow.ucOpenFolder.selectedFolder.LocationData.Element("Id")?.Value;
-
-                //get all loggd culture of this company
-                loggedEmailViewModel.Cultures = Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.CoreCultureCollection;
-                // Neutral is inserted at index 0 so it is listed first, and it is also the
-                // preselected culture below.
-                loggedEmailViewModel.Cultures.Insert(0, new KeyValuePair<string, string>("00000000-0000-0000-0000-000000000000", "Neutral"));
-                loggedEmailViewModel.DefaultCultureId = Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.DefaultCultureID;
-                loggedEmailViewModel.SelectedCulture = new KeyValuePair<string, string>("00000000-0000-0000-0000-000000000000", "Neutral");
-
-                Invoke(new Action(async () =>
-                {
-                    LoggedSuccessEmailViewModel.Clear();
-                    LoggedSuccessEmailViewModel.Add(loggedEmailViewModel);
-                    await RefreshLoggedCases();
-                }));
-            }
-            catch (Exception ex)
-            {
-                _logger.LogError(ex.ToString());
-            }
-        }
 
         private async Task ProcessEmailStatus(CancellationToken cancellationToken, string source = "RefreshUnloggedMails")
         {
@@ -379,6 +348,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // Only while search results are visible and the ribbon view group is shown. A
                 // search type of 0 clears the attachment filter.
+#if OLDER_VERSION // left out of the build: the ribbon's view group (grpView) and the spotlight view (ucSpotlightView) of an older version exist nowhere
                 if (Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.grdSearchExplorerResult.Visibility == Visibility.Visible &&
                     Globals.Ribbons.CytefenRibbon.grpView.Visible)
                 {
@@ -391,6 +361,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // the selection.
                     if (source == "RefreshUnloggedMails") return;
                 }
+#endif
 
                 // Check if user has selected single email
                 var explorer = Globals.ThisAddIn.Application.ActiveExplorer();
@@ -415,8 +386,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 // Suggestions load with the caller's token, so a newer selection can cancel them.
+#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 await ExecuteInUiAsync(7,
                                        () => mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(cancellationToken));
+#endif
             }
             catch (Exception ex)
             {
@@ -424,6 +397,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
         }
 
+#if OLDER_VERSION // left out of the build: the check box of an upload list that no view has; UploadMailsViewModel.EmailSizeExceeded exists nowhere
         private void UploadMailsListBox_OnCheckBoxChecked(object sender, RoutedEventArgs e)
         {
             var selectedMail = (sender as System.Windows.Controls.CheckBox)?.DataContext as UploadMailsViewModel;
@@ -449,6 +423,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }));
             }
         }
+#endif
 
         /// <summary>
         /// Returns an unlogged email by its EntryID
@@ -459,7 +434,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // Returns null when the list is null or no entry has that EntryID. The first match
             // wins if ids repeat.
-            return RefreshUnloggedMails?.FirstOrDefault(e => e.EntryID == id);
+            return RefreshUnloggedMails?.FirstOrDefault(e => e.MailId == id);
         }
 
         private async void UnloggedEmailsCountEvent(object sender, EventArgs e)
@@ -485,12 +460,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }));
         }
 
-        private void HideRecommendationsView()
-        {
-            mainWindow.ucContainer.ucRecommendation.Visibility = Visibility.Hidden;
-            InvokeOpenRecentOrNotificationMessageBanner();
-        }
-
+#if OLDER_VERSION // left out of the build: the accordion control (CytefenAccordion) of an older pane exists nowhere and nothing raises this
         private void AccordianExpanded(object sender, EventArgs e)
         {
             // Assumes the sender is a CytefenAccordion whose ItemsSource is a
@@ -501,15 +471,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 CytefenCommon.ReloadUnloggedMail(refreshUnloggedMaill, true);
             }));
         }
+#endif
 
         private void PinnedAccordianExpanded(object sender, EventArgs e)
         {
             Invoke(new Action(() =>
             {
-                mainWindow.ucOpenFolder.LoadPinned();
+                LoadPinned();
             }));
         }
 
+#if OLDER_VERSION // left out of the build: the accordion control (CytefenAccordion) of an older pane exists nowhere and nothing raises this
         private void RecentAccordianExpanded(object sender, EventArgs e)
         {
             var refreshUnloggedMaill = (sender as CytefenAccordion).ItemsSource as List<UnloggedEmails>;
@@ -518,5 +490,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 mainWindow.ucOpenFolder.LoadRecent();
             }));
         }
+#endif
     }
 }

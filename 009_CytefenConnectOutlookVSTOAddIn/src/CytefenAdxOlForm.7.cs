@@ -132,7 +132,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                     // The current folder view is reloaded before the bottom bar messages are
                     // hidden.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                     await mainWindow.ucOpenFolder.LoadCurrentView();
+#endif
                     HideBottomBarMessages();
                 }
                 else if (Globals.ThisAddIn.PreviousBottomBarButtonSelection == "setting")
@@ -157,7 +159,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     BottomBarSelectHistory();
                     // ConfigureAwait(false) can resume this method off the UI thread. The return
                     // right after it makes sure no UI work runs once the await completes.
+#if OLDER_VERSION // left out of the build: drains the send/archive upload queue of an older version (EmailController.ProcessUploadEmailTasksAsync, left out: EmailQueueUtility exists nowhere and nothing fills it)
                     await EmailController.ProcessUploadEmailTasksAsync().ConfigureAwait(false);
+#endif
                     return;
                 }
                 else
@@ -185,7 +189,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 mainWindow.ucHistory.LoadLogHistory();
                 // This is the last statement in the branch. The continuation may not run on the UI
                 // thread, so the return keeps any later code from touching controls.
+#if OLDER_VERSION // left out of the build: drains the send/archive upload queue of an older version (EmailController.ProcessUploadEmailTasksAsync, left out: EmailQueueUtility exists nowhere and nothing fills it)
                 await EmailController.ProcessUploadEmailTasksAsync().ConfigureAwait(false);
+#endif
                 return;
             }
             else if (ExpandEventSourceProperty == "setting")
@@ -239,7 +245,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             mainWindow.ucOpenFolder.openFolderPart.Visibility = System.Windows.Visibility.Visible;
 
-            var loc = ((FrameworkElement)((RoutedEventArgs)e).Source).DataContext as Location;
+            var loc = ((FrameworkElement)((RoutedEventArgs)e).Source).DataContext as Cytefen.Connect.ViewModel.Location;
             var Url = loc.Url;
             // A Url starting with "/" is relative and gets WebUrl prepended. For example, WebUrl W
             // and Url "/docs/a" give W + "/docs/a". Any other Url is used as it stands.
@@ -293,7 +299,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 BottomBarSelectHistory();
                 // Awaited last, so the history view and bottom bar are already in place while the
                 // uploads run.
+#if OLDER_VERSION // left out of the build: drains the send/archive upload queue of an older version (EmailController.ProcessUploadEmailTasksAsync, left out: EmailQueueUtility exists nowhere and nothing fills it)
                 await EmailController.ProcessUploadEmailTasksAsync().ConfigureAwait(false);
+#endif
             }
             catch (Exception ex)
             {

@@ -88,12 +88,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                 session.GetItemFromID(iMailId, Type.Missing) as MailItem;
 
                             var tmpStatusList = await EmailController.UploadMailAndAttachmentAsync(
-                                mailItem: mailItem,
+                                eMail: mailItem,
                                 webUrl,
                                 folderUrl,
                                 $"{mailItem.Subject}.eml",
-                                doUploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments,
-                                moveAfterUpload: true);
+                                uploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments);
 
                             uploadStatuses.AddRange(tmpStatusList);
 
@@ -150,12 +149,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         var mailItem = session.GetItemFromID(mailId, Type.Missing) as MailItem;
 
                         var tmpStatusList = await EmailController.UploadMailAndAttachmentAsync(
-                            mailItem: mailItem,
+                            eMail: mailItem,
                             webUrl,
                             folderUrl,
                             $"{mailItem.Subject}.eml",
-                            doUploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments,
-                            moveAfterUpload: true);
+                            uploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments);
 
                         uploadStatuses.AddRange(tmpStatusList);
 
@@ -180,13 +178,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         }
 
                         var tmpStatusList = await EmailController.UploadMailAndAttachmentAsync(
-                            mailItem: selectedMail,
+                            eMail: selectedMail,
                             webUrl: webUrl,
                             folderUrl: folderUrl,
                             fileName: $"{selectedMail.Subject}.eml",
-                            doUploadAttachments: CytefenConnectSettings.Instance
-                                .SettingUploadAttachments,
-                            moveAfterUpload: true);
+                            uploadAttachments: CytefenConnectSettings.Instance
+                                .SettingUploadAttachments);
 
                         uploadStatuses.AddRange(tmpStatusList);
 
@@ -276,7 +273,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             var folderViewModel = ((System.Windows.FrameworkElement)((System.Windows.RoutedEventArgs)e).Source).DataContext as FolderViewModel;
 
-            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(folderViewModel.PinnedFolderData.Location, LogLocationName: folderViewModel.LogLocationName);
+            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(folderViewModel.PinnedFolderData.Location, folderViewModel.LogLocationName);
 
             mainWindow.ucOpenFolder.openFolderPart.Visibility = System.Windows.Visibility.Visible;
             mainWindow.ucOpenFolder.StackLocation.Visibility = System.Windows.Visibility.Visible;
@@ -336,6 +333,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
 
+#if OLDER_VERSION // left out of the build: the live indexing of an older version (OutlookEmailParser.OutlookEmailParser.ParseOutlookMailItemAsync, LiveIndexingControlViewModel, ConversationHeaderViewModel.ProcessMailConversationHistory) exists nowhere; the conversation history is read by GetConversationHistory (CytefenAdxOlForm.4)
                 if (selectedMail != null)
                 {
                     // Parsing, live indexing and conversation history run as a fire-and-forget
@@ -380,6 +378,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         mainWindow.ucContainer.GrdConversationCtr.Visibility =
                             Visibility.Collapsed;
                     }));
+                }
+#endif
+                if (selectedMail != null)
+                {
+                    // The logged mails of the selected mail's conversation (done above by the older
+                    // live indexing).
+                    await GetConversationHistory(selectedMail).ConfigureAwait(false);
                 }
 
                 //get email matches
@@ -448,8 +453,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     {
                         mainWindow.ucContainer.loggedEmailDetailsControl
                             .LoggedEmailViewModel = loggedEmailViewModel;
+#if OLDER_VERSION // left out of the build: LoggedEmailDetailsSubject exists nowhere; the control's template binds its own LoggedEmailViewModel
                         mainWindow.ucContainer.loggedEmailDetailsControl.DataContext =
                             mainWindow.ucContainer.LoggedEmailDetailsSubject;
+#endif
                     }));
 
 

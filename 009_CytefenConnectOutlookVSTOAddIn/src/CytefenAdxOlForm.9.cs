@@ -25,7 +25,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// quick-access source, then widens the pane. Any failure is logged and the view is left as
         /// far as it got.
         /// </summary>
-        private async Task ShowEmptyOpenFolderView(EventArgs e, bool fromHomeSearch)
+        private async Task ShowEmptyOpenFolderView(EventArgs e, bool fromHomeSearch = false)
         {
             try
             {
@@ -40,7 +40,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // search text is shown whenever it is present.
                 if (!string.IsNullOrEmpty(uploadEventArgs.SearchText) && fromHomeSearch)
                 {
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (OpenFolder.GlobalSeaarch exists nowhere); the search text is put into SearchTermTextBox below
                     await mainWindow.ucOpenFolder.GlobalSeaarch(uploadEventArgs.SearchText, fromHomeSearch);
+#endif
                 }
 
                 // The ShowTeamsTab setting is fetched once. After that, the IsShowTeamsSet flag
@@ -95,7 +97,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // These two tasks are started without being awaited, so the method finishes while
                 // they are still running.
                 Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(uploadEventArgs.MailIds).ConfigureAwait(false);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5).ConfigureAwait(false);
+#endif
                 // Writing the text back here keeps the search term visible after InitializeState
                 // has reset the view.
                 if (!string.IsNullOrEmpty(uploadEventArgs.SearchText))
@@ -141,7 +145,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             LoadCompanyLinksData();
             LoadMyLinksData();
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5);
+#endif
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(text, "folderview", null, true, false, false, false, "");
         }
 
@@ -152,11 +158,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
+#endif
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             // The folder is opened first, and then the selected mails are uploaded into it.
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(uploadEventArgs.FolderUrl, uploadEventArgs.FolderUrl, null, false, false, false, false, "");
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsFolder(uploadEventArgs.FolderUrl, uploadEventArgs.WebUrl, null);
+#endif
         }
 
         private async void LoadViewAndUploadMailsToFolder(EventArgs e)
@@ -166,7 +176,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
+#endif
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             mainWindow.ucOpenFolder.LoadQuickAccessTreeView(false);
             await LoadPinned();
@@ -177,7 +189,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(uploadEventArgs.FolderUrl, uploadEventArgs.FolderUrl, null, true, false, false, false, "");
             // Unlike UploadMailsToFolder, this passes the mail ids along, after reloading the
             // quick-access data.
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsFolder(uploadEventArgs.FolderUrl, uploadEventArgs.WebUrl, uploadEventArgs.MailIds);
+#endif
         }
 
         private async void OpenCompanyLink(EventArgs e)
@@ -202,7 +216,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5);
+#endif
                 ICompanyLink companyLink = null;
                 try
                 {

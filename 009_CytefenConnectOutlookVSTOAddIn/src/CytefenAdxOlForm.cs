@@ -10,27 +10,21 @@ using Cytefen.Connect.Common;
 using System.Threading;
 using System.Threading.Tasks;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
-using Cytefen.Connect.Xml;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
 using Cytefen.Connect.Controllers;
 using System.Xml.XPath;
 using Microsoft.VisualStudio.Threading;
 using Cytefen.Connect.Outlook.VSTOAddIn.ADXTools;
 using Cytefen.UrlUtilities;
-using Cytefen.Connect.Restful;
 using Microsoft.Extensions.Logging;
 using Cytefen.Connect.WpfControls;
 using System.Xml.Linq;
 using Microsoft.Toolkit.Diagnostics;
-using Cytefen.Connect.Location;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Windows;
-using Cytefen.Connect.Outlook.VSTOAddIn.Analytics;
 using Cytefen.Connect.OutlookEmailParser;
-using Cytefen.Connect.Outlook.VSTOAddIn.Extensions;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-using Cytefen.Connect.WpfControls.Search;
 using Cytefen.Connect.WpfControls.Settings.Case;
 using Cytefen.Connect.WpfControls.Settings.CompanyLinks;
 using Cytefen.Connect.WpfControls.Settings.MyLinks;
@@ -39,9 +33,7 @@ using Telerik.Windows.Controls.GridView;
 using Cytefen.Connect.Context;
 using ViewModel = Cytefen.Connect.ViewModel;
 using WpfWindow = System.Windows.Window;
-using Cytefen.Connect.Common.Extensions;
 using Microsoft.Extensions.Logging.Abstractions;
-using Cytefen.Connect.Analytics;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
@@ -109,7 +101,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             set => ObjMainWindow.ucContainer.ucNotificatonPanel.LoggedSuccessEmailViewModel = value;
         }
 
-        public ConversationHeaderViewModel ConversationHeaderViewModel => ObjMainWindow.ucContainer.SelectedConversationHeaderViewModel;
+        public ConversationHeaderViewModel ConversationHeaderViewModel => ObjMainWindow.ucContainer.ConversationHeaderViewModel;
 
         [NotNull] private NavigateQuickAccessViewModel NavigateQuickAccessViewModel { get; }
 
@@ -117,7 +109,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// Throws instead of returning null, so callers can rely on a non-null view model.
         /// </summary>
         [NotNull] public SyncErrorNotificationViewModel LogNotificationViewModel =>
-            ObjMainWindow.ucContainer.ucLogNotificatonPanel.LogSyncErrorNotificationViewModel ?? 
+            ObjMainWindow.ucContainer.ucNotificatonPanel.SyncErrorNotificationViewModel ?? 
             throw new ArgumentNullException(nameof(LogNotificationViewModel));
 
         /// <summary>
@@ -139,8 +131,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private IMyLinkList MyLinks => Globals.ThisAddIn.TpControl.QuickAccessSettingsObject.MyLinks;
         public ICaseBucketList CaseBucketListObject
         {
-            get => ObjMainWindow.ucContainer.ucCaseContainer.ListCasebucket;
-            set => ObjMainWindow.ucContainer.ucCaseContainer.ListCasebucket = value;
+            get => Globals.ThisAddIn.CaseBucketListObject;
+            set => Globals.ThisAddIn.CaseBucketListObject = value;
         }
 
         private readonly DispatcherTimer _timer,
@@ -183,6 +175,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
+#if OLDER_VERSION // left out of the build: the inspector-window branch; this pane lives only in explorers, and ImpliedFormKeyType, ThisAddIn.Context, LogAppointmentController, IsInspector and EmailController.EmailSentAsync exist nowhere
                 if (IsInspector())
                 {
                     ShowProgressBar();
@@ -224,8 +217,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
                 else
+#endif
                 {
+#if OLDER_VERSION // left out of the build: Trace exists nowhere
                     Trace.Instance.InitialiseTrace();
+#endif
 
                     Properties.Settings properties = Properties.Settings.Default;
                     Guard.IsNotNull(properties, nameof(Properties.Settings.Default));
@@ -236,7 +232,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                     if (width == 0)
                     {
-                        SizeController.ChangeTaskpaneSize(Size.Small);
+                        SizeController.ChangeTaskpaneSize(SizeController.Size.Small);
                     }
                     else
                     {
@@ -246,7 +242,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (Exception exception)
             {
-                _logger.LogError(exception, $"Error occured when expanding task pane for user {UserIdentity.UserEmail}");
+                _logger.LogError(exception, $"Error occured when expanding task pane for user {CytefenConnectContext.Instance.UserEmailId}");
             }
         }
 
@@ -310,7 +306,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 mainWindow.ucContactContainer.Visibility = System.Windows.Visibility.Collapsed;
-                mainWindow.ucLogHistoryContainer.Visibility = System.Windows.Visibility.Collapsed;
+                mainWindow.ucHistory.Visibility = System.Windows.Visibility.Collapsed;
                 
                 BottomBarClearSelection();
 
@@ -328,7 +324,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // to double width for browsing.
                 if (!string.IsNullOrEmpty(searchString))
                 {
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                     await mainWindow.ucOpenFolder.Instance_DisplaySearchResultAsync(this, EventArgs.Empty).ConfigureAwait(false);
+#endif
                 }
                 else
                 {
@@ -389,13 +387,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // Called without awaiting (async void); the grid search text is set while the search
             // may still be running.
             ShowSearchTaskPane(sender, e);
+#if OLDER_VERSION // left out of the build: the search grid panel of an older home screen (ucRGVSearch) exists nowhere
             Globals.ThisAddIn.TpControl.mainWindow.ucContainer.ucRGVSearch.grdSearchBox.SearchTermText = searchString;
+#endif
             HideBottomBarMessages();
         }
 
         private async void UcSetting_SettingsChangedEvent(object sender, EventArgs e)
         {
+#if OLDER_VERSION // left out of the build: the suggestions panel has no settings of its own to refresh (RecommendationPanel.RefreshRecommendationsSettingsAsync exists nowhere)
             await mainWindow.ucContainer.ucRecommendation.RefreshRecommendationsSettingsAsync().ConfigureAwait(false);
+#endif
         }
 
         private async void UcHistory_LogHistoryCacheClearEvent(object sender, EventArgs e)
@@ -701,7 +703,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             mainWindow.MainContent.Visibility = System.Windows.Visibility.Visible;
             mainWindow.ucSetting.Visibility = System.Windows.Visibility.Visible;
-            mainWindow.ucSetting.GetSettings(UserIdentity.UserEmail);
+            mainWindow.ucSetting.GetSettings(CytefenConnectContext.Instance.UserEmailId);
 
             ShowBottomBar();
             BottomBarSelectSettings();
@@ -721,10 +723,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             mainWindow.ucOpenFolder.StackNavigateExplorerList.Children.Clear();
 
+#if OLDER_VERSION // left out of the build: the Telerik search view models of an older version exist nowhere
             Globals.ThisAddIn._telrikSearchViewModel.LogViewModelSearchCollection.Clear();
             Globals.ThisAddIn._telrikSearchFolderViewModel.FolderViewModelSearchCollection.Clear();
             Globals.ThisAddIn._telrikSearchFolderViewModel.FolderViewModelFolderTreeCollection.Clear();
             Globals.ThisAddIn._telrikSearchFolderViewModel.TeratoptrListTreeCollection.Clear();
+#endif
             NavigateQuickAccessViewModel.BucketEmails.Clear();
 
             // The collections are bound again after clearing so the trees show the live instances
@@ -762,9 +766,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// Each location is converted on its own; a failure is logged and only that folder is left
         /// out.
         /// </summary>
-        private async Task LoadPinned()
+        internal async Task LoadPinned(bool refresh = false)
         {
-            List<Cytefen.Connect.ViewModel.Location> pinned = await QuickAccessAddInController.Instance.GetPinnedFoldersAsync(false);
+            List<Cytefen.Connect.ViewModel.Location> pinned = await QuickAccessAddInController.Instance.GetPinnedFoldersAsync(refresh);
             NavigateQuickAccessViewModel.PinnedFolders.Clear();
             foreach (Cytefen.Connect.ViewModel.Location itemPinnedTree in pinned)
             {
@@ -885,7 +889,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             }
 
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (OpenFolder.LoadMostUsedTreeView exists nowhere); NavigateQuickAccessClickedAsync binds tvMostUsed to MostUsedFolders
             mainWindow.ucOpenFolder.LoadMostUsedTreeView(NavigateQuickAccessViewModel.MostUsedFolders);
+#endif
         }
 
         private async Task ShowRecent()
@@ -1093,7 +1099,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             EnableQuickAccessControls();
 
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.RecentAndMostUsed();
+#endif
 
           await LoadRecent().ConfigureAwait(false);
           await LoadMostUsed().ConfigureAwait(false);
@@ -1111,7 +1119,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             LoadCompanyLinksData();
 
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.RecentAndMostUsed();
+#endif
         }
 
         private async void TeamsEventClicked(object sender, EventArgs e)
@@ -1123,7 +1133,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             await LoadTeams().ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.TeamsTreeView();
+#endif
         }
 
         private async void FavouritesClicked(object sender, EventArgs e)
@@ -1132,7 +1144,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             QuickAccessButtonSelection(mainWindow.ucOpenFolder.btnFavorites);
 
             EnableQuickAccessControls();
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.RecentTreeView();
+#endif
         }
 
         private void ShowOpenFolderViewFromNavigateFolderDoubleClick(object sender, EventArgs e)

@@ -2,7 +2,6 @@ using System.Threading;
 using System.Windows;
 using JetBrains.Annotations;
 using Microsoft.VisualStudio.Threading;
-using Cytefen.Connect.ViewModel.Models.Task;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
 {

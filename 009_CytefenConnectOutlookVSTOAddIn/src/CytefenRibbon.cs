@@ -90,7 +90,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // visible. It also starts out disabled.
             modalViewModel.PrimaryButton = ModalPopUpHelper.CreateModalButton("Create",  async parameter =>
             {
-                var (caseNumber, navigationUrl) = await ((parameter as DialogModel).UserControl as CreateCaseModal).btnCreate_Click();
+                var (caseNumber, navigationUrl) = await ((parameter as DialogModel).UserControl as CreateCaseModal).btnCreate_Click(null, null);
                 // A case number means the case was created, so the success dialog follows. With no
                 // number, the dialog closes only when no URL came back either, and otherwise stays
                 // open for the user.
@@ -115,7 +115,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             modalViewModel.SecondaryButton = ModalPopUpHelper.CreateModalButton("Cancel",  _ =>
             {
                 dialog?.Close();
-            });
+            }, null);
             modalViewModel.PrimaryButton.IsEnabled = false;
             // The dialog is owned by the current Outlook window, so it stays modal to that window.
             dialog = ModalPopUpHelper.CreateModalDialogObject(modalViewModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
@@ -146,11 +146,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                     System.Diagnostics.Process.Start(navigateUrl.EncodeUrlForSpecialChars());
                 }
-            });
+            }, null);
             modalViewModel.SecondaryButton = ModalPopUpHelper.CreateModalButton("Dismiss",  _ =>
             {
                 dialog?.Close();
-            });
+            }, null);
             var userControl = new CreateCaseSuccessPopUp
             {
                 CaseNumber = caseNumber

@@ -1,7 +1,6 @@
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Authentication;
-using Cytefen.Connect.Controllers.BaseController;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
 using JetBrains.Annotations;
@@ -248,7 +247,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 var restUrl = $"api/contact/findcontacts/{searchText}";
                 var requestHeaders = await ContactsController.Instance.GetHeadersForContactsApiAsync().ConfigureAwait(false);
                 var httpResponseUtilities =
-                    new HttpResponseUtilities(Common.Constants.CytefenCommonConstants.ApiName.BauContactsApi, restUrl,
+                    new HttpResponseUtilities(Cytefen.Connect.Common.Constants.CytefenCommonConstants.ApiName.BauContactsApi, restUrl,
                         CytefenConnectContext.Instance.ConnectedCompanyId);
                 var results = await httpResponseUtilities.GetResponseAsStringAsync(requestHeaders);
                 CreateDynamicObject(contactObjectCollection, results);
@@ -363,7 +362,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // Every lookup shares one token source that is never replaced, so once it is
                 // cancelled every later request ends at once and returns an empty string.
                 var token = _source.Token;
-                var client = CytefenConnectHttpClientsProvider.Instance.GetAuthenticatedHttpClient(Common.Constants.CytefenCommonConstants.ApiName.BauContactsApi);
+                var client = CytefenConnectHttpClientsProvider.Instance.GetAuthenticatedHttpClient(Cytefen.Connect.Common.Constants.CytefenCommonConstants.ApiName.BauContactsApi);
                 var requestMessage =
                     new HttpRequestMessage(HttpMethod.Get, restUrl);
                 requestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

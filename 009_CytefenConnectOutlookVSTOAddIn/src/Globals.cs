@@ -16,6 +16,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private Globals()
         {
         }
+
+        private static ThisAddIn _ThisAddIn;
+
+        private static Microsoft.Office.Tools.Outlook.Factory _factory;
         
         internal static ThisAddIn ThisAddIn
         {
@@ -81,6 +85,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
                 return _ThisFormRegionCollection;
             }
+        }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "15.0.0.0")]
+    internal sealed partial class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase
+    {
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory) :
+                base(factory)
+        {
         }
     }
 

@@ -9,23 +9,20 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
+using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.MultipleFileUpload;
 using Cytefen.Connect.ViewModel;
-using Cytefen.Common;
 using Cytefen.LocationData.SharePoint;
-using Cytefen.LocationData.sp2013;
-using Cytefen.Connect.WpfControls.NavigateControls;
-using Cytefen.Connect.WpfControls.Help;
 using Cytefen.Logging.Extensions;
 using Microsoft.Office.Interop.Outlook;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Common;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using System.Windows.Threading;
+using Cytefen.Connect.WpfControls.NavigateControls;
 using Cytefen.Connect.WpfControls;
 using Cytefen.LocationData.Abstraction.Location;
 using System.Collections.ObjectModel;
 using Cytefen.Connect.WpfControls.SearchExplorer;
-using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.MultipleFileUpload;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.LocationData.Abstraction.Exceptions;
 using Cytefen.Connect.ClientInterfaces;
@@ -77,6 +74,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // With more than one mail selected, the drop becomes a batch upload through the
                 // multiple-files flow. Only a single selection, or a drag from the unfiled list,
                 // is uploaded here one mail at a time.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CytefenAdxOlForm, NavigateQuickAccessUploadSelectedMailsToParentFolder, OpenFolder, ProcessUploadResults, UnloggedNotificationTab)
                 if (selectedmail.Count > 1)
                 {
                     CurrentFolderUrl = currentFolderPathURl;
@@ -189,6 +187,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // this drop.
                     EmailController.ShowPathUrlTooLongMessageIfAny(uploadResults);
                 }
+#endif
             }
             catch (System.Exception ex)
             {
@@ -207,7 +206,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <summary>
         /// To get MultipleFilesUploadData from selected outlook items
         /// </summary>
-        public async Task GetMultipleFileUploadViewModel(List<string> mailIds=null)
+        public async Task RefreshMultipleFileUploadView(List<string> mailIds=null)
         {
             this.MultipleFileUploadViewModel = new MultipleFilesUploadData();
             var files = new ObservableCollection<IUploadFile>();
@@ -226,7 +225,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                     catch (System.Exception ex)
                     {
-                        Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(GetMultipleFileUploadViewModel), lineNo: 5878, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
+                        Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(RefreshMultipleFileUploadView), lineNo: 5878, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
                     }
                 }
 
@@ -248,12 +247,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                     catch (System.Exception ex)
                     {
-                        Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(GetMultipleFileUploadViewModel), lineNo: 5892, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
+                        Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(RefreshMultipleFileUploadView), lineNo: 5892, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
                     }
                 }
             }
 
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.DataProvider.Base.UploadStatus, Cytefen.Connect.WpfControls.SearchExplorer.UploadStatus, Length, UploadFile, UploadStatus, int, string)
             foreach (var mi in mailItems)
             {
                 // An error while parsing one mail or its attachments drops only that mail's
@@ -353,17 +353,20 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
                 catch (System.Exception ex)
                 {
-                    Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(GetMultipleFileUploadViewModel), lineNo: 5976, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
+                    Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(RefreshMultipleFileUploadView), lineNo: 5976, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
                 }
             }
+#endif
 
             // The files are assigned and CalculateCanUploadAllFiles is run on the UI thread, after
             // the whole list is built.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (UploadFilesStatusManager)
             Dispatcher.Invoke(() =>
             {
-                this.MultipleFileUploadViewModel.files = files;
+                this.MultipleFileUploadViewModel.Files = files;
                 UploadFilesStatusManager.CalculateCanUploadAllFiles();
             });
+#endif
         }
 
         /// <summary>
@@ -371,6 +374,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// values. The result is empty when there is no favourite, when it is not of type
         /// "Linklist", when it has no builder, or when anything fails.
         /// </summary>
+#if OLDER_VERSION // left out of the build: nothing calls it; its body needs LocationResolvers.LocationBuilderFactory, which exists nowhere
         public async Task<string> GetFolderUrlOfFavouriteItem(Cytefen.LocationData.Abstraction.HandlerFunctions.IFieldValuesItem fieldValueItem)
         {
             // The type comparison is case-sensitive, and a null Type counts as not a link list.
@@ -401,12 +405,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
         }
+#endif
 
         #region public async Task<ILocationInformation> GetLocationInformationOfFavourite(Cytefen.LocationData.Abstraction.HandlerFunctions.IFieldValuesItem fieldValueItem)
         /// <summary>
         /// Resolves the selected link-list favourite to a location and then to its container. It
         /// returns null in the same cases where the method above returns an empty string.
         /// </summary>
+#if OLDER_VERSION // left out of the build: nothing calls it; its body needs LocationResolvers.LocationBuilderFactory, which exists nowhere
         public async Task<ILocationInformation> GetLocationInformationOfFavourite(Cytefen.LocationData.Abstraction.HandlerFunctions.IFieldValuesItem fieldValueItem)
         {
             if (this._formStateHandler.Current.SelectedFavorite==null ||
@@ -440,6 +446,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 return null;
             }
         } 
+#endif
         #endregion
     }
 }

@@ -14,8 +14,8 @@ using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Resources.Resources;
-using Cytefen.Connect.WpfControls;
 using Cytefen.Connect.WpfControls.NavigateControls;
+using Cytefen.Connect.WpfControls;
 using Cytefen.Connect.WpfControls.Settings.CompanyLinks;
 using Cytefen.Connect.WpfControls.Settings.MyLinks;
 using Cytefen.Connect.WpfControls.Settings.Objects;
@@ -143,6 +143,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         var myLink = ((FolderNameAndPath)sender).DataContext as IMyLink;
         // Only document-library and folder links accept dropped mail; drops on any other link type
         // are ignored.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (NavigateQuickAccessUploadSelectedMailsToParentFolder, Notification, ProcessUploadResults, UploadMailAndAttachmentAsync, metaDataUpdatesJson)
         if (myLink.Icon == "sp_itdl" || myLink.Icon == "sp_folder")
         { 
           var selection = Globals.ThisAddIn.Application.ActiveExplorer().Selection;
@@ -274,6 +275,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Controller.EmailController.ShowPathUrlTooLongMessageIfAny(uploadResults);
           }
         }
+#endif
       }
       catch (Exception caught)
       {
@@ -296,7 +298,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         _isFromCase = isFromCase;
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (UtilityFunctions)
         var isFromOneDrive = await UtilityFunctions.OneDriveUrlVerifier.IsOneDriveUrl(locationUrl);
+#endif
 
         // The Teams and case location URLs are set only while still empty, so the first value
         // passed in sticks for later navigation.
@@ -336,10 +340,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         grdSearchExplorerResult.Visibility = Visibility.Visible;
         // Awaiting the Task returned by Dispatcher.Invoke lets the method continue only after the
         // grid has finished loading.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (LoadDataInSearchExplorer)
         await Dispatcher.Invoke(async () =>
         {
           await LoadDataInSearchExplorer(favorite, locationUrl, isFromOneDrive);
         });
+#endif
         if (isNavigateFromSearch)
         {
           IsNavigateFromSearch = true;

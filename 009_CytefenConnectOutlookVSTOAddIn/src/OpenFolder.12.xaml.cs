@@ -32,6 +32,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 		/// </summary>
 		private async Task<IPagedResult> QueryDataAsync(IView view)
 		{
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CytefenQueryBuilder)
 			try
 			{
 				if (view != null)
@@ -141,9 +142,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 				Logger.LogError(exception2, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath());
 				Dispatcher.Invoke(delegate
 				{
-					ModalPopUpHelper.ShowMessage("Something went wrong", global::Cytefen.Connect.Outlook.VSTOAddIn.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+					ModalPopUpHelper.ShowMessage("Something went wrong", global::Cytefen.Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
 				});
 			}
+#endif
 			return null;
 		}
 
@@ -152,8 +154,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 		/// the state in the back history. Errors are logged and shown; the progress bar is always
 		/// hidden.
 		/// </summary>
-		private async Task SearchDataAndUpdateGridAsync(bool fromBackButton, bool pushToHistory)
+		private async Task SearchDataAndUpdateGridAsync(bool fromBackButton = false, bool pushToHistory = true)
 		{
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ClearSearchGrid, HideLocalProgressBar, LoadNextSearchPageAsync, ShowLocalProgressBar, ShowNoSearchResults, ShowSearchGrid, ShowSearchViewNotFound, Upd)
 			try
 			{
 				try
@@ -212,7 +215,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 								refinerDataViewModel.Title = refiner.Title;
 								if (refiner.Name == "contentclass")
 								{
-									refinerDataViewModel.Title = global::Cytefen.Connect.Outlook.VSTOAddIn.Resources.Resources.CytefenResource.DocumentType;
+									refinerDataViewModel.Title = global::Cytefen.Connect.Resources.Resources.CytefenResource.DocumentType;
 								}
 								refinerDataViewModel.ShowMore = true;
 								foreach (IRefinerValue value in refiner.Values)
@@ -306,7 +309,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 					Logger.LogError(exception, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath());
 					Dispatcher.Invoke(delegate
 					{
-						ModalPopUpHelper.ShowMessage("Something went wrong", global::Cytefen.Connect.Outlook.VSTOAddIn.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+						ModalPopUpHelper.ShowMessage("Something went wrong", global::Cytefen.Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
 					});
 				}
 			}
@@ -314,6 +317,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			{
 				HideLocalProgressBar();
 			}
+#endif
 		}
 	}
 }

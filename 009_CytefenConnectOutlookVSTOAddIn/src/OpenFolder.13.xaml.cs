@@ -12,7 +12,6 @@ using Cytefen.Connect.Lormenex.Exceptions;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.Logging;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Cytefen.Connect.ViewModel;
@@ -121,7 +120,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             return null;
         }
         
+#if false // repeat of CurrentFolderUrl: the one built is the public one in OpenFolder.xaml.cs (CytefenAdxOlForm sets it from outside)
         private string CurrentFolderUrl { get; set; } = string.Empty;
+#endif
         private async void TeamsFolder_OnDrop(object sender, DragEventArgs e)
         {
             try
@@ -145,6 +146,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // With more than one mail selected, the upload goes through the multi-file path
                 // and returns early. The loader and the attachment setting below are not used on
                 // that path.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (NavigateQuickAccessUploadSelectedMailsToParentFolder)
                 if (selection.Count > 1)
                 {
                     this.CurrentFolderUrl = parentFolderUrl;
@@ -154,6 +156,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     await UploadMultipleFilesAsync();
                     return;
                 }
+#endif
 
 
                 Globals.ThisAddIn.TpControl.ShowLoader();
@@ -174,6 +177,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 var listUploadStatuses = new List<IUploadStatus>();
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ProcessUploadResults)
                 if (e.Data.GetDataPresent("dragEmailID"))
                 {
                     var data = Convert.ToString(e.Data.GetData("dragEmailID"));
@@ -246,6 +250,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         ProcessUploadResults(responses, text);
                     }
                 }
+#endif
 
                 EmailController.ShowPathUrlTooLongMessageIfAny(listUploadStatuses);
             }

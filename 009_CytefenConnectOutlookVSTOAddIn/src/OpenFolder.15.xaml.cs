@@ -13,62 +13,25 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Cytefen.Connect.Azure.Base;
 using Cytefen.Connect.Common;
-using Cytefen.Connect.Common.BLModel;
-using Cytefen.Connect.Common.Controllers;
 using Cytefen.Connect.Context;
-using Cytefen.Connect.Context.Extensions;
 using Cytefen.Connect.Controllers.DataSource.LocationResolvers;
-using Cytefen.Connect.Controllers.DataSource.SchemaResolvers;
-using Cytefen.Connect.Controllers.SharePoint.CMMApiCallFactory;
 using Cytefen.Connect.Controllers.UtilityFunctions;
-using Cytefen.Connect.MicrosoftOutlook.LocationResolver;
-using Cytefen.Connect.OutlookEmailParser.Impl;
-using Cytefen.Connect.OutlookEmailParser.SharePoint;
-using Cytefen.Connect.OutlookEmailParser.SharePoint.Objects;
-using Cytefen.Connect.OutlookEmailParser.SQL;
-using Cytefen.Connect.OutlookEmailParser.SQL.Interfaces;
-using Cytefen.Connect.OutlookEmailParser.SQL.Objects;
-using Cytefen.Connect.Outlook.VSTOAddIn.CMMServices;
-using Cytefen.Connect.Outlook.VSTOAddIn.CommonClasses;
-using Cytefen.Connect.Outlook.VSTOAddIn.CommonClasses.LogicHandlers;
-using Cytefen.Connect.Outlook.VSTOAddIn.Helper.Controllers;
-using Cytefen.Connect.Outlook.VSTOAddIn.Helper.TinyExceptionHandlers;
 using Cytefen.Connect.Outlook.VSTOAddIn.Properties;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-using Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls.FolderBreadCrumb;
-using Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls.FolderTreeView;
-using Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls.FolderTreeView.Helper;
-using Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls.FolderTreeView.ViewModel;
 using Cytefen.Connect.Resources;
 using Cytefen.Connect.ViewModel;
-using Cytefen.HttpClient.Utilities;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.SharePoint.Request;
 using Cytefen.LocationData.SharePoint.Site;
-using Cytefen.SharePoint.Abstractions.Location;
-using Cytefen.SharePoint.Listener;
-using Cytefen.SharePoint.Utilities.File;
 using Cytefen.Xml.Tools;
 using JetBrains.Annotations;
 using Cytefen.LocationData.Abstraction.DataSource;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.Result;
-using Cytefen.LocationData.Abstraction.Schema.Fields;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.SharePoint.Exceptions;
-using Cytefen.LocationData.SharePoint.Helpers;
-using Cytefen.LocationData.SharePoint.Listener;
-using Cytefen.LocationData.SharePoint.Location.SchemaProviders;
-using Cytefen.LocationData.SharePoint.PaginationData;
-using Cytefen.LocationData.SharePoint.Result;
-using Cytefen.LocationData.SharePoint.Schema.Information;
-using Cytefen.LocationData.SharePoint.Search.SchemaProviders;
-using Cytefen.SharePoint.Abstractions.Search;
-using Cytefen.SharePoint.Utilities.Extensions;
 using Microsoft.Toolkit.Diagnostics;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Microsoft.Win32;
@@ -109,6 +72,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // A double click only opens files. Folders, sites and search locations are entered
                 // on a single click instead, so double-clicking them does nothing here.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenFileDefault, TriggerCompanyEventReceiverToCreateFolder)
                 if (e.ClickCount >= 2)
                 {
                     if (_formStateHandler.Current.ContainerLocation != null)
@@ -340,6 +304,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         }
                     }
                 }
+#endif
 
                 // This block also runs after a double click or an unmatched single click, using
                 // whatever container is current.

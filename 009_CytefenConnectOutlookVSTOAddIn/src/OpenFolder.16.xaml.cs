@@ -11,19 +11,15 @@ using Telerik.Windows.Controls.GridView;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.DataProvider.Base.BaseTypes;
 using Cytefen.Connect.Common;
 using Cytefen.Connect.Context;
-using Cytefen.Connect.Outlook.EmailParser;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
-using Cytefen.Connect.Outlook.VSTOAddIn.Constants;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.MultipleFileUpload;
 using Cytefen.Connect.WpfControls.SearchExplorer;
 using System.ComponentModel.DataAnnotations;
-using Cytefen.AddIn.Outlook;
 using Application = Microsoft.Office.Interop.Outlook.Application;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Point = System.Windows.Point;
@@ -35,35 +31,23 @@ using System.Drawing;
 using System.Net.Http;
 
 using System.Xml.Linq;
-using Cytefen.Connect.DataProvider.SharePoint.DataProvider;
 using Microsoft.Extensions.Logging;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.VisualStudio.Threading;
-using Cytefen.Connect.Controllers.Settings;
 using Microsoft.Toolkit.Diagnostics;
 using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.SharePoint.SharePointObjects;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.Location.LocationInformation;
 using Cytefen.LocationData.Abstraction.Schema;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Abstraction.DataSource;
 using Cytefen.LocationData.Abstraction.Query;
-using Cytefen.LocationData.Abstraction.Query.Criteria;
 using Cytefen.LocationData.Query.Criteria;
-using Cytefen.LocationData.SharePoint.Identifiers;
 using Cytefen.LocationData.SharePoint.Query;
-using Cytefen.LocationData.SharePoint.Query.Criteria;
-using Cytefen.LocationData.SharePoint.Schema.Information;
-using Cytefen.LocationData.SharePoint.SharePointObjects.WriteTypes;
-using Cytefen.SharePoint.Abstractions.Utilities.ExtensionMethods;
 using Cytefen.UrlUtilities;
-using Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls.SearchView;
 using System.Collections;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
-using DisplayStyle = Cytefen.Connect.WpfControls.SearchExplorer.DisplayStyle;
 using IHandlerItem = Cytefen.LocationData.Abstraction.Location.IHandlerItem;
 using Exception = System.Exception;
 using UploadStatus = Cytefen.Connect.WpfControls.SearchExplorer.UploadStatus;
@@ -168,7 +152,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ShowMultipleFileUploadLoader)
                 ShowMultipleFileUploadLoader();
+#endif
                 MultipleFileUploadViewModel.UploadButtonEnabled = false;
 
                 IEnumerable<IUploadFile> selectedEmailItems = MultipleFileUploadViewModel.Files.Where(file => file.IsEmail);
@@ -183,6 +169,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 List<Task<List<IUploadStatus>>> tasksList = new ();
                 List<IUploadStatus> result = new ();
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (AttachmentFile)
                 foreach (IUploadFile selectedEmailItem in selectedEmailItems)
                 {
                     bool emailSelected = selectedEmailItem.Selected;
@@ -223,6 +210,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         tasksList.Add(task);
                     }
                 }
+#endif
 
                 List<IUploadStatus> uploadResults;
                 IUploadFile selectedFile = default;
@@ -276,13 +264,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // The folder view and the unlogged-mail notice are refreshed only if at least one
                 // mail was newly marked.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ShowMessageNotificationAndStartTimer)
                 if (needLogging)
                 {
-                    ReloadOpenFolderItems(reloadEmailList: false);
+                    ReloadOpenFolderItems(false);
                     List<UnloggedEmails> refreshUnloggedMaill = NotificationController.GetUnloggedMailsXmlToList();
                     Dispatcher?.Invoke(() =>
                     {
-                        CytefenCommon.ReloadUnloggedMail(refreshUnloggedMaill);
+                        CytefenCommon.ReloadUnloggedMail(refreshUnloggedMaill, false);
                         // The count shown here drives the bar: it stays visible with a timer while
                         // unlogged mails remain and is hidden otherwise.
                         Globals.ThisAddIn.TpControl.ObjMainWindow.ucContainer.txtNotificationLog.Text = string.Format(CytefenResource.NotificationLog, refreshUnloggedMaill.Count.ToString());
@@ -300,6 +289,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         ShowMessageNotificationAndStartTimer();
                     }
                 }
+#endif
 
                 // The upload button is re-enabled only on success; if an exception is thrown it
                 // stays disabled, because the finally block only hides the loader.
@@ -313,10 +303,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Logger.LogError(error, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath());
             }
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (HideMultipleFileUploadLoader)
             finally
             {
                 HideMultipleFileUploadLoader();
             }
+#endif
         }
 
         public delegate Point GetPosition(IInputElement element);

@@ -1,53 +1,33 @@
 using System;
-using Cytefen.Connect.Resources.Extensions;
-using Cytefen.Connect.Telerik.Shared.Interface;
-using Cytefen.Connect.Telerik.Shared.WPFUserControls.Factory;
-using Cytefen.Connect.Telerik.Shared.WPFUserControls.Factory.GridFactories;
-using Cytefen.Connect.Outlook.VSTOAddIn.Custom.OutlookLibrary;
-using Cytefen.Connect.Outlook.VSTOAddIn.Custom.OutlookLibrary.Enums;
-using Cytefen.Connect.Outlook.VSTOAddIn.Custom.OutlookLibrary.Models;
-using Cytefen.Connect.Outlook.VSTOAddIn.Custom.OutlookLibrary.StaticClasses;
-using Cytefen.Connect.Outlook.VSTOAddIn.Interfaces;
 using Cytefen.Connect.Outlook.VSTOAddIn.Query.Builders;
-using Cytefen.Connect.Outlook.VSTOAddIn.Utils;
-using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.CustomView;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Sorting;
-using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.UserProfile;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
-using Cytefen.LocationData.Abstraction.Schema.Definition;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;
-using Cytefen.LocationData.SharePoint.Constants;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.SharePoint.Shared;
 using Cytefen.UrlUtilities;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.LocationData.Abstraction.Search;
-using Cytefen.Connect.Outlook.VSTOAddIn.Interfaces.AddInActions;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
-using Cytefen.Connect.Outlook.VSTOAddIn.Interfaces.Events.WPF;
-using Microsoft.WindowsAPICodePack.Shell;
 using System.Web;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Microsoft.Toolkit.Diagnostics;
-using RadMenuItemCollection = Telerik.Windows.Controls.RadMenuItemCollection;
 using Cytefen.Connect.LoggerHelp;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
@@ -281,6 +261,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // ViewFields element or a failure; callers must check for null.
             IEnumerable<IField>? customViewFields = null;
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CytefenQueryBuilder)
             if (_formStateHandler.Current.SelectedFavorite is not null)
             {
                 var QueryElement = _formStateHandler.Current.SelectedFavorite.Settings?.Element(Names.Query);
@@ -303,6 +284,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
             }
+#endif
 
             return customViewFields;
         }

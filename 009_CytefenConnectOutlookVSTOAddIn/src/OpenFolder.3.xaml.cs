@@ -15,15 +15,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Cytefen.Connect.Lormenex.ApplicationLogic;
 using Cytefen.Connect.Common;
-using Cytefen.Connect.Common.WebApiObjectsText;
-using Cytefen.Connect.Controllers.ViewModelControllers.Classes.Core;
-using Cytefen.Connect.Controllers.ViewModelControllers.Factories;
-using Cytefen.Connect.Controllers.ViewModelControllers.ViewModel;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.Outlook.VSTOAddIn.ThisAddInProperties;
-using Cytefen.Connect.Outlook.VSTOAddIn.VSTOUserControls;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls.TelerikControls;
@@ -33,8 +26,6 @@ using Cytefen.LocationData.Abstraction.Schema;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.Query;
-using Cytefen.LocationData.SharePoint.ContentDataLoader;
-using Cytefen.LocationData.SharePoint.FieldValues;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Microsoft.Toolkit.Diagnostics;
 using Microsoft.VisualStudio.Threading;
@@ -43,7 +34,6 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using Filter = Cytefen.LocationData.Query.Filter;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn;
 
@@ -397,6 +387,7 @@ public partial class OpenFolder
     {
         var selItem = (SiteNode)((RadTreeView)sender).SelectedItem;
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenContainer, targetItem)
         if (!string.IsNullOrEmpty(value: selItem.LocationUrl))
         {
             await OpenContainer(targetItem: selItem.LocationUrl,
@@ -405,6 +396,7 @@ public partial class OpenFolder
                          getChildrenRecursively: true,
                          isFromTeams: _isFromTeams, isFromCase: _isFromCase);
         }
+#endif
 
         if (selItem.Children.Count == 0)
         {
@@ -428,9 +420,9 @@ public partial class OpenFolder
     {
         try
         {
-            var info = new SharePointLocationInformation(locationUrl: locationUrl);
+            var info = new SharePointLocationInformation(locationUrl);
             var state = _formStateHandlerTemp.Current;
-            state.ContainerLocation = await GetContainerByLocationInformationAsync(locationInformation: info);
+            state.ContainerLocation = await GetContainerByLocationInformationAsync(info);
 
             var x = (SharePointLocationInformation) _formStateHandlerTemp
                                                     .Current.ContainerLocation.LocationInformation;
@@ -441,13 +433,15 @@ public partial class OpenFolder
                                                                                    .LocationInformation
                                                  : FileFolderLocationPathList.Count > 0
                                                      ? new SharePointLocationInformation(
-                                                         locationUrl: FileFolderLocationPathList[index: 0])
+                                                         FileFolderLocationPathList[index: 0])
                                                      : _locationInformation != null
                                                          ? (SharePointLocationInformation)
                                                          _locationInformation
                                                          : null;
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (QueryDataAndUpdateTreeViewAsync, allSiteSearch)
             await QueryDataAndUpdateTreeViewAsync(allSiteSearch: false);
+#endif
 
             ILocationInformation LoInfo = null;
 
@@ -531,9 +525,13 @@ public partial class OpenFolder
         var recursive = false;
         var recursiveLocation = string.Empty;
 
-        var info = new SharePointLocationInformation(locationUrl: locationUrl);
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (SharePointLocationInformation, locationUrl)
+        var info = new SharePointLocationInformation(locationUrl);
+#endif
         var state = _formStateHandlerTemp.Current;
-        state.ContainerLocation = await GetContainerByLocationInformationAsync(locationInformation: info);
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (GetContainerByLocationInformationAsync, locationInformation)
+        state.ContainerLocation = await GetContainerByLocationInformationAsync(info);
+#endif
 
         var x = (SharePointLocationInformation) _formStateHandlerTemp
                                                 .Current.ContainerLocation.LocationInformation;
@@ -545,6 +543,7 @@ public partial class OpenFolder
                                                                              .ContainerLocation
                                                                              .LocationInformation;
         }
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (SharePointLocationInformation, locationUrl)
         else if (FileFolderLocationPathList.Count > 0)
         {
             currentlocationInformation =
@@ -556,8 +555,11 @@ public partial class OpenFolder
             currentlocationInformation =
                 (SharePointLocationInformation) _locationInformation;
         }
+#endif
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (QueryDataAndUpdateTreeViewAsync, allSiteSearch)
         await QueryDataAndUpdateTreeViewAsync(allSiteSearch: false);
+#endif
 
         SiteNode super = null;
         ILocationInformation LoInfo = null;
@@ -688,7 +690,7 @@ public partial class OpenFolder
                                   {
                                       new TelerikMenuItem
                                       {
-                                          Text = Resources.Resources.CytefenResource.Pin,
+                                          Text = Connect.Resources.Resources.CytefenResource.Pin,
                                       }
                                   };
 
@@ -705,7 +707,7 @@ public partial class OpenFolder
                                   {
                                       new TelerikMenuItem
                                       {
-                                          Text = Resources.Resources.CytefenResource.OpenInBrowser,
+                                          Text = Connect.Resources.Resources.CytefenResource.OpenInBrowser,
                                       }
                                   };
 
@@ -754,7 +756,7 @@ public partial class OpenFolder
             if (theTarget == null || position == null) return false;
 
             Rect bounds = VisualTreeHelper.GetDescendantBounds(reference: theTarget);
-            Point mousePos = position(theTarget);
+            Point mousePos = position((IInputElement)theTarget);
             return bounds.Contains(point: mousePos);
         }
         catch

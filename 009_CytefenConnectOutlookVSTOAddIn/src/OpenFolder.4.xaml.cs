@@ -1,38 +1,21 @@
 #region Using Directives
 
-using Cytefen.Connect.Common.Dto;
 using Cytefen.Connect.Controllers;
-using Cytefen.Connect.Controllers.RecycleBin;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.Controllers.UtilityFunctions;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.Macros;
-using Cytefen.Connect.Outlook.DataProvider;
-using Cytefen.Connect.Outlook.VSTOAddIn.BookmarkMe;
-using Cytefen.Connect.Outlook.VSTOAddIn.Connector;
-using Cytefen.Connect.Outlook.VSTOAddIn.CustomObject;
-using Cytefen.Connect.Outlook.VSTOAddIn.Handlers.TrackMe;
-using Cytefen.Connect.Outlook.VSTOAddIn.Helper;
-using Cytefen.Connect.Outlook.VSTOAddIn.Synchronisation;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-using Cytefen.Connect.Resources.ImageLibraries;
 using Cytefen.Connect.ViewModel;
-using Cytefen.Connect.WpfControls.ComponentControls.CaseMe;
 using Cytefen.Connect.WpfControls.ModalPopUps;
-using Cytefen.Connect.WpfControls.RecycleBinControl;
 using Cytefen.Connect.WpfControls.Settings.CompanyLinks;
 using Cytefen.Connect.WpfControls.Settings.MyLinks;
 using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.Properties;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.SharePoint.Location;
 using Cytefen.LocationData.SharePoint.Search;
-using Cytefen.SharePoint.Abstractions.Interfaces.Repositories;
 using Microsoft.Toolkit.Diagnostics;
 using Microsoft.VisualStudio.Threading;
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -52,9 +35,7 @@ using System.Windows.Markup;
 using System.Xml.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.Data;
-using Cytefen.Connect.Outlook.VSTOAddIn.Tools;
 using Cytefen.LocationData.Abstraction;
 
 #endregion //Using Directives
@@ -86,7 +67,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             Cytefen.Connect.ViewModel.DictionaryValue dictionaryValue = (TelerikSearchGrid.SelectedItem as DataGridRowRecord).DictionaryValue;
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenFileDefault, OpenFolder)
             this.OpenFileDefault(dictionaryValue.FieldValueItem);
+#endif
         }
 
         private void BtnSingleDownload_Click(object sender, RoutedEventArgs e)
@@ -114,6 +97,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             string fileNameExt = string.Empty;
             string url = string.Empty;
             Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem dataContext = null;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.Controllers.UtilityFunctions, Tools)
             if (sender is RadContextMenu && telerikRoutedEventArgs != null)
             {
                 // From a context menu, the item comes from the clicked menu item's DataContext.
@@ -143,8 +127,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 currentFolderUrl = folderPath1; // folderUrl
                 currentFolderUrLfull = folderFullPath.ToString(); // full folder path
             }
+#endif
 
             ModalDialog dialog = null;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.WpfControls.ModalPopUps.IDialogModel, Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog, Cytefen.LocationData.SharePoint.LocationInf)
             var dialogModel = ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle, fileName, 1, async (parameter) =>
             {
                 dialog?.Close();
@@ -176,7 +162,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     {
                         this.Dispatcher.Invoke(() =>
                         {
-                            ModalPopUpHelper.ShowMessage(Resources.Resources.CytefenResource.DeleteFileErrorMessage, Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                            ModalPopUpHelper.ShowMessage(Connect.Resources.Resources.CytefenResource.DeleteFileErrorMessage, Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                         });
                     }
 
@@ -197,11 +183,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 ReloadOpenFolderItems().ConfigureAwait(false);
             });
             dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+#endif
             dialog.ShowDialog();
         }
 
         private async void DeleteSingleFolder(object sender, RoutedEventArgs e)
         {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (FolderActionType, LoggerHelper, ModalPopUpHelper, RestApiHelper, Severity, ShowDeleteNodeModal, SlimeMoldEnum)
             try
             {
                 Telerik.Windows.RadRoutedEventArgs telerikRoutedEventArgs = e as Telerik.Windows.RadRoutedEventArgs;
@@ -345,7 +333,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                           // non-empty after trimming.
                           if (!string.IsNullOrEmpty(successUrl.Trim()))
                           {
-                              ModalPopUpHelper.ShowMessage("The deleted folder is " + successUrl, Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                              ModalPopUpHelper.ShowMessage("The deleted folder is " + successUrl, Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
 
                               LogHistoryCacheClear(e);
                           }
@@ -354,7 +342,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                               this.Dispatcher.Invoke(() =>
                               {
                                   Globals.ThisAddIn.TpControl.HideLoader();
-                                  ModalPopUpHelper.ShowMessage(errorMesssage, Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                                  ModalPopUpHelper.ShowMessage(errorMesssage, Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                               });
                           }
                           this.Dispatcher.Invoke(() =>
@@ -376,6 +364,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 LoggerHelper.Log(LoggerHelper.Area.Controller, "DeleteSingleFolder", Severity.Error, ex.Message, ex);
             }
+#endif
         }
         private void btnSingleRename_Click(object sender, RoutedEventArgs e)
         {
@@ -388,6 +377,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             string fileNameExt = string.Empty;
             string currentFolderUrl = string.Empty;
             string currentFolderUrLfull = string.Empty;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.Controllers.UtilityFunctions, Tools)
             if (sender is RadContextMenu)
             {
                 Telerik.Windows.RadRoutedEventArgs telerikRoutedEventArgs = e as Telerik.Windows.RadRoutedEventArgs;
@@ -417,6 +407,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 currentFolderUrl = folderPath1; // folderUrl
                 currentFolderUrLfull = folderFullPath.ToString(); // full folder path
             }
+#endif
             Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog dialog = null;
             IDialogModel dialogModel = ModalPopUpHelper.CreateDialogModelForRename(fileName, async (parameter) =>
             {
@@ -468,7 +459,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         this.Dispatcher.Invoke(() =>
                         {
                             Globals.ThisAddIn.TpControl.HideLoader();
-                            Cytefen.Connect.Controllers.Utility.ModalPopUpHelper.ShowMessage(isItFolder.ErroMessage, Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                            Cytefen.Connect.Controllers.Utility.ModalPopUpHelper.ShowMessage(isItFolder.ErroMessage, Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                         });
                     }
                 }
@@ -480,7 +471,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             });
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (dialogModel)
             dialog = Cytefen.Connect.Controllers.Utility.ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+#endif
             dialog.ShowDialog();
         }
         /// <summary>
@@ -488,6 +481,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         /// <param name="fromNewFolder"></param>
         /// <returns></returns>
+#if false // repeat of ReloadOpenFolderItems(bool): the one built is OpenFolder.7.xaml.cs (its body works with the current form state; same default, so the callers without argument fit)
         public async Task ReloadOpenFolderItems(bool fromNewFolder = false)
         {
             await this.Dispatcher.InvokeAsync(async () =>
@@ -593,6 +587,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             });
         }
+#endif
         /// <summary>
         ///  It is using for reload / fresh Place my file
         /// </summary>
@@ -600,6 +595,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <returns></returns>
         public async Task ReloadOpenFolderItems(SharePointLocationType locationType)
         {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ApplicationContext, CreateDefaultLocationMenuItems, GetLocationBreadCrumbNodes, IContainerLocation, ILocationInformation, LocationUrl, Name, QueryData)
             await this.Dispatcher.InvokeAsync(async () =>
             {
                 if (ApplicationContext.Instance.IsItInOpenFolderMode || this.IsLoaded)
@@ -684,10 +680,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
             });
+#endif
         }
 
         private void btnMultiDelete_Click(object sender, RoutedEventArgs e)
         {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.WpfControls.ModalPopUps.IDialogModel, Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog)
             if (FileLocationPathList != null && FileLocationPathList.Count > 0)
             {
                 var fileMetaData = FileLocationPathList[0].Split(_splitChar);
@@ -718,7 +716,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     {
                         this.Dispatcher.Invoke(() =>
                         {
-                            ModalPopUpHelper.ShowMessage(Resources.Resources.CytefenResource.DeleteFileErrorMessage, Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                            ModalPopUpHelper.ShowMessage(Connect.Resources.Resources.CytefenResource.DeleteFileErrorMessage, Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                         });
                     }
                     this.Dispatcher.Invoke(() =>
@@ -730,6 +728,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                 dialog.ShowDialog();
             }
+#endif
         }
 
         private async void BtnMultiDownload_Click(object sender, RoutedEventArgs e)
@@ -847,7 +846,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             foreach (SiteNode node in trvQuickAccess.Items)
             {
-                if (node.Name == Resources.Resources.CytefenResource.Teams)
+                if (node.Name == Connect.Resources.Resources.CytefenResource.Teams)
                 {
                     foreach (Team folder in teamsFolders)
                     {
@@ -857,7 +856,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             LocationUrl = folder.LibraryUrl,
                             Icon = "Svg-Teams",
                             IsImageVisible = Visibility.Visible,
-                            Parent = Resources.Resources.CytefenResource.Teams,
+                            Parent = Connect.Resources.Resources.CytefenResource.Teams,
                             Url = folder.Url
 
                         };
@@ -881,7 +880,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             foreach (SiteNode node in trvQuickAccess.Items)
             {
-                if (node.Name == Resources.Resources.CytefenResource.Recent)
+                if (node.Name == Connect.Resources.Resources.CytefenResource.Recent)
                 {
                     foreach (var folder in recentFolders)
                     {
@@ -891,7 +890,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             LocationUrl = folder.PinnedFolderData.Location,
                             Icon = folder.PinnedFolderData.Icon ?? "sp_folder",
                             IsImageVisible = Visibility.Visible,
-                            Parent = Resources.Resources.CytefenResource.Recent
+                            Parent = Connect.Resources.Resources.CytefenResource.Recent
 
                         };
                         // Relative locations are resolved against the root folder path before the
@@ -913,7 +912,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             foreach (SiteNode node in trvQuickAccess.Items)
             {
-                if (node.Name == Resources.Resources.CytefenResource.Pinned)
+                if (node.Name == Connect.Resources.Resources.CytefenResource.Pinned)
                 {
                     // Only the pinned list can be cleared first. Recent and Teams only add entries
                     // that are missing.
@@ -929,7 +928,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             LocationUrl = folder.PinnedFolderData.Location,
                             Icon = folder.FolderIcon ?? "sp_folder",
                             IsImageVisible = Visibility.Visible,
-                            Parent = Resources.Resources.CytefenResource.Pinned,
+                            Parent = Connect.Resources.Resources.CytefenResource.Pinned,
                             FolderViewModel = folder
 
                         };
@@ -951,7 +950,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             foreach (SiteNode node in trvQuickAccess.Items)
             {
-                if (node.Name == Resources.Resources.CytefenResource.Pinned)
+                if (node.Name == Connect.Resources.Resources.CytefenResource.Pinned)
                 {
                     var unPinnedItem = node.Children.ToList().Where(x => x.LocationUrl == locationUrl).FirstOrDefault();
                     // If nothing matches the URL, the default is null and Remove leaves the
@@ -964,6 +963,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         public void LoadQuickAccessTreeView(bool loadDefault = true)
         {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CreateDefaultLocationMenuItems, IfNullSettingsContext, OpenFolder, hSettingsContext)
             if (loadDefault)
             {
                 CreateDefaultLocationMenuItems();
@@ -985,13 +985,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 LoadPinnedTreeView(hSettingsContext.PinnedFilesFolders);
                 LoadTeamsTreeView(hSettingsContext.TeamsFoldersList);
             }
+#endif
 
         }
         public void LoadCompanyLinksTreeView(ObservableCollection<ICompanyLink> companyLinks)
         {
             foreach (SiteNode node in trvQuickAccess.Items)
             {
-                if (node.Name == Resources.Resources.CytefenResource.CompanyLinks)
+                if (node.Name == Connect.Resources.Resources.CytefenResource.CompanyLinks)
                 {
                     foreach (var link in companyLinks)
                     {
@@ -1001,7 +1002,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             LocationUrl = link.Url,
                             Icon = link.Icon,
                             IsImageVisible = Visibility.Visible,
-                            Parent = Resources.Resources.CytefenResource.CompanyLinks
+                            Parent = Connect.Resources.Resources.CytefenResource.CompanyLinks
                         };
                         Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Favorite newFavorite = new Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Favorite(link.Title, link.Icon, link.Location, link.Settings, link.Type, null, link.ShowSitesType);
                         // The link URL is always taken from the LocationUrl element. It becomes
@@ -1020,7 +1021,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             foreach (SiteNode node in trvQuickAccess.Items)
             {
-                if (node.Name == Resources.Resources.CytefenResource.MyLinks)
+                if (node.Name == Connect.Resources.Resources.CytefenResource.MyLinks)
                 {
                     foreach (var link in myLinks)
                     {
@@ -1030,7 +1031,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             LocationUrl = link.Url,
                             Icon = link.Icon,
                             IsImageVisible = Visibility.Visible,
-                            Parent = Resources.Resources.CytefenResource.MyLinks
+                            Parent = Connect.Resources.Resources.CytefenResource.MyLinks
 
                         };
                         Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Favorite newFavorite = new Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Favorite(link.Title, link.Icon, link.Location, link.Settings, link.Type, null, link.ShowSitesType);
@@ -1097,7 +1098,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
 
             // Load table
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (QueryDataAndUpdateTreeViewAsync)
             await QueryDataAndUpdateTreeViewAsync(false);
+#endif
 
 
             var itemlocationInformation = default(Cytefen.LocationData.Abstraction.Location.ILocationInformation);

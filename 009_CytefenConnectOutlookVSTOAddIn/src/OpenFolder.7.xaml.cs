@@ -19,7 +19,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
     public partial class OpenFolder : System.Windows.Controls.UserControl
     {
-        protected async Task ReloadOpenFolderItems(bool fromNewFolder)
+        protected async Task ReloadOpenFolderItems(bool fromNewFolder = false)
         {
             try
             {
@@ -186,6 +186,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 result = await FileOperations.RenameFile(fileWebUrl, currentFolderUrLfull, currentFolderUrl, fileName, newName).ConfigureAwait(false);
             }
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (LogHistoryCacheClear)
             if (result.result)
             {
                 LogHistoryCacheClear(e);
@@ -209,6 +210,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 });
 
             }
+#endif
         }
 
         #endregion
@@ -223,6 +225,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             var isDeleted = await FileOperations.DeleteSingleFileBasedOnUrl(fileAbsoluteUrl).ConfigureAwait(false);
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (LogHistoryCacheClear)
             if (isDeleted)
             {
                 // The history cache is cleared only after a successful delete; a failed delete
@@ -233,6 +236,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 this.Dispatcher.Invoke(() => ModalPopUpHelper.ShowMessage(CytefenResource.DeleteFileErrorMessage, CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle));
             }
+#endif
 
             this.Dispatcher.Invoke(() => Globals.ThisAddIn.TpControl.HideLoader());
 

@@ -5,17 +5,13 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Cytefen.Common;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
-using Cytefen.Connect.Outlook.VSTOAddIn.DefaultFolderLocation.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-using Cytefen.LocationData.Abstraction.Data;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.PinFolder;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Cytefen.Connect.Controllers;
@@ -23,14 +19,8 @@ using System.Runtime.CompilerServices;
 using Cytefen.Connect.Resources.Resources;
 using Telerik.Windows.Controls;
 using Cytefen.Connect.ViewModel;
-using Cytefen.HttpClient;
-using Cytefen.Restful.Shenanigans.PortableServiceModel;
 using Cytefen.LocationData.Abstraction.Fields;
-using Cytefen.LocationData.Abstraction.Location.Lists;
-using Cytefen.LocationData.Location.SharePoint;
-using Cytefen.LocationData.SharePoint.Provider.Manager;
 using Cytefen.ServiceModel;
-using Cytefen.ServiceModel.Communication;
 using Cytefen.ServiceModel.Emails;
 using Cytefen.UrlUtilities;
 using Cytefen.Xml.Tools;
@@ -425,11 +415,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             else
                 containerLocation = await GetContainerByLocationInformationAsync(sharePointLocationInformation);
             // The container's own title is the default favourite name.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (containerLocation)
             var title = await containerLocation.GetTitle();
+#endif
             try
             {
                 // When a link-list item is selected, its non-empty Title replaces the default
                 // name; a failure reading it is logged and the container title is kept.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (title)
                 if (this._selectedLinkListItem != null)
                 {
                     var webTitle =
@@ -437,6 +430,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     if (!string.IsNullOrEmpty((string)webTitle))
                         title = (string)webTitle;
                 }
+#endif
             }
             catch (System.Exception ex)
             {
@@ -444,10 +438,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             // Pin data comes from the container's location, which for a document is its parent
             // folder rather than the document.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (containerLocation)
             var sharePointLocationInformationParent =
                 (SharePointLocationInformation)((IHandlerItem)containerLocation).LocationInformation;
+#endif
             // The naming dialog is shown only when a title exists; an empty title leaves nothing
             // pinned and no message shown.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (title)
             if (!string.IsNullOrEmpty(title))
             {
 
@@ -464,6 +461,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     WebUrl = (sharePointLocationInformationParent).SiteUrl
                 }, true, true);
             }
+#endif
         }
     }
 }

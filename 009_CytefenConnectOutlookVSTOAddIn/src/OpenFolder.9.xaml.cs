@@ -1,31 +1,20 @@
 namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
-    using Base;
     using Common;
     using Context;
     using Controller;
-    using Controller.Utility;
     using Controllers;
     using DataProvider;
     using DataProvider.Base;
     using EventArguments;
-    using Exceptions;
-    using Cytefen.Azure.Common;
     using Cytefen.Connect.Resources.Resources;
     using Cytefen.LocationData.Abstraction.DataSource.Functions;
     using Cytefen.LocationData.Abstraction.Location;
     using Cytefen.LocationData.SharePoint.LocationInfo;
     using Logging;
-    using LogHelper;
     using Microsoft.Office.Interop.Outlook;
     using Resources;
-    using ServiceModel.Activities;
-    using ServiceModel.BaseRecord;
     using ServiceModel.Emails;
-    using Settings;
-    using Settings.CompanyLinks;
-    using SettingsImpl;
-    using SettingsImpl.CompanyLinks;
     using Telerik.Windows;
     using Telerik.Windows.Controls;
     using ViewModel;
@@ -43,7 +32,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
     using System.Windows.Media.Animation;
     using WpfControls;
     using WpfControls.NavigateControls;
-    using WpfControls.Popups;
+    using Cytefen.Connect.WpfControls.Settings.CompanyLinks;
     using WpfControls.Properties;
     using Exception = System.Exception;
     using ModalPopUpHelper = Cytefen.Connect.Controllers.Utility.ModalPopUpHelper;
@@ -128,10 +117,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // removing the row from the pinned list must be marshalled back through the
             // Dispatcher.
             var deleted = await PinnedFoldersController.Instance.DeletePinnedFolderAsync(folderAbsoluteUrl).ConfigureAwait(false);
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenFolder, RemovePinnedFolder)
             if (deleted)
             {
                 this.Dispatcher.Invoke(() => this.RemovePinnedFolder(folderAbsoluteUrl));
             }
+#endif
 
             return true;
         }
@@ -165,10 +156,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The dialog variable is declared before assignment so the close callback can capture
             // it and receive the window that raised it. The name shown is the text after the last
             // '/'.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (OnDeleteFileModalClosed, OpenFolder)
             dialog = (RadWindow)ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
                                                                  fileAbsoluteUrl.Substring(fileAbsoluteUrl.LastIndexOf("/") + 1),
                                                                  1,
                                                                  result => this.OnDeleteFileModalClosed(result, dialog, fileAbsoluteUrl, e));
+#endif
             dialog.ShowDialog();
         }
 
@@ -176,6 +169,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             var locationAbsoluteUrl = string.Empty;
             // Only context-menu clicks open the dialog; any other sender does nothing.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (OnDeleteLinkModalClosed, OpenFolder)
             if (sender is RadContextMenu && e is RadRoutedEventArgs)
             {
                 var eventArgs = e as RadRoutedEventArgs;
@@ -193,6 +187,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                
             }
+#endif
         }
 
         private async void Companylinks_OnDrop(object sender, DragEventArgs e)
@@ -202,6 +197,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 var node = (sender as FolderNameAndPath)?.DataContext as ICompanyLink;
                 // Only drops on these two icon types upload anything; drops on other link types do
                 // nothing.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (NavigateQuickAccessUploadSelectedMailsToParentFolder, OpenFolder, ProcessUploadResults)
                 if ((node.Icon == "sp_itdl") || (node.Icon == "sp_folder"))
                 {
                     var selectedMails = Globals.ThisAddIn.Application.ActiveExplorer().Selection;
@@ -314,6 +310,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     EmailController.ShowPathUrlTooLongMessageIfAny(uploadStatuses);
 
                 }
+#endif
             }
             catch (Exception exception)
             {

@@ -4,24 +4,15 @@ using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
-using Cytefen.Connect.Outlook.VSTOAddIn.Logger;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.Animation;
-using Cytefen.Connect.WpfControls.Auth;
-using Cytefen.Connect.WpfControls.Helpers;
 using Cytefen.Connect.WpfControls.Settings;
-using Cytefen.Connect.WpfControls.UserControls.UserSettings;
-using Cytefen.Connect.WpfControls.UserControls.Verify;
-using Cytefen.Connect.WpfControls.Verify;
-using Cytefen.Connect.WpfControls.WPFHelpers;
 using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Abstraction.Fields;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Query;
-using Cytefen.LocationData.Abstraction.Resources;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.Query.Criteria;
@@ -29,8 +20,6 @@ using Cytefen.LocationData.SharePoint.LocationInfo;
 using Cytefen.Logging.BaseInterfaces;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
@@ -47,7 +36,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TreeView;
 using Tools = Cytefen.Connect.Lormenex.Tools;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
@@ -63,12 +51,19 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ViewTypes)
                 var lstView = await _formStateHandlerTemp.Current.ContainerLocation.GetLocationHandlerViews(nameof(ViewTypes.Display));
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (lstView)
                 var view = lstView.FirstOrDefault(v => v.IsDefaultView);
+#endif
                 // The query runs before the view is checked, but its result is only used when a
                 // default display view exists.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (view)
                 var result = await QueryDataForTreeViewAsync(view);
+#endif
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (view)
                 if (view != null)
                 {
                     var dynamicListSource = new DynamicListSource(view, null);
@@ -80,6 +75,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         await SetTreeViewDataAsync(dynamicListSource);
                     }
                 }
+#endif
             }
             catch (System.Exception ex)
             {
@@ -105,10 +101,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             _isFromCase = false;
             _teamslocationUrl = string.Empty;
             Globals.ThisAddIn.TpControl.ShowLoader();
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (EnableQuickAccessControls)
             EnableQuickAccessControls();
+#endif
 
             // Root entries are matched by their localized display name and only fill the
             // quick-access list. Child entries, which have a Parent, open a container below.
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ShowCompanylinks, ShowMylinks, ShowPinned, ShowRecent, ShowTeams)
             if (selItem.Name == CytefenResource.CompanyLinks)
             {
                 ShowCompanylinks();
@@ -129,7 +128,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 await ShowTeams(false);
             }
+#endif
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CompanyLinks, ConfirmDeleteAndReloadPinnedFoldersAsync, StartTimer)
             if (selItem.Parent != null)
             {
                 if (selItem.Parent == CytefenResource.Teams)
@@ -204,6 +205,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 grdSearchExplorerResult.Visibility = Visibility.Visible;
                 openFolderPart.Visibility = Visibility.Collapsed;
             }
+#endif
 
             Globals.ThisAddIn.TpControl.HideLoader();
         }

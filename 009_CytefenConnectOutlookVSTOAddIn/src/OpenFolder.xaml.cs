@@ -12,9 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Cytefen.Connect.Lormenex.Base;
 using Cytefen.Connect.Lormenex.Exceptions;
-using Cytefen.Connect.Lormenex.Resources.Utility;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.LoggerHelp;
@@ -23,25 +21,18 @@ using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.MultipleFileUpload;
 using Cytefen.Connect.Resources;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.Actions;
 using Cytefen.Connect.WpfControls.LoadingPanel;
 using Cytefen.Connect.WpfControls.SearchExplorer;
-using Cytefen.Connect.WpfControls.SharePointTreeView;
 using Cytefen.LocationData.Abstraction.Fields;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.Query.Results;
 using Cytefen.LocationData.Abstraction.Search;
-using Cytefen.LocationData.Query.Extensions;
-using Cytefen.LocationData.SharePoint.Extensions;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.SharePoint.SearchInfo;
 using Cytefen.SharePoint.Abstractions;
 using Cytefen.UrlUtilities;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.Data;
 using Telerik.Windows.DragDrop;
 
@@ -94,7 +85,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         public event EventHandler DownloadActionEvent;
         public event EventHandler OpenActionEvent;
         public event EventHandler SelectNotificationBottomBarEvent;
-        public ObservableCollection<Location> PinnedFolders { get; set; } = new ObservableCollection<Location>();
+        public ObservableCollection<Cytefen.Connect.ViewModel.Location> PinnedFolders { get; set; } = new ObservableCollection<Cytefen.Connect.ViewModel.Location>();
         public ObservableCollection<FolderViewModel> RecentFolders { get; set; } = new ObservableCollection<FolderViewModel>();
         public ObservableCollection<OpenFolder.SiteNode> QuickAccessSiteNodes { get; set; } = new ObservableCollection<OpenFolder.SiteNode>();
         public bool IsSite = true;
@@ -323,6 +314,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             return fileDetails.Split('/').Last();
         }
+#if false // repeat of TelerikSearchGrid_DragDropCompleted: the one built is OpenFolder.13.xaml.cs (the fuller one: drags the downloaded files out)
         private async void TelerikSearchGrid_DragDropCompleted(object sender, DragDropCompletedEventArgs args)
         {
             if (DownloadTaskDragDrop == null)
@@ -363,6 +355,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 Logger.LogInformation("[OpenFolderxaml][TelerikSearchGrid_DragDropCompleted] No Exceptions");
             }
         }
+#endif
 
         private string GetErrorMessagesIfAny(IEnumerable<CytefenConnectFileDownloadException> allTheDownloadExceptions)
         {
@@ -567,11 +560,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         public async Task OpenContainer(string locationUrl, string openfromfolder, Favorite favorite = null, bool isNavigateFromSearch = false, bool fromTree = false, bool isFromTeams = false, bool isFromCase = false, string teamLocationUrl = "")
         {
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (CommonServices, OpenFolder)
             var locationInformation = await this.CommonServices.LocationOperations.GetLocationAsync(locationUrl, false).ConfigureAwait(true);
+#endif
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (locationInformation)
             if (locationInformation is null)
             {
                 LogHistoryCacheClearEvent?.Invoke(null, null);
             }
+#endif
 
             if (isNavigateFromSearch)
             {
@@ -579,6 +576,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
             this.IsNavigateFromSearch = _isInitializeState;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ClearDataForNewContainer, NavigationStates, OpenFolder)
             if (_isInitializeState)
             {
 
@@ -595,16 +593,24 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 this._isInitializeState = false;
                 this.btnSearchExplorerBack.Visibility = Visibility.Collapsed;
             }
+#endif
 
             //if container from favorites then bind only favorites in the tree view
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (Favorite, Favorite.Favorite(string, string, XElement, XElement, string, FavoriteList, string), IsSharePointFavorite, title)
             if (favorite is not null)
             { this._formStateHandler.Current.SelectedFavorite = favorite.IsSharePointFavorite is false ? favorite : new Favorite(); }
+#endif
             this.trvFolderView.Visibility = Visibility.Visible;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (BindTreeView, OpenFolder)
             await this.BindTreeView(locationUrl, favorite);
+#endif
 
             //Check the containerLocation is Location or has the URLparent
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (locationInformation)
             var sharePointLocationInformation = (SharePointLocationInformation)locationInformation;
+#endif
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (DisplayName, RemoteLibrary, RemoteList, RemoteRoot, RemoteUnknown, SharePointLocationInformation, SharePointLocationType)
             switch (sharePointLocationInformation.LocationType)
             {
                 case SharePointLocationType.RemoteLibrary:
@@ -635,10 +641,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                     break;
             }
+#endif
             this._isFromTeams = isFromTeams;
             this._isFromCase = isFromCase;
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (locationInformation)
             this._formStateHandler.Current.ContainerLocation = new ViewModel.ContainerSelection(locationInformation);
+#endif
 
             if (isFromTeams)
             {
@@ -649,10 +658,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 this.NavigateQuickAccessViewModel.QuickAccessCase.CurrentLocation = locationUrl;
             }
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (sharePointLocationInformation)
             this._refinerHandler.FieldFilter = sharePointLocationInformation;
+#endif
             this._refinerHandler.Filters = new ObservableCollection<object>(this._filters);
             this._refinerHandler.RefinerDataCollection = new ObservableCollection<RefinerDataViewModel>(this.RefinerDataCollection);
 
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (BindListItems)
             if (locationInformation is not null)
             {
                 if (sharePointLocationInformation.LocationType != SharePointLocationType.Web)
@@ -661,6 +673,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
                 await this.SearchEverything();
             }
+#endif
         }
     }
 }

@@ -30,6 +30,7 @@ using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.ViewModel.Enums;
 using Cytefen.Connect.ViewModel.Model;
+using Cytefen.Connect.ViewModel.CompanyLinks;
 using Cytefen.Connect.WpfControls.ModalPopUps;
 using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
 using Cytefen.Connect.WpfControls.Settings.CompanyLinks;
@@ -249,7 +250,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
                 else
                 {
-                    ModalPopUpHelper.ShowMessage(CytefenResource.CouldNotSwitchMessage, CytefenResource.CouldNotSwitchHeader, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                    ModalPopUpHelper.ShowMessage(CytefenResource.CouldNotSwitchMessage, CytefenResource.CouldNotSwitchHeader, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                     // The handler is detached while the selection is put back, so resetting
                     // SelectedValue does not re-enter this method and send a second switch request
                     // for the company just rejected.
@@ -290,14 +291,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                     else
                     {
-                        ModalPopUpHelper.ShowMessage(CytefenResource.CouldNotJoinMessage, CytefenResource.CouldNotJoinHeader, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                        ModalPopUpHelper.ShowMessage(CytefenResource.CouldNotJoinMessage, CytefenResource.CouldNotJoinHeader, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
                     }
                 }
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex.ToString());
-                ModalPopUpHelper.ShowMessage(CytefenResource.GenericErrorMessage, CytefenResource.Error, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                ModalPopUpHelper.ShowMessage(CytefenResource.GenericErrorMessage, CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
             }
             finally
             {
@@ -597,7 +598,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                     item.Name = trnslDsplyName;
                                 }
 
-                                QuickAccessSettingsObject quickAccessSettings = new QuickAccessSettingsObject()
+                                QuickAccessSettingsObject quickAccessSettings = QuckAccessSettingsObject = new QuickAccessSettingsObject()
                                 {
                                     Name = objAttributes.DisplayName,
                                     SettingGroupName = objAttributes.Group,
@@ -1083,7 +1084,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             AboutUsModal contentControl = new AboutUsModal();
             dialogModel.UserControl = contentControl;
 
-            dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+            dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
             dialog.ShowDialog();
         }
         #endregion About Us
@@ -1162,7 +1163,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             FeedbackModalPopUp contentControl = new FeedbackModalPopUp(feedback);
             dialogModel.UserControl = contentControl;
 
-            dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+            dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
             dialog.ShowDialog();
         }
 
@@ -1620,7 +1621,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             });
 
             //Create the modal pop up with the original size
-            dialog = ModalPopUpHelper.CreateModalDialogObject(diagModel, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+            dialog = ModalPopUpHelper.CreateModalDialogObject(diagModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
             dialog.ShowDialog();
         }
 
@@ -1815,7 +1816,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             CompanyLinkPopUp contentControl = new CompanyLinkPopUp(compPopUp);
             dialogModel.UserControl = contentControl;
 
-            dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, handle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+            dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
             dialog.ShowDialog();
 
         }

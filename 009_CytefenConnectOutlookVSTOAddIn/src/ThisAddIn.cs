@@ -17,10 +17,8 @@ using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Model;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.Model;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
-using Cytefen.Connect.Outlook.VSTOAddIn.Settings.UserControls.Settings;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.ViewModel;
@@ -32,7 +30,6 @@ using Microsoft.Office.Tools.Outlook;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using WindowsFormsIntegration = Cytefen.Connect.Common.WindowsFormsIntegration;
 using Exception = System.Exception;
 using System.Windows;
 using System.Windows.Threading;
@@ -59,8 +56,44 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Globals.Factory = factory;
         }
         #region Fields
+        internal Microsoft.Office.Tools.CustomTaskPaneCollection CustomTaskPanes;
+        private object missing;
+        private Explorer _currentExplorer;
+        // Kept in a field so the Sent Items collection, and with it the ItemAdd subscription,
+        // lives as long as the add-in.
+        private Items _sentBoxItems;
+        private ILogger _logger;
+        private ILogger _localFileLogger;
+        private System.Timers.Timer _timer;
+        private System.Timers.Timer _licenseCheckTimer;
+        private int _licenseCheckCount;
+        public int UnLoggedEmailCount;
+        public bool IsOfflineTriggered;
+        internal AddinExpress.OL.ADXOlFormsManager FormsManager;
+        internal AddinExpress.OL.ADXOlFormsCollectionItem CytefenAdxOlFormItem;
+        public Dispatcher Dispatcher;
+        public Cytefen.Connect.Controllers.DataSource.DataSourceProvider DataSourceProvider;
+        public string PreviousBottomBarButtonSelection;
+        public int PreviousTaskPaneWidth;
+        public EmailUploadTask EmailUploadTask;
+        public System.Collections.Generic.List<FileAssociation> FileAssociations;
+        public ObservableCollection<CheckBoxItem> QuickAccessItemList;
+        public ObservableCollection<CheckBoxItem> AdminQuickAccessItemList;
+        public QuickAccessCacheCheckIntervals QuickAccessCacheCheckIntervals;
+        public Cytefen.Connect.WpfControls.Settings.Case.ICaseBucketList CaseBucketListObject;
+        public System.Collections.Generic.List<UserCompany> UserAllCompanies;
+        public string CurrentUserContactGuid;
+        public int ContactCompanyId;
+        public string NotExistContactCreated;
+        public bool DoYouWantToShowSearchResult;
         #endregion
         #region Properties 
+        /// <summary>
+        /// The Cytefen pane the forms manager shows in the current explorer; null until the forms
+        /// manager has created it.
+        /// </summary>
+        public CytefenAdxOlForm TpControl => CytefenAdxOlFormItem?.GetForm(CurrentExplorer) as CytefenAdxOlForm;
+
         public Explorer CurrentExplorer
         {
             get
@@ -86,6 +119,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             try
             {
                 CurrentExplorer = Application.ActiveExplorer();
+                CytefenConnectContext.Instance.GlobalOutlook = Application;
                 // ConfigureAwait(true) keeps each continuation on the UI context. The ribbon,
                 // dispatcher and message boxes used later in this method depend on that.
                 await ConnectWpfAppTools.EnsureWpfApplicationOfTypeAsync<CytefenConnectWpfApp>().ConfigureAwait(true);
@@ -104,7 +138,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // after it.
                 await MagicSettingsAndSuchHandlerOutlookEdition.GetAndAssignLoggedInUserMailIdToCytefenContextAsync().ConfigureAwait(true);
                 //for initial startup pass false.
-                await MagicSettingsAndSuchHandlerOutlookEdition.CheckUserLicenseAndChooseCompanyIfNeededAsync(isRetryOfFailedLicenseCheck: false).ConfigureAwait(true);
+                await MagicSettingsAndSuchHandlerOutlookEdition.CheckUserLicenseAndChooseCompanyIfNeededAsync(refreshCache: false).ConfigureAwait(true);
 
                 // For reason code 103 the ribbon buttons are disabled and LaunchAddIn is skipped.
                 // In that case no connectivity or license timers are started.
@@ -119,6 +153,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                 #endregion
                     await MagicSettingsAndSuchHandlerOutlookEdition.GetCurrentLanguageAsync().ConfigureAwait(true);
+                    // The pane is created in the active explorer before LaunchAddIn raises the
+                    // connectivity and licence events it listens to.
+                    InitializeFormsManager();
+                    _sentBoxItems = Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderSentMail).Items;
+                    _sentBoxItems.ItemAdd += SentBoxItems_ItemAdd;
+                    ((ExplorerEvents_10_Event)CurrentExplorer).Close += ExplorerClose_Event;
                     await LaunchAddIn(e).ConfigureAwait(true);
                 }
             }
@@ -226,7 +266,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             _licenseCheckCount = _licenseCheckCount + 1;
 
-            await MagicSettingsAndSuchHandlerOutlookEdition.CheckUserLicenseAndChooseCompanyIfNeededAsync(isRetryOfFailedLicenseCheck: true);
+            await MagicSettingsAndSuchHandlerOutlookEdition.CheckUserLicenseAndChooseCompanyIfNeededAsync(refreshCache: true);
             // Only LicenseState.Valid stops the retries with success. Any other state counts as a
             // failed attempt.
             if (LicenseStateHolder.LicenseState == LicenseState.Valid)
@@ -720,6 +760,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
         private void InitializeComponents()
         {
+            this.FormsManager = new AddinExpress.OL.ADXOlFormsManager();
+            this.FormsManager.OnInitialize += new AddinExpress.OL.ADXOlFormsManager.OnComponentInitialize_EventHandler(this.FormsManager_OnInitialize);
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode()]

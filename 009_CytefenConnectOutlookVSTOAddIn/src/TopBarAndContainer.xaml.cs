@@ -1,15 +1,10 @@
-using AddinExpress.Outlook.Regions;
 using Cytefen.Connect.Lormenex.Tools;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
-using Cytefen.Connect.Controllers.Controller;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.DataProvider.Common.Cache;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
-using Cytefen.Connect.Outlook.VSTOAddIn.Controller.Common;
-using Cytefen.Connect.Outlook.VSTOAddIn.Controller.Dialog;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls;
@@ -738,7 +733,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // loggedEmailDetails is dereferenced without a null check, so a mismatched
                 // DataContext throws here and is only logged.
                 IEmailStatusDataContainer emailStatusDataContainer =
-                    loggedEmailDetails.LoggedEmailViewModel?.EmailDataContainer;
+                    (loggedEmailDetails.LoggedEmailViewModel as LoggedEmailViewModel)?.EmailDataContainer;
 
                 if (emailStatusDataContainer != null)
                 {
@@ -785,7 +780,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 var editMetaDataButton = (sender as System.Windows.Controls.Button)?.DataContext as EditMetaDataButton;
                 var loggedEmailDetails = (editMetaDataButton?.DataContext
                     as LoggedEmailDetails);
-                var conversationItem = loggedEmailDetails?.LoggedEmailViewModel?.ConversationItem;
+                var conversationItem = (loggedEmailDetails?.LoggedEmailViewModel as LoggedEmailViewModel)?.ConversationItem;
                 if (conversationItem != null)
                 {
                     var emailStatusDataContainer = conversationItem.EmailDataContainer;
@@ -980,7 +975,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     return;
                 }
 
-                var logRecommendationViewModel = ((sender as RootFolder).DataContext as
+                var logRecommendationViewModel = (LoggedEmailViewModel)((sender as RootFolder).DataContext as
                     LoggedEmailDetails).LoggedEmailViewModel;
                 var recommendationItem = logRecommendationViewModel.LogSuggestionData;
 
@@ -990,7 +985,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // LocationPathsString is a JSON array of Location objects. The code below indexes
                 // locations[0] without a check, so an empty or null array throws and is only
                 // logged.
-                var locations = JsonConvert.DeserializeObject<List<Location>>(locationPathsString);
+                var locations = JsonConvert.DeserializeObject<List<Cytefen.Connect.ViewModel.Location>>(locationPathsString);
 
                 var recommendationsTreeViewModel = new RecommendationsTreeViewModel { Visible = Visibility.Visible };
                 logRecommendationViewModel.TreeViewModel = recommendationsTreeViewModel;
@@ -1219,7 +1214,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private void CopyFolderPath_Click(object sender, RoutedEventArgs e)
         {
             string link = (
-                (sender as MenuItem).DataContext as LoggedEmailDetails).LoggedEmailViewModel.EmailDataContainer
+                (LoggedEmailViewModel)((sender as MenuItem).DataContext as LoggedEmailDetails).LoggedEmailViewModel).EmailDataContainer
                     .Location;
             string description = link;
 

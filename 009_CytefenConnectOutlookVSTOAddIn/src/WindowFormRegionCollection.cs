@@ -6,24 +6,16 @@ using System.Windows.Forms.Integration;
 using System.Windows.Interop;
 using AddinExpress.OL;
 using OutlookInteropApp = Microsoft.Office.Interop.Outlook.Application;
-using Cytefen.XmlTools;
 
 using Microsoft.Office.Tools.Outlook;
 
 using Office = Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
-using Cytefen.Connect.Lormenex.Controllers;
-using Cytefen.Connect.Lormenex.Elements;
 using Microsoft.VisualStudio.Threading;
 using Cytefen.Connect.Common;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
-using Cytefen.Connect.Outlook.VSTOAddIn.CytefenConnectControllers;
-using Cytefen.Connect.Outlook.VSTOAddIn.Resources.PopupTest;
-using Cytefen.Connect.ViewModel.Models.Task;
-using Cytefen.Connect.WpfControls.Windows.Message;
-using Cytefen.Connect.WpfWindows.Error;
 using JetBrains.Annotations;
 using MessageBox = System.Windows.MessageBox;
 using TextBox = System.Windows.Controls.TextBox;

@@ -3,7 +3,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using Cytefen.Connect.Lormenex.Abstractions;
 using Cytefen.Connect.Lormenex.Logging;
 using Cytefen.Connect.Outlook.VSTOAddIn.EventArguments;
 using Cytefen.Connect.WpfControls.ImageButton;

@@ -8,9 +8,13 @@ namespace Microsoft.Office.Interop.Outlook
 {
     public delegate void ExplorerEvents_10_CloseEventHandler();
 
+    public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
+
     public interface ExplorerEvents_10_Event
     {
         event ExplorerEvents_10_CloseEventHandler Close;
+
+        event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
     }
 
     public interface Explorer : ExplorerEvents_10_Event
@@ -40,6 +44,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         private event ExplorerEvents_10_CloseEventHandler _close;
 
+        /// <summary>Raised when the user's selection in the explorer changes.</summary>
+        public event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
+
         public NameSpace Session => _application.Session;
 
         public MAPIFolder CurrentFolder { get; }
@@ -52,10 +59,18 @@ namespace Microsoft.Office.Interop.Outlook
             if (!_selected.Contains(Item))
             {
                 _selected.Add(Item);
+                SelectionChange?.Invoke();
             }
         }
 
-        public void ClearSelection() => _selected.Clear();
+        public void ClearSelection()
+        {
+            if (_selected.Count > 0)
+            {
+                _selected.Clear();
+                SelectionChange?.Invoke();
+            }
+        }
 
         /// <summary>Closes the window: raises Close, after which the application has no active explorer.</summary>
         public void Close()

@@ -29,7 +29,7 @@ namespace Cytefen.Connect.Controllers.Utility
         /// <param name="actionOnClick"></param>
         /// <param name="enableButton"></param>
         /// <returns></returns>
-        public static DialogButtonDef CreateModalButton(string resourceKey, Action<object> actionOnClick, Func<object, bool> enableButton)
+        public static DialogButtonDef CreateModalButton(string resourceKey, Action<object> actionOnClick, Func<object, bool> enableButton = null)
         {
             // The key is looked up in the current resource culture. A missing resource or a null
             // action makes this return null, leaving the dialog without that button.
@@ -416,7 +416,7 @@ namespace Cytefen.Connect.Controllers.Utility
         /// <param name="controlObj"></param>
         /// <param name="setManualPosition"></param>
         /// <returns></returns>
-        public static ModalDialog CreateModalDialogObject(IDialogModel modelObject, IntPtr? ptrObject, Window controlObj = null, bool setManualPosition = true)
+        public static ModalDialog CreateModalDialogObject(IDialogModel modelObject, IntPtr? ptrObject, Window controlObj = null, bool setManualPosition = true, bool doNotLockParent = false)
         {
             // Any failure while building the dialog is logged and null is returned, so callers
             // must tolerate a null dialog.
@@ -458,8 +458,9 @@ namespace Cytefen.Connect.Controllers.Utility
                             dialog.Left = rect.Left + width / 2;
                         }
                         // OwnerHandle makes the dialog modal to a native window that has no WPF
-                        // Window object.
-                        dialog.OwnerHandle = ptrObject.Value;
+                        // Window object; without it (doNotLockParent) that window stays usable.
+                        if (!doNotLockParent)
+                            dialog.OwnerHandle = ptrObject.Value;
 
                     }
                     else if (controlObj != null)

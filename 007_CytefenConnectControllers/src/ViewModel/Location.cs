@@ -38,5 +38,10 @@ namespace Cytefen.Connect.ViewModel
         public string Location2 { get; set; }
 
         public string Icon { get; set; }
+
+        /// <summary>
+        /// The folder's own name, as shown in the quick-access lists.
+        /// </summary>
+        public string ObjectName { get; set; }
     }
 }

@@ -2,13 +2,7 @@ using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.DataProvider.Base;
 using Cytefen.Connect.WpfControls.EditMetadata.Objects;
-using Cytefen.LocationData.Abstraction.Extensions.Models;
-using Cytefen.LocationData.Abstraction.Fields.Configurations.Lookups;
 using Cytefen.LocationData.Abstraction.Schema.Information;
-using Cytefen.LocationData.Abstraction.Search.Query;
-using Cytefen.LocationData.Abstraction.Values;
-using Cytefen.LocationData.Query.Abstraction;
-using Cytefen.LocationData.Query.Model;
 using Cytefen.LocationData.SharePoint.Tools;
 using Cytefen.Location;
 using Cytefen.ServiceModel.Emails;
@@ -23,14 +17,7 @@ using System.Text;
 using System.Configuration;
 using System.Threading.Tasks;
 using Cytefen.LocationData.Abstraction.Extensions;
-using Cytefen.LocationData.Abstraction.Extensions.Location;
-using Cytefen.LocationData.Abstraction.Uri;
-using Cytefen.LocationData.Abstraction.Extensions.Location.Containers;
-using Cytefen.LocationData.Abstraction.Extensions.Location.Handler;
-using Cytefen.LocationData.Abstraction.Extensions.FieldValue;
 using System.Windows.Controls;
-using Cytefen.LocationData.Abstraction.Extensions.Models.ExistingFilesHandler;
-using Cytefen.LocationData.Abstraction.Extensions.Field;
 using System.IO;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Newtonsoft.Json.Converters;
@@ -41,22 +28,15 @@ using Cytefen.Connect.ViewModel;
 using Cytefen.LocationData.Abstraction.DataSource;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.Schema.Providers;
-using Cytefen.LocationData.Abstraction.Extensions.DataSource.Functions;
-using Cytefen.Connect.WpfControls.EditMetadata.Objects.BackendStorage.Lookup;
-using Cytefen.LocationData.Abstraction.Configuration.Lookups;
-using Cytefen.LocationData.Abstraction.Query.ValueModules.Lookups;
-using Cytefen.Connect.DataProvider.Models;
-using Cytefen.Connect.WpfControls.EditMetadata.Objects.BackendStorage.Business;
 using Cytefen.LocationData.Abstraction.Fields;
 using Telerik.Windows.Controls.GridView;
-using Cytefen.Connect.WpfControls.EditMetadata.Objects.MetadataFields.Writeable;
 using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.Resources.Resources;
 using Cytefen.Connect.Explorer.Modal;
 using Cytefen.Connect.LoggerHelp;
-using FieldGroup = Cytefen.Connect.WpfControls.EditMetadata.Objects.BackendStorage.Business.FieldGroup;
+using Tools = Cytefen.Connect.Outlook.VSTOAddIn.Tools;
 
 namespace Cytefen.Connect.Explorer
 {
@@ -84,13 +64,13 @@ namespace Cytefen.Connect.Explorer
                 return System.Configuration.ConfigurationManager.AppSettings["EmailTrackingServiceBaseAddress"]?.TrimEnd('/');
             }
         }
-        public static async Task<List<RecentAndMostUsedViewModel>> GetRecentFoldersDataAsync(string currentUserEMail, int noOfFolders)
+        public static async Task<List<FolderViewModel>> GetRecentFoldersDataAsync(string currentUserEMail, int noOfFolders)
         {
             // This is stored before the empty-email check because GenerateRecentFolderViewData
             // reads CurrentEmailUser for each row it builds.
             CurrentEmailUser = currentUserEMail;
             TenantUrl = await AuthHandler.GetTenantUrl().ConfigureAwait(false);
-            List<RecentAndMostUsedViewModel> recentFolders = new List<RecentAndMostUsedViewModel>();
+            List<FolderViewModel> recentFolders = new List<FolderViewModel>();
             // An empty or null email returns an empty list without calling the service, but
             // TenantUrl has already been refreshed.
             if (string.IsNullOrEmpty(currentUserEMail))
@@ -127,7 +107,7 @@ namespace Cytefen.Connect.Explorer
                 // including a null LocationData or a Loglocation without '/', skips only that row.
                 try
                 {
-                    RecentAndMostUsedViewModel recentFolder = GenerateRecentFolderViewData(recentFolderRow);
+                    FolderViewModel recentFolder = GenerateRecentFolderViewData(recentFolderRow);
                     // Removed duplicates
                     if (!recentFolders.Any(item => item.LogLocationName == recentFolder.LogLocationName))
                         recentFolders.Add(recentFolder);
@@ -173,7 +153,7 @@ namespace Cytefen.Connect.Explorer
         /// Builds one recent-folder row. The folder is the logged location's parent path. Its name
         /// and URL are replaced by the matching location entry when one has the same URL.
         /// </summary>
-        public static RecentAndMostUsedViewModel GenerateRecentFolderViewData(RecentFolder recentFolder)
+        public static FolderViewModel GenerateRecentFolderViewData(RecentFolder recentFolder)
         {
             if (recentFolder == null)
             {
@@ -207,7 +187,7 @@ namespace Cytefen.Connect.Explorer
             }
             string pinStatus = CytefenResource.Pin;
 
-            PinnedFoldersInfo pinnedFoldersInfo = new PinnedFoldersInfo();
+            PinnedFolderInfo pinnedFoldersInfo = new PinnedFolderInfo();
             if (!String.IsNullOrEmpty(locationPath))
             {
                 // This blocks synchronously on an async call. It is only safe where no
@@ -238,7 +218,7 @@ namespace Cytefen.Connect.Explorer
                 pinnedFoldersInfo.WebUrl = rootFolder == null ? pinnedFoldersInfo.UserId = CurrentEmailUser : rootFolder.Url;
             }
 
-            RecentAndMostUsedViewModel recentFolderWithLocationName = new RecentAndMostUsedViewModel
+            FolderViewModel recentFolderWithLocationName = new FolderViewModel
             {
                 LogLocationPath = locationPath,
                 LogLocationName = recentFolderName,
@@ -449,7 +429,7 @@ namespace Cytefen.Connect.Explorer
                 uploadStatus.FileItemGuid = (string)await fileItem.FieldValues["GUID"].GetValue();
                 uploadStatus.WebUrl = locationInfomation.WebUrl;
                 uploadStatus.FolderUrl = locationInfomation.FolderUrl;
-                uploadStatus.Status = Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus.Completed;
+                uploadStatus.Status = Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus.Ok;
 
                 // Calculate ServerRelativeUrl
                 var absoluteFolderUri = new Uri(locationInfomation.FolderUrl);
@@ -478,7 +458,7 @@ namespace Cytefen.Connect.Explorer
 
                 if (uploadStatus.EmptyRequiredFields != null && uploadStatus.EmptyRequiredFields.Count > 0)
                 {
-                    uploadStatus.Status = Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus.RequiredFieldMissing;
+                    uploadStatus.Status = Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus.RequiresMetadata;
                 }
 
                 uploadStatus.FileName = fileName;

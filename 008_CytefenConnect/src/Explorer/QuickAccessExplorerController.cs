@@ -105,7 +105,7 @@ namespace Cytefen.Connect.Explorer
             return lstRecentFolders;
         }
 
-        public async Task<List<Location>> GetPinnedFoldersAsync(bool refresh = false)
+        public async Task<List<global::Cytefen.Connect.ViewModel.Location>> GetPinnedFoldersAsync(bool refresh = false)
         {
             return await QuickAccessController.Instance.GetPinnedFoldersAsync(refresh);
         }

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Cytefen.Connect.Controllers.DataSource;
+using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
@@ -60,6 +63,28 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Common
       }
     }
     
+    /// <summary>
+    /// Downloads the files selected in the folder view (entries "relative path|absolute URL of
+    /// their web") into a new temporary folder and returns the local paths, e.g. for the clipboard.
+    /// </summary>
+    public static async Task<StringCollection> GetFileAbsolutePathCollectionAsync()
+    {
+      var filePaths = new StringCollection();
+      var tempFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+      Directory.CreateDirectory(tempFolder);
+      foreach (var file in Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.FileLocationPathList.ToList())
+      {
+        var parts = file.Split('|');
+        var relativeUrl = parts[0];
+        var content = await FileOperations.GetFileContentAsync(new Uri(parts[1]).GetLeftPart(UriPartial.Authority) + relativeUrl).ConfigureAwait(false);
+        var localPath = Path.Combine(tempFolder, relativeUrl.Split('/').Last());
+        File.WriteAllBytes(localPath, content);
+        filePaths.Add(localPath);
+      }
+
+      return filePaths;
+    }
+
     /// <summary>
     /// Returns false only when the lookup fails with an error naming the location information type;
     /// any other error is rethrown.

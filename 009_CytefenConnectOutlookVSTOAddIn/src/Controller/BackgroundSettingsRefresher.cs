@@ -80,7 +80,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
                 // UI change is marshalled to the dispatcher because this handler runs off the UI
                 // thread.
+#if OLDER_VERSION // left out of the build: OpenFolder.ShowTeams exists nowhere (no piece of OpenFolder defines it); the teams tree is refilled by LoadTeamsTreeView above
                 await Cytefen.Connect.WpfControls.ConnectWpfAppTools.GetCurrentDispatcher().InvokeAsync(() => Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ShowTeams(true));
+#endif
 
                 // Switched only after the team refresh steps, so a failure there keeps the short
                 // interval and it is retried soon.
@@ -99,7 +101,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 await Cytefen.Connect.Controllers.RecentFoldersController.Instance.InvalidateGetSaveRecentFolderCacheAsync();
 
                 //refresh case sites in background
-                await OverweightSettingsLoader.LoadCaseSitesAndRegExAsync(Globals.ThisAddIn.CaseBucketListObject, background: true);
+                await OverweightSettingsLoader.LoadCaseSitesAndRegExAsync(Globals.ThisAddIn.CaseBucketListObject, refresh: true);
 
             }
             catch (Exception exception)

@@ -27,7 +27,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
     using Newtonsoft.Json.Linq;
     using System.Xml.Linq;
     using System.Runtime.Caching;
-    using VSTOAddIn.ViewModel.ContactCase;
     using Connect.DataProvider.SharePoint;
     using Connect.ViewModel;
     using Connect.ViewModel.Model;

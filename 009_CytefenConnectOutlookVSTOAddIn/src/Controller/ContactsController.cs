@@ -16,11 +16,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
     using System.Windows;
     using System.Windows.Controls;
 
-    using Inputs;
 
     using Cytefen.Connect.ClientInterfaces;
     using Cytefen.Connect.Common.Constants;
-    using Cytefen.Connect.Common.Enums;
     using Cytefen.Connect.Context;
     using Cytefen.Connect.Controllers;
     using Cytefen.Connect.Controllers.Utility;
@@ -51,6 +49,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
     /// </summary>
     public class ContactsController
     {
+        /// <summary>
+        /// The contacts API calls (Cytefen.Connect.Controllers.ContactsController) this add-in's
+        /// controllers reach as ContactsController.Instance.
+        /// </summary>
+        public static Cytefen.Connect.Controllers.ContactsController Instance => Cytefen.Connect.Controllers.ContactsController.Instance;
+
         private static LoggerHelpSingleton Logger
         {
             get { return LoggerHelpSingleton.Instance; }
@@ -179,7 +183,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 Dictionary<string, INotInContactPopUp> dictionary = null; 
                 // Recipients are added only for outgoing mail; incoming mail checks the sender
                 // alone.
-                if (mailDirection == EmailDirection.EnumOutgoing)
+                if (mailDirection == EmailDirection.Outgoing)
                 {
                     Logger.LogVerbose("[ContactsController][ParseEmailAsync] parsing outgoing mail");
                     dictionary = await ParseOutgoingEmailsForReceiptentsAsync(mailItem).ConfigureAwait(false);
@@ -775,7 +779,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         /// <returns>
         /// company
         /// </returns>
-        private static async Task<List<ViewModel.Company>> GetCompanyAsync(string emailId)
+        private static async Task<List<Cytefen.Connect.ViewModel.Company>> GetCompanyAsync(string emailId)
         {
             Logger.LogInformation("Entered in method {FileDetails}", Logger.GetCallingMemberDetailsWithFilePath());
             // Text after the first '@'. When there is no '@', IndexOf gives -1 and the whole
@@ -808,13 +812,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 if (!string.IsNullOrEmpty(result.errorMessage))
                 {
                     Logger.LogVerbose("[ContactsController][GetCompanyAsync] compnay not found");
-                    return new List<ViewModel.Company>(0);
+                    return new List<Cytefen.Connect.ViewModel.Company>(0);
                 }
                 Logger.LogVerbose("[ContactsController][GetCompanyAsync] returing company");
                 return result.listObject;
             }
             Logger.LogInformation("Exited in method {FileDetails}", Logger.GetCallingMemberDetailsWithFilePath());
-            return new List<ViewModel.Company>(0);
+            return new List<Cytefen.Connect.ViewModel.Company>(0);
         }
 
         /// <summary>

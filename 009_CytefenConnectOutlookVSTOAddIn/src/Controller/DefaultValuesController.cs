@@ -9,7 +9,6 @@ using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues.Getters;
 using Cytefen.Connect.Context;
-using Cytefen.Connect.Outlook.VSTOAddIn.Managers;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Microsoft.Extensions.Logging;
 using Cytefen.Connect.Context;

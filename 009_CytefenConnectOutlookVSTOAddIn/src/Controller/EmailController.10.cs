@@ -1,6 +1,5 @@
 using Cytefen.Connect.ClientInterfaces;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
-using Cytefen.Connect.Outlook.VSTOAddIn.Exceptions;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
 using Newtonsoft.Json;
@@ -15,6 +14,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 {
     public static partial class EmailController
     {
+#if OLDER_VERSION // left out of the build: an older upload version (DMS record types, upload queue view) that nothing calls; it needs ThisAddIn.DmsApi/DefaultValuesService, DocumentController, UploadFileToSharepointAsync, GetEmailDataFromMailItem, which exist nowhere
         /// <summary>
         /// Publishes an e-mail to SharePoint and adds associated meta data
         /// </summary>
@@ -162,6 +162,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 }
             });
         }
+#endif
 
         private static bool matchTwoStrings(string completeString, string subString)
         {
@@ -209,7 +210,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return key.Equals(subString);
         }
 
-        private static async Task RefreshLogHistoryAsync()
+        public static async Task RefreshLogHistoryAsync()
         {
             // The history reload runs on the add-in dispatcher, the thread that owns the history
             // control.

@@ -64,6 +64,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return verify;
         }
 
+#if OLDER_VERSION // left out of the build: an older history view update that nothing calls; it needs ThisAddIn.Utilities.ShowPastEmailTrackingData_New, which exists nowhere (the history view is LogHistory.getHistoryLogs, see RefreshLogHistoryAsync)
         public static async Task UpdateHistory()
         {
             var history = await GetLogHistoryAsync("", null).ConfigureAwait(false);
@@ -74,6 +75,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
             await PopulateMetadataErrorCountAsync();
         }
+#endif
 
         public static async Task<PinnedRootObject> SavePinnedFolderAsync(PinnedFolderData pinnedFolder)
         {
@@ -85,7 +87,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 {
                     try
                     {
-                        var locationInformation = new LocationInfo.SharePointLocationInformation(pinnedFolder.Location);
+                        var locationInformation = new Cytefen.LocationData.SharePoint.LocationInfo.SharePointLocationInformation(pinnedFolder.Location);
 
                         var dataSource = (IContainerLocationProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationInformation);
                         var location = await dataSource.GetContainerLocation(locationInformation);

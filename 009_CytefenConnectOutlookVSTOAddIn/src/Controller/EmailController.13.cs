@@ -65,6 +65,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             LoggerNew.LogInformation("Exited {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath());
         }
         
+#if OLDER_VERSION // left out of the build: a repeat of the public UploadMailAndAttachmentAsync in EmailController.cs (the built, fuller copy, which also takes selectedAttachments); this private copy is called by nobody and reads a selectedAttachments it does not declare
         private static async Task<List<IUploadStatus>> UploadMailAndAttachmentAsync(
             MailItem eMail,
             string webUrl,
@@ -145,5 +146,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
             return uploadResult;
         }
+#endif
     }
 }

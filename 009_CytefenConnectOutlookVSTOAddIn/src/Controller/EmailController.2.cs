@@ -13,8 +13,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Cytefen.LocationData.Abstraction.Fields;
 using Cytefen.ServiceModel.Emails;
-using Cytefen.Connect.DataProvider.ViewModel;
-using Cytefen.Connect.Common.Models;
 using Microsoft.Extensions.Logging;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.Connect.LoggerHelp;
@@ -22,10 +20,8 @@ using Cytefen.Connect.WpfControls.EditMetadata.Objects;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
 using Cytefen.Connect.WpfControls.SearchExplorer;
-using Cytefen.Connect.DataProvider.ViewModel.Utility;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.Resources.Resources;
-using static Cytefen.Xml.Tools.CytefenXmlTools;
 using System.Security.Cryptography;
 using Cytefen.Connect.Common;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
@@ -73,7 +69,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 var senderEmailId = mailData.senderEmailId;
                 var senderFirstName = mailData.senderFirstName;
                 var senderLastName = mailData.senderLastName;
-                var defaultValuesContext = await GetDefaultValuesContextAsync(eMail, fullMailData, isCase);
+                var defaultValuesContext = await GetContactsFromEmailDataAsync(eMail, fullMailData, isCase);
                 (folderPath, string filePath) = GetEmailTempFilePath(eMail);
                 // A subject that is empty or only an extension gives a bare ".msg" or ".eml". The
                 // configured no-subject name is put in front, so ".msg" becomes
@@ -225,7 +221,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     Dictionary<string, int> existingFileParts = await GetExistingFileListAsync(existingAttachmentNames, existingFilesFolderUrl);
 
                     IReadOnlyList<IExistingFileOverWritePopUp> lstExistingFilesViewModel = await ProcessExistingFilesWithNewPopUpAsync(
-                        existingAttachmentFiles, tempEmailResult, fullMailData.EmailData.EmailDirection, existingFileParts);
+                        tempEmailResult, fullMailData.EmailData.EmailDirection, existingFileParts, existingAttachmentFiles);
                     List<IUploadStatus> existingAttachmentUploadResultsRetry = new List<IUploadStatus>();
                     Task<IUploadStatus> emailAttachmentUpload = null;
 
@@ -377,7 +373,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         {
                             IUploadStatus attachmentUploadResult = uploadedAttachmentInformation.Item1;
                             EmailAttachment emailAttachment = uploadedAttachmentInformation.Item2;
-                            await UpdateAttachmentDocLinkAsync(attachmentUploadResult, emailUploadResult, emailAttachment, emailTrackingAttachmentlinkingTasks);
+                            await UpdateAttachmentDocLinkAsync(emailUploadResult, emailAttachment, attachmentUploadResult, emailTrackingAttachmentlinkingTasks);
                         }
                         catch (Exception ex)
                         {
@@ -461,7 +457,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     }
                     fullMailData.SyncStatus = emailStatus.ToString();
                     fullMailData.Icon = pinnedIcon;
-                    await RecordEmailUplodTransactionAsync(fullMailData, emailParser).ConfigureAwait(false);
+                    await MailSavedCorrectly(emailParser, fullMailData).ConfigureAwait(false);
                     // The link tasks were started earlier and are awaited only here, so they
                     // overlap with contact and log work.
                     await Task.WhenAll(emailTrackingAttachmentlinkingTasks);

@@ -376,64 +376,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationInfo).GetContainerLocation(locationInfo);
         }
 
-        private static async Task ProcessContactDetailsAsync(Cytefen.Connect.ViewModel.DataGridRowContact objDataGridRowContact)
-        {
-            try
-            {
-                LoggerNew.LogInformation("Entered in {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath("ProcessContactDetailsAsync"));
-                var listNotExistContact = new ObservableCollection<Cytefen.Connect.ViewModel.DataGridRowContact>();
-
-                if (objDataGridRowContact.EmailLoggingData.EmailData.EmailDirection == Cytefen.ServiceModel.Emails.EmailDirection.Outbound)
-                {
-                    foreach (Recipient emailRecipient in objDataGridRowContact.EmailItem.Recipients)
-                    {
-                        // This is the same object as the input row, not a copy, so each recipient
-                        // overwrites the fields set for the previous one.
-                        var currentGridRow = objDataGridRowContact;
-
-                        // Only To and CC recipients are checked; BCC and other types are ignored.
-                        if (emailRecipient.Type is (int)OlMailRecipientType.olTo or (int)OlMailRecipientType.olCC)
-                        {
-                            var recipientEmail = emailRecipient.Address;
-
-                            // An address without "@" is treated as an Exchange entry and resolved
-                            // to its primary SMTP address and names.
-                            if (!recipientEmail.Contains("@"))
-                            {
-                                var exchangeUser = emailRecipient.AddressEntry.GetExchangeUser();
-                                recipientEmail = exchangeUser.PrimarySmtpAddress;
-                                currentGridRow.FullName = exchangeUser.Name;
-                                currentGridRow.EmailId = recipientEmail;
-                                currentGridRow.FirstName = exchangeUser.FirstName;
-                                currentGridRow.LastName = exchangeUser.LastName;
-                            }
-                            else
-                            {
-                                currentGridRow.EmailId = recipientEmail;
-                                currentGridRow.FullName = string.Empty;
-                                currentGridRow.FirstName = string.Empty;
-                                currentGridRow.LastName = string.Empty;
-                            }
-
-                            listNotExistContact = await GetListNotExistContactAsync(currentGridRow, listNotExistContact);
-                        }
-                    }
-                }
-                else
-                {
-                    // Inbound mail checks only the row as given, which falls back to the sender
-                    // address when EmailId is empty.
-                    listNotExistContact = await GetListNotExistContactAsync(objDataGridRowContact, listNotExistContact);
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.LogError(ex, ex.Message);
-            }
-
-            LoggerNew.LogInformation("Exited {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath("ProcessContactDetailsAsync"));
-        }
-
         /// <summary>
         /// Prepares a row for a contact not in the register by filling blanks in place and
         /// resetting the email list to three slots, the first holding the row's address.
@@ -519,58 +461,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             contactDetails.EmailId = contactDetails.EmailsList.FirstOrDefault()?.Email;
             contactDetails.IsContactAddedVisibility = Visibility.Hidden;
             return contactDetails;
-        }
-
-        private static async Task<ObservableCollection<Cytefen.Connect.ViewModel.DataGridRowContact>>
-            GetListNotExistContactAsync(Cytefen.Connect.ViewModel.DataGridRowContact objDataGridRowContact,
-                ObservableCollection<Cytefen.Connect.ViewModel.DataGridRowContact> listNotExistContact)
-        {
-            LoggerNew.LogInformation("Entered in {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath(nameof(GetListNotExistContactAsync)));
-            var email = objDataGridRowContact.EmailId;
-            // The sender address is used only when the row has no email of its own.
-            if(objDataGridRowContact.EmailItem?.SenderEmailAddress!=null && string.IsNullOrEmpty(email))
-            {
-                email = objDataGridRowContact.EmailItem.SenderEmailAddress;
-            }
-            LoggerNew.LogVerbose("[EmailController][GetListNotExistContactAsync] Getting contact {Email}", email);
-            var res = await ContactsController.Instance.GetContactAsync(email);
-            var contactResult = JsonConvert.DeserializeObject<Cytefen.Connect.ViewModel.Contact>(res);
-            // A null result means the contact is not in the register, so the row is added for
-            // creation.
-            if (contactResult == null)
-            {
-                LoggerNew.LogVerbose("[EmailController][GetListNotExistContactAsync] contact result is null");
-                var objDataGridRowContact1 = CheckAndFill(objDataGridRowContact);
-                listNotExistContact.Add(objDataGridRowContact1);
-            }
-            else if (contactResult.IsDeleted)
-            {
-                LoggerNew.LogVerbose("[EmailController][GetListNotExistContactAsync] contact result is deleted");
-                var objDatagrid1 = FillNotExistFromDeletedContact(contactResult, objDataGridRowContact);
-                listNotExistContact.Add(objDatagrid1);
-            }
-            else
-            {
-                try
-                {
-                    LoggerNew.LogVerbose("[EmailController][GetListNotExistContactAsync] contact result is already added");
-                    // Documents are filed against an existing contact only when an email upload
-                    // status is present; failures here are logged and do not stop the caller.
-                    if (objDataGridRowContact.EmaiUploadStatus != null)
-                    {
-                        LoggerNew.LogVerbose("[EmailController][GetListNotExistContactAsync] Adding documents in azure table");
-                        var completeAttachmentsEmailStatuses = new Dictionary<int, string>();
-                        await UploadAllDocumentsAsync(objDataGridRowContact.ListUploadStatus, completeAttachmentsEmailStatuses, contactResult,objDataGridRowContact.EmailItem, objDataGridRowContact.EmailLoggingData).ConfigureAwait(false);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    LoggerNew.LogError(ex,"[EmailController][GetListNotExistContactAsync] Something went wrong {FileDetails}", LoggerNew.GetCallingMemberDetailsWithFilePath(nameof(GetListNotExistContactAsync)));
-                }
-            }
-
-            LoggerNew.LogInformation("Exited {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath(nameof(GetListNotExistContactAsync)));
-            return listNotExistContact;
         }
 
 

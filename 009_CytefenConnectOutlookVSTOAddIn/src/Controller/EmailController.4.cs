@@ -3,7 +3,6 @@ using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.DataProvider.Base.BaseTypes;
 using Cytefen.Connect.DataProvider.SharePoint;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
@@ -31,7 +30,6 @@ using Cytefen.Connect.Common;
 using Cytefen.Connect.WpfControls.Common;
 using Location = Cytefen.Connect.ViewModel.Location;
 using LocationType = Cytefen.Connect.WpfControls.EditMetadata.Objects.LocationType;
-using ThisAddIn = Globals.ThisAddIn;
 using Tools = Cytefen.Connect.WpfControls.Common.Utility;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
@@ -162,7 +160,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 
 					// Attachments in any other status are left out of the results and the view
 					// list without notice.
-					if (uploadStatus.Status is UploadStatus.Processed or UploadStatus.ProcessedWithWarnings) {
+					if (uploadStatus.Status is BaseTypes.UploadStatus.Processed or BaseTypes.UploadStatus.ProcessedWithWarnings) {
 						emailMetaData.Attachments.Add(uploadStatus);
 						metadataResults.Add(uploadStatus);
 						// Any single attachment with empty required fields marks the whole email
@@ -175,7 +173,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 						editMetadataAttachment.AttachmentFileName = uploadStatus.FileName;
 						editMetadataAttachment.AttachmentSizeValue = Tools.GetAttachmentSize(uploadStatus.FileSize);
 						editMetadataAttachment.CreatedDateTime = uploadStatus.CreatedDateTime.ToLocalTime();
-						editMetadataAttachment.CreatedTime = Tools.DateTimeFormat(editMetadataAttachment.CreatedDateTime, CytefenConnectSettings.Instance.TimeFormatSetting, false);
+						editMetadataAttachment.CreatedTime = Cytefen.Connect.WpfControls.Common.Utility.DateTimeFormat(editMetadataAttachment.CreatedDateTime, CytefenConnectSettings.Instance.TimeFormatSetting, false);
 
 
 						editMetadataAttachment.ErrorIconVisibility = HasEmptyRequiredFields(uploadStatus.Fields)
@@ -440,7 +438,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 
 			// The brushes are set through the add-in dispatcher, and Invoke blocks until they are
 			// assigned. This lets the method be called from a background continuation.
-			ThisAddIn.Dispatcher.Invoke(() => {
+			Globals.ThisAddIn.Dispatcher.Invoke(() => {
 				((IFolderItem)lsd).Background = System.Windows.Application.Current.TryFindResource("AddInFill") as SolidColorBrush;
 				((IFolderItem)lsd).RootFolderInitialsBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("#009895");
 				((IFolderItem)lsd).RecommendationItemBorder = System.Windows.Application.Current.TryFindResource("AddInControlHighLight") as SolidColorBrush;
@@ -484,7 +482,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 
 			// The brushes are set through the add-in dispatcher, and Invoke blocks until they are
 			// assigned.
-			ThisAddIn.Dispatcher.Invoke(() => {
+			Globals.ThisAddIn.Dispatcher.Invoke(() => {
 				((IFolderItem)lsd).Background = Brushes.Transparent;
 				((IFolderItem)lsd).RootFolderInitialsBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("#005798");
 			});
@@ -532,7 +530,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 		/// </summary>
 		public static List<ILocation> GetLocationInfos(LocationObject loc) {
 			var locationObjs = new List<ILocation>();
-			var Loc = new Location {
+			var Loc = new Cytefen.Connect.ViewModel.Location {
 				DisplayName = loc.DisplayName,
 				Url = loc.Url,
 				Type = LocationType.Folder
@@ -541,7 +539,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 
 			loc = loc.SubLocation;
 			while (loc != null) {
-				locationObjs.Add(new Location {
+				locationObjs.Add(new Cytefen.Connect.ViewModel.Location {
 					DisplayName = loc.DisplayName,
 					Url = loc.Url,
 					Type = LocationType.Site,
@@ -557,7 +555,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 		/// </summary>
 		/// <param name="location"></param>
 		/// <returns></returns>
-		public static async Task<FolderViewModel> GenerateRecommendationsFolderViewDataAsync(Location location) {
+		public static async Task<FolderViewModel> GenerateRecommendationsFolderViewDataAsync(Cytefen.Connect.ViewModel.Location location) {
 			if (location == null)
 				return null;
 

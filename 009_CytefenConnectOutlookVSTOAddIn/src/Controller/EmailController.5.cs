@@ -10,12 +10,10 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Windows;
 using Cytefen.Connect.Azure.Base;
-using Cytefen.Connect.Lormenex.Data;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
-using Cytefen.Connect.Outlook.VSTOAddIn.Models;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls;
@@ -27,7 +25,6 @@ using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using Cytefen.Connect.Controllers.Utility;
-using Cytefen.Connect.OutlookEmailParser.OutlookMailLibrary;
 using Cytefen.Connect.DataProvider.Base;
 using ConversationItem = Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.ConversationItem;
 using Task = System.Threading.Tasks.Task;
@@ -242,16 +239,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         } 
         
 
-        /// <summary>
-        /// Save pinned folder.
-        /// </summary>
-        /// <param name="pinnedFolder"></param>
-        /// <returns></returns>
-        public static async Task<PinnedRootObject> SavePinnedFolderAsync(PinnedFolderData pinnedFolder)
-        {
-            return await Connect.Controllers.Utility.EmailTrackingApiHelper.SavePinnedFolderAsync(pinnedFolder, CytefenConnectContext.Instance.TenantUrl).ConfigureAwait(false);
-        }
-
         public static void ShowPinRenameDialog(PinnedFolderData folderData, bool isNew, bool loadPinned, Action action = null)
         {
             Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog dialog = null;
@@ -280,7 +267,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         if(folder!= null)
                         {
                             if (loadPinned)
-                                await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder?.LoadPinned(true);
+                                await Globals.ThisAddIn.TpControl.LoadPinned(true);
 
                             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucContainer?.ucQuickAccess?.ClearPinnedCacheAndReload();
 
@@ -546,10 +533,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         /// </summary>
         public static async Task PopulateMetadataErrorCountAsync()
         {
+#if OLDER_VERSION // left out of the build: the metadata error count is computed by the Connect Capture preview (ucConnectCapture WebView2 script), which exists nowhere in this program
             // Waits until the WebView2 preview has rendered before calling its script.
             await GlobalAppSettings.Instance.RenderWebView2Task.Task.ConfigureAwait(false);
 
             await CytefenConnectContext.Instance.ObjMainWindow.ucContainer.ucConnectCapture.ucCapture.PreviewControl.ExecuteScript("GetMetadataErrorCountByRowKeysList();").ConfigureAwait(false);
+#endif
         }
 
         /// <summary>
@@ -561,6 +550,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             List<MailItem> outlookMailItems = new List<MailItem>();
             List<string> entryIdList = new List<string>();
             List<string> rowKeyList = new List<string>();
+#if OLDER_VERSION // left out of the build: reads the conversation list of the Connect Capture view (ucRelevantEmails.ObjModel, OutlookMailLibraryController, EmailBackendHelper, ModalPopUpHelper.CreateCaptureModalOnConversationNotSyncedAsync), which exists nowhere in this program; without it no linked mail is found and the lists stay empty
             // Only conversation items that already carry a row key are considered.
             List<ConversationItem> conversationItemList = Globals.ThisAddIn.TpControl.ObjMainWindow.ucContainer.ucRelevantEmails.ObjModel.ConversationItemList.Where(x => x.EmailDataContainer?.EmailData?.RowKey != null).ToList();
             if (conversationItemList != null)
@@ -631,6 +621,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     Logger.LogError(ex.ToString(), "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
                 }
             }
+#endif
 
             // Every exit path clears RefreshConversationBGWorker, except the one where unsynced
             // mails were found.
@@ -638,6 +629,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return (entryIdList, rowKeyList);
         }
 
+#if OLDER_VERSION // left out of the build: an older version of CreateOrGetContactAsync (EmailController.7, built); it needs EmailBackendHelper and a Contact with Text/LocationPath, which exist nowhere
         public static async Task<Contact> AddOrGetContactDetailsAsync(MailItem eMail)
         {
             Contact returnContact = null;
@@ -663,7 +655,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             }
             return returnContact;
         }
+#endif
 
+#if OLDER_VERSION // left out of the build: an older copy, under another name, of GetContactsFromEmailDataAsync (EmailController.7, the built one; its caller in EmailController.2 now calls that); this one needs EmailBackendHelper, EmailEntity and Cytefen.ServiceModel.DefaultValues, which exist nowhere
         private static async Task<DefaultValuesContext> GetDefaultValuesContextAsync(MailItem mailItem, EmailLoggingData emailLoggingData, bool isCase)
         {
             var entityIds = emailLoggingData?.Entity1Ids;
@@ -735,53 +729,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
             return new DefaultValuesContext() { objEmailEntitiesList = objEmailEntitiesList, DefaultValues = defaultValues };
         }
+#endif
 
         private static bool HasEmptyRequiredFields(List<IField> fields)
         {
             return fields.Any(field => field.Required && string.IsNullOrEmpty(field.Value));
         }
 
-        private static async Task<Dictionary<string, int>> GetExistingFileListAsync(List<string> fileCollection, string folderUrl)
-        {
-            // The same folder listing is fetched once per file name, all in parallel. Any failure
-            // in the lookup yields null for that name.
-            var tasks = fileCollection.Select(async fileName =>
-            {
-                try
-                {
-                    var fileItems = await Globals.ThisAddIn.TpControl.GetFilesAndFolders(folderUrl).ConfigureAwait(false);
-                    return fileItems.Where(item => item.IsFile && item.Name.Equals(fileName, StringComparison.OrdinalIgnoreCase)).Select(item => fileName).FirstOrDefault();
-                }
-                catch
-                {
-                }
-                return null;
-            });
-            var existingFiles = await Task.WhenAll(tasks);
-            var result = new Dictionary<string, int>();
-            // For each distinct existing file name, numbered variants are produced starting at "
-            // (1)". For example, report.pdf gives "report (1).pdf" -> 1. The loop keeps counting
-            // only while the variant itself was also found among the names that exist. Names that
-            // were not found come back as null from the lookup above.
-            foreach (var existingFileName in existingFiles.Distinct())
-            {
-                var fileIndex = 0;
-                do
-                {
-                    fileIndex++;
-                    var nextFileName = Path.GetFileNameWithoutExtension(existingFileName) + $" ({fileIndex})" + Path.GetExtension(existingFileName);
-                    if (!result.ContainsKey(nextFileName))
-                    {
-                        result.Add(nextFileName, fileIndex);
-                        continue;
-                    }
-                    break;
-                }
-                while (tasks.Select(task => task.Result).Contains(Path.GetFileNameWithoutExtension(existingFileName) + $" ({fileIndex})" + Path.GetExtension(existingFileName)));
-            }
-            return result;
-        }
 
+#if OLDER_VERSION // left out of the build: the send/archive upload queue of an older version: EmailQueueUtility, QueueTask, EmailTask, ReactiveAdd*, BackEndCaptureResult, RefLogHolder, SendEmailTaskAsync and its MainWindow members exist nowhere, and nothing in this program enqueues a task
         /// <summary>
         /// Process emails in the list
         /// </summary>
@@ -958,22 +914,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             // items.
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.LoadFilesAndFolder(Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ObjModel.CurrentLocation);
         }
+#endif
 
-        public static async Task RefreshLogHistoryAsync()
-        {
-            if (EmailQueueUtility.EmailTasksList.Count == 0)
-            {
-                await CytefenConnectContext.Instance.ObjMainWindow.EmailLoggingIndicatorStart().ConfigureAwait(false);
-                // Waits the configured logging window before reapplying the filter. This happens
-                // only when no uploads are queued.
-                await Task.Delay(GlobalAppSettings.Instance.EmailLoggingWindowTimerInSec * 1000).ConfigureAwait(false);
-
-                await Globals.ThisAddIn.Dispatcher.Invoke(async () =>
-                {
-                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucContainer.ObjModel.ApplyQuickFilter(ucConnectContainer.LogHistoryFilters.Current).ConfigureAwait(false);
-                }).ConfigureAwait(false);
-            }
-        }
 
         #region PRIVATE METHODS
         private static bool IsEmailEmpty(MailItem mail)

@@ -16,14 +16,12 @@ using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
 using Cytefen.ServiceModel.Emails;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json;
-using Productivity.Outlook.AddIn.Controller;
 using Serilog;
 using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 using Application = System.Windows.Application;
 using Exception = System.Exception;
 using ConnectContactsController = Cytefen.Connect.Controllers.ContactsController;
 using Cytefen.Connect.ViewModel;
-using Cytefen.Connect.TrackedEmails.Message;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Microsoft.Extensions.Logging;
@@ -53,7 +51,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 EmailLoggingData emailLoggingData = await emailParserPlugin.GetMailLogDataAsync(
                     emailWrapper,
                     CytefenConnectSettings.Instance.MaxAllowedUserMentions,
-                    new[] { CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail }.ExtractDomainsFromEmailAddresses(),
+                    EmailHelpers.ExtractDomainsFromEmailAddresses(CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail),
                     true).ConfigureAwait(false);
 
                 //** Extracts the sender details
@@ -291,7 +289,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 if (contactsToUpdate.Count > 1)
                 {
                     // The match uses only the first email slot of each contact.
-                    var senderContactModel = contactsToUpdate.FirstOrDefault(x => x.ListEmails.FirstOrDefault()?.Email == CytefenConnectContext.Instance.UserEmailId);
+                    var senderContactModel = contactsToUpdate.FirstOrDefault(x => x.ContactEmailsMapping.FirstOrDefault()?.Emails?.Email == CytefenConnectContext.Instance.UserEmailId);
                     if (senderContactModel != null)
                         contactsToUpdate.Remove(senderContactModel);
                 }
@@ -304,6 +302,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return DefaultValuesContextFactory.Create(contactsToUpdate, emailLoggingData, jobTitlePosition, sender);
         }
 
+#if OLDER_VERSION // left out of the build: an inspector-window version of the overwrite prompt that nothing calls (the built prompt is the overload in EmailController.9); it needs ApplicationControllerHelper and ShowModalPopUpAsync, which exist nowhere
         /// <summary>
         /// Disables the main window's context menu and log button, then shows the overwrite pop-up
         /// for files that already exist. The collection may be null, and then the pop-up gets an
@@ -343,5 +342,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
             Log.Logger.Information($"[EmailController][ProcessExistingFilesWithNewPopUpAsync] method finished");
         }
+#endif
     }
 }

@@ -178,7 +178,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                                 EmailHelpers.ExtractDomainsFromEmailAddresses(CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail),
                                 true)
                             .ConfigureAwait(false);
-                        if (matchedMail.EmailData.EmailDirection == EmailDirection.Inbound)
+                        if (matchedMail.EmailData.EmailDirection == EmailDirection.Incoming)
                         {
                             matchedInboundMail ??= matchedMail;
                             // The first mail in each direction seeds the slot, and a later
@@ -190,7 +190,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                             }
                         }
 
-                        if (matchedMail.EmailData.EmailDirection == EmailDirection.Outbound)
+                        if (matchedMail.EmailData.EmailDirection == EmailDirection.Outgoing)
                         {
                             matchedOutboundMail ??= matchedMail;
 

@@ -8,58 +8,37 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
     using System.Threading.Tasks;
     using System.Windows.Media;
     using AddinExpress.OL;
-    using AddinExpress.OL.Navigation.Page;
     using Cytefen.Xml.Tools;
     using Cytefen.Connect.ClientInterfaces;
     using Cytefen.Connect.Common;
-    using Cytefen.Connect.Common.Enum;
-    using Cytefen.Connect.Common.ReuseUI;
-    using Cytefen.Connect.Common.Utils;
-    using Cytefen.Connect.Common.WebSocketMessages;
     using Cytefen.Connect.Context;
     using Cytefen.Connect.Controllers;
     using Cytefen.Connect.DataProvider;
     using Cytefen.Connect.DataProvider.Base;
-    using Cytefen.Connect.DataProvider.CytefenSys;
     using Cytefen.Connect.OutlookEmailParser;
     using Cytefen.Connect.OutlookEmailParser.Workarounds;
     using Cytefen.Connect.Outlook.VSTOAddIn.Common;
-    using Cytefen.Connect.Outlook.VSTOAddIn.Common.Component;
-    using Cytefen.Connect.Outlook.VSTOAddIn.Common.Controller;
     using Cytefen.Connect.Outlook.VSTOAddIn.Properties;
-    using Cytefen.Connect.Outlook.VSTOAddIn.SyncFailureDetails;
     using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
-    using Cytefen.Connect.Resources.ViewModel;
     using Cytefen.Connect.ViewModel;
     using Cytefen.Connect.Lormenex.Tools;
     using Cytefen.Connect.WpfControls;
     using Cytefen.Connect.WpfControls.Common;
     using Cytefen.Connect.WpfControls.EditMetadata.Objects;
-    using Cytefen.Connect.WpfControls.ExistingFileDetailsPopup;
     using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
     using Cytefen.ServiceModel.Emails;
-    using Cytefen.ServiceModel.Response;
-    using Cytefen.LocationData.Abstraction.Models;
-    using Cytefen.LocationData.Sharepoint.Common;
     using Microsoft.Extensions.Logging;
     using Microsoft.Office.Interop.Outlook;
     using Microsoft.Toolkit.Diagnostics;
     using Microsoft.VisualStudio.Threading;
     using Newtonsoft.Json;
-    using Cytefen.Connect.Outlook.VSTOAddIn.UserControls;
-    using Cytefen.Connect.ViewModel.EmailLogger;
-    using Cytefen.Connect.WpfControls.EmailLogger;
-    using Cytefen.Connect.Common.ContactLogger;
     using Telerik.Windows.Controls;
     using Application = System.Windows.Application;
     using Color = System.Windows.Media.Color;
     using Contact = Cytefen.Connect.ViewModel.Contact;
-    using ErrorsOccurred = Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.ErrorsOccurred;
     using Exception = System.Exception;
     using Microsoft.Extensions.Logging.Abstractions;
     using Serilog;
-    using Cytefen.ServiceModel.Properties.EmailLogging;
-    using static Cytefen.Connect.Outlook.VSTOAddIn.Common.Enums.Enums;
     using Newtonsoft.Json.Linq;
 
     #endregion
@@ -245,7 +224,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
         # region Seggregating Methods
 
-        public static async Task<(EmailLoggingData, string, string, string)> GettingMailDataAsync(MailItem eMail, IEmailParser emailParser)
+        public static async Task<(EmailLoggingData emailLoggingData, string senderEmailId, string senderFirstName, string senderLastName)> GettingMailDataAsync(MailItem eMail, IEmailParser emailParser)
         {
             LoggerNew.LogInformation("Entered in {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath(nameof(GettingMailDataAsync)));
             LoggerNew.LogVerbose("[EmailController][GettingMailDataAsync] Getting mail logging data");

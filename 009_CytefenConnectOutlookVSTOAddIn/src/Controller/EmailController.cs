@@ -1,19 +1,12 @@
 #region Using Directives
 
 using Cytefen.Connect.Controllers.Authentication;
-using Cytefen.Connect.Controllers.Email;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
-using Cytefen.Connect.Outlook.VSTOAddIn.ModalPopUps;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Resources.Resources;
-using Cytefen.Connect.WpfControls.ADDINModalPopUps;
-using Cytefen.Connect.WpfControls.Apps.Explorer.ViewModels;
 using Cytefen.Connect.WpfControls.ModalPopUps;
 using Cytefen.Connect.WpfControls.SearchExplorer;
-using Cytefen.LocationData.Abstraction.AzureApp;
-using Cytefen.LocationData.Abstraction.SharePoint;
-using Cytefen.LocationData.ModelImplementations.Misc;
 using Cytefen.SharePoint.Abstractions;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.WindowsAPICodePack.Dialogs;
@@ -30,8 +23,6 @@ using System.Windows.Forms;
 using Action = System.Action;
 using MessageBox = System.Windows.MessageBox;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.FileExtensions;
-using Cytefen.Connect.OutlookEmailParser.Misc.FileExtensions;
 
 #endregion Using Directives
 
@@ -78,7 +69,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 SenderName = eMail.SenderName,
                 Subject = eMail.Subject,
                 MailItem = eMail,
-                UploadStatus = UploadStatus.Uploading,
+                UploadStatus = Cytefen.Connect.WpfControls.SearchExplorer.UploadStatus.Uploading,
             };
             List<IUploadAttachment> attachments = new();
             foreach (Attachment attach in eMail.Attachments)
@@ -102,7 +93,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             List<IUploadStatus> uploadResults = await uploadTask.ConfigureAwait(true);
             // Awaited after this upload finishes so the shared task list is processed with this
             // upload's task already complete.
+#if OLDER_VERSION // left out of the build: drains the send/archive queue (EmailQueueUtility), which exists nowhere and which nothing in this program fills; see ProcessUploadEmailTasksAsync in EmailController.5
             await ProcessUploadEmailTasksAsync().ConfigureAwait(true);
+#endif
             // Only the first status decides success; an empty or null result, or a first entry
             // marked Failed, keeps the mail in the selected set.
             if (uploadResults != null && uploadResults.Count > 0 && uploadResults[0].Status != Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus.Failed)

@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Ribbon;
-using OutlookIO;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -18,7 +17,6 @@ using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.Controllers.Controllers;
 using Cytefen.Connect.Controllers.DataSource;
-using Cytefen.Connect.Controllers.Repository;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.ViewModel.Enums;
 using Cytefen.Connect.ViewModel.Model;
@@ -94,9 +92,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         {
             try
             {
-                var currentUser = await ContactsController.Instance.GetContactAsync(mailId).ConfigureAwait(false);
+                var currentUser = await Cytefen.Connect.Controllers.ContactsController.Instance.GetContactAsync(mailId).ConfigureAwait(false);
 
-                ViewModel.Contact contact = JsonConvert.DeserializeObject<ViewModel.Contact>(currentUser);
+                Cytefen.Connect.ViewModel.Contact contact = JsonConvert.DeserializeObject<Cytefen.Connect.ViewModel.Contact>(currentUser);
                 Globals.ThisAddIn.CurrentUserContactGuid = contact?.ContactUid;
 
                 if (string.IsNullOrEmpty(Globals.ThisAddIn.CurrentUserContactGuid))

@@ -4,12 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Cytefen.Connect.DataProvider.Base;
-using Cytefen.Connect.Lormenex.Models;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.Outlook.VSTOAddIn.Controls.Metadata;
-using Cytefen.Connect.Outlook.VSTOAddIn.Validation;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.CustomMessageBox;
 using Cytefen.Connect.Context;
 using Cytefen.LocationData.Abstraction.DataSource;
 using Cytefen.LocationData.Abstraction.Extensions;
@@ -19,9 +15,7 @@ using Cytefen.LocationData.Abstraction.Schema.Information;
 using Microsoft.Extensions.Logging;
 using Telerik.Windows.Data;
 using Cytefen.Connect.Context;
-using Cytefen.Connect.Outlook.VSTOAddIn.Validation;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.CustomMessageBox;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.Schema.Providers;
 using Cytefen.LocationData.SharePoint.LocationInfo;
@@ -168,7 +162,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         // list by ID and Title as a choice.
                         field = new LookupField();
                         var lookupContainerItems = await spField.Field.GetLookupContainer().ConfigureAwait(false);
-                        var lookupContainerResults = await lookupContainerItems.Handler.ReadAll().ConfigureAwait(false);
+                        var lookupContainerResults = await lookupContainerItems.ReadAll().ConfigureAwait(false);
 
                         var lookupChoices = new List<ILookupChoice>();
                         foreach (var item in lookupContainerResults.Items)

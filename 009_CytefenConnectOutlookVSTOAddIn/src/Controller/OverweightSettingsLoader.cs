@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Cytefen.Connect.ViewModel;
+using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 {
@@ -51,8 +52,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 if (!string.IsNullOrEmpty(user.ClientId))
                 {
 
-                    Model.Setting adminSetting;
-                    Model.Setting setting;
+                    Setting adminSetting;
+                    Setting setting;
                     // A refresh invalidates both caches and fetches again. Otherwise cached admin
                     // and user settings may be returned.
                     if (refreshCache)

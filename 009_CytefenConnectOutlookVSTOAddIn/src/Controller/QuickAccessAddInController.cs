@@ -103,9 +103,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         /// <summary>
         /// Get a list of pinned folders
         /// </summary>
-        public async Task<List<Location>> GetPinnedFoldersAsync(bool refresh = false)
+        public async Task<List<Cytefen.Connect.ViewModel.Location>> GetPinnedFoldersAsync(bool refresh = false)
         {
             return await QuickAccessController.Instance.GetPinnedFoldersAsync(refresh);
+        }
+
+        /// <summary>
+        /// Get a list of the most used folders
+        /// </summary>
+        public Task<List<Cytefen.Connect.ViewModel.Location>> GetMostUsedFoldersAsync(bool refresh = false)
+        {
+            return QuickAccessController.Instance.GetMostUsedFoldersAsync(refresh);
         }
 
         /// <summary>

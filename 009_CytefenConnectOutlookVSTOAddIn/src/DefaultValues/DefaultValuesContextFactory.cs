@@ -79,7 +79,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues
     {
       MailDetails mail = new MailDetails { Direction = emailLoggingData.EmailData.EmailDirection.ToString() };
       // Inbound mail is dated by receipt time, all other directions by sent time.
-      if (emailLoggingData.EmailData.EmailDirection == EmailDirection.Inbound)
+      if (emailLoggingData.EmailData.EmailDirection == EmailDirection.Incoming)
       {
         mail.EmailDate = emailLoggingData.EmailData.ReceivedTime;
       }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Cytefen.LocationData.Abstraction.Filter;
 using Cytefen.LocationData.Abstraction.Schema;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query.Criteria;

@@ -26,6 +26,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
         /// </summary>
         public RoutedEventHandler OnClick { get; set; }
 
+        /// <summary>
+        /// The user's own links shown with the quick-access settings.
+        /// </summary>
+        public Cytefen.Connect.WpfControls.Settings.MyLinks.IMyLinkList MyLinks { get; set; }
+
         public ObservableCollection<CheckBoxItem> Choices
         {
             get { return _choices; }

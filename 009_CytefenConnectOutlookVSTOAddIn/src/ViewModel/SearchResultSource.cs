@@ -24,7 +24,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
                 Title = element.GetAttributeValueAsString(XmlNames.Title),
                 View = element.GetAttributeValueAsString(XmlNames.View),
                 ContainerScope = element.GetAttributeValueAsBool(XmlNames.ContainerScope) ?? false,
-                DataSource = Globals.ThisAddIn.DataSourceProvider
+                DataSource = dataSourceProvider
                     .GetDataSourceByLocationSchema(element.Element(XmlNames.Location)),
             };
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using Cytefen.Connect.Controllers.DataSource;
-using Cytefen.Connect.Settings.Logic;
 using Cytefen.Connect.WpfControls.Settings;
 using Cytefen.Connect.WpfControls.Settings.Objects;
 

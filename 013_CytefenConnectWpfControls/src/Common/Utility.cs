@@ -15,6 +15,16 @@ namespace Cytefen.Connect.WpfControls.Common
         public static string TimeFormat { get; set; }
 
         /// <summary>
+        /// The language code of the user interface (e.g. "en", "no"); it selects the culture of the
+        /// shared resources (CytefenResource) the controls show.
+        /// </summary>
+        public static string Culture
+        {
+            get => CytefenResource.Culture?.Name;
+            set => CytefenResource.Culture = string.IsNullOrEmpty(value) ? null : new CultureInfo(value);
+        }
+
+        /// <summary>
         /// Formats a date and time as the short date of the current culture followed by the time,
         /// in 24-hour form when timeFormat is the 24-hour option and in 12-hour form otherwise.
         /// A UTC value (toLocalTime) is first turned into local time.

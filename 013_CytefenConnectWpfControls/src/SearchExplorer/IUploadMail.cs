@@ -34,12 +34,16 @@ namespace Cytefen.Connect.WpfControls.SearchExplorer
     }
 
     /// <summary>
-    /// Upload progresses only forward through these three values in declaration order.
+    /// Upload progresses only forward through the first three values in declaration order; the later ones are the states of the upload list.
     /// </summary>
     public enum UploadStatus
     {
         UploadNotStarted,
         UploadStarted,
-        Uploaded
+        Uploaded,
+        Uploading,
+        Waiting,
+        Success,
+        Cancelled
     }
 }

@@ -25,5 +25,10 @@ namespace Cytefen.LocationData.Abstraction.Search
         /// Function to get next page
         /// </summary>
         Func<Task<IPagedSearchResult>> GetNextPage { get; }
+
+        /// <summary>
+        /// Number of hits of the whole search, over all pages.
+        /// </summary>
+        int TotalAmount { get; }
     }
 }

@@ -10,6 +10,13 @@ namespace Cytefen.LocationData.Query.Criteria
         public readonly SortOrder Order;
         public readonly IField Field;
 
+        /// <summary>
+        /// Ascending order, as a list sorts by default.
+        /// </summary>
+        public OrderByCriteria(IField field) : this(field, SortOrder.Asc)
+        {
+        }
+
         public OrderByCriteria(IField field, SortOrder sortOrder)
         {
             Field = field;

@@ -14,5 +14,6 @@ namespace Cytefen.LocationData.SharePoint.Search
         public IReadOnlyList<ISearchItem> Items { get; internal set; }
         public IReadOnlyList<IRefinerEntry> Refiners { get; internal set; }
         public Func<Task<IPagedSearchResult>> GetNextPage { get; internal set; }
+        public int TotalAmount { get; internal set; }
     }
 }

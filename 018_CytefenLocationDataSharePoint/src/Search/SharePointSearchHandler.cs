@@ -68,6 +68,7 @@ namespace Cytefen.LocationData.SharePoint.Search
             IPagedSearchResult Result()
             {
                 var returnResult = new PagedSharePointSearchResult();
+                returnResult.TotalAmount = page.QueryResult.PrimaryQueryResult?.RelevantResults?.TotalRows ?? 0;
 
                 // Items stay null when the result has no rows; callers get null rather than an
                 // empty list in that case.

@@ -35,6 +35,22 @@ namespace AddinExpress.OL
         /// <summary>The Outlook explorer or inspector the pane is shown in.</summary>
         internal object Window { get; set; }
 
+        /// <summary>The container the forms manager puts this pane in; a pane may name an ADXContainerControlOL subclass.</summary>
+        protected virtual Type GetContainerControlType()
+        {
+            return typeof(ADXContainerControlOL);
+        }
+
+        internal ADXContainerControlOL CreateContainer()
+        {
+            Type type = GetContainerControlType();
+            if (type == null || !typeof(ADXContainerControlOL).IsAssignableFrom(type))
+            {
+                throw new InvalidOperationException($"{type?.FullName ?? "null"} is not an ADXContainerControlOL.");
+            }
+            return (ADXContainerControlOL)Activator.CreateInstance(type);
+        }
+
         protected override void OnDpiChanged(DpiChangedEventArgs e)
         {
             base.OnDpiChanged(e);

@@ -1,7 +1,7 @@
 // Stand-in for Add-in Express for Outlook (ADXOlFormsManager and its items, events and event args), written from this
 // project's callers. The host's part: Initialize raises OnInitialize (where the add-in fills Items), then creates and
-// shows, in the active explorer, the form each item names (after ADXBeforeFormInstanceCreate may change its class);
-// failures are reported through OnError. The host reports folder switches and new inspectors through the methods
+// shows, in the active explorer, the form each item names (after ADXBeforeFormInstanceCreate may change its class),
+// inside the container control the form names (GetContainerControlType); failures are reported through OnError. The host reports folder switches and new inspectors through the methods
 // below, which raise the matching events. Finalize closes every form.
 using System;
 using System.Collections.Generic;
@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -227,8 +228,11 @@ namespace AddinExpress.OL
             {
                 foreach (var form in item.TakeForms())
                 {
+                    var region = form.TopLevelControl as Form;
                     form.Close();
                     form.Dispose();
+                    region?.Close();
+                    region?.Dispose();
                 }
             }
             _initialized = false;
@@ -272,8 +276,18 @@ namespace AddinExpress.OL
                 }
                 var form = (ADXOlForm)Activator.CreateInstance(args.FormClassType);
                 form.Window = window;
-                form.CurrentOutlookWindowHandle = windowHandle;
+
+                // The pane sits in its container (the type the form names), which fills the region of the Outlook
+                // window; without a native Outlook window the region is a window of its own.
+                var container = form.CreateContainer();
+                var region = new Form { Text = form.Text, ShowInTaskbar = false, ClientSize = form.Size };
+                container.Dock = DockStyle.Fill;
+                region.Controls.Add(container);
+                form.TopLevel = false;
+                container.Controls.Add(form);
+                form.CurrentOutlookWindowHandle = windowHandle != IntPtr.Zero ? windowHandle : region.Handle;
                 item.AddForm(window, form);
+                region.Show();
                 form.Show();
                 return form;
             }

@@ -14,18 +14,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Cytefen.Connect.Lormenex.Common.Extensions;
-using Cytefen.Connect.Lormenex.Common.Types.Generic;
-using Cytefen.Connect.Lormenex.MicrosoftGraphApi.Common.Extensions;
-using Cytefen.Connect.Lormenex.MicrosoftGraphApi.SharePointOnline.Types;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.DataSource;
-using Cytefen.Connect.Controllers.Templates;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.Controllers.UtilityFunctions;
 using Cytefen.Connect.Explorer.Query.Builders;
 using Cytefen.Connect.Outlook.VSTOAddIn.Common;
+using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.Resources;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.Extensions;
@@ -34,36 +30,17 @@ using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.Controls.Base;
 using Cytefen.Connect.WpfControls.Settings;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.LoggerHelp.Properties;
-using Cytefen.LocationData.Abstraction.Location.LocationInfo;
-using Cytefen.LocationData.Query.Location.LocationInformationExtension;
 using Cytefen.LocationData.SharePoint.LocationInfo;
-using Cytefen.LocationData.Query.DataSource;
-using Cytefen.LocationData.SharePoint.HandlerFunctions.IO.Storage.Functions;
 using Cytefen.Restful.Shenanigans.Exceptions;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
-using Tools = Cytefen.Connect.WpfControls.Settings.Tools;
 using Cytefen.LocationData.Abstraction.Schema;
-using Cytefen.LocationData.Abstraction.Schema.Information.Filters;
-using CloseEventArgs = Cytefen.Connect.WpfControls.Controls.Base.CloseEventArgs;
 using ConnectWpfAppTools = Cytefen.Connect.WpfControls.ConnectWpfAppTools;
-using Cytefen.Connect.Outlook.VSTOAddIn.Common.Configuration;
-using Cytefen.Connect.Controllers.Utility.UtilityInterface;
-using CurrentConfig = Cytefen.Connect.Outlook.VSTOAddIn.Common.Configuration.Config;
-using ConfigManager = Cytefen.Connect.Outlook.VSTOAddIn.Common.Configuration.ConfigurationManager;
-using Cytefen.LocationData.Abstraction.Extensions.SearchFilters.LocationHandler;
-using Cytefen.Connect.Explorer.Event;
+using Tools = Cytefen.Connect.Outlook.VSTOAddIn.Tools;
 using FileMode = System.IO.FileMode;
-using DataSource = Cytefen.Connect.WpfControls.Settings.CompanyLinks.DataSource;
-using SelectionChangedEventArgs = Telerik.Windows.Controls.SelectionChangedEventArgs;
-using ResultPresentation = Cytefen.Connect.WpfControls.Settings.CompanyLinksV1.ResultPresentation;
-using SharePointNameRequirements = Cytefen.LocationData.SharePoint.Helpers.SharePointNameRequirements;
-using Cytefen.Connect.Explorer.BrodocPrompt.Connectors;
 using Image = System.Windows.Controls.Image;
 using Newtonsoft.Json;
 
@@ -594,7 +571,7 @@ namespace Cytefen.Connect.Explorer.Modal
                     // A file or list item cannot contain folders, so the new-folder menu is hidden
                     // for them and when no container is open.
                     if (locationInformation.LocationType == SharePointLocationType.File ||
-                        locationInformation.LocationType == SharePointLocationType.Item)
+                        locationInformation.LocationType == SharePointLocationType.ListItem)
                     {
                         grdNewFolderMenu.Visibility = Visibility.Collapsed;
                     }
@@ -652,7 +629,7 @@ namespace Cytefen.Connect.Explorer.Modal
                 // be sorted.
                 if (_formStateHandler.Current.SelectedFavorite != null)
                 {
-                    if (_formStateHandler.Current.SelectedFavorite?.ShowSites != CompanyLinks.ShowSitesTypes.DocumentCenter)
+                    if (_formStateHandler.Current.SelectedFavorite?.ShowSites != Cytefen.Connect.WpfControls.Settings.CompanyLinks.ShowSitesTypes.DocumentCenter)
                     {
                         await QueryDataAndUpdateGridAsync();
                     }

@@ -11,65 +11,31 @@ using System.Xml.Linq;
 using Cytefen.Connect.Lormenex;
 using Cytefen.Connect.Context;
 using Cytefen.Connect.Controllers;
-using Cytefen.Connect.Controllers.DataSource.DataSourceProviders;
 using Cytefen.Connect.Controllers.DataSource.LocationResolvers;
-using Cytefen.Connect.Controllers.Others;
-using Cytefen.Connect.Controllers.Runnables;
-using Cytefen.Connect.Controllers.Services;
-using Cytefen.Connect.Controllers.Tracking;
 using Cytefen.Connect.Controllers.Utility;
-using Cytefen.Connect.External.SharePoint;
-using Cytefen.Connect.ExternalHelper;
-using Cytefen.Connect.Models.Views;
 using Cytefen.Connect.Outlook.VSTOAddIn;
-using Cytefen.Connect.Outlook.VSTOAddIn.Helpers;
-using Cytefen.Connect.Outlook.VSTOAddIn.Services.Explorer;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls;
-using Cytefen.Connect.WpfControls.LocalizationMarkupExtension;
-using Cytefen.Connect.WpfControls.Models;
 using Cytefen.Connect.WpfControls.RefinerOptions;
-using Cytefen.Connect.WpfControls.Sorting;
-using Cytefen.HttpClient;
-using Cytefen.LocationData.Abstraction.Configuration;
 using Cytefen.LocationData.Abstraction.DataSource;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
-using Cytefen.LocationData.Abstraction.DataSource.SharePointLeftNavigator;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
-using Cytefen.LocationData.Abstraction.Language;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.Populator;
 using Cytefen.LocationData.Abstraction.Schema;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.Query;
-using Cytefen.LocationData.Query.Populator;
 using Cytefen.LocationData.SharePoint;
-using Cytefen.LocationData.SharePoint.ClientObjects;
-using Cytefen.LocationData.SharePoint.Functions;
-using Cytefen.LocationData.SharePoint.Functions.Algorithms;
-using Cytefen.LocationData.SharePoint.Functions.Fieldss;
-using Cytefen.LocationData.SharePoint.LeftNavigator;
-using Cytefen.LocationData.SharePoint.Populator;
-using Cytefen.LocationData.SharePoint.Populator.ParentFolderPopulator;
-using Cytefen.LocationData.SharePoint.SharepointHelper;
-using Cytefen.LocationData.SharePoint.SiteClassifierPopulator;
-using Cytefen.Restful.Shenanigans.Models;
 using Cytefen.ServiceModel.Emails;
 using Cytefen.Xml.Tools;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualStudio.Threading;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using Exception = System.Exception;
-using Group = Cytefen.LocationData.Query.Group;
-using LanguageType = Cytefen.LocationData.Abstraction.Language.LanguageType;
 using Location = Cytefen.LocationData.Abstraction.Location;
 using Point = System.Windows.Point;
 using TreeView = System.Windows.Controls.TreeView;
@@ -118,7 +84,7 @@ namespace Cytefen.Connect.Explorer.Modal
                 if (!string.IsNullOrWhiteSpace(this._formStateHandler.Current.ResultSource.View))
                 {
                     view = views.FirstOrDefault(v =>
-                        v.ViewId.Equals(this._formStateHandler.Current.ResultSource.View));
+                        v.Id.Equals(this._formStateHandler.Current.ResultSource.View));
                 }
 
                 IPagedSearchResult searchResult = await this.SearchDataAsync(view);
@@ -159,7 +125,7 @@ namespace Cytefen.Connect.Explorer.Modal
                         // title instead of the title the service returns.
                         if (refiner.Name == "contentclass")
                         {
-                            refinerModel.Title = Resources.CytefenResource.DocumentType;
+                            refinerModel.Title = Cytefen.Connect.Resources.Resources.CytefenResource.DocumentType;
                         }
 
                         refinerModel.ShowMore = true;

@@ -6,34 +6,21 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Resolvers;
-using IWshRuntimeLibrary;
 using Cytefen.Connect.Lormenex;
-using Cytefen.Connect.ContextManagement;
-using Cytefen.Connect.Controllers.DataSource.Commands;
 using Cytefen.Connect.Controllers.DataSource.LocationResolvers;
 using Cytefen.Connect.Controllers.UtilityFunctions;
-using Cytefen.Connect.Explorer.DataSource.Commands;
-using Cytefen.Connect.Explorer.DataSource.Factories;
-using Cytefen.Connect.Explorer.DataSource.UtilityClasses;
 using Cytefen.Connect.Resources.Resources;
-using Cytefen.Connect.Modals.ExplorerModal;
 using Cytefen.Connect.ViewModel;
 using Cytefen.LocationData.Abstraction.DataSource.Functions;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
-using Cytefen.LocationData.Abstraction.ResultSet;
 using Cytefen.LocationData.Abstraction.Search;
-using Cytefen.LocationData.SharePoint.HandlerFunctions;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Cytefen.LocationData.SharePoint.Search;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualStudio.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Cytefen.OLFAddIn.EventHandlers;
-using Cytefen.Connect.Outlook.VSTOAddIn.Objects.Ext;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Thread = System.Threading.Thread;
 
 namespace Cytefen.Connect.Explorer.Modal
@@ -287,7 +274,7 @@ namespace Cytefen.Connect.Explorer.Modal
 
                     // New folders can only be made inside a list or folder, not directly at a site
                     // or web.
-                    if (info.LocationType == SharePointLocationType.WebSite || info.LocationType == SharePointLocationType.Site)
+                    if (info.LocationType == SharePointLocationType.Web)
                     {
                         grdNewFolderMenu.Visibility = Visibility.Collapsed;
                     }

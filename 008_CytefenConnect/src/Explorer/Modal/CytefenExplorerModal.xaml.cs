@@ -19,11 +19,11 @@ namespace Cytefen.Connect.Explorer.Modal
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Xml.Linq;
+    using Cytefen.Connect.WpfControls;
     using Cytefen.Connect.WpfControls.LoadingPanel;
     using Cytefen.Connect.WpfControls.NavigateControls;
     using Telerik.Windows;
     using Telerik.Windows.Controls;
-    using UserControls;
     using System.Windows.Controls.Primitives;
     using System.Diagnostics;
     using Cytefen.Connect.ViewModel;
@@ -42,9 +42,7 @@ namespace Cytefen.Connect.Explorer.Modal
     using Cytefen.Connect.DataProvider.Base;
     using Cytefen.LocationData.Abstraction.Search;
     using Cytefen.Connect.Controllers.DataSource;
-    using Cytefen.LocationData.SharePoint.DataProvider;
     using Cytefen.LocationData.Abstraction.Location;
-    using Cytefen.LocationData.Abstraction.DataRecord;
     using Cytefen.Connect.LoggerHelp;
 
     /// <summary>
@@ -77,7 +75,7 @@ namespace Cytefen.Connect.Explorer.Modal
             this.LoaderViewModel = new LoaderViewModel();
             this.LoaderLocalViewModel = new LoaderViewModel();
             this.NavigateActionsViewModel = new NavigateActionsViewModel();
-            this.ObjNavigateViewModel.RecentFolders = new ObservableCollection<RecentAndMostUsedViewModel>();
+            this.ObjNavigateViewModel.RecentFolders = new ObservableCollection<FolderViewModel>();
             this.ObjNavigateViewModel.PinnedFolders = new ObservableCollection<PinnedViewModel>();
             this.grdSearchExplorerResult.Visibility = Visibility.Visible;
             this.openFolderPart.Visibility = Visibility.Collapsed;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cytefen.LocationData.Abstraction.HandlerFunctions;
-using Cytefen.Context.Abstraction;
-using IWshRuntimeLibrary;
 
 
 

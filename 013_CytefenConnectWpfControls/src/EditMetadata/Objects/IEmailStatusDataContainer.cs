@@ -44,6 +44,13 @@ namespace Cytefen.Connect.WpfControls.EditMetadata.Objects
     {
         Synced,
         NotSynced,
-        SyncError
+        SyncError,
+        Unknown,
+        Unlogged,
+        PreviouslyLogged,
+        PreviouslyLoggedWithEmptyFields,
+        UploadWithoutErrors,
+        UploadWithErrors,
+        Failed
     }
 }

@@ -104,6 +104,31 @@ namespace Cytefen.Connect.WpfControls.EditMetadata.Objects
         /// <summary>
         /// Defines the Folder.
         /// </summary>
-        Folder
+        Folder,
+
+        /// <summary>
+        /// The root folder of a suggested log location.
+        /// </summary>
+        RootFolder,
+
+        /// <summary>
+        /// A site opened from a link.
+        /// </summary>
+        SiteToOpen,
+
+        /// <summary>
+        /// A folder the user pinned.
+        /// </summary>
+        Pinned,
+
+        /// <summary>
+        /// A document library (SharePoint list template item type "ITDL").
+        /// </summary>
+        ITDL,
+
+        /// <summary>
+        /// All sites.
+        /// </summary>
+        AllSites
     }
 }

@@ -20,7 +20,24 @@ namespace Cytefen.Connect.DataProvider.Base
             MissingMetaDataFile = RequiresMetadata,
             AlreadyExists = FileExists,
             MailAlreadyExist = FileExists,
-            FolderPathTooLong = PathUrlTooLongToUpload
+            FolderPathTooLong = PathUrlTooLongToUpload,
+            // ... and the add-in's upload code (009) in these.
+            PartiallySucceeded,
+            Succeeded = Ok,
+            Success = Ok,
+            UploadSuccess = Ok,
+            FileUploaded = Ok,
+            UploadedSuccessfully = Ok,
+            CommonException = Error,
+            Dublett = FileExists,
+            FileAlreadyExists = FileExists,
+            EmailAlreadyLogged = FileExists,
+            RequiredFieldEmpty = RequiresMetadata,
+            MissingRequiredData = RequiresMetadata,
+            PathUrlTooLong = PathUrlTooLongToUpload,
+            CustomFailed = PathUrlTooLongToUpload,
+            Processed = Ok,
+            ProcessedWithWarnings = RequiresMetadata
         }
     }
 }

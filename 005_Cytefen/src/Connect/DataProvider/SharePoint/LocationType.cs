@@ -13,6 +13,8 @@ namespace Cytefen.Connect.DataProvider.SharePoint
         Site,
         Folder,
         File,
-        Unknown
+        Unknown,
+        // The add-in (009) files a library's location under this name.
+        DocumentLibrary
     }
 }

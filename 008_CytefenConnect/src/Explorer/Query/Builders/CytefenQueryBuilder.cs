@@ -8,7 +8,7 @@ using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;
 using Cytefen.Connect.Explorer.Modal;
-using Cytefen.Connect.ViewModel.Sorting;
+using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Sorting;
 using Cytefen.Connect.LoggerHelp;
 using Microsoft.Extensions.Logging;
 

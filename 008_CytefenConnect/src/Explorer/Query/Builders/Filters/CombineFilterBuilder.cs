@@ -3,6 +3,7 @@ using Cytefen.Connect.Explorer.Query.Builders.Filters;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;
+using Cytefen.Connect.Outlook.VSTOAddIn.Query.Builders.Filters;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

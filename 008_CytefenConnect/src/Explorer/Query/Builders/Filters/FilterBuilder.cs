@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using Cytefen.Connect.Explorer.Query.Builders;
 using Cytefen.Connect.Explorer.Query.Builders.Filters;
-using Cytefen.Connect.ViewModel.Search;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;

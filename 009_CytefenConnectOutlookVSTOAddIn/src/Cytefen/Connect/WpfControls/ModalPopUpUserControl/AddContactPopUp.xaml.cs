@@ -16,7 +16,7 @@ using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.LoggerHelp;
-using Cytefen.Connect.Outlook.VSTOAddIn.Globals;
+using static Cytefen.Connect.Outlook.VSTOAddIn.Globals;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.Connect.WpfControls.Company;
@@ -324,7 +324,9 @@ namespace Cytefen.Connect.WpfControls.ModalPopUpUserControl
                             companyViewModel.SharepointEmailAddress = vm.CompanyEmail;
                             companyViewModel.ListWebAddresses = new List<WebAddresses>();
                             companyViewModel.OrganizationNumber = vm.CompanyOrgNo;
+#if OLDER_VERSION // left out of the build: needs what exists nowhere (ThisAddIn.ContactCompanyCreated)
                             ThisAddIn.ContactCompanyCreated = companyViewModel.CompanyName;
+#endif
 
                             // The result is either the response body or an exception message. The
                             // two branches below tell them apart by looking for a "companyName"

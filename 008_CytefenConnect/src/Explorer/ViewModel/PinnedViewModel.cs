@@ -1,0 +1,25 @@
+namespace Cytefen.Connect.Explorer
+{
+    /// <summary>
+    /// A pinned folder (or a location on its path) as the Explorer's quick access lists it.
+    /// </summary>
+    public class PinnedViewModel
+    {
+        public string DisplayName { get; set; }
+
+        public string Url { get; set; }
+
+        public LocationsType Type { get; set; }
+
+        public string LocationType { get; set; }
+
+        /// <summary>
+        /// Key of the pin record in the e-mail tracking service; unpinning deletes it.
+        /// </summary>
+        public string RowKey { get; set; }
+
+        public string WebUrl { get; set; }
+
+        public string Location2 { get; set; }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Cytefen.Connect.LoggerHelp;
+using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
+using Microsoft.Extensions.Logging;
+
+namespace Cytefen.Connect.Outlook.VSTOAddIn
+{
+    /// <summary>
+    /// The history pane: the mails being uploaded in this session above the user's log history.
+    /// </summary>
+    public partial class LogHistory : UserControl
+    {
+        private static readonly ILogger Logger = SerilogLogger.CreateLogger<LogHistory>();
+
+        public LogHistory()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Binds the upload list to this session's uploads and loads the history.
+        /// </summary>
+        public void LoadLogHistoryControls()
+        {
+            UploadMailsTasks.ItemsSource = Globals.ThisAddIn.EmailUploadTask.UploadMails;
+            UploadMailsTasks.Items.Refresh();
+            LoadLogHistory();
+        }
+
+        /// <summary>
+        /// Loads the history again, e.g. after a mail was logged.
+        /// </summary>
+        public void LoadLogHistory()
+        {
+            getHistoryLogs();
+        }
+
+        /// <summary>
+        /// Fetches the user's logged mails from the e-mail tracking service and shows them; must be
+        /// called on the control's thread.
+        /// </summary>
+        public async void getHistoryLogs()
+        {
+            try
+            {
+                var history = await EmailController.GetLogHistoryAsync().ConfigureAwait(true);
+                HistoryLogs.ItemsSource = history?.ConversationItems;
+                TxtNoHistory.Visibility = history?.NoConversationVisibility ?? Visibility.Visible;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "[{ClassName}][{MethodName}] loading the log history failed", nameof(LogHistory), nameof(getHistoryLogs));
+            }
+        }
+    }
+}
