@@ -296,9 +296,7 @@ public partial class CytefenAdxOlForm : ADXOlForm
                 // called below already do.
                 await ProcessEmailStatus(((EmailLogEventArgs)e).MailId).ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(((EmailLogEventArgs)e).MailId);
-#endif
             }
             // When only attachments were uploaded, the toast text changes from the default success
             // message to the file upload message.
@@ -313,9 +311,7 @@ public partial class CytefenAdxOlForm : ADXOlForm
             // empty id goes to the suggestions below.
             await ProcessEmailStatus("").ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
             mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions("");
-#endif
             mainWindow.ucHistory.LoadLogHistory();
         }
 
@@ -394,9 +390,7 @@ public partial class CytefenAdxOlForm : ADXOlForm
                 {
                     await ProcessEmailStatus(((EmailLogEventArgs)e).MailId).ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                     mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(((EmailLogEventArgs)e).MailId);
-#endif
 
                 }
             }
@@ -404,9 +398,7 @@ public partial class CytefenAdxOlForm : ADXOlForm
             {
                 await ProcessEmailStatus("").ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions("");
-#endif
             }
         }
         catch (Exception)
@@ -449,9 +441,7 @@ public partial class CytefenAdxOlForm : ADXOlForm
                 else
                 {
                     await ProcessEmailStatus(((EmailLogEventArgs)e).MailId).ConfigureAwait(false);
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                     mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(((EmailLogEventArgs)e).MailId);
-#endif
                 }
             }
             else
@@ -459,9 +449,7 @@ public partial class CytefenAdxOlForm : ADXOlForm
 
                 await ProcessEmailStatus("").ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions("");
-#endif
             }
 
             CollapseRecommendation();

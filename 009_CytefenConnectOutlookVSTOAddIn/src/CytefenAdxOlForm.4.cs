@@ -465,16 +465,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // The status is processed before suggestions are requested, so both refer to the
                 // same mail.
                 await ProcessEmailStatus((e as EmailLogEventArgs).MailId).ConfigureAwait(false);
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions((e as EmailLogEventArgs).MailId);
-#endif
             }
             else
             {
                 await ProcessEmailStatus().ConfigureAwait(false);
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions();
-#endif
             }
         }
 
@@ -525,9 +521,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 Task.Run(() => { mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(cancellationToken); });
-#endif
 
                 // The home screen is only switched to here when the sidebar is not visible.
                 if (!IsSideBarVisible())

@@ -386,10 +386,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 // Suggestions load with the caller's token, so a newer selection can cancel them.
-#if OLDER_VERSION // left out of the build: the suggestions panel of this version (WPFUserControls/RecommendationPanel) has no TriggerLoadSuggestions and no list to show suggestions in; EmailController.MapEmailToAutoSuggestedResultsAsync is the suggestion lookup it would call
                 await ExecuteInUiAsync(7,
                                        () => mainWindow.ucContainer.ucRecommendation.TriggerLoadSuggestions(cancellationToken));
-#endif
             }
             catch (Exception ex)
             {

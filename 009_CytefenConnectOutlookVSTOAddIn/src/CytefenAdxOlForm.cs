@@ -395,9 +395,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private async void UcSetting_SettingsChangedEvent(object sender, EventArgs e)
         {
-#if OLDER_VERSION // left out of the build: the suggestions panel has no settings of its own to refresh (RecommendationPanel.RefreshRecommendationsSettingsAsync exists nowhere)
             await mainWindow.ucContainer.ucRecommendation.RefreshRecommendationsSettingsAsync().ConfigureAwait(false);
-#endif
         }
 
         private async void UcHistory_LogHistoryCacheClearEvent(object sender, EventArgs e)

@@ -1,6 +1,11 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Cytefen.Connect.LoggerHelp;
+using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
+using Microsoft.Office.Interop.Outlook;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 {
@@ -29,6 +34,40 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         }
 
         public PanelHeaderViewModel PanelHeaderViewModel { get; } = new PanelHeaderViewModel();
+
+        /// <summary>
+        /// Loads the location suggestions for the mail with this entry id (the mail selected in the current
+        /// explorer when none is given) and shows them in the panel's list.
+        /// </summary>
+        public void TriggerLoadSuggestions(string mailId = null) => _ = LoadSuggestionsAsync(mailId, CancellationToken.None);
+
+        /// <summary>As above for the selected mail; a cancelled token (a newer selection) drops the result.</summary>
+        public void TriggerLoadSuggestions(CancellationToken cancellationToken) => _ = LoadSuggestionsAsync(null, cancellationToken);
+
+        /// <summary>Settings changed: the suggestions for the selected mail are loaded again.</summary>
+        public Task RefreshRecommendationsSettingsAsync() => LoadSuggestionsAsync(null, CancellationToken.None);
+
+        private async Task LoadSuggestionsAsync(string mailId, CancellationToken cancellationToken)
+        {
+            try
+            {
+                var application = Globals.ThisAddIn.Application;
+                var selection = application.ActiveExplorer()?.Selection;
+                MailItem mail = string.IsNullOrEmpty(mailId)
+                    ? (selection != null && selection.Count > 0 ? selection[1] as MailItem : null)
+                    : application.Session.GetItemFromID(mailId, Type.Missing) as MailItem;
+
+                var suggestions = await EmailController.MapEmailToAutoSuggestedResultsAsync(mail).ConfigureAwait(false);
+                if (cancellationToken.IsCancellationRequested)
+                    return;
+
+                await Dispatcher.InvokeAsync(() => lstSuggestions.ItemsSource = suggestions);
+            }
+            catch (System.Exception ex)
+            {
+                LoggerHelpSingleton.Instance.LogError(ex, "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
+            }
+        }
 
         /// <summary>Opens or closes the popup with a suggestion's location tree.</summary>
         public void SetLocationTreeViewPopupVisibility(bool visible)
