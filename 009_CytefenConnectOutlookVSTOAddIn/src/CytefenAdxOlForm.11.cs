@@ -231,9 +231,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(data.FolderUrl, data.FolderUrl);
             // The upload is started only after OpenContainer completes, so the mails go into the
             // folder just opened rather than into whatever was showing before.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsToParentFolder(data.MailIds);
-#endif
         }
     }
 }

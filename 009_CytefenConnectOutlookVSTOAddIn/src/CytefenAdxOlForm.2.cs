@@ -157,9 +157,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private void UcQuickAccess_QuickAccessFolderDropEvent(object sender, EventArgs e)
         {
             // A null folder is passed for an upload of the selected mails to the parent folder.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsToParentFolder(null);
-#endif
         }
 
         #region Event Methods
@@ -509,24 +507,18 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The tab is selected right after the load starts, not after it completes.
             ShowOpenFolderViewFromNavigateFolder(e);
             // Tab index 1 is used for company links, 4 for my links and 5 for teams.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.SelectNavigateTabItem(1);
-#endif
         }
         private async void ShowOpenFolderViewFromNavigateMylinkFolder(EventArgs e)
         {
             // Here the tab is selected before the load starts, which is the reverse of the
             // company-link order.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.SelectNavigateTabItem(4);
-#endif
             ShowOpenFolderViewFromNavigateFolder(e);
         }
         private async void ShowOpenFolderViewFromNavigateTeamsFolder(EventArgs e)
         {
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.SelectNavigateTabItem(5);
-#endif
             ShowOpenFolderViewFromNavigateFolder(e);
         }
         #endregion

@@ -743,9 +743,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ShowEmptyOpenFolderView(e, false);
             // A navigation opens a fresh folder view, so back-button history from an earlier
             // folder is dropped.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ResetBackButtonData();
-#endif
         }
 
         private void Sidebar_NavigateEvent(object sender, EventArgs e)
@@ -753,9 +751,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             HideAllScreens();
             ShowEmptyOpenFolderView(e, false);
             HideSideBar();
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ResetBackButtonData();
-#endif
             ShowBottomBar();
         }
 

@@ -132,9 +132,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                     // The current folder view is reloaded before the bottom bar messages are
                     // hidden.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                     await mainWindow.ucOpenFolder.LoadCurrentView();
-#endif
                     HideBottomBarMessages();
                 }
                 else if (Globals.ThisAddIn.PreviousBottomBarButtonSelection == "setting")

@@ -40,9 +40,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // search text is shown whenever it is present.
                 if (!string.IsNullOrEmpty(uploadEventArgs.SearchText) && fromHomeSearch)
                 {
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (OpenFolder.GlobalSeaarch exists nowhere); the search text is put into SearchTermTextBox below
                     await mainWindow.ucOpenFolder.GlobalSeaarch(uploadEventArgs.SearchText, fromHomeSearch);
-#endif
                 }
 
                 // The ShowTeamsTab setting is fetched once. After that, the IsShowTeamsSet flag
@@ -164,9 +162,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             // The folder is opened first, and then the selected mails are uploaded into it.
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(uploadEventArgs.FolderUrl, uploadEventArgs.FolderUrl, null, false, false, false, false, "");
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsFolder(uploadEventArgs.FolderUrl, uploadEventArgs.WebUrl, null);
-#endif
         }
 
         private async void LoadViewAndUploadMailsToFolder(EventArgs e)
@@ -189,9 +185,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(uploadEventArgs.FolderUrl, uploadEventArgs.FolderUrl, null, true, false, false, false, "");
             // Unlike UploadMailsToFolder, this passes the mail ids along, after reloading the
             // quick-access data.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.UploadSelectedMailsFolder(uploadEventArgs.FolderUrl, uploadEventArgs.WebUrl, uploadEventArgs.MailIds);
-#endif
         }
 
         private async void OpenCompanyLink(EventArgs e)

@@ -324,9 +324,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // to double width for browsing.
                 if (!string.IsNullOrEmpty(searchString))
                 {
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                     await mainWindow.ucOpenFolder.Instance_DisplaySearchResultAsync(this, EventArgs.Empty).ConfigureAwait(false);
-#endif
                 }
                 else
                 {
@@ -887,9 +885,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             }
 
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (OpenFolder.LoadMostUsedTreeView exists nowhere); NavigateQuickAccessClickedAsync binds tvMostUsed to MostUsedFolders
             mainWindow.ucOpenFolder.LoadMostUsedTreeView(NavigateQuickAccessViewModel.MostUsedFolders);
-#endif
         }
 
         private async Task ShowRecent()
@@ -1097,9 +1093,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             EnableQuickAccessControls();
 
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.RecentAndMostUsed();
-#endif
 
           await LoadRecent().ConfigureAwait(false);
           await LoadMostUsed().ConfigureAwait(false);
@@ -1117,9 +1111,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             LoadCompanyLinksData();
 
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.RecentAndMostUsed();
-#endif
         }
 
         private async void TeamsEventClicked(object sender, EventArgs e)
@@ -1131,9 +1123,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             await LoadTeams().ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.TeamsTreeView();
-#endif
         }
 
         private async void FavouritesClicked(object sender, EventArgs e)
@@ -1142,9 +1132,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             QuickAccessButtonSelection(mainWindow.ucOpenFolder.btnFavorites);
 
             EnableQuickAccessControls();
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.RecentTreeView();
-#endif
         }
 
         private void ShowOpenFolderViewFromNavigateFolderDoubleClick(object sender, EventArgs e)
