@@ -554,8 +554,11 @@ public partial class CytefenAdxOlForm : ADXOlForm
     /// RefreshLogHistoryAsync is not awaited here, so the success notice shows before the history
     /// refresh finishes.
     /// </summary>
-    private void UcContainer_MetadataUpdateSuccessEvent(object sender, EventArgs e)
+    private async void UcContainer_MetadataUpdateSuccessEvent(object sender, EventArgs e)
     {
+        // The edited mail's fields are saved, so its location no longer has a sync error; the error count is renewed.
+        await EmailController.UpdateEmailSyncStatusAsync(mainWindow.ucContainer.UcMetadataAttachment.Location, EmailStatus.Synced.ToString());
+        await EmailController.PopulateMetadataErrorCountAsync();
         Invoke(new Action(() =>
         {
             EmailController.RefreshLogHistoryAsync();

@@ -71,6 +71,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             // Side bar (collapsed pane)
             sidebar.ExpandTaskPaneEvent += ExpandTaskPane;
+            // Every side bar button raises ExpandTaskPaneEvent; btnHome_Click opens the section it named in
+            // ExpandEventSourceProperty (home, notifications, synced mail, sync error, history, settings, contacts, expand).
+            sidebar.ExpandTaskPaneEvent += btnHome_Click;
             sidebar.ShowSearchPaneEvent += ShowSearchTaskPane;
             sidebar.LoadHistoryEvent += LoadHistoryPane;
             sidebar.LoadSettingsEvent += LoadSettingPane;
@@ -89,6 +92,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             TopBarAndContainer container = mainWindow.ucContainer;
             container.CollapseTaskPaneEvent += CollapseTaskPane;
             container.LoggedNotificationMessageEvent += ShowLoggedNotification;
+            container.ucNotificatonPanel.LoggedNotificationMessageEvent += ShowLoggedNotification;
             container.LoggedFailureNotificationMessageEvent += ShowFailureLoggedNotification;
             container.MetadataClickEvent += UcContainer_MetadataClickEvent;
             container.ShowHomeButtonBorderEvent += Invoke_ShowHomeButtonBorderEvent;
@@ -152,6 +156,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             openFolder.CopyActionEvent += CopyActionClick;
             openFolder.DownloadActionEvent += DownloadActionClick;
             openFolder.OpenActionEvent += OpenActionClick;
+            openFolder.SelectNotificationBottomBarEvent += NotificationIconHighlight;
 
             // Settings
             mainWindow.ucSetting.CollapseTaskPaneEvent += CollapseSettingsTaskPane;

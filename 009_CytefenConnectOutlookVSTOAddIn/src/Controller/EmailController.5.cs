@@ -538,6 +538,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             await GlobalAppSettings.Instance.RenderWebView2Task.Task.ConfigureAwait(false);
 
             await CytefenConnectContext.Instance.ObjMainWindow.ucContainer.ucConnectCapture.ucCapture.PreviewControl.ExecuteScript("GetMetadataErrorCountByRowKeysList();").ConfigureAwait(false);
+#else
+            // The mails with a metadata (sync) error are counted from the log history for the sync-error badge.
+            await UpdateSyncErrorEmailsCountAsync().ConfigureAwait(false);
 #endif
         }
 
