@@ -149,13 +149,11 @@ public partial class CreateCaseModal : UserControl
             // to the catch block or gives null, so no contact task is started and
             // _contactCreationTask stays null.
             objMailItem = Globals.ThisAddIn.Application.ActiveExplorer().Selection[1] as Microsoft.Office.Interop.Outlook.MailItem;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddOrGetContactDetailsAsync, EmailController)
             if (objMailItem != null)
             {
                 //Contact creation task
-                _contactCreationTask = EmailController.AddOrGetContactDetailsAsync(objMailItem);
+                _contactCreationTask = EmailController.CreateOrGetContactAsync(objMailItem);
             }
-#endif
 
             IsButtonsVisible = true;
         }

@@ -72,7 +72,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // A double click only opens files. Folders, sites and search locations are entered
                 // on a single click instead, so double-clicking them does nothing here.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenFileDefault, TriggerCompanyEventReceiverToCreateFolder)
                 if (e.ClickCount >= 2)
                 {
                     if (_formStateHandler.Current.ContainerLocation != null)
@@ -304,7 +303,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         }
                     }
                 }
-#endif
 
                 // This block also runs after a double click or an unmatched single click, using
                 // whatever container is current.

@@ -439,9 +439,7 @@ public partial class OpenFolder
                                                          _locationInformation
                                                          : null;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (QueryDataAndUpdateTreeViewAsync, allSiteSearch)
             await QueryDataAndUpdateTreeViewAsync(allSiteSearch: false);
-#endif
 
             ILocationInformation LoInfo = null;
 
@@ -525,13 +523,9 @@ public partial class OpenFolder
         var recursive = false;
         var recursiveLocation = string.Empty;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (SharePointLocationInformation, locationUrl)
         var info = new SharePointLocationInformation(locationUrl);
-#endif
         var state = _formStateHandlerTemp.Current;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (GetContainerByLocationInformationAsync, locationInformation)
         state.ContainerLocation = await GetContainerByLocationInformationAsync(info);
-#endif
 
         var x = (SharePointLocationInformation) _formStateHandlerTemp
                                                 .Current.ContainerLocation.LocationInformation;
@@ -543,23 +537,19 @@ public partial class OpenFolder
                                                                              .ContainerLocation
                                                                              .LocationInformation;
         }
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (SharePointLocationInformation, locationUrl)
         else if (FileFolderLocationPathList.Count > 0)
         {
             currentlocationInformation =
                 new SharePointLocationInformation(
-                    locationUrl: FileFolderLocationPathList[index: 0]);
+                    url: FileFolderLocationPathList[index: 0]);
         }
         else if (_locationInformation != null)
         {
             currentlocationInformation =
                 (SharePointLocationInformation) _locationInformation;
         }
-#endif
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (QueryDataAndUpdateTreeViewAsync, allSiteSearch)
         await QueryDataAndUpdateTreeViewAsync(allSiteSearch: false);
-#endif
 
         SiteNode super = null;
         ILocationInformation LoInfo = null;

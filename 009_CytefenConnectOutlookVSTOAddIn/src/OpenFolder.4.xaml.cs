@@ -67,9 +67,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             Cytefen.Connect.ViewModel.DictionaryValue dictionaryValue = (TelerikSearchGrid.SelectedItem as DataGridRowRecord).DictionaryValue;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenFileDefault, OpenFolder)
             this.OpenFileDefault(dictionaryValue.FieldValueItem);
-#endif
         }
 
         private void BtnSingleDownload_Click(object sender, RoutedEventArgs e)
@@ -97,7 +95,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             string fileNameExt = string.Empty;
             string url = string.Empty;
             Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem dataContext = null;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.Controllers.UtilityFunctions, Tools)
             if (sender is RadContextMenu && telerikRoutedEventArgs != null)
             {
                 // From a context menu, the item comes from the clicked menu item's DataContext.
@@ -107,7 +104,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 url = dataContext.ItemUrl; // File Url
                 fileWebUrl = dataContext.WebUrl; // Web Url
 
-                fileName = Cytefen.Connect.Controllers.UtilityFunctions.Tools.GetTheFileName(url); // eg. Marketing.jpeg
+                fileName = Cytefen.Connect.Outlook.VSTOAddIn.Tools.GetTheFileName(url); // eg. Marketing.jpeg
                 fileNameExt = GetTheExtension(fileName); // eg. jpeg
                 currentFolderUrl = url.Substring(0, url.LastIndexOf("/"));
                 var uri = new Uri(currentFolderUrl);
@@ -120,14 +117,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 url = fileMetaData[0];
                 var serverBasePath = new Uri(fileMetaData[1]).GetLeftPart(System.UriPartial.Authority);
                 fileWebUrl = fileMetaData[1];// fileMetaData[1] will be fileWebUrl
-                fileName = Cytefen.Connect.Controllers.UtilityFunctions.Tools.GetTheFileName(url);// fileMetaData[0] will be file Url
+                fileName = Cytefen.Connect.Outlook.VSTOAddIn.Tools.GetTheFileName(url);// fileMetaData[0] will be file Url
                 fileNameExt = GetTheExtension(fileName); //fileName will be Fromn sharepoint
                 string folderPath1 = url.Substring(0, url.LastIndexOf("/")); // [0]url --Getting the Folder Path
                 var folderFullPath = new Uri(serverBasePath + folderPath1);//[1]webUrl Getting the base Server Path
                 currentFolderUrl = folderPath1; // folderUrl
                 currentFolderUrLfull = folderFullPath.ToString(); // full folder path
             }
-#endif
 
             ModalDialog dialog = null;
 #if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.WpfControls.ModalPopUps.IDialogModel, Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog, Cytefen.LocationData.SharePoint.LocationInf)
@@ -377,7 +373,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             string fileNameExt = string.Empty;
             string currentFolderUrl = string.Empty;
             string currentFolderUrLfull = string.Empty;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.Controllers.UtilityFunctions, Tools)
             if (sender is RadContextMenu)
             {
                 Telerik.Windows.RadRoutedEventArgs telerikRoutedEventArgs = e as Telerik.Windows.RadRoutedEventArgs;
@@ -386,7 +381,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var dataContext = ((FrameworkElement)((Telerik.Windows.RadRoutedEventArgs)telerikRoutedEventArgs).OriginalSource as RadMenuItem).DataContext as Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem;
                     var url = dataContext.ItemUrl;
                     fileWebUrl = dataContext.WebUrl;
-                    fileName = Cytefen.Connect.Controllers.UtilityFunctions.Tools.GetTheFileName(url); //Marketing.jpeg
+                    fileName = Cytefen.Connect.Outlook.VSTOAddIn.Tools.GetTheFileName(url); //Marketing.jpeg
                     fileNameExt = GetTheExtension(fileName);
                     currentFolderUrl = url.Substring(0, url.LastIndexOf("/"));
                     var uri = new Uri(currentFolderUrl);
@@ -400,14 +395,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 var url = fileMetaData[0]; //[0]url
                 var serverBasePath = new Uri(fileMetaData[1]).GetLeftPart(System.UriPartial.Authority);//[1]webUrl Getting the base Server Path
                 fileWebUrl = fileMetaData[1];// fileMetaData[1] will be fileWebUrl
-                fileName = Cytefen.Connect.Controllers.UtilityFunctions.Tools.GetTheFileName(url);// fileMetaData[0] will be file Url
+                fileName = Cytefen.Connect.Outlook.VSTOAddIn.Tools.GetTheFileName(url);// fileMetaData[0] will be file Url
                 fileNameExt = GetTheExtension(fileName); //fileName will be Fromn sharepoint
                 string folderPath1 = url.Substring(0, url.LastIndexOf("/")); // [0]url --Getting the Folder Path
                 var folderFullPath = new Uri(serverBasePath + folderPath1);//[1]webUrl Getting the base Server Path
                 currentFolderUrl = folderPath1; // folderUrl
                 currentFolderUrLfull = folderFullPath.ToString(); // full folder path
             }
-#endif
             Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog dialog = null;
             IDialogModel dialogModel = ModalPopUpHelper.CreateDialogModelForRename(fileName, async (parameter) =>
             {
@@ -471,9 +465,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             });
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (dialogModel)
             dialog = Cytefen.Connect.Controllers.Utility.ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
-#endif
             dialog.ShowDialog();
         }
         /// <summary>
@@ -685,7 +677,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private void btnMultiDelete_Click(object sender, RoutedEventArgs e)
         {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.WpfControls.ModalPopUps.IDialogModel, Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog)
             if (FileLocationPathList != null && FileLocationPathList.Count > 0)
             {
                 var fileMetaData = FileLocationPathList[0].Split(_splitChar);
@@ -725,10 +716,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     });
                     ReloadOpenFolderItems().ConfigureAwait(false);
                 });
-                dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                dialog = dialogModel;
                 dialog.ShowDialog();
             }
-#endif
         }
 
         private async void BtnMultiDownload_Click(object sender, RoutedEventArgs e)
@@ -1098,9 +1088,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
 
             // Load table
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (QueryDataAndUpdateTreeViewAsync)
             await QueryDataAndUpdateTreeViewAsync(false);
-#endif
 
 
             var itemlocationInformation = default(Cytefen.LocationData.Abstraction.Location.ILocationInformation);

@@ -186,7 +186,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 result = await FileOperations.RenameFile(fileWebUrl, currentFolderUrLfull, currentFolderUrl, fileName, newName).ConfigureAwait(false);
             }
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (LogHistoryCacheClear)
             if (result.result)
             {
                 LogHistoryCacheClear(e);
@@ -210,7 +209,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 });
 
             }
-#endif
         }
 
         #endregion
@@ -225,7 +223,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             var isDeleted = await FileOperations.DeleteSingleFileBasedOnUrl(fileAbsoluteUrl).ConfigureAwait(false);
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (LogHistoryCacheClear)
             if (isDeleted)
             {
                 // The history cache is cleared only after a successful delete; a failed delete
@@ -236,7 +233,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 this.Dispatcher.Invoke(() => ModalPopUpHelper.ShowMessage(CytefenResource.DeleteFileErrorMessage, CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle));
             }
-#endif
 
             this.Dispatcher.Invoke(() => Globals.ThisAddIn.TpControl.HideLoader());
 

@@ -415,14 +415,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             else
                 containerLocation = await GetContainerByLocationInformationAsync(sharePointLocationInformation);
             // The container's own title is the default favourite name.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (containerLocation)
             var title = await containerLocation.GetTitle();
-#endif
             try
             {
                 // When a link-list item is selected, its non-empty Title replaces the default
                 // name; a failure reading it is logged and the container title is kept.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (title)
                 if (this._selectedLinkListItem != null)
                 {
                     var webTitle =
@@ -430,7 +427,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     if (!string.IsNullOrEmpty((string)webTitle))
                         title = (string)webTitle;
                 }
-#endif
             }
             catch (System.Exception ex)
             {
@@ -438,13 +434,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             // Pin data comes from the container's location, which for a document is its parent
             // folder rather than the document.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (containerLocation)
             var sharePointLocationInformationParent =
                 (SharePointLocationInformation)((IHandlerItem)containerLocation).LocationInformation;
-#endif
             // The naming dialog is shown only when a title exists; an empty title leaves nothing
             // pinned and no message shown.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (title)
             if (!string.IsNullOrEmpty(title))
             {
 
@@ -461,7 +454,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     WebUrl = (sharePointLocationInformationParent).SiteUrl
                 }, true, true);
             }
-#endif
         }
     }
 }

@@ -47,23 +47,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
     {
         #region Methods
 
-        private async Task QueryDataAndUpdateTreeViewAsync()
+        private async Task QueryDataAndUpdateTreeViewAsync(bool allSiteSearch = false)
         {
             try
             {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ViewTypes)
-                var lstView = await _formStateHandlerTemp.Current.ContainerLocation.GetLocationHandlerViews(nameof(ViewTypes.Display));
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (lstView)
+                var lstView = await _formStateHandlerTemp.Current.ContainerLocation.GetLocationHandlerViews(nameof(Cytefen.LocationData.SharePoint.Schema.ViewType.Display));
                 var view = lstView.FirstOrDefault(v => v.IsDefaultView);
-#endif
                 // The query runs before the view is checked, but its result is only used when a
                 // default display view exists.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (view)
                 var result = await QueryDataForTreeViewAsync(view);
-#endif
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (view)
                 if (view != null)
                 {
                     var dynamicListSource = new DynamicListSource(view, null);
@@ -75,7 +68,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         await SetTreeViewDataAsync(dynamicListSource);
                     }
                 }
-#endif
             }
             catch (System.Exception ex)
             {
