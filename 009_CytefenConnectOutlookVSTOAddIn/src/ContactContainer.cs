@@ -645,9 +645,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                     var resultString = await GetresultsAsync(ContactContainer._serviceApiUrl + "/api/contact/getdetails/" + selectdContactId);
                     Contact contactDetailResults = JsonConvert.DeserializeObject<Contact>(resultString);
-                    // The files tab loads before the main details are shown, so the loader covers
-                    // both requests.
+                    // The files and cases tabs load before the main details are shown, so the
+                    // loader covers all these requests.
                     await ContactTabContainerControl.LoadFileTabAsync(selectdContactId);
+                    await ContactTabContainerControl.LoadCasesTabAsync(contactDetailResults.ContactUid);
                     LoadContactDetails(contactDetailResults, isEdited);
                 }
                 else if (selectedIsCompany == "True")
@@ -1126,25 +1127,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // 0 tells the dialog, and later the Closed handler, that this is a new entry.
             Globals.ThisAddIn.ContactCompanyId = 0;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddContact)
             var addContactWindow = new AddContact(){ Title = CytefenResource.NewContact, TxtTitle = { Text = CytefenResource.NewContact }
             };
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.ContactCreatedNotificationMessageEvent += ContactCreatedNotificationEvent; 
             addContactWindow.ContactCreatedNotificationFailureEvent += ContactCreatedNotificationFailureEvent;
             addContactWindow.ContactExistsNotificationMessageEvent += ContactExistsNotificationMessageEvent;
             addContactWindow.ContactActivatedNotificationMessageEvent += ContactActivatedNotificationMessageEvent;
             addContactWindow.Closed += ObjAddContactWindow_Closed;
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (WpfDialogHelper)
             WpfDialogHelper.CenterDialogOnProcessWindow(addContactWindow, sender as FrameworkElement);
-#endif
             // ShowDialog blocks until the dialog closes, and the Closed handler then reloads the
             // listing.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.ShowDialog();
-#endif
         }
 
         private async void BtnEditContactCompany_Click(object sender, RoutedEventArgs e)
@@ -1159,7 +1152,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             // "False" opens the contact editor; every other value, including an empty one, opens
             // the company editor.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddCompany, AddContact, WpfDialogHelper)
             if (selectedIsCompany == "False")
             {
                 var addContactWindow = new AddContact()
@@ -1191,33 +1183,24 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 WpfDialogHelper.CenterDialogOnProcessWindow(addContactWindow, sender as FrameworkElement);
                 addContactWindow.ShowDialog();
             }
-#endif
         }
 
         private void BtnNewCompany_Click(object sender, RoutedEventArgs e)
         {
             Globals.ThisAddIn.ContactCompanyId = 0;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddCompany)
             var addContactWindow = new AddCompany()
             {
 
                 Title = CytefenResource.NewCompany,
                 TxtTitle = { Text = CytefenResource.NewCompany }
             };
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.CompanyCreatedNotificationMessageEvent += CompanyCreatedNotificationEvent;
             addContactWindow.CompanyCreatedNotificationFailureEvent += CompanyCreatedNotificationFailureEvent;
             addContactWindow.CompanyExistsNotificationMessageEvent += CompanyExistsNotificationMessageEvent;
             addContactWindow.CompanyActivatedNotificationMessageEvent += CompanyActivatedNotificationMessageEvent;
             addContactWindow.Closed += ObjAddContactWindow_Closed;
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (WpfDialogHelper)
             WpfDialogHelper.CenterDialogOnProcessWindow(addContactWindow, sender as FrameworkElement);
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (addContactWindow)
             addContactWindow.ShowDialog();
-#endif
         }
 
         private void BtnExportContact_Click(object sender, RoutedEventArgs e)

@@ -31,6 +31,7 @@ using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
 using Cytefen.LocationData.Abstraction;
+using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using IField = Cytefen.LocationData.Abstraction.Schema.Information.IField;
@@ -210,7 +211,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private void StopProjectSearch()
         {
-            _projectSearchTimer.Tick -= StartContactSearch;
+            _projectSearchTimer.Tick -= StartProjectSearch;
             _projectSearchTimer.Stop();
         }
 
@@ -242,7 +243,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // Stopping here makes each armed timer fire once instead of repeating every 500 ms.
             StopCompanySearch();
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (FindCompanies)
             if (_companyRadAutobox != null)
             {
                 // Company results reuse the contact template, so the box must carry a
@@ -294,7 +294,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     this.Dispatcher.Invoke(() => { contactSearchObject.IsSearching = false; });
                 }
             }
-#endif
         }
 
         private void StopCompanySearch()
@@ -384,7 +383,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 autobox.Populate(string.Empty);
             }
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (IPeoplePickerObject, LocationDataField)
             else
             {
                 try
@@ -416,7 +414,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     _logger.LogError(ex.ToString(), "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
                 }
             }
-#endif
         }
         /// <summary>
         /// A null result is treated as empty, so the target collection is always cleared. The
@@ -500,11 +497,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             };
             // Only the page returned by QueryPaged is used, so the suggestion list is limited to
             // that page.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (IHandler, QueryPaged)
-            var pagedResult = await locationContainer.Handler.QueryPaged(query, null);
-#endif
+            var pagedResult = await locationContainer.QueryPaged(query, null);
             var userSuggestions = new List<IUserSuggestion>();
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (pagedResult)
             foreach (var userItem in pagedResult.Items)
             {
                 var suggestion = new UserSuggestion
@@ -521,7 +515,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 userSuggestions.Add(suggestion);
             }
-#endif
 
             return userSuggestions;
         }
@@ -615,6 +608,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             this.Dispatcher.Invoke(() =>
             {
                 LoadingPanel.IsLoading = false;
+                // The hosting dialog's Create button starts disabled (CytefenRibbon) and is enabled
+                // once the form has loaded; without a dialog it is left as it was.
+                if (Window.GetWindow(this)?.FindName("Root") is Grid { DataContext: Cytefen.Connect.WpfControls.ModalPopUps.IDialogModel dialogModel })
+                {
+                    dialogModel.PrimaryButton.IsEnabled = true;
+                }
             });
         }
 
@@ -624,7 +623,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 LoggerNew.LogInformation("Entered in {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath());
                 // The data source provider is assigned before the bucket load starts below.
-                CaseController.DataSourceProvider = await Connect.Controllers.DataSource.GlobalDataSourceProvider
+                _dataSourceProvider = CaseController.DataSourceProvider = await Connect.Controllers.DataSource.GlobalDataSourceProvider
                     .SharePointProviderObject()
                     .ConfigureAwait(true);
 

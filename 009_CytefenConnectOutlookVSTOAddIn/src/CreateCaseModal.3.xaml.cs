@@ -129,13 +129,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <summary>
         /// The controller returns JSON text, which is deserialized into the search result list.
         /// </summary>
-#if OLDER_VERSION // left out of the build: needs CompanyController.FindCompanyAsync, which exists nowhere
         private static async Task<List<SearchCompany>> FindCompanies(string searchText)
         {
             var companies = await CompanyController.FindCompanyAsync(searchText);
             return JsonConvert.DeserializeObject<List<SearchCompany>>(companies);
         }
-#endif
 
 
         internal class PeoplePickerSearchTask
@@ -217,7 +215,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private object GetOutlookSession() => Globals.ThisAddIn.Application.Session.MAPIOBJECT;
 
-#if false // repeat of HideLoader/ShowLoader: the ones built are in CreateCaseModal.2.xaml.cs (they go through the Dispatcher; the callers call them off the UI thread after ConfigureAwait(false))
+#if false // repeat of HideLoader/ShowLoader: the ones built are in CreateCaseModal.2.xaml.cs (they go through the Dispatcher; the callers call them off the UI thread after ConfigureAwait(false)); .2's HideLoader also enables the dialog's Create button as this one did
         private void HideLoader()
         {
             ItemGridPanel.Visibility = Visibility.Visible;
@@ -292,12 +290,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // The handlers are wired before the box is added to CaseObjects, so the box reacts
                 // to input as soon as it is shown.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (TextBox_OnGotFocus, TextBox_OnKeyDown, TextBox_OnKeyUp, TextBox_OnLostFocus)
                 fieldValueTextBox.OnKeyDown += TextBox_OnKeyDown;
                 fieldValueTextBox.OnKeyUp += TextBox_OnKeyUp;
                 fieldValueTextBox.OnGotFocus += TextBox_OnGotFocus;
                 fieldValueTextBox.OnLostFocus += TextBox_OnLostFocus;
-#endif
 
                 ObjCaseViewModel.CaseObjects.Add(fieldValueTextBox);
             }

@@ -304,7 +304,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             return validCaseBucketList;
         }
 
-        private async Task<DefaultValuesContext> SetDefaultValuesContext(MailItem mailItem)
+        private static async Task<DefaultValuesContext> GetDefaultValuesContext(MailItem mailItem)
         {
             List<Contact> contacts = await Controller.ContactsController.CreateOrGetContactsAsync(mailItem, true);
             

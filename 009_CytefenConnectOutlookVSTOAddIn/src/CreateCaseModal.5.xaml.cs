@@ -81,7 +81,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 						});
 						return new ValueTuple<string, string>(string.Empty, "Empty Field");
 					}
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CreateCaseModal, GetFiledValues)
 					else
 					{
 						this.ShowLoader();
@@ -128,7 +127,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 							return new ValueTuple<string, string>(caseNumber.ToString(), caseFolderBaseUrl);
 						}
 					}
-#endif
 				}
 				catch (Exception ex)
 				{
@@ -268,7 +266,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 					});
 					this.ShowLoader();
 					object item = (sender as ComboBox)?.SelectedItem;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CreateCaseModal, GetDefaultValuesContext, LoadCaseObjects)
 					if (item != null)
 					{
 						IView tmpCaseView = item as IView;
@@ -294,7 +291,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 							});
 						}
 					}
-#endif
 				}
 				catch (Exception ex)
 				{

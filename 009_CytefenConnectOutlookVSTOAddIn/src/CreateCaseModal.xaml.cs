@@ -58,7 +58,7 @@ public partial class CreateCaseModal : UserControl
     private readonly string _parentCaseTitleFieldName = "CytefenParentCaseTitleBase";
     private readonly string _parentCaseNoFieldName = "CytefenParentCaseNoBase";
     private readonly HashSet<string> _excludedFieldsList = new() { "CytefenVacDays", "CytefenVacDaysPercent", "CytefenVacDaysRemaining"};
-    private readonly DataSourceProvider _dataSourceProvider;
+    private DataSourceProvider _dataSourceProvider;
     private readonly DispatcherTimer _contactSearchTimer = new();
     private readonly DispatcherTimer _companySearchTimer = new();
     private readonly DispatcherTimer _projectSearchTimer = new();
@@ -82,6 +82,7 @@ public partial class CreateCaseModal : UserControl
         InitializeComponent();
         Loaded += CreateCaseModal_Loaded;
         _peopleSearchTimer = new(PeopleSearchCallbackTimer);
+        _peoplePickerQueue = new(1);
         CreateCaseRoot.DataContext = this;
         _logger = SerilogLogger.CreateLogger<DataSourceProvider>();
         ObjCaseViewModel.CaseObjects = new ObservableCollection<IFieldObject>();
@@ -309,7 +310,6 @@ public partial class CreateCaseModal : UserControl
       try
         {
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (AddAutoCompleteField, AddCompanySearchField, AddContactSearchField, AddLookupField, AddNumberField, AddPeoplePickerField, ConvertFieldsAsync, CreateCa)
             if (objCaseListView != null)
             {
                 var hideFields = SelectedCaseBucket.CaseContainer.DefaultView?.HideFields?.Fields;
@@ -402,7 +402,6 @@ public partial class CreateCaseModal : UserControl
                     }
                 }
             }
-#endif
         }
         catch (Exception ex)
         {
@@ -448,13 +447,11 @@ public partial class CreateCaseModal : UserControl
         // Only a required field that starts empty gets the orange-red border. Fields that already
         // have a value, and optional fields, get a neutral border.
         textboxField.BorderBrush = string.IsNullOrEmpty(currencyVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CheckNumericalInput, CreateCaseModal, TextBox_OnGotFocus, TextBox_OnKeyDown, TextBox_OnKeyUp, TextBox_OnLostFocus)
         textboxField.OnKeyDown += TextBox_OnKeyDown;
         textboxField.OnKeyUp += TextBox_OnKeyUp;
         textboxField.OnGotFocus += TextBox_OnGotFocus;
         textboxField.OnLostFocus += TextBox_OnLostFocus;
         textboxField.PreviewTextInput += this.CheckNumericalInput;
-#endif
         ObjCaseViewModel.CaseObjects.Add(textboxField);
     }
 
@@ -492,12 +489,10 @@ public partial class CreateCaseModal : UserControl
             }
 
             textboxField.BorderBrush = string.IsNullOrEmpty(noteVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (TextBox_OnGotFocus, TextBox_OnKeyDown, TextBox_OnKeyUp, TextBox_OnLostFocus)
             textboxField.OnKeyDown += TextBox_OnKeyDown;
             textboxField.OnKeyUp += TextBox_OnKeyUp;
             textboxField.OnGotFocus += TextBox_OnGotFocus;
             textboxField.OnLostFocus += TextBox_OnLostFocus;
-#endif
             ObjCaseViewModel.CaseObjects.Add(textboxField);
         }
         catch (Exception ex)
@@ -539,10 +534,8 @@ public partial class CreateCaseModal : UserControl
             }
 
             datePickerField.BorderBrush = string.IsNullOrEmpty(dateTimeVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (DatePicker_OnGotFocus, DatePicker_OnLostFocus)
             datePickerField.OnGotFocus += DatePicker_OnGotFocus;
             datePickerField.OnLostFocus += DatePicker_OnLostFocus;
-#endif
             ObjCaseViewModel.CaseObjects.Add(datePickerField);
         }
         catch (Exception ex)
@@ -605,10 +598,8 @@ public partial class CreateCaseModal : UserControl
             }
 
             comboboxField.BorderBrush = string.IsNullOrEmpty(val) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ComboBox_OnGotFocus, ComboBox_OnLostFocus)
             comboboxField.OnGotFocus += ComboBox_OnGotFocus;
             comboboxField.OnLostFocus += ComboBox_OnLostFocus;
-#endif
             ObjCaseViewModel.CaseObjects.Add(comboboxField);
         }
         catch (Exception ex)

@@ -45,9 +45,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             LoadCompanyLinksData();
             LoadMyLinksData();
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView();
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             this.mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(fileCountForUpload: 5);
-#endif
 
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(((LoggedEmailViewModel)logEmailDetails.LoggedEmailViewModel).EmailDataContainer.Location, ((LoggedEmailViewModel)logEmailDetails.LoggedEmailViewModel).LogLocationName, null, true);
         }
@@ -61,9 +59,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             this.mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView();
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             this.mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(fileCountForUpload: 5);
-#endif
             var locationLink = ((OpenNavButtonArgs)e).LocationLink;
 
             // Strips the list's default view page so the address names the library itself; for
@@ -114,9 +110,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 this.mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(fileCountForUpload: 5);
-#endif
 
                 IMyLink vm = null;
 

@@ -206,9 +206,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The upload view is reset and then expanded for 5 before the folder opens. The expand
             // task is not awaited, so OpenContainer starts while the panel is still expanding.
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5);
-#endif
 
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(selectedItem.Url, selectedItem.DisplayName);
         }
@@ -224,9 +222,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }));
             // ConfigureAwait(false) lets everything after this await, including OpenContainer and
             // the upload, resume off the UI thread.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
-#endif
             var data = (QuickAccessFolderEventArgs)e;
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(data.FolderUrl, data.FolderUrl);
             // The upload is started only after OpenContainer completes, so the mails go into the

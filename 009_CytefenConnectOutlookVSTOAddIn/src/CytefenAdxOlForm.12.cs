@@ -39,9 +39,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			// gives null and throws on FolderNameDetails.
 			var folderName = (((MenuItem)((RoutedEventArgs)e).OriginalSource).DataContext as FolderNameMenu).FolderNameDetails;
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
-#endif
 			await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(folderName.LogLocationPath, folderName.LogLocationName);
 		}
 
@@ -71,9 +69,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			// A null list, meaning a plain click with nothing wrapped, is passed on as is, so the
 			// upload view shows no multi-mail selection.
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
-#endif
 			var displayName = string.Empty;
 			// The click can land on any element of the item template. Each supported element type
 			// carries the same FolderName DataContext, and clicks on other element types open
@@ -126,9 +122,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			LoadCompanyLinksData();
 			LoadMyLinksData();
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
-#endif
 			var path = string.Empty;
 			switch (((RoutedEventArgs)e).OriginalSource.GetType().Name)
 			{
@@ -194,9 +188,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			var team = (Team)((TextBlock)((RoutedEventArgs)eventArgs).OriginalSource).DataContext;
 
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
-#endif
 
 			// The library URL is passed twice: once as the location to open, and once so the
 			// container knows it was opened from a team.
@@ -218,9 +210,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			LoadCompanyLinksData();
 			LoadMyLinksData();
 			Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
 			mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
-#endif
 			switch (((RoutedEventArgs)e).OriginalSource.GetType().Name)
 			{
 				case nameof(TextBlock):

@@ -75,9 +75,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             LoadCompanyLinksData();
             LoadMyLinksData();
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
-#endif
             var location = string.Empty;
             // Only these four element types are handled; a click whose original source is any
             // other element leaves location empty and opens nothing.

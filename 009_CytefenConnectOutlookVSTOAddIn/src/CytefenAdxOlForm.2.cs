@@ -475,7 +475,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
         }
 
-        private async Task<bool> ConfirmDeleteAndReloadPinnedFoldersAsync(string folderAbsoluteUrl)
+        internal async Task<bool> ConfirmDeleteAndReloadPinnedFoldersAsync(string folderAbsoluteUrl)
         {
             bool confirmed = false;
             try
@@ -483,9 +483,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // This logs before the delete runs, so confirmed is always false at this point.
                 _logger.LogInformation($@"{GetCallerName.LIIME()}: confirmed={confirmed}, folderToDelete=''");
 
-#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-                confirmed = await FavoritesController.DeleteFolderFromFavoriteAsync(folderAbsoluteUrl).ConfigureAwait(false);
-#endif
+                // The pane asks, unpins and reloads the pinned list.
+                confirmed = await HandleDeletePinnedFolderAsync(folderAbsoluteUrl).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -493,7 +492,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
             // This returns false when the delete throws; otherwise it returns the result of
-            // DeleteFolderFromFavoriteAsync.
+            // HandleDeletePinnedFolderAsync.
             return confirmed;
         }
 
@@ -533,9 +532,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // The history is refreshed before any screen is switched, so a failed refresh
                 // leaves the current screen in place.
-#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-                await EnterpriseSearchHelper.RefreshHistoryAsyn().ConfigureAwait(false);
-#endif
+                await EmailController.RefreshLogHistoryAsync().ConfigureAwait(false);
                 BottomBarClearSelection();
                 BottomBarSelectHistory();
                 HideAllScreens();
@@ -674,7 +671,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 nowWindow.Activate();
                 nowWindow.Focus();
             }
-#if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
+#if OLDER_VERSION // left out of the build: SWindowsHelper exists nowhere (CytefenRibbon.SetForegroundWindow is the same call), and mainWindow is a UserControl hosted in this pane, not a Window with a handle of its own
             SWindowsHelper.SetForegroundWindow(new System.Windows.Interop.WindowInteropHelper(this.mainWindow).Handle);
 #endif
 
@@ -1047,7 +1044,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 #endif
                 // Column widths are applied even when the event arguments are not folder-selection
                 // arguments.
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
+#if OLDER_VERSION // left out of the build: an open-folder view member of an older version: no piece of OpenFolder defines it and no "manage columns" settings exist in this program
                 mainWindow.ucOpenFolder.SetColumnWidthFromManageColumns();
 #endif
             }

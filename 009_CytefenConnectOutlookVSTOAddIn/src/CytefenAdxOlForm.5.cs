@@ -277,7 +277,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         }
 #endif
 
-        private void ProcessUploadResults(List<IUploadStatus> uploadResults, EmailLogEventArgs emailLogEventArgs)
+        internal void ProcessUploadResults(List<IUploadStatus> uploadResults, EmailLogEventArgs emailLogEventArgs)
         {
             if (uploadResults != null && uploadResults.Count > 0)
             {

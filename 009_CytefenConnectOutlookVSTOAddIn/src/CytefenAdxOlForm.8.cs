@@ -333,7 +333,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
 
-#if OLDER_VERSION // left out of the build: the live indexing of an older version (OutlookEmailParser.OutlookEmailParser.ParseOutlookMailItemAsync, LiveIndexingControlViewModel, ConversationHeaderViewModel.ProcessMailConversationHistory) exists nowhere; the conversation history is read by GetConversationHistory (CytefenAdxOlForm.4)
+#if OLDER_VERSION // left out of the build: the live indexing of an older version (OutlookEmailParser.OutlookEmailParser.ParseOutlookMailItemAsync/GetParsedMailModel, LiveIndexingControlViewModel, ConversationHeaderViewModel.ProcessMailConversationHistory) exists nowhere: 010's parser (EmailParser) only builds log data (GetMailLogDataAsync); the conversation history is read by GetConversationHistory (CytefenAdxOlForm.4) below
                 if (selectedMail != null)
                 {
                     // Parsing, live indexing and conversation history run as a fire-and-forget

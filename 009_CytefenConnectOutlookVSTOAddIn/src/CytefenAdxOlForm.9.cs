@@ -95,9 +95,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // These two tasks are started without being awaited, so the method finishes while
                 // they are still running.
                 Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(uploadEventArgs.MailIds).ConfigureAwait(false);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5).ConfigureAwait(false);
-#endif
                 // Writing the text back here keeps the search term visible after InitializeState
                 // has reset the view.
                 if (!string.IsNullOrEmpty(uploadEventArgs.SearchText))
@@ -143,9 +141,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             LoadCompanyLinksData();
             LoadMyLinksData();
             Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(null);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5);
-#endif
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(text, "folderview", null, true, false, false, false, "");
         }
 
@@ -156,9 +152,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
-#endif
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             // The folder is opened first, and then the selected mails are uploaded into it.
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(uploadEventArgs.FolderUrl, uploadEventArgs.FolderUrl, null, false, false, false, false, "");
@@ -172,9 +166,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
-#endif
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             mainWindow.ucOpenFolder.LoadQuickAccessTreeView(false);
             await LoadPinned();
@@ -210,9 +202,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 Globals.ThisAddIn.TpControl.mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(mailIds);
-#if OLDER_VERSION // left out of the build: an open-folder view member of an older version (the OpenFolder pieces define no such method)
                 mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(5);
-#endif
                 ICompanyLink companyLink = null;
                 try
                 {

@@ -167,6 +167,25 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucContactContainer.CollapseContactTaskPaneEvent += CollapseContactTaskPane;
             mainWindow.ucContactContainer.ContactToastNotificationEvent += UcContact_ToastNotificationEvent;
             mainWindow.ucContactContainer.DownloadContactFileActionEvent += DownloadAction;
+
+            // Log history: its title bar collapses the pane; a logged mail opens the open-folder view.
+            mainWindow.ucHistory.CollapseTaskPaneEvent += CollapseLogHistoryTaskPane;
+            mainWindow.ucHistory.HideAllAndShowOpenFolderViewEvent += UcContainer_HideAllAndShowOpenFolderViewFromLogHistory;
+
+            // Handlers of the pieces that no built view raises an event for, so they stay unattached:
+            // - item templates that hand the clicked element a view model two DataContexts up (MainWindow_LinksOpenNav,
+            //   MainWindow_UcOpenFolderNavButtonProcessClickFired, MainWindow_UcOpenFolderProcessClickShortcutFired,
+            //   CytefenAdxOlForm_LoadEvent, CytefenAdxOlForm_OpenMemberTeamsFolder, SuggestedFolderTeamsImageclk): the
+            //   open-folder view's lists have no such templates; its buttons raise NavigateQuickAccessEvent, TeamsEvent... above.
+            // - views and elements found nowhere: the all-companies correspondence view, OpenNavButtonArgs/QuickAccessFolderEventArgs
+            //   senders, TvSearchView, LstTeamsView, btnOpenFolderTasks, BtnChangeLocation, a home quick-access button, the category panel, the recent
+            //   file-name link, the advanced company-link menu, the selected-files menus, the accordion (CytefenAccordion),
+            //   the Lormenex import event, the search-view-model and FolderName item lists (ListBoxItem*_PreviewMouseUp),
+            //   Location menus (CytefenAdxOlForm_HistoryClickEvent, OpenFolderLoadEvent), the unlogged-count event.
+            // - the metadata editor opened from the log history (UcContainer_EditMetadataLogHistoryBackButtonEvent,
+            //   UcContainer_MetadataUpdateLogHistorySuccessEvent): it is opened only from the home screen's logged mail.
+            // - ShowContact*Notification(object, EventArgs): ContactContainer toasts the add-contact window's events itself and
+            //   ContactsController calls the overloads without arguments.
         }
     }
 }

@@ -748,7 +748,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <summary>
         /// The border is disabled while loading so the list cannot be clicked while half filled.
         /// </summary>
-        private async Task ShowPinned()
+        internal async Task ShowPinned()
         {
             mainWindow.ucOpenFolder.pinnedItemSourceBorder.IsEnabled = false;
 
@@ -888,7 +888,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.LoadMostUsedTreeView(NavigateQuickAccessViewModel.MostUsedFolders);
         }
 
-        private async Task ShowRecent()
+        internal async Task ShowRecent()
         {
             mainWindow.ucOpenFolder.auickAcessItemSource.IsEnabled = false;
             await LoadRecent();
@@ -930,7 +930,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.LoadRecentTreeView(NavigateQuickAccessViewModel.RecentFolders);
         }
 
-        private async Task LoadTeams()
+        internal async Task LoadTeams()
         {
             List<Cytefen.Connect.ViewModel.Team> teams = await QuickAccessAddInController.Instance.GetTeamsAsync();
 
@@ -954,7 +954,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.LoadTeamsTreeView(NavigateQuickAccessViewModel.Teams);
         }
 
-        private void EnableQuickAccessControls()
+        internal void EnableQuickAccessControls()
         {
             mainWindow.ucOpenFolder.SearchTermTextBox.Text = string.Empty;
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = System.Windows.Visibility.Collapsed;
@@ -967,7 +967,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.SearchTermTextBox.Text = string.Empty;
         }
 
-        private void ShowCompanylinks()
+        internal void ShowCompanylinks()
         {
             mainWindow.ucOpenFolder.companylinksItemSource.IsEnabled = false;
 

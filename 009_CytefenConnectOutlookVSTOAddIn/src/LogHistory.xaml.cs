@@ -8,15 +8,30 @@ using Microsoft.Extensions.Logging;
 namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
     /// <summary>
-    /// The history pane: the mails being uploaded in this session above the user's log history.
+    /// The history pane: the mails being uploaded in this session above the user's log history. Its title bar
+    /// collapses the pane (CollapseTaskPaneEvent); a double click on a logged mail asks for the open-folder view
+    /// (HideAllAndShowOpenFolderViewEvent).
     /// </summary>
     public partial class LogHistory : UserControl
     {
         private static readonly ILogger Logger = SerilogLogger.CreateLogger<LogHistory>();
 
+        public event EventHandler CollapseTaskPaneEvent;
+        public event EventHandler HideAllAndShowOpenFolderViewEvent;
+
         public LogHistory()
         {
             InitializeComponent();
+        }
+
+        private void UcTitle_CollapseTaskPaneEvent(object sender, EventArgs e)
+        {
+            CollapseTaskPaneEvent?.Invoke(this, e);
+        }
+
+        private void HistoryLogs_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            HideAllAndShowOpenFolderViewEvent?.Invoke(this, e);
         }
 
         /// <summary>

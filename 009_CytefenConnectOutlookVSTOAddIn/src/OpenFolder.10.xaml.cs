@@ -30,6 +30,7 @@ using Cytefen.Connect.DataProvider.Base;
 using Cytefen.Connect.Controllers.DataSource;
 using Cytefen.Connect.OutlookEmailParser.Workarounds;
 using Cytefen.ServiceModel.Emails;
+using UploadStatus = Cytefen.Connect.WpfControls.SearchExplorer.UploadStatus;
 #pragma warning disable CS4014 
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn
@@ -74,7 +75,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // With more than one mail selected, the drop becomes a batch upload through the
                 // multiple-files flow. Only a single selection, or a drag from the unfiled list,
                 // is uploaded here one mail at a time.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CytefenAdxOlForm, NavigateQuickAccessUploadSelectedMailsToParentFolder, OpenFolder, ProcessUploadResults, UnloggedNotificationTab)
                 if (selectedmail.Count > 1)
                 {
                     CurrentFolderUrl = currentFolderPathURl;
@@ -138,21 +138,20 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                     Logger.LogError(ex, "Failed to upload results or get status of upload result.Went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(Folder_OnDrop), lineNo: 3465, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
                                 }
                             }
-                            // The unfiled list is re-read after the uploads. The tab is hidden
-                            // when the list is empty and shown when it has entries. A null result
-                            // leaves the tab as it was.
+                            // The unfiled list is re-read after the uploads. The unlogged-mail
+                            // notification bar is hidden when the list is empty and shown when it
+                            // has entries. A null result leaves the bar as it was.
                             var refreshUnloggedMaill =
                                 NotificationController.GetUnloggedMailsXmlToList();
-                            // Runs the visibility change through the control's dispatcher, which
-                            // owns the tab.
+                            // Runs the visibility change through the control's dispatcher.
                             Dispatcher?.Invoke(() => {
                                     if (refreshUnloggedMaill != null && refreshUnloggedMaill.Count == 0)
                                     {
-                                        Globals.ThisAddIn.TpControl.UnloggedNotificationTab.Visibility = Visibility.Collapsed;
+                                        Globals.ThisAddIn.TpControl.HideNotificationBar();
                                     }
                                     else if (refreshUnloggedMaill != null && refreshUnloggedMaill.Count > 0)
                                     {
-                                        Globals.ThisAddIn.TpControl.UnloggedNotificationTab.Visibility = Visibility.Visible;
+                                        Globals.ThisAddIn.TpControl.ShowNotificationBarStartTimer();
                                     }
                                 }
                                 );
@@ -187,7 +186,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // this drop.
                     EmailController.ShowPathUrlTooLongMessageIfAny(uploadResults);
                 }
-#endif
             }
             catch (System.Exception ex)
             {
@@ -253,7 +251,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.DataProvider.Base.UploadStatus, Cytefen.Connect.WpfControls.SearchExplorer.UploadStatus, Length, UploadFile, UploadStatus, int, string)
             foreach (var mi in mailItems)
             {
                 // An error while parsing one mail or its attachments drops only that mail's
@@ -279,7 +276,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             FileNameWithoutExtension = mi.Subject,
                             
                             Icon = (emailLoggingData.EmailData.EmailDirection == EmailDirection.Incoming ? System.Windows.Application.Current.TryFindResource("Image-Download-Success") : System.Windows.Application.Current.TryFindResource("Image-Outgoing")) as ImageSource,
-                            UploadStatus = UploadStatus.Created
+                            UploadStatus = UploadStatus.UploadNotStarted
                         };
 
                         files.Add(mailLoggingDataUploadFile);
@@ -344,7 +341,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                         }
 
                                         upfile.Icon = Tools.GetIconImageSourceForFile(extn);
-                                        upfile.UploadStatus = UploadStatus.Created;
+                                        upfile.UploadStatus = UploadStatus.UploadNotStarted;
                                         files.Add(upfile);
                                 }
                             }
@@ -356,17 +353,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(RefreshMultipleFileUploadView), lineNo: 5976, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
                 }
             }
-#endif
 
             // The files are assigned and CalculateCanUploadAllFiles is run on the UI thread, after
             // the whole list is built.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (UploadFilesStatusManager)
             Dispatcher.Invoke(() =>
             {
                 this.MultipleFileUploadViewModel.Files = files;
+                grdMultipleFileUpload.DataContext = this.MultipleFileUploadViewModel;
                 UploadFilesStatusManager.CalculateCanUploadAllFiles();
             });
-#endif
         }
 
         /// <summary>
@@ -374,7 +369,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// values. The result is empty when there is no favourite, when it is not of type
         /// "Linklist", when it has no builder, or when anything fails.
         /// </summary>
-#if OLDER_VERSION // left out of the build: nothing calls it; its body needs LocationResolvers.LocationBuilderFactory, which exists nowhere
+#if OLDER_VERSION // left out of the build: nothing calls it (no caller in 008/009); it also names LocationResolvers.LocationBuilderFactory as a nested namespace of a using, which C# does not resolve (the class is Cytefen.Connect.Controllers.DataSource.LocationResolvers.LocationBuilderFactory in 007)
         public async Task<string> GetFolderUrlOfFavouriteItem(Cytefen.LocationData.Abstraction.HandlerFunctions.IFieldValuesItem fieldValueItem)
         {
             // The type comparison is case-sensitive, and a null Type counts as not a link list.
@@ -412,7 +407,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// Resolves the selected link-list favourite to a location and then to its container. It
         /// returns null in the same cases where the method above returns an empty string.
         /// </summary>
-#if OLDER_VERSION // left out of the build: nothing calls it; its body needs LocationResolvers.LocationBuilderFactory, which exists nowhere
+#if OLDER_VERSION // left out of the build: nothing calls it (no caller in 008/009); it also names LocationResolvers.LocationBuilderFactory as a nested namespace of a using, which C# does not resolve (the class is Cytefen.Connect.Controllers.DataSource.LocationResolvers.LocationBuilderFactory in 007)
         public async Task<ILocationInformation> GetLocationInformationOfFavourite(Cytefen.LocationData.Abstraction.HandlerFunctions.IFieldValuesItem fieldValueItem)
         {
             if (this._formStateHandler.Current.SelectedFavorite==null ||

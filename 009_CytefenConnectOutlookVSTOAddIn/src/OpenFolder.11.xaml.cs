@@ -143,7 +143,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         var myLink = ((FolderNameAndPath)sender).DataContext as IMyLink;
         // Only document-library and folder links accept dropped mail; drops on any other link type
         // are ignored.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (NavigateQuickAccessUploadSelectedMailsToParentFolder, Notification, ProcessUploadResults, UploadMailAndAttachmentAsync, metaDataUpdatesJson)
         if (myLink.Icon == "sp_itdl" || myLink.Icon == "sp_folder")
         { 
           var selection = Globals.ThisAddIn.Application.ActiveExplorer().Selection;
@@ -210,9 +209,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                       $"{mailItem.Subject}.eml",
                       uploadAttachment,
                       null,
-                      metaDataUpdatesJson: "",
-                      updateId: false,
-                      loggingForEdit: true);
+                      postFix: "",
+                      isCase: false,
+                      uploadMail: true);
 
                   uploadResults.AddRange(fileUploadStatus);
                   // Failures while handling the results of one mail are logged, and the loop still
@@ -230,15 +229,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                   }
                 }
 
-                // The unfiled list is re-read after the uploads, and the notification bar is
+                // The unfiled list is re-read after the uploads, and the unfiled-mail panel is
                 // reloaded only if mails are still left unfiled.
                 var refreshUnloggedMaill = NotificationController.GetUnloggedMailsXmlToList();
                 Dispatcher?.Invoke(() =>
                 {
                   if (!(refreshUnloggedMaill.Count <= 0))
                   {
-                    Notification tbar = new Notification();
-                    tbar.LoadData();
+                    Common.CytefenCommon.ReloadUnloggedMail(refreshUnloggedMaill, false);
                   }
                 });
                 SelectNotificationBottomBarEvent?.Invoke(this, EventArgs.Empty);
@@ -258,9 +256,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                    $"{item.Subject}.eml",
                                    uploadAttachment,
                                    null,
-                                   metaDataUpdatesJson: "",
-                                   updateId: false,
-                                   loggingForEdit: true);
+                                   postFix: "",
+                                   isCase: false,
+                                   uploadMail: true);
 
                   uploadResults.AddRange(fileUploadStatus);
                   EmailLogEventArgs emailLogEventArgs = new EmailLogEventArgs(item.EntryID, false);
@@ -275,7 +273,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Controller.EmailController.ShowPathUrlTooLongMessageIfAny(uploadResults);
           }
         }
-#endif
       }
       catch (Exception caught)
       {
@@ -298,7 +295,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         _isFromCase = isFromCase;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (UtilityFunctions)
+#if OLDER_VERSION // left out of the build: this OpenContainer(bool fromTree, Favorite, ...) overload is called by nobody (the pane and the view call OpenContainer(string locationUrl, string openfromfolder, ...) in OpenFolder.xaml.cs); its OneDrive check only feeds LoadDataInSearchExplorer below (UtilityFunctions.OneDriveUrlVerifier is Cytefen.Connect.Controllers.UtilityFunctions.OneDriveUrlVerifier in 007)
         var isFromOneDrive = await UtilityFunctions.OneDriveUrlVerifier.IsOneDriveUrl(locationUrl);
 #endif
 
@@ -340,7 +337,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         grdSearchExplorerResult.Visibility = Visibility.Visible;
         // Awaiting the Task returned by Dispatcher.Invoke lets the method continue only after the
         // grid has finished loading.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (LoadDataInSearchExplorer)
+#if OLDER_VERSION // left out of the build: LoadDataInSearchExplorer (filling grdSearchExplorerResult for a favourite) exists nowhere, and this OpenContainer(bool fromTree, Favorite, ...) overload is called by nobody, so no job reaches it
         await Dispatcher.Invoke(async () =>
         {
           await LoadDataInSearchExplorer(favorite, locationUrl, isFromOneDrive);

@@ -32,7 +32,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 		/// </summary>
 		private async Task<IPagedResult> QueryDataAsync(IView view)
 		{
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CytefenQueryBuilder)
 			try
 			{
 				if (view != null)
@@ -145,7 +144,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 					ModalPopUpHelper.ShowMessage("Something went wrong", global::Cytefen.Connect.Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
 				});
 			}
-#endif
 			return null;
 		}
 
@@ -156,7 +154,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 		/// </summary>
 		private async Task SearchDataAndUpdateGridAsync(bool fromBackButton = false, bool pushToHistory = true)
 		{
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ClearSearchGrid, HideLocalProgressBar, LoadNextSearchPageAsync, ShowLocalProgressBar, ShowNoSearchResults, ShowSearchGrid, ShowSearchViewNotFound, Upd)
 			try
 			{
 				try
@@ -317,7 +314,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			{
 				HideLocalProgressBar();
 			}
-#endif
 		}
 	}
 }

@@ -146,7 +146,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // With more than one mail selected, the upload goes through the multi-file path
                 // and returns early. The loader and the attachment setting below are not used on
                 // that path.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (NavigateQuickAccessUploadSelectedMailsToParentFolder)
                 if (selection.Count > 1)
                 {
                     this.CurrentFolderUrl = parentFolderUrl;
@@ -156,7 +155,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     await UploadMultipleFilesAsync();
                     return;
                 }
-#endif
 
 
                 Globals.ThisAddIn.TpControl.ShowLoader();
@@ -177,7 +175,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 var listUploadStatuses = new List<IUploadStatus>();
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ProcessUploadResults)
                 if (e.Data.GetDataPresent("dragEmailID"))
                 {
                     var data = Convert.ToString(e.Data.GetData("dragEmailID"));
@@ -250,7 +247,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         ProcessUploadResults(responses, text);
                     }
                 }
-#endif
 
                 EmailController.ShowPathUrlTooLongMessageIfAny(listUploadStatuses);
             }

@@ -30,15 +30,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 object filePath = null;
                 try
                 {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OutlookDataObject)
                     OutlookDataObject dataObject = new OutlookDataObject(e.Data);
-#endif
                     // SelectedAttachmentFiles is set before the format checks, so a failed read
                     // leaves it at whatever the previous drop assigned.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (dataObject)
                     SelectedAttachmentFiles = (string[])dataObject.GetData("FileGroupDescriptor");
                     filePath = dataObject.GetData("Text");
-#endif
                 }
                 catch (Exception)
                 {
@@ -58,7 +54,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // -1 means the pointer is not over a row. The drop then targets the current
                 // container rather than a row.
                 var indexi = GetCurrentRowIndexTelerik(sender, e.GetPosition);
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (LoadSelectedMailsForSearchExplorer)
                 if (indexi == -1)
                 {
                     // If no row selected then it will drop the files into the parent folder if it can
@@ -87,7 +82,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                         // Mails must be loaded before the upload starts. ConfigureAwait(false)
                         // means the upload may continue off the UI thread.
-                        await LoadSelectedMailsForSearchExplorer(null).ConfigureAwait(false);
+                        await RefreshMultipleFileUploadView(null).ConfigureAwait(false);
                         await UploadMultipleFilesAsync().ConfigureAwait(false);
                     }
                     else
@@ -183,7 +178,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                             // This runs only after the location has passed the checks, either as a
                             // file or folder row or as an accepted container.
-                            await LoadSelectedMailsForSearchExplorer(null).ConfigureAwait(false);
+                            await RefreshMultipleFileUploadView(null).ConfigureAwait(false);
                             await UploadMultipleFilesAsync().ConfigureAwait(false);
                         }
                         else
@@ -193,7 +188,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         }
                     }
                 }
-#endif
             }
             catch
             {

@@ -152,9 +152,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ShowMultipleFileUploadLoader)
                 ShowMultipleFileUploadLoader();
-#endif
                 MultipleFileUploadViewModel.UploadButtonEnabled = false;
 
                 IEnumerable<IUploadFile> selectedEmailItems = MultipleFileUploadViewModel.Files.Where(file => file.IsEmail);
@@ -169,7 +167,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 List<Task<List<IUploadStatus>>> tasksList = new ();
                 List<IUploadStatus> result = new ();
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (AttachmentFile)
                 foreach (IUploadFile selectedEmailItem in selectedEmailItems)
                 {
                     bool emailSelected = selectedEmailItem.Selected;
@@ -210,7 +207,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         tasksList.Add(task);
                     }
                 }
-#endif
 
                 List<IUploadStatus> uploadResults;
                 IUploadFile selectedFile = default;
@@ -264,7 +260,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 // The folder view and the unlogged-mail notice are refreshed only if at least one
                 // mail was newly marked.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ShowMessageNotificationAndStartTimer)
                 if (needLogging)
                 {
                     ReloadOpenFolderItems(false);
@@ -289,7 +284,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         ShowMessageNotificationAndStartTimer();
                     }
                 }
-#endif
 
                 // The upload button is re-enabled only on success; if an exception is thrown it
                 // stays disabled, because the finally block only hides the loader.
@@ -303,12 +297,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Logger.LogError(error, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath());
             }
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (HideMultipleFileUploadLoader)
             finally
             {
                 HideMultipleFileUploadLoader();
             }
-#endif
         }
 
         public delegate Point GetPosition(IInputElement element);

@@ -261,7 +261,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // ViewFields element or a failure; callers must check for null.
             IEnumerable<IField>? customViewFields = null;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CytefenQueryBuilder)
             if (_formStateHandler.Current.SelectedFavorite is not null)
             {
                 var QueryElement = _formStateHandler.Current.SelectedFavorite.Settings?.Element(Names.Query);
@@ -284,7 +283,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
             }
-#endif
 
             return customViewFields;
         }

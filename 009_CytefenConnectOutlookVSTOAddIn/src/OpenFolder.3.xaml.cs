@@ -387,16 +387,13 @@ public partial class OpenFolder
     {
         var selItem = (SiteNode)((RadTreeView)sender).SelectedItem;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenContainer, targetItem)
         if (!string.IsNullOrEmpty(value: selItem.LocationUrl))
         {
-            await OpenContainer(targetItem: selItem.LocationUrl,
-                         itemName: selItem.Name,
-                         useCaching: false,
-                         getChildrenRecursively: true,
+            await OpenContainer(locationUrl: selItem.LocationUrl,
+                         openfromfolder: selItem.Name,
+                         fromTree: true,
                          isFromTeams: _isFromTeams, isFromCase: _isFromCase);
         }
-#endif
 
         if (selItem.Children.Count == 0)
         {

@@ -126,7 +126,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
             ModalDialog dialog = null;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (Cytefen.Connect.WpfControls.ModalPopUps.IDialogModel, Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog, Cytefen.LocationData.SharePoint.LocationInf)
+#if OLDER_VERSION // left out of the build: an older delete: SharePointDeletableItem, FileOperations.DeleteFile and a "ContentLibrary" location kind exist nowhere, and DeleteMultipleFiles wants "path|webUrl" entries; the built delete of one file is OpenFolder.7 DeleteFile (below)
             var dialogModel = ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle, fileName, 1, async (parameter) =>
             {
                 dialog?.Close();
@@ -180,12 +180,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             });
             dialog = ModalPopUpHelper.CreateModalDialogObject(dialogModel, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
 #endif
+            // The path list holds the server-relative file URL; the context menu the absolute one.
+            var fileAbsoluteUrl = url.StartsWith("/") ? new Uri(fileWebUrl).GetLeftPart(UriPartial.Authority) + url : url;
+            dialog = ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle, fileName, 1, _ => DeleteFile(dialog, fileAbsoluteUrl, e));
             dialog.ShowDialog();
         }
 
         private async void DeleteSingleFolder(object sender, RoutedEventArgs e)
         {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (FolderActionType, LoggerHelper, ModalPopUpHelper, RestApiHelper, Severity, ShowDeleteNodeModal, SlimeMoldEnum)
+#if OLDER_VERSION // left out of the build: an older folder delete through its own REST recycle-bin calls (ShowDeleteNodeModal, FolderActionType, SlimeMoldEnum, RestApiHelper, LoggerHelper, Severity, SelectedFolderNodeItem exist nowhere) and nothing calls DeleteSingleFolder; the built folder delete is OpenFolder.7 DeleteFolder (FolderOperations.DeleteFolderAsync)
             try
             {
                 Telerik.Windows.RadRoutedEventArgs telerikRoutedEventArgs = e as Telerik.Windows.RadRoutedEventArgs;
@@ -587,7 +590,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <returns></returns>
         public async Task ReloadOpenFolderItems(SharePointLocationType locationType)
         {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ApplicationContext, CreateDefaultLocationMenuItems, GetLocationBreadCrumbNodes, IContainerLocation, ILocationInformation, LocationUrl, Name, QueryData)
+#if OLDER_VERSION // left out of the build: the older reload that rebuilt breadcrumbs and the quick-access tree around the library (ApplicationContext, GetLocationBreadCrumbNodes, CreateDefaultLocationMenuItems, RestoreLocationTree exist nowhere); the reload below is ReloadOpenFolderItems(bool) in OpenFolder.7
             await this.Dispatcher.InvokeAsync(async () =>
             {
                 if (ApplicationContext.Instance.IsItInOpenFolderMode || this.IsLoaded)
@@ -673,6 +676,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             });
 #endif
+            // A renamed or deleted folder changes the folder tree too.
+            await ReloadOpenFolderItems(locationType == SharePointLocationType.Folder);
         }
 
         private void btnMultiDelete_Click(object sender, RoutedEventArgs e)
@@ -953,11 +958,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         public void LoadQuickAccessTreeView(bool loadDefault = true)
         {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CreateDefaultLocationMenuItems, IfNullSettingsContext, OpenFolder, hSettingsContext)
             if (loadDefault)
             {
-                CreateDefaultLocationMenuItems();
+                // The default location menu items: the quick-access groups (OpenFolder.11).
+                LoadQuickAccess();
             }
+#if OLDER_VERSION // left out of the build: an older settings context (hSettingsContext, IfNullSettingsContext) exists nowhere; the pane fills the groups itself after this call (LoadPinned, LoadRecent, LoadTeams, LoadCompanyLinksData, LoadMyLinksData)
             if (hSettingsContext != null)
             {
                 LoadRecentTreeView(hSettingsContext.RecentFilesFolders);

@@ -117,12 +117,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // removing the row from the pinned list must be marshalled back through the
             // Dispatcher.
             var deleted = await PinnedFoldersController.Instance.DeletePinnedFolderAsync(folderAbsoluteUrl).ConfigureAwait(false);
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OpenFolder, RemovePinnedFolder)
             if (deleted)
             {
-                this.Dispatcher.Invoke(() => this.RemovePinnedFolder(folderAbsoluteUrl));
+                this.Dispatcher.Invoke(() => this.RemovePinnedTreeviewItem(folderAbsoluteUrl));
             }
-#endif
 
             return true;
         }
@@ -156,12 +154,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The dialog variable is declared before assignment so the close callback can capture
             // it and receive the window that raised it. The name shown is the text after the last
             // '/'.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OnDeleteFileModalClosed, OpenFolder)
             dialog = (RadWindow)ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
                                                                  fileAbsoluteUrl.Substring(fileAbsoluteUrl.LastIndexOf("/") + 1),
                                                                  1,
-                                                                 result => this.OnDeleteFileModalClosed(result, dialog, fileAbsoluteUrl, e));
-#endif
+                                                                 result => this.DeleteFile((Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog)dialog, fileAbsoluteUrl, e));
             dialog.ShowDialog();
         }
 
@@ -169,7 +165,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             var locationAbsoluteUrl = string.Empty;
             // Only context-menu clicks open the dialog; any other sender does nothing.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (OnDeleteLinkModalClosed, OpenFolder)
             if (sender is RadContextMenu && e is RadRoutedEventArgs)
             {
                 var eventArgs = e as RadRoutedEventArgs;
@@ -181,13 +176,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     dialog = (RadWindow)ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
                                                                          locationAbsoluteUrl.Substring(locationAbsoluteUrl.LastIndexOf("/") + 1),
                                                                          1,
-                                                                         result => this.OnDeleteLinkModalClosed(result, dialog, locationAbsoluteUrl));
+                                                                         result => this.DeleteFolder((Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog)dialog, locationAbsoluteUrl));
                     dialog.ShowDialog();
                 }
 
                
             }
-#endif
         }
 
         private async void Companylinks_OnDrop(object sender, DragEventArgs e)
@@ -197,7 +191,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 var node = (sender as FolderNameAndPath)?.DataContext as ICompanyLink;
                 // Only drops on these two icon types upload anything; drops on other link types do
                 // nothing.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (NavigateQuickAccessUploadSelectedMailsToParentFolder, OpenFolder, ProcessUploadResults)
                 if ((node.Icon == "sp_itdl") || (node.Icon == "sp_folder"))
                 {
                     var selectedMails = Globals.ThisAddIn.Application.ActiveExplorer().Selection;
@@ -310,7 +303,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     EmailController.ShowPathUrlTooLongMessageIfAny(uploadStatuses);
 
                 }
-#endif
             }
             catch (Exception exception)
             {

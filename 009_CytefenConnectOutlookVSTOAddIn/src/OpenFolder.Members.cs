@@ -13,6 +13,7 @@ using Cytefen.Connect.DataProvider.Base;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Resources.Resources;
+using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Microsoft.Extensions.Logging;
 using BaseUploadStatus = Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus;
@@ -99,6 +100,33 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
         }
 
+        /// <summary>
+        /// Loads the teams into the quick-access tree again (the pane's LoadTeams) and shows the
+        /// teams list; the background refresh (refresh true) only reloads them and leaves the
+        /// list the user looks at as it is.
+        /// </summary>
+        public async Task ShowTeams(bool refresh)
+        {
+            teamsBorder.IsEnabled = false;
+            await Globals.ThisAddIn.TpControl.LoadTeams();
+            if (!refresh)
+            {
+                TeamsTreeView();
+            }
+            teamsBorder.IsEnabled = true;
+        }
+
+        /// <summary>
+        /// Hides the message notification after five seconds (OpenFolderHideMessageNotificationAndStopTimer
+        /// stops the timer on its first tick).
+        /// </summary>
+        private void StartTimer()
+        {
+            _timerToast.Interval = TimeSpan.FromSeconds(5);
+            _timerToast.Tick += OpenFolderHideMessageNotificationAndStopTimer;
+            _timerToast.Start();
+        }
+
         private void ShowQuickAccessParts(params UIElement[] shownParts)
         {
             foreach (UIElement part in new UIElement[] { auickAcessItemSourceBorder, mostUsedItemSourceBorder, pinnedItemSourceBorder, companylinksBorder, mylinksBorder, teamsBorder, tvRecentFolder, tvMostUsed })
@@ -110,6 +138,52 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         #endregion
 
         #region Navigation and search
+
+        /// <summary>
+        /// The container of the location the URL names, as its data source resolves it (type, web,
+        /// list and folder URLs); null when the location no longer exists or the URL names none.
+        /// </summary>
+        private async Task<IContainerLocation> GetContainerLocationOrNullAsync(string locationUrl)
+        {
+            try
+            {
+                return await GetContainerByLocationInformationAsync(new SharePointLocationInformation(locationUrl)).ConfigureAwait(true);
+            }
+            catch (System.Exception exception)
+            {
+                Logger?.LogError(exception, "The location {url} could not be opened", locationUrl);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Forgets what the previous container left behind: its selected paths, refiners, grid
+        /// filters and pages.
+        /// </summary>
+        private void ClearDataForNewContainer()
+        {
+            FileLocationPathList.Clear();
+            FolderLocationPathList.Clear();
+            FileFolderLocationPathList.Clear();
+            _selectedRefiners.Clear();
+            _filters.Clear();
+            RefinerDataCollection?.Clear();
+            _currentPage = null;
+            _currentSearchPage = null;
+            _getNextPageFunction = null;
+        }
+
+        /// <summary>
+        /// Lists the items of the opened location (a library, list or folder) in the grid with the
+        /// folder query; a later search is scoped to it.
+        /// </summary>
+        private async Task BindListItems(ILocationInformation locationInformation)
+        {
+            var info = (SharePointLocationInformation)locationInformation;
+            CurrentFolderUrl = info.FolderUrl;
+            CurrentWebUrl = info.WebUrl;
+            await QueryDataAndUpdateGridAsync();
+        }
 
         /// <summary>
         /// Forgets the folders visited so far, so the back button has nowhere to go and is hidden.

@@ -93,36 +93,31 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             _isFromCase = false;
             _teamslocationUrl = string.Empty;
             Globals.ThisAddIn.TpControl.ShowLoader();
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (EnableQuickAccessControls)
-            EnableQuickAccessControls();
-#endif
+            Globals.ThisAddIn.TpControl.EnableQuickAccessControls();
 
             // Root entries are matched by their localized display name and only fill the
             // quick-access list. Child entries, which have a Parent, open a container below.
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ShowCompanylinks, ShowMylinks, ShowPinned, ShowRecent, ShowTeams)
             if (selItem.Name == CytefenResource.CompanyLinks)
             {
-                ShowCompanylinks();
+                Globals.ThisAddIn.TpControl.ShowCompanylinks();
             }
             else if (selItem.Name == CytefenResource.MyLinks)
             {
-                ShowMylinks();
+                Globals.ThisAddIn.TpControl.ShowMylinks();
             }
             else if (selItem.Name == CytefenResource.Recent)
             {
-                await ShowRecent();
+                await Globals.ThisAddIn.TpControl.ShowRecent();
             }
             else if (selItem.Name == CytefenResource.Pinned)
             {
-                await ShowPinned();
+                await Globals.ThisAddIn.TpControl.ShowPinned();
             }
             else if(selItem.Name == CytefenResource.Teams)
             {
                 await ShowTeams(false);
             }
-#endif
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CompanyLinks, ConfirmDeleteAndReloadPinnedFoldersAsync, StartTimer)
             if (selItem.Parent != null)
             {
                 if (selItem.Parent == CytefenResource.Teams)
@@ -133,7 +128,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                     if(selItem.Favorite != null)
                     {
-                        if (selItem.Favorite?.ShowSites == CompanyLinks.ShowSitesTypes.Case)
+                        if (selItem.Favorite?.ShowSites == WpfControls.Settings.CompanyLinks.ShowSitesTypes.Case)
                         {
                             var siteUrl = selItem.Favorite.Location.Element("SiteUrl")?.Value;
                             var caseUrl = selItem.LocationUrl;
@@ -163,7 +158,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         if (pinnedFolderViewModel?.PinnedOrUnpinnedMenu == CytefenResource.Unpin)
                         {
                             //show confirm message box
-                            _ = await ConfirmDeleteAndReloadPinnedFoldersAsync(pinnedFolderViewModel?.PinnedFolderData?.Location).ConfigureAwait(false);
+                            _ = await Globals.ThisAddIn.TpControl.ConfirmDeleteAndReloadPinnedFoldersAsync(pinnedFolderViewModel?.PinnedFolderData?.Location).ConfigureAwait(false);
                         }
                         else
                         {
@@ -197,7 +192,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 grdSearchExplorerResult.Visibility = Visibility.Visible;
                 openFolderPart.Visibility = Visibility.Collapsed;
             }
-#endif
 
             Globals.ThisAddIn.TpControl.HideLoader();
         }

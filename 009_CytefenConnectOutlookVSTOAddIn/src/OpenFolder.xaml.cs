@@ -166,6 +166,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 DragDropBehavior.DragFeedBackEvent += TelerikSearchGrid_GiveFeedback;
             }
             this.RefinerDataCollection = new ObservableCollection<RefinerDataViewModel>();
+            this.NavigateQuickAccessViewModel = _navigateQuickAccessViewModel;
+            this.NavigateQuickAccessViewModel.QuickAccessTeam = new QuickAccessTeam();
+            this.NavigateQuickAccessViewModel.QuickAccessCase = new QuickAccessCase();
 
 
 
@@ -560,15 +563,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         public async Task OpenContainer(string locationUrl, string openfromfolder, Favorite favorite = null, bool isNavigateFromSearch = false, bool fromTree = false, bool isFromTeams = false, bool isFromCase = false, string teamLocationUrl = "")
         {
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (CommonServices, OpenFolder)
-            var locationInformation = await this.CommonServices.LocationOperations.GetLocationAsync(locationUrl, false).ConfigureAwait(true);
-#endif
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (locationInformation)
+            var containerLocation = await this.GetContainerLocationOrNullAsync(locationUrl).ConfigureAwait(true);
+            var locationInformation = containerLocation?.LocationInformation;
             if (locationInformation is null)
             {
                 LogHistoryCacheClearEvent?.Invoke(null, null);
             }
-#endif
 
             if (isNavigateFromSearch)
             {
@@ -576,12 +576,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
             this.IsNavigateFromSearch = _isInitializeState;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ClearDataForNewContainer, NavigationStates, OpenFolder)
             if (_isInitializeState)
             {
 
                 this._formStateHandler = new NavigateStateHandler();
-                this._formStateHandler.Current = new NavigationStates();
+                this._formStateHandler.Current = new NavigateState();
 
                 this.SearchTermTextBox.Text = "";
                 this.TxtSearchBlock.Text = Cytefen.Connect.Resources.Resources.CytefenResource.SearchInSharepoint;
@@ -593,24 +592,19 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 this._isInitializeState = false;
                 this.btnSearchExplorerBack.Visibility = Visibility.Collapsed;
             }
-#endif
 
             //if container from favorites then bind only favorites in the tree view
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (Favorite, Favorite.Favorite(string, string, XElement, XElement, string, FavoriteList, string), IsSharePointFavorite, title)
             if (favorite is not null)
             { this._formStateHandler.Current.SelectedFavorite = favorite.IsSharePointFavorite is false ? favorite : new Favorite(); }
-#endif
             this.trvFolderView.Visibility = Visibility.Visible;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (BindTreeView, OpenFolder)
-            await this.BindTreeView(locationUrl, favorite);
-#endif
+            // The folder tree of the location's web, opened down to the location (LoadTreeView).
+            if (locationInformation is not null)
+            { this.LoadTreeView(((SharePointLocationInformation)locationInformation).WebUrl); }
 
             //Check the containerLocation is Location or has the URLparent
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (locationInformation)
             var sharePointLocationInformation = (SharePointLocationInformation)locationInformation;
-#endif
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (DisplayName, RemoteLibrary, RemoteList, RemoteRoot, RemoteUnknown, SharePointLocationInformation, SharePointLocationType)
+#if OLDER_VERSION // left out of the build: an older classification of locations: the Remote* kinds (a library, list or root on another site) are never yielded by 018's location parsing, and a location has no DisplayName; the team and case breadcrumbs below are kept by the flags isFromTeams/isFromCase
             switch (sharePointLocationInformation.LocationType)
             {
                 case SharePointLocationType.RemoteLibrary:
@@ -645,9 +639,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             this._isFromTeams = isFromTeams;
             this._isFromCase = isFromCase;
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (locationInformation)
-            this._formStateHandler.Current.ContainerLocation = new ViewModel.ContainerSelection(locationInformation);
-#endif
+            this._formStateHandler.Current.ContainerLocation = containerLocation;
 
             if (isFromTeams)
             {
@@ -658,22 +650,23 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 this.NavigateQuickAccessViewModel.QuickAccessCase.CurrentLocation = locationUrl;
             }
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (sharePointLocationInformation)
             this._refinerHandler.FieldFilter = sharePointLocationInformation;
-#endif
             this._refinerHandler.Filters = new ObservableCollection<object>(this._filters);
             this._refinerHandler.RefinerDataCollection = new ObservableCollection<RefinerDataViewModel>(this.RefinerDataCollection);
 
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (BindListItems)
             if (locationInformation is not null)
             {
                 if (sharePointLocationInformation.LocationType != SharePointLocationType.Web)
                 {
                     await BindListItems(locationInformation);
                 }
-                await this.SearchEverything();
+                // A library, list or folder is listed by BindListItems (with a favourite's query);
+                // searching after it would replace that listing, so only a site is searched.
+                else
+                {
+                    await this.SearchEverything();
+                }
             }
-#endif
         }
     }
 }

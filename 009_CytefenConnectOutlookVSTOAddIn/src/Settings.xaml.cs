@@ -518,7 +518,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                     TagName = objAttributes.Name,
                                     IsSelected = Convert.ToBoolean(objAttributes.Value),
                                     Order = Convert.ToInt32(objAttributes.Order),
-                                    OnChecked = ToggleButtonNew_Checked
+                                    OnChecked = ToggleButtonNew_Checked,
+                                    UnChecked = ToggleButtonNew_UnChecked
                                 };
 
                                 controls.Add(togglebutton);

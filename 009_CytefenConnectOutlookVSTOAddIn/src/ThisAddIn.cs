@@ -85,6 +85,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         public string CurrentUserContactGuid;
         public int ContactCompanyId;
         public string NotExistContactCreated;
+        // Name of the company the add-contact form last sent to the contacts API as new.
+        public string ContactCompanyCreated;
         public bool DoYouWantToShowSearchResult;
         #endregion
         #region Properties 

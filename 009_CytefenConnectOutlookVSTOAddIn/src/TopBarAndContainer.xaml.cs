@@ -162,6 +162,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ucNotificatonPanel.ShowMultipleLogEmailEvent += UcNotificatonPanel_ShowMultipleLogEmailEvent;
             ucNotificatonPanel.EmaiLogSuccessEvent += UcNotificatonPanel_EmaiLogSuccessEvent;
             ucNotificatonPanel.NotificationEmailClickEvent += NotificationClick;
+            // The edit button of the shown logged mail: the pane lays out the metadata view, then the editor is loaded.
+            var editMetadataButton = (System.Windows.Controls.Button)EditMetadataButton.Content;
+            editMetadataButton.Click += (sender, e) => GetMetadata_Click(sender, (EventArgs)e);
+            editMetadataButton.Click += EditMetadata_OnClick;
         }
 
         private void NotificationClick(object sender, EventArgs e)

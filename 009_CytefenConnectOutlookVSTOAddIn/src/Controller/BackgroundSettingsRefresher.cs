@@ -80,9 +80,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
                 // UI change is marshalled to the dispatcher because this handler runs off the UI
                 // thread.
-#if OLDER_VERSION // left out of the build: OpenFolder.ShowTeams exists nowhere (no piece of OpenFolder defines it); the teams tree is refilled by LoadTeamsTreeView above
                 await Cytefen.Connect.WpfControls.ConnectWpfAppTools.GetCurrentDispatcher().InvokeAsync(() => Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ShowTeams(true));
-#endif
 
                 // Switched only after the team refresh steps, so a failure there keeps the short
                 // interval and it is retried soon.

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Cytefen.Connect.DataProvider.Base;
+using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
 using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Abstraction.Fields;
@@ -17,6 +19,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
     /// </summary>
     public static class FileController
     {
+        private static readonly LoggerHelpSingleton Logger = LoggerHelpSingleton.Instance;
+
         /// <summary>
         /// Saves <paramref name="fileContent"/> as <paramref name="fileName"/> in the folder and returns the
         /// saved item. The errors of the location layer (file exists, folder path too long, HTTP errors)
@@ -62,6 +66,73 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         public static Task<List<IField>> ConvertFieldValuesAsync(List<IFieldValue> allFields)
         {
             return Cytefen.Connect.Controllers.Controllers.FileController.ConvertFieldValuesAsync(allFields);
+        }
+
+        /// <summary>
+        /// The fields of a list view's schema as form fields without values (the create-case form
+        /// fills them): choices of choice fields, every item (ID, Title) of a lookup field's list as
+        /// its choices, multiple users for user fields that allow them. Read-only fields are left out.
+        /// </summary>
+        public static async Task<List<IField>> ConvertFieldsAsync(List<Cytefen.LocationData.Abstraction.Schema.Information.IField> schemaFields)
+        {
+            var fields = new List<IField>();
+            foreach (var schemaField in schemaFields.Where(f => !f.ReadOnly))
+            {
+                IField field;
+                switch (schemaField.TypeAsString)
+                {
+                    case "Lookup":
+                        var lookupChoices = new List<ILookupChoice>();
+                        try
+                        {
+                            var lookupContainer = await schemaField.GetLookupContainer().ConfigureAwait(false);
+                            var lookupItems = await lookupContainer.ReadAll().ConfigureAwait(false);
+                            while (lookupItems != null)
+                            {
+                                foreach (var item in lookupItems.Items)
+                                {
+                                    lookupChoices.Add(new LookupChoice
+                                    {
+                                        Id = (await item.FieldValues["ID"].GetValue().ConfigureAwait(false))?.ToString(),
+                                        DisplayValue = (await item.FieldValues["Title"].GetValue().ConfigureAwait(false))?.ToString()
+                                    });
+                                }
+
+                                lookupItems = lookupItems.GetNextPage == null ? null : await lookupItems.GetNextPage().ConfigureAwait(false);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            // A lookup whose list can't be read (e.g. one without a list id) still
+                            // becomes a field, with no choices; the form routes some of them by name.
+                            Logger.LogError(ex, "[FileController][ConvertFieldsAsync] lookup list of {FieldName} not read", schemaField.InternalName);
+                        }
+
+                        field = new LookupField { LookupChoices = lookupChoices };
+                        break;
+                    case "User":
+                    case "UserMulti":
+                        field = new UserField { AllowMultiple = schemaField.AllowMultipleValues };
+                        break;
+                    default:
+                        field = new Field();
+                        break;
+                }
+
+                if (schemaField.TypeAsString is "Choice" or "MultiChoice")
+                {
+                    field.ChoiceFieldValues = schemaField.Choices?.ToList();
+                }
+
+                field.Name = schemaField.InternalName;
+                field.DisplayName = schemaField.Title;
+                field.Type = schemaField.TypeAsString;
+                field.Required = schemaField.Required;
+                field.LocationDataField = schemaField;
+                fields.Add(field);
+            }
+
+            return fields;
         }
     }
 }

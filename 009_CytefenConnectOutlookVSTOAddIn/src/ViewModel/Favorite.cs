@@ -21,6 +21,19 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
             ShowSites = showSites;
         }
 
+        /// <summary>
+        /// An empty favourite: a location opened without a saved query.
+        /// </summary>
+        public Favorite()
+        {
+        }
+
+        /// <summary>
+        /// A SharePoint link (CompanyLinkUiTypes.SharePoint) only names a location; its settings
+        /// hold no saved query.
+        /// </summary>
+        public bool IsSharePointFavorite => Type == Cytefen.Connect.WpfControls.Settings.CompanyLinks.CompanyLinkUiTypes.SharePoint;
+
         public XElement Location { get; }
         public XElement Settings { get; }
         public string Title { get; }

@@ -82,5 +82,10 @@ namespace Cytefen.Connect.WpfControls.Common
         /// </summary>
         /// <value>The on selection changed.</value>
         SelectionChangedEventHandler OnSelectionChanged { get; set; }
+
+        /// <summary>
+        /// Gets or sets the schema field the picker searches users of (its lookup container).
+        /// </summary>
+        Cytefen.LocationData.Abstraction.Schema.Information.IField LocationDataField { get; set; }
     }
 }

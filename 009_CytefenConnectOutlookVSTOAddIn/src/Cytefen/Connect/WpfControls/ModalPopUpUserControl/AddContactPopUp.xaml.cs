@@ -324,9 +324,7 @@ namespace Cytefen.Connect.WpfControls.ModalPopUpUserControl
                             companyViewModel.SharepointEmailAddress = vm.CompanyEmail;
                             companyViewModel.ListWebAddresses = new List<WebAddresses>();
                             companyViewModel.OrganizationNumber = vm.CompanyOrgNo;
-#if OLDER_VERSION // left out of the build: needs what exists nowhere (ThisAddIn.ContactCompanyCreated)
                             ThisAddIn.ContactCompanyCreated = companyViewModel.CompanyName;
-#endif
 
                             // The result is either the response body or an exception message. The
                             // two branches below tell them apart by looking for a "companyName"
