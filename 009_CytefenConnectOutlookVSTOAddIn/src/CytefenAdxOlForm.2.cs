@@ -676,6 +676,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 #endif
 
             HideMessageNotification();
+            mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
 #endif
@@ -731,11 +732,85 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
             }
 #endif
+            // The folder the args carry (the list item they were raised from) is opened in the view.
+            await OpenLocationFromArgsAsync(e);
             if (mainWindow.ucOpenFolder.IsNavigateFromSearch == true)
             {
                 mainWindow.ucOpenFolder.IsNavigateFromSearch = false;
             }
 
+        }
+
+        /// <summary>
+        /// Opens in the open-folder view the location of the item the routed args were raised on (the
+        /// DataContext of their OriginalSource): a recent folder, a suggestion, a pinned folder, a team, a
+        /// company or personal link, or a logged mail. Args wrapped in MultipleMailUploadEventArgs carry the
+        /// unfiled mails, which the upload panel then lists in place of the selected mails. Any other source
+        /// opens nothing.
+        /// </summary>
+        private async Task OpenLocationFromArgsAsync(EventArgs e)
+        {
+            try
+            {
+                var wrapped = e as MultipleMailUploadEventArgs;
+                var item = (((wrapped?.OriginalEventArgs ?? e) as RoutedEventArgs)?.OriginalSource as FrameworkElement)?.DataContext;
+                string url;
+                string title;
+                ViewModel.Favorite favorite = null;
+                bool isNavigateFromSearch = false, isFromTeams = false;
+                switch (item)
+                {
+                    case IFolderName folder:
+                        url = folder.LogLocationPath;
+                        title = folder.LogLocationName;
+                        break;
+                    case ViewModel.LogSuggestionData suggestion:
+                        url = suggestion.LoglocationPath;
+                        title = suggestion.LoglocationName;
+                        break;
+                    case Cytefen.Connect.ViewModel.Location location:
+                        // A site-relative Url gets the WebUrl in front.
+                        url = location.Url.StartsWith("/") ? location.WebUrl + location.Url : location.Url;
+                        title = location.DisplayName;
+                        break;
+                    case Team team:
+                        url = team.LibraryUrl;
+                        title = team.Name;
+                        isFromTeams = true;
+                        break;
+                    case Cytefen.Connect.WpfControls.Settings.CompanyLinks.ICompanyLink companyLink:
+                        favorite = new ViewModel.Favorite(companyLink.Title, companyLink.Icon, companyLink.Location, companyLink.Settings, companyLink.Type, null, companyLink.ShowSitesType);
+                        url = companyLink.Location.Element("LocationUrl")?.Value;
+                        title = companyLink.Title;
+                        break;
+                    case Cytefen.Connect.WpfControls.Settings.MyLinks.IMyLink myLink:
+                        favorite = new ViewModel.Favorite(myLink.Title, myLink.Icon, myLink.Location, myLink.Settings, myLink.Type, null, myLink.ShowSitesType);
+                        url = myLink.Location.Element("LocationUrl")?.Value;
+                        title = myLink.Title;
+                        break;
+                    case ViewModel.ConversationItem conversationItem:
+                        url = conversationItem.EmailDataContainer.Location;
+                        title = conversationItem.EmailDataContainer.EmailStatusData.LogLocationName;
+                        isNavigateFromSearch = true;
+                        break;
+                    case Cytefen.Connect.WpfControls.Common.LoggedEmailDetails loggedEmailDetails:
+                        url = ((ViewModel.LoggedEmailViewModel)loggedEmailDetails.LoggedEmailViewModel).EmailDataContainer.Location;
+                        title = ((ViewModel.LoggedEmailViewModel)loggedEmailDetails.LoggedEmailViewModel).LogLocationName;
+                        isNavigateFromSearch = true;
+                        break;
+                    default:
+                        return;
+                }
+
+                Invoke(new Action(() => Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth()));
+                await mainWindow.ucOpenFolder.RefreshMultipleFileUploadView(wrapped?.MailIds);
+                _ = mainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer();
+                await mainWindow.ucOpenFolder.OpenContainer(url, title, favorite, isNavigateFromSearch, isFromTeams: isFromTeams, teamLocationUrl: isFromTeams ? url : "");
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex}");
+            }
         }
 
         private void ShowNavigateFromHomeSearchView(EventArgs e)
@@ -792,8 +867,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private async void ShowOpenFolderViewFromLogHistory(EventArgs e)
         {
             // Opening from log history goes through the multi-upload path, which shows the bottom
-            // bar and the metadata status.
+            // bar and the metadata status; the logged mail's folder is then opened.
             ShowOpenFolderViewForMultipleMailUpload(e);
+            await OpenLocationFromArgsAsync(e);
         }
         #region Event Navigate From Double Click
         private async void ShowOpenFolderViewFromPinnedDoubleClick(EventArgs e)

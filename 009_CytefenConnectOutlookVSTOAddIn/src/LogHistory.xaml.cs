@@ -9,8 +9,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
     /// <summary>
     /// The history pane: the mails being uploaded in this session above the user's log history. Its title bar
-    /// collapses the pane (CollapseTaskPaneEvent); a double click on a logged mail asks for the open-folder view
-    /// (HideAllAndShowOpenFolderViewEvent).
+    /// collapses the pane (CollapseTaskPaneEvent); a double click on a logged mail asks for the open-folder view on
+    /// the mail's folder (HideAllAndShowOpenFolderViewEvent).
     /// </summary>
     public partial class LogHistory : UserControl
     {
@@ -29,9 +29,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             CollapseTaskPaneEvent?.Invoke(this, e);
         }
 
+        /// <summary>
+        /// A double click on a logged mail (not the list's scroll bar or empty space): the args' OriginalSource
+        /// carries the ConversationItem as DataContext, and the pane opens the folder the mail was logged to.
+        /// </summary>
         private void HistoryLogs_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            HideAllAndShowOpenFolderViewEvent?.Invoke(this, e);
+            if (e.OriginalSource is DependencyObject source && ItemsControl.ContainerFromElement(HistoryLogs, source) != null)
+            {
+                HideAllAndShowOpenFolderViewEvent?.Invoke(this, e);
+            }
         }
 
         /// <summary>

@@ -125,6 +125,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             return true;
         }
 
+        // Despite its name this deletes the file at the menu item's ItemUrl (the "Open in browser" items carry only
+        // FileOpenUrl), so no menu item is attached to it: a file's "Delete" goes to DeleteSingleFile (OpenFolder.ContextMenu.cs).
         private async void OpenInBrowserOptionMenu_Click(object sender, RoutedEventArgs e)
         {
             var fileAbsoluteUrl = string.Empty;

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Cytefen.Connect.ViewModel;
@@ -14,7 +16,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
     /// The home screen's quick-access panel (TopBarAndContainer.ucQuickAccess). Its view is not in the first
     /// commit: written from the container's and the pane's calls. LoadTabItems fills its tabs from
     /// QuickAccessAddInController (recent folders, pinned folders, teams, company links, my links);
-    /// ClearPinnedCacheAndReload reads the pinned folders again past the cache. Its events have no trigger of
+    /// ClearPinnedCacheAndReload reads the pinned folders again past the cache. A click or double click on an
+    /// item of a list raises that list's open-folder event with the mouse args, whose OriginalSource carries the
+    /// item as DataContext (the pane opens its folder); the drop, message and refresh events have no trigger of
     /// their own here and stay declared.
     /// </summary>
     public partial class QuickAccessPanel : UserControl
@@ -65,6 +69,38 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                 Refill(NavigateQuickAccessViewModel.CompanyLinks, companyLinks);
                 Refill(NavigateQuickAccessViewModel.MyLinks, myLinks);
             });
+        }
+
+        private void Recent_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) => RaiseOnItemClick(HideAllAndShowOpenFolderViewEventRecent, sender, e);
+
+        private void Recent_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnItem(HideAllAndShowOpenFolderViewEventRecentDoubleClick, sender, e);
+
+        private void Pinned_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) => RaiseOnItemClick(HideAllAndShowOpenFolderViewEvent, sender, e);
+
+        private void Pinned_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnItem(HideAllAndShowOpenFolderViewEventDoubleClick, sender, e);
+
+        private void Teams_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) => RaiseOnItemClick(HideAllAndShowOpenFolderViewEventTeamsClick, sender, e);
+
+        private void CompanyLinks_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnItem(HideAllAndShowOpenFolderViewEventCompanyLinksDoubleClick, sender, e);
+
+        private void MyLinks_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnItem(HideAllAndShowOpenFolderViewEventMyLinksDoubleClick, sender, e);
+
+        /// <summary>A single click only: the second release of a double click leaves it to the double-click event.</summary>
+        private void RaiseOnItemClick(EventHandler handler, object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount == 1)
+            {
+                RaiseOnItem(handler, sender, e);
+            }
+        }
+
+        /// <summary>Raises the event only when the mouse is on an item of the list (not its scroll bar or empty space).</summary>
+        private void RaiseOnItem(EventHandler handler, object sender, MouseButtonEventArgs e)
+        {
+            if (e.OriginalSource is DependencyObject source && ItemsControl.ContainerFromElement((ItemsControl)sender, source) != null)
+            {
+                handler?.Invoke(this, e);
+            }
         }
 
         public async Task ClearPinnedCacheAndReload()

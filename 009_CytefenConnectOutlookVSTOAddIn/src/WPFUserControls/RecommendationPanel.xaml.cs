@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Microsoft.Office.Interop.Outlook;
@@ -11,8 +12,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 {
     /// <summary>
     /// The home screen's location-suggestions panel (TopBarAndContainer.ucRecommendation). Its view is not in the
-    /// first commit: written from the container's and the pane's calls; its events have no trigger of their own
-    /// here and stay declared.
+    /// first commit: written from the container's and the pane's calls. A click or double click on a suggestion
+    /// raises HideAllAndShowOpenFolderViewEventRecommendations(DoubleClick) with the mouse args, whose
+    /// OriginalSource carries the suggestion as DataContext (the pane opens its folder); the panel holds no pinned
+    /// list, so HideAllAndShowOpenFolderViewEvent(DoubleClick) and its other events have no trigger here and stay
+    /// declared.
     /// </summary>
     public partial class RecommendationPanel : UserControl
     {
@@ -66,6 +70,26 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
             catch (System.Exception ex)
             {
                 LoggerHelpSingleton.Instance.LogError(ex, "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
+            }
+        }
+
+        private void LstSuggestions_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            // A single click only: the second release of a double click leaves it to the double-click event.
+            if (e.ClickCount == 1)
+            {
+                RaiseOnSuggestion(HideAllAndShowOpenFolderViewEventRecommendations, e);
+            }
+        }
+
+        private void LstSuggestions_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnSuggestion(HideAllAndShowOpenFolderViewEventRecommendationsDoubleClick, e);
+
+        /// <summary>Raises the event only when the mouse is on a suggestion (not the scroll bar or empty space).</summary>
+        private void RaiseOnSuggestion(EventHandler handler, MouseButtonEventArgs e)
+        {
+            if (e.OriginalSource is DependencyObject source && ItemsControl.ContainerFromElement(lstSuggestions, source) != null)
+            {
+                handler?.Invoke(this, e);
             }
         }
 
