@@ -219,9 +219,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 else
 #endif
                 {
-#if OLDER_VERSION // left out of the build: Trace exists nowhere
                     Trace.Instance.InitialiseTrace();
-#endif
 
                     Properties.Settings properties = Properties.Settings.Default;
                     Guard.IsNotNull(properties, nameof(Properties.Settings.Default));
