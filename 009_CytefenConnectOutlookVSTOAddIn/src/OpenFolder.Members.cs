@@ -135,6 +135,25 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
         }
 
+        // The quick-access buttons hand their clicks to the pane (NavigateQuickAccessEvent and the others are
+        // attached in CytefenAdxOlForm.Designer.cs). btnQuickAccess's Tag records the list shown last, which
+        // NavigateQuickAccessClickedAsync shows again.
+        private void BtnQuickAccess_Click(object sender, RoutedEventArgs e) => NavigateQuickAccessEvent?.Invoke(sender, e);
+
+        private void BtnRecentAndMostUsed_Click(object sender, RoutedEventArgs e) => RaiseQuickAccessEvent(RecentAndMostUsedEvent, "RecentFolder", sender, e);
+
+        private void BtnFavorites_Click(object sender, RoutedEventArgs e) => RaiseQuickAccessEvent(FavouritesEvent, "Pinned", sender, e);
+
+        private void BtnCompanylinks_Click(object sender, RoutedEventArgs e) => RaiseQuickAccessEvent(CompanyLinkEvent, "CompanyLinks", sender, e);
+
+        private void BtnTeams_Click(object sender, RoutedEventArgs e) => RaiseQuickAccessEvent(TeamsEvent, "Teams", sender, e);
+
+        private void RaiseQuickAccessEvent(EventHandler quickAccessEvent, string shownList, object sender, RoutedEventArgs e)
+        {
+            btnQuickAccess.Tag = shownList;
+            quickAccessEvent?.Invoke(sender, e);
+        }
+
         #endregion
 
         #region Navigation and search

@@ -1179,6 +1179,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 GrdUpdateSettingsNotification.Visibility = Visibility.Visible;
                 StartTimer();
+                SettingsChangedEvent?.Invoke(this, EventArgs.Empty);
             });
         }
 
