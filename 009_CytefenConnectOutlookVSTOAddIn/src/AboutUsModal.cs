@@ -38,6 +38,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         public AboutUsModal()
         {
             InitializeComponent();
+            // The page's controls bind to the view model that LoadAboutUsDataAsync fills.
+            DataContext = AboutUsViewModel;
             this.LoadAboutUsDataAsync();
         }
 

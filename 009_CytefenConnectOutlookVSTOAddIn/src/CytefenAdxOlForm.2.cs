@@ -333,9 +333,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 var fileLocationPathList = mainWindow.ucOpenFolder.FileLocationPathList;
                 // The selection list only decides whether to copy anything. The paths actually
-                // copied come from GetFileAbsolutePathCollectionAsync.
+                // copied come from GetFileAbsolutePathCollectionAsync; the clipboard is set back on
+                // the UI thread, the only one it accepts.
                 if (fileLocationPathList != null && fileLocationPathList.Count > 0)
-                    AddFilesToClipBoard(await CytefenCommon.GetFileAbsolutePathCollectionAsync().ConfigureAwait(false));
+                    AddFilesToClipBoard(await CytefenCommon.GetFileAbsolutePathCollectionAsync());
             }
             catch (Exception ex)
             {

@@ -114,7 +114,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private readonly ConcurrentDictionary<string, string> _columnFieldsMapping = new ConcurrentDictionary<string, string>();
         private readonly List<FilterData> _filters = new List<FilterData>();
         private bool _requestingData;
-        private bool _isInitializeState = false;
+        private bool _isInitializeState = true; // the first container opened sets the state up (OpenContainer)
         private readonly ConcurrentDictionary<string, string> _selectedRefiners = new ConcurrentDictionary<string, string>();
         public bool IsNavigateFromSearch;
         private long _lastLoadedTreeViewTime = int.MinValue;
