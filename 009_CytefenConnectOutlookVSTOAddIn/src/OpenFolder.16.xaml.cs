@@ -116,9 +116,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         var info = (SharePointLocationInformation)_formStateHandler.Current.ContainerLocation.LocationInformation;
                         CurrentFolderUrl = info.FolderUrl;
                         CurrentWebUrl = info.WebUrl;
-                        // Only a library (Drive) or a folder can receive files; list items and
+                        // Only a library (Drive, or Library as 018 parses it) or a folder can receive files; list items and
                         // sites are rejected with a message.
-                        if (info.LocationType is SharePointLocationType.Drive or SharePointLocationType.Folder)
+                        if (info.LocationType is SharePointLocationType.Drive or SharePointLocationType.Library or SharePointLocationType.Folder)
                         {
                             // ConfigureAwait(true) keeps the continuation on the UI thread after
                             // the upload.

@@ -274,7 +274,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 var info = (SharePointLocationInformation)_formStateHandler.Current.ContainerLocation.LocationInformation;
                 CurrentFolderUrl = info.FolderUrl;
                 CurrentWebUrl = info.WebUrl;
-                if (info.LocationType is SharePointLocationType.Drive or SharePointLocationType.Folder)
+                if (info.LocationType is SharePointLocationType.Drive or SharePointLocationType.Library or SharePointLocationType.Folder)
                 {
                     await UploadSelectedMailsFolder(CurrentFolderUrl, CurrentWebUrl, mailIds).ConfigureAwait(true);
                 }

@@ -21,10 +21,9 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo
         Document = File,
         Container = Folder,
         Site = Web,
-        // a library a drive ...
-        Drive = Library,
         // ... and tells these apart, which this part's parsing does not yield.
         GroupByLibrary = 8,
+        Drive = 9,
         AppList = 10,
         MetadataContentType = 11,
         ContentTypesTree = 12,
