@@ -129,6 +129,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ucSearch.FailureMessageEvent += ShowFailureLoggedMessage;
             ucSearch.HideAllAndShowOpenFolderViewEvent += UcHideAllAndShowOpenFolderView;
             ucSearch.NavigateFromHomeSearchEvent += UcNavigateFromHomeSearch;
+            ucSearch.grdSearchBox.ButtonNavigateClick += ucSearch_ButtonNavigateClick;
             ucQuickAccess.HideAllAndShowOpenFolderViewEvent += UcHideAllAndShowOpenFolderViewFromPinned;
             ucQuickAccess.HideAllAndShowOpenFolderViewEventRecent += UcHideAllAndShowOpenFolderViewFromRecent;
             ucQuickAccess.HideAllAndShowOpenFolderViewEventDoubleClick += UcHideAllAndShowOpenFolderViewFromPinnedDoubleClick;

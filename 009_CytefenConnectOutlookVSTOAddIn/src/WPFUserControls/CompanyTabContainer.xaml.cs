@@ -90,8 +90,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 
         public ContactFileDetailsViewModel CompanyFileDetailsViewModel { get; } = new ContactFileDetailsViewModel();
         /// <summary>
-        /// Row shape used only by PreviewMenu_Click; the grid itself is filled with
-        /// ContactFileDetails.
+        /// A row shape no built code uses; the grid is filled with ContactFileDetails.
         /// </summary>
         public class UserFileResult
 
@@ -115,8 +114,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         private void PreviewMenu_Click(object sender, RoutedEventArgs e)
         {
             // Direct cast: throws if nothing is selected or the selected row is not a
-            // UserFileResult.
-            var selectedItem = (UserFileResult)CompanyFilesResults.SelectedItem;
+            // ContactFileDetails.
+            var selectedItem = (ContactFileDetails)CompanyFilesResults.SelectedItem;
             var value = selectedItem.FileItemGuid;
             var allDocumentUrl = selectedItem.DocumentUrl;
             // Extension is the text after the last '.', so "a/b/report.final.docx" gives "docx"; a

@@ -27,7 +27,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         public SearchBox()
         {
             var panel = new DockPanel();
-            panel.Children.Add(Bound(new Button { Content = "..." }, ButtonNavigateVisibilityProperty, Dock.Right));
+            var navigateButton = new Button { Content = "..." };
+            navigateButton.Click += (sender, e) => ButtonNavigateClick?.Invoke(sender, e);
+            panel.Children.Add(Bound(navigateButton, ButtonNavigateVisibilityProperty, Dock.Right));
             panel.Children.Add(Bound(new Button { Content = "\u2195" }, ButtonSortVisibilityProperty, Dock.Right));
             panel.Children.Add(Bound(new Button { Content = "\u25BE" }, MenuSearchFilterVisibilityProperty, Dock.Right));
             var text = new TextBox();
@@ -35,6 +37,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
             panel.Children.Add(text);
             Content = panel;
         }
+
+        /// <summary>Raised by the navigate button (TopBarAndContainer.ucSearch_ButtonNavigateClick).</summary>
+        public event RoutedEventHandler ButtonNavigateClick;
 
         public string SearchTermText
         {
