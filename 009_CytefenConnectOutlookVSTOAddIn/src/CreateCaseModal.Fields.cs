@@ -45,26 +45,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void AddNumberField(IField field)
         {
-            string numberVal = field.Value;
-            var textboxField = new TextBoxObject
-            {
-                Name = field.Name,
-                DisplayName = field.Required ? (field.DisplayName + " *") : field.DisplayName,
-                MinHeight = 30,
-                Width = 300,
-                Required = field.Required,
-                Type = field.Type,
-                FontSize = string.IsNullOrEmpty(numberVal) ? 12 : 14,
-                Foreground = string.IsNullOrEmpty(numberVal) ? Brushes.DarkGray : Brushes.Black,
-                Value = string.IsNullOrEmpty(numberVal) ? CytefenResource.TypeHere : numberVal,
-                BorderBrush = string.IsNullOrEmpty(numberVal) && field.Required ? Brushes.OrangeRed : Brushes.WhiteSmoke,
-            };
-            textboxField.OnKeyDown += TextBox_OnKeyDown;
-            textboxField.OnKeyUp += TextBox_OnKeyUp;
-            textboxField.OnGotFocus += TextBox_OnGotFocus;
-            textboxField.OnLostFocus += TextBox_OnLostFocus;
-            textboxField.PreviewTextInput += this.CheckNumericalInput;
-            ObjCaseViewModel.CaseObjects.Add(textboxField);
+            AddCurrencyField(field);
         }
 
         /// <summary>
@@ -234,9 +215,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 textBox.SetCurrentValue(TextBox.TextProperty, string.Empty);
             }
 
-            textBox.FontSize = 14;
-            textBox.Foreground = Brushes.Black;
-            textBox.BorderBrush = Brushes.WhiteSmoke;
+            ShowAsEntered(textBox);
         }
 
         /// <summary>A box left empty gets the placeholder back, and the red border when the field is required.</summary>
@@ -281,10 +260,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private void DatePicker_OnGotFocus(object sender, RoutedEventArgs e)
         {
-            var datePicker = (DatePicker)sender;
-            datePicker.FontSize = 14;
-            datePicker.Foreground = Brushes.Black;
-            datePicker.BorderBrush = Brushes.WhiteSmoke;
+            ShowAsEntered((Control)sender);
+        }
+
+        /// <summary>A field that gets focus is shown as one being filled in: no placeholder style, no red border.</summary>
+        private static void ShowAsEntered(Control control)
+        {
+            control.FontSize = 14;
+            control.Foreground = Brushes.Black;
+            control.BorderBrush = Brushes.WhiteSmoke;
         }
 
         /// <summary>
@@ -303,10 +287,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private void ComboBox_OnGotFocus(object sender, RoutedEventArgs e)
         {
-            var comboBox = (ComboBox)sender;
-            comboBox.FontSize = 14;
-            comboBox.Foreground = Brushes.Black;
-            comboBox.BorderBrush = Brushes.WhiteSmoke;
+            ShowAsEntered((Control)sender);
         }
 
         /// <summary>

@@ -123,6 +123,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private void StartTimer()
         {
             _timerToast.Interval = TimeSpan.FromSeconds(5);
+            _timerToast.Tick -= OpenFolderHideMessageNotificationAndStopTimer;
             _timerToast.Tick += OpenFolderHideMessageNotificationAndStopTimer;
             _timerToast.Start();
         }

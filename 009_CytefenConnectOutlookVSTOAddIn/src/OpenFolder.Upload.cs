@@ -83,10 +83,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 txtMessageNotification.Text = CytefenResource.UploadFilesSuccess;
                 GrdMessageNotification.Visibility = Visibility.Visible;
-                _timerToast.Interval = TimeSpan.FromSeconds(5);
-                _timerToast.Tick -= OpenFolderHideMessageNotificationAndStopTimer;
-                _timerToast.Tick += OpenFolderHideMessageNotificationAndStopTimer;
-                _timerToast.Start();
+                StartTimer();
             });
         }
 
