@@ -80,7 +80,8 @@ namespace Cytefen.Connect.Azure.Base
         /// token request.
         /// </summary>
         public static string SPServiceScopes = "AllSites.Read,AllSites.Write";
-        public static string GraphBaseUrl = "https://graph.microsoft.com/v1.0";
+        /// <summary>Microsoft Graph's address, from the "GraphBaseUrl" app setting.</summary>
+        public static string GraphBaseUrl = System.Configuration.ConfigurationManager.AppSettings["GraphBaseUrl"];
         public static string GraphServiceScopes = "Sites.Read.All,Sites.ReadWrite.All,User.Read.All";
         public static string MailGraphKey = "MailGraph";
         public static string SettingsServiceResourceID = "https://cytefen.onmicrosoft.com/SETTINGS_SERVICE_APP_ID";

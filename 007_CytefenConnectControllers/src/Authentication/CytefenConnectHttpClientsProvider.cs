@@ -93,7 +93,7 @@ namespace Cytefen.Connect.Controllers.Authentication
                     try
                     {
                         var httpClient = this.GetGraphHttpClient();
-                        var siteResponse = await httpClient.SendAsync(new HttpRequestMessage(HttpMethod.Get, "https://graph.microsoft.com/v1.0/sites/root")).ConfigureAwait(false);
+                        var siteResponse = await httpClient.SendAsync(new HttpRequestMessage(HttpMethod.Get, Configuration.GraphBaseUrl + "/sites/root")).ConfigureAwait(false);
                         var jsonResult = await siteResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
                         var site = System.Text.Json.JsonSerializer.Deserialize<Site>(jsonResult);
                         return site.WebUrl;
@@ -109,7 +109,7 @@ namespace Cytefen.Connect.Controllers.Authentication
                     try
                     {
                         var httpClient = this.GetGraphHttpClient();
-                        var siteResponse = await httpClient.SendAsync(new HttpRequestMessage(HttpMethod.Get, "https://graph.microsoft.com/v1.0/me")).ConfigureAwait(false);
+                        var siteResponse = await httpClient.SendAsync(new HttpRequestMessage(HttpMethod.Get, Configuration.GraphBaseUrl + "/me")).ConfigureAwait(false);
                         var jsonResult = await siteResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
                         var graphUser = System.Text.Json.JsonSerializer.Deserialize<User>(jsonResult);
                         // Mail can be null for accounts without a mailbox, so the user principal
@@ -162,7 +162,7 @@ namespace Cytefen.Connect.Controllers.Authentication
             {
                 // A new GraphServiceClient is built on every call, but all of them share the
                 // static authentication provider and its token cache.
-                var httpClient = new GraphServiceClient(GraphAuthenticationProvider);
+                var httpClient = new GraphServiceClient(Configuration.GraphBaseUrl, GraphAuthenticationProvider);
 
                 return httpClient;
             }

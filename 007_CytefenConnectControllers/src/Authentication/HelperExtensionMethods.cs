@@ -18,7 +18,9 @@ namespace Cytefen.Connect.Controllers.Authentication
         {
             var cacheFileFolder = Path.GetDirectoryName(cacheFilePath);
             var cacheFileName = Path.GetFileName(cacheFilePath);
+            // Windows keeps its protected store; a platform without a keyring keeps the file unprotected.
             var storageCreationProperties = new StorageCreationPropertiesBuilder(cacheFileName, cacheFileFolder)
+                .WithLinuxUnprotectedFile()
                 .Build();
 
             // Task.Run keeps the async creation off the caller's synchronisation context, so
