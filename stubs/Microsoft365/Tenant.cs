@@ -1,5 +1,9 @@
 // Stand-in for Microsoft 365: the tenant, a folder on disk. Its tenant.json names the users, sites and teams
-// (each part reads the keys it serves); the SharePoint part keeps the sites' content below the same folder.
+// (each part reads the keys it serves); the SharePoint part keeps the sites' content below the same folder:
+// { "users": [ { "id", "displayName", "mail", "userPrincipalName", "oneDrive": "/personal/user_domain" } ],
+//   "teams": [ { "id", "displayName", "site": "/sites/Sales" } ],
+//   "sites": [ ...read by the SharePoint part; each has a server-relative "url"... ] }
+// The first user is the signed-in user ("me").
 using System.IO;
 using Newtonsoft.Json.Linq;
 
