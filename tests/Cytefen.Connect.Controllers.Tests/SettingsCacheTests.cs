@@ -45,20 +45,11 @@ namespace Cytefen.Connect.Controllers.Tests
             UserCache.Write(Configuration.UserLicenseCacheFileName, JsonConvert.SerializeObject(exempt));
             Assert.Equal(106, (await LicenseController.Instance.GetLicenseAsync()).ResponseCode);
 
-            // An expired licence is not trusted: it is asked for again at the licence API, which
-            // is not reachable here, so the expired one is never handed out.
-            var expired = new CheckUserLicenseResponse { IsValid = true, ResponseCode = 103, EndDate = DateTimeOffset.Now.AddDays(-1) };
+            // An expired licence is not trusted: it is asked for again at the licence service,
+            // which refuses, so the expired one is never handed out.
+            var expired = new CheckUserLicenseResponse { IsValid = true, ResponseCode = 101, EndDate = DateTimeOffset.Now.AddDays(-1) };
             UserCache.Write(Configuration.UserLicenseCacheFileName, JsonConvert.SerializeObject(expired));
-            CheckUserLicenseResponse refetched = null;
-            try
-            {
-                refetched = await LicenseController.Instance.GetLicenseAsync();
-            }
-            catch (Exception)
-            {
-            }
-
-            Assert.NotEqual(103, refetched?.ResponseCode);
+            Assert.False((await LicenseController.Instance.GetLicenseAsync()).IsValid);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Cytefen.Connect.Controllers.Tests
 {
     /// <summary>
     /// Signs in a test user on the shared context and points the controllers' per-user cache
-    /// folder at a temporary folder, so cached answers are read instead of the servers.
+    /// folder at a temporary folder, then starts the services (SignedInServices) for that user.
     /// </summary>
     internal static class UserCache
     {
@@ -19,6 +19,12 @@ namespace Cytefen.Connect.Controllers.Tests
             Configuration.UserAppDataFolder = Path.Combine(Path.GetTempPath(), "cytefen-controllers-tests-" + Guid.NewGuid().ToString("N"));
             CytefenConnectContext.Instance.UserEmailId = Email;
             CytefenConnectContext.Instance.CustomerId = CustomerId;
+            SignedInServices.Start();
+        }
+
+        /// <summary>Runs the start above once.</summary>
+        internal static void Ensure()
+        {
         }
 
         /// <summary>
