@@ -14,6 +14,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cytefen.Connect.Controllers.Tests
 {
     /// <summary>
@@ -22,7 +24,7 @@ namespace Cytefen.Connect.Controllers.Tests
     /// </summary>
     public class ServicesJobsTests
     {
-        private const string Tenant = SignedInServices.TenantUrl;
+        private static readonly string Tenant = SignedInServices.TenantUrl;
 
         public ServicesJobsTests()
         {

@@ -19,7 +19,7 @@ namespace Cytefen.Connect.Controllers.Tests
             Configuration.UserAppDataFolder = Path.Combine(Path.GetTempPath(), "cytefen-controllers-tests-" + Guid.NewGuid().ToString("N"));
             CytefenConnectContext.Instance.UserEmailId = Email;
             CytefenConnectContext.Instance.CustomerId = CustomerId;
-            SignedInServices.Start();
+            SignedInServices.Start(Email, CustomerId);
         }
 
         /// <summary>Runs the start above once.</summary>
