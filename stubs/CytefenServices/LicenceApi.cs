@@ -1,8 +1,8 @@
 // Stand-in for the product's licence service. It ALWAYS refuses: every answer that carries a licence says
 // "no licence" (IsValid false, response code 103, the code the add-in treats as no licence), whatever the
-// state folder, date or request holds; nothing here lets a licence pass. Beside the refusal it keeps the
-// users, the companies (customers.json) each user has joined and chosen, accepted terms and the modules
-// created for a customer.
+// state folder, date or request holds; nothing here lets a licence pass, nor a licensed module (the case
+// module is always absent). Beside the refusal it keeps the users, the companies (customers.json) each user
+// has joined and chosen, accepted terms and the modules created for a customer.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -25,7 +25,7 @@ namespace CytefenServices
         {
             var q = call.Query;
             if (call.Is("GET", "customerlicense", "CustomerHasCaseModule"))
-                return Reply.Json(_store.List("modules").Any(m => (string)m["CustomerId"] == call.Segment(2) && ((string)m["CytefenModule"] ?? string.Empty).IndexOf("case", StringComparison.OrdinalIgnoreCase) >= 0));
+                return Reply.Json(false); // a licensed module: refused like every licence
             if (call.Is("POST", "customerlicense", "CreateCytefenModule"))
             {
                 var modules = _store.List("modules");
