@@ -457,7 +457,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         mainWindow.ucContainer.loggedEmailDetailsControl.DataContext =
                             mainWindow.ucContainer.LoggedEmailDetailsSubject;
 #endif
+                        // The logged mail is the one entry of LoggedSuccessEmailViewModel, as in the older
+                        // GetConversationHistory (CytefenAdxOlForm.6), which then refreshed its case title.
+                        LoggedSuccessEmailViewModel.Clear();
+                        LoggedSuccessEmailViewModel.Add(loggedEmailViewModel);
                     }));
+                    await RefreshLoggedCases().ConfigureAwait(false);
 
 
                     CollapseRecommendation();

@@ -111,6 +111,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         public TopBarAndContainer()
         {
             InitializeComponent();
+            ConversationHeaderViewModel = new ConversationHeaderViewModel();
+            // The conversation and logged-mail lists are the notification panel's, which the pane fills.
+            LoggedEmailViewModel = ucNotificatonPanel.LoggedEmailViewModel;
+            LoggedSuccessEmailViewModel = ucNotificatonPanel.LoggedSuccessEmailViewModel;
             _logger = SerilogLogger.CreateLogger<TopBarAndContainer>();
             ucSearch.CollapseTaskPaneEvent += CollapsedTaskPane;
             ucSearch.ShowHideSearchControls += ShowOrHideSearchResult;
