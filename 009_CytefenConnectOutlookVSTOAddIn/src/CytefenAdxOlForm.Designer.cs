@@ -43,6 +43,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ObjBottomBar = bottombar;
             LoaderViewModel = new LoaderViewModel();
             mainWindow.LoaderViewModel = LoaderViewModel;
+            // The side bar's and bottom bar's badges: unlogged mails and the log history's sync errors.
+            sidebar.LogNotificationViewModel = bottombar.LogNotificationViewModel = LogNotificationViewModel;
+            sidebar.SyncErrorNotificationViewModel = bottombar.SyncErrorNotificationViewModel = SyncErrorNotificationViewModel;
 
             AttachHandlers();
         }

@@ -109,7 +109,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// Throws instead of returning null, so callers can rely on a non-null view model.
         /// </summary>
         [NotNull] public SyncErrorNotificationViewModel LogNotificationViewModel =>
-            ObjMainWindow.ucContainer.ucNotificatonPanel.SyncErrorNotificationViewModel ?? 
+            ObjMainWindow.ucContainer.ucNotificatonPanel.LogSyncErrorNotificationViewModel ?? 
             throw new ArgumentNullException(nameof(LogNotificationViewModel));
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 new PropertyMetadata(null));
 
         public static readonly DependencyProperty ShowBlurProperty =
-            DependencyProperty.Register("ShowBluAr", typeof(bool), typeof(MainWindow),
+            DependencyProperty.Register("ShowBlur", typeof(bool), typeof(MainWindow),
                 new UIPropertyMetadata(false));
 
         public LoaderViewModel LoaderViewModel
