@@ -15,11 +15,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
     /// <summary>
     /// The home screen's quick-access panel (TopBarAndContainer.ucQuickAccess). Its view is not in the first
     /// commit: written from the container's and the pane's calls. LoadTabItems fills its tabs from
-    /// QuickAccessAddInController (recent folders, pinned folders, teams, company links, my links);
+    /// QuickAccessAddInController (recent, most used and pinned folders, teams, company links, my links);
     /// ClearPinnedCacheAndReload reads the pinned folders again past the cache. A click or double click on an
     /// item of a list raises that list's open-folder event with the mouse args, whose OriginalSource carries the
-    /// item as DataContext (the pane opens its folder); the drop, message and refresh events have no trigger of
-    /// their own here and stay declared.
+    /// item as DataContext (the pane opens its folder); a mail dropped on the recent, most used or pinned list
+    /// raises that list's drop event; the message and refresh events have no trigger of their own here and stay
+    /// declared.
     /// </summary>
     public partial class QuickAccessPanel : UserControl
     {
@@ -52,11 +53,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 
         public ObservableCollection<Cytefen.Connect.ViewModel.Location> PinnedFolders { get; } = new ObservableCollection<Cytefen.Connect.ViewModel.Location>();
 
+        public ObservableCollection<Cytefen.Connect.ViewModel.Location> MostUsedFolders { get; } = new ObservableCollection<Cytefen.Connect.ViewModel.Location>();
+
         public async Task LoadTabItems()
         {
             var controller = QuickAccessAddInController.Instance;
             var recent = await controller.GetRecentFoldersAsync().ConfigureAwait(false);
             var pinned = await controller.GetPinnedFoldersAsync().ConfigureAwait(false);
+            var mostUsed = await controller.GetMostUsedFoldersAsync().ConfigureAwait(false);
             var teams = await controller.GetTeamsAsync().ConfigureAwait(false);
             var companyLinks = await controller.LoadCompanyLinksAsync().ConfigureAwait(false);
             var myLinks = await controller.LoadMyLinksAsync().ConfigureAwait(false);
@@ -65,6 +69,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
             {
                 Refill(NavigateQuickAccessViewModel.RecentFolders, recent);
                 Refill(PinnedFolders, pinned);
+                Refill(MostUsedFolders, mostUsed);
                 Refill(NavigateQuickAccessViewModel.Teams, teams);
                 Refill(NavigateQuickAccessViewModel.CompanyLinks, companyLinks);
                 Refill(NavigateQuickAccessViewModel.MyLinks, myLinks);
@@ -74,6 +79,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         private void Recent_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) => RaiseOnItemClick(HideAllAndShowOpenFolderViewEventRecent, sender, e);
 
         private void Recent_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnItem(HideAllAndShowOpenFolderViewEventRecentDoubleClick, sender, e);
+
+        private void Recent_Drop(object sender, DragEventArgs e) => RecentFolderDropEvent?.Invoke(this, e);
+
+        private void MostUsed_Drop(object sender, DragEventArgs e) => MostUsedFolderDropEvent?.Invoke(this, e);
+
+        private void Pinned_Drop(object sender, DragEventArgs e) => PinnedFolderDropEvent?.Invoke(this, e);
 
         private void Pinned_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) => RaiseOnItemClick(HideAllAndShowOpenFolderViewEvent, sender, e);
 
