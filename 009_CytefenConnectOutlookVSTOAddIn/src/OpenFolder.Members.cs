@@ -30,19 +30,22 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         #region Quick access lists
 
         /// <summary>
-        /// Shows the recent and most-used lists of the quick-access part and hides the others.
+        /// Shows the recent and most-used lists and the company links of the quick-access part (the pane calls it
+        /// for the recent button and, after loading the company links, for the company-links button) and hides the
+        /// others.
         /// </summary>
         public void RecentAndMostUsed()
         {
-            ShowQuickAccessParts(auickAcessItemSourceBorder, mostUsedItemSourceBorder, tvRecentFolder, tvMostUsed);
+            ShowQuickAccessParts(auickAcessItemSourceBorder, mostUsedItemSourceBorder, tvRecentFolder, tvMostUsed, companylinksBorder);
         }
 
         /// <summary>
-        /// Shows the recent-folder tree of the quick-access part and hides the others.
+        /// Shows the recent-folder tree and the pinned folders of the quick-access part (the pane calls it for the
+        /// pinned button) and hides the others.
         /// </summary>
         public void RecentTreeView()
         {
-            ShowQuickAccessParts(tvRecentFolder);
+            ShowQuickAccessParts(tvRecentFolder, pinnedItemSourceBorder);
         }
 
         /// <summary>
@@ -140,6 +143,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         // attached in CytefenAdxOlForm.Designer.cs). btnQuickAccess's Tag records the list shown last, which
         // NavigateQuickAccessClickedAsync shows again.
         private void BtnQuickAccess_Click(object sender, RoutedEventArgs e) => NavigateQuickAccessEvent?.Invoke(sender, e);
+
+        // The search bar's back, collapse and search buttons: back to the home screen, the home pane, the search pane.
+        private void BtnSearchExplorerBack_Click(object sender, RoutedEventArgs e) => BackButtonClickEvent?.Invoke(sender, e);
+
+        private void BtnCollapse_Click(object sender, RoutedEventArgs e) => HomeSinglePaneEvent?.Invoke(sender, e);
+
+        private void BtnGlobalSearch_Click(object sender, RoutedEventArgs e) => SearchSinglePaneEvent?.Invoke(sender, e);
 
         private void BtnRecentAndMostUsed_Click(object sender, RoutedEventArgs e) => RaiseQuickAccessEvent(RecentAndMostUsedEvent, "RecentFolder", sender, e);
 
