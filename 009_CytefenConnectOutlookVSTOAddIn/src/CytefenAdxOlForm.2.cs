@@ -755,6 +755,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 var wrapped = e as MultipleMailUploadEventArgs;
                 var item = (((wrapped?.OriginalEventArgs ?? e) as RoutedEventArgs)?.OriginalSource as FrameworkElement)?.DataContext;
+                // A suggested folder (013 TreeView) or a folder's menu (FolderNameMenu) stands for its folder.
+                item = (item as Cytefen.Connect.WpfControls.Recommendations.TreeView)?.FolderName ?? (item as Cytefen.Connect.WpfControls.FolderNameMenu)?.FolderNameDetails ?? item;
                 string url;
                 string title;
                 ViewModel.Favorite favorite = null;

@@ -161,6 +161,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ucSearch.MultipleMailUploadEvent += UcSearch_MultipleMailUploadEvent;
             ucRecommendation.MultipleMailUploadEvent += UcRecommendation_MultipleMailUploadEvent;
             ucRecommendation.PinnedOrUnpinnedEvent += Folder_Pinned_Click;
+            ucRecommendation.TreeViewDrop += TrvItem_Drop;
+            ucRecommendation.TreeViewUploadButtonClick += BtnTreeViewSync_Click;
+            ucRecommendation.CopyFolderPathClick += Folder_Copy_Click;
+            ucRecommendation.FolderOpenInBrowserClick += Folder_OpenInBrowser_Click;
             ucNotificatonPanel.HideRecommmendationEvent += UcNotificatonPanel_HideRecommmendationEvent;
             ucNotificatonPanel.ShowRecommendationEvent += UcNotificatonPanel_ShowRecommendationEvent;
             ucNotificatonPanel.ShowLogEmailEvent += UcNotificatonPanel_ShowLogEmailEvent;

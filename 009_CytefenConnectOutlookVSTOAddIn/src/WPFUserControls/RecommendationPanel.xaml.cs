@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -6,17 +7,22 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
+using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
 using Microsoft.Office.Interop.Outlook;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 {
     /// <summary>
     /// The home screen's location-suggestions panel (TopBarAndContainer.ucRecommendation). Its view is not in the
-    /// first commit: written from the container's and the pane's calls. A click or double click on a suggestion
-    /// raises HideAllAndShowOpenFolderViewEventRecommendations(DoubleClick) with the mouse args, whose
-    /// OriginalSource carries the suggestion as DataContext (the pane opens its folder); the panel holds no pinned
-    /// list, so HideAllAndShowOpenFolderViewEvent(DoubleClick) and its other events have no trigger here and stay
-    /// declared.
+    /// first commit: written from the container's and the pane's calls. Each suggested folder is listed as a
+    /// FolderViewModel (EmailController.GenerateRecommendationsFolderViewDataAsync, with its pinned state) through
+    /// 013's TreeView. A click or double click on a suggestion raises
+    /// HideAllAndShowOpenFolderViewEventRecommendations(DoubleClick) with the mouse args, whose OriginalSource
+    /// carries the TreeView, and so the folder, as DataContext (the pane opens its folder); a drop on a suggestion
+    /// and its upload button are handed on as TreeViewDrop / TreeViewUploadButtonClick, its menu's items as
+    /// PinnedOrUnpinnedEvent, CopyFolderPathClick, FolderOpenInBrowserClick and the open-folder event, to the
+    /// container's handlers. The panel holds no pinned list, so HideAllAndShowOpenFolderViewEvent(DoubleClick)
+    /// and its other events have no trigger here and stay declared.
     /// </summary>
     public partial class RecommendationPanel : UserControl
     {
@@ -31,6 +37,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         public event EventHandler RequiresMetadataEvent;
         public event EventHandler SelectNotificationBottomBarEvent;
         public event EventHandler SuccessMessageEvent;
+        public event DragEventHandler TreeViewDrop;
+        public event RoutedEventHandler TreeViewUploadButtonClick;
+        public event RoutedEventHandler CopyFolderPathClick;
+        public event RoutedEventHandler FolderOpenInBrowserClick;
 
         public RecommendationPanel()
         {
@@ -62,10 +72,18 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                     : application.Session.GetItemFromID(mailId, Type.Missing) as MailItem;
 
                 var suggestions = await EmailController.MapEmailToAutoSuggestedResultsAsync(mail).ConfigureAwait(false);
+                // Each suggested folder as a FolderViewModel, under the suggestion's root folder.
+                var folders = await Task.WhenAll(suggestions.OfType<LogSuggestionData>().Select(suggestion =>
+                    EmailController.GenerateRecommendationsFolderViewDataAsync(new Cytefen.Connect.ViewModel.Location
+                    {
+                        Url = suggestion.LoglocationPath,
+                        DisplayName = suggestion.LoglocationName,
+                        ParentSite = new Cytefen.Connect.ViewModel.Location { Url = suggestion.RootFolderPath, DisplayName = suggestion.RootFolderName }
+                    }))).ConfigureAwait(false);
                 if (cancellationToken.IsCancellationRequested)
                     return;
 
-                await Dispatcher.InvokeAsync(() => lstSuggestions.ItemsSource = suggestions);
+                await Dispatcher.InvokeAsync(() => lstSuggestions.ItemsSource = folders);
             }
             catch (System.Exception ex)
             {
@@ -92,6 +110,19 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                 handler?.Invoke(this, e);
             }
         }
+
+        /// <summary>A drop on a suggestion: the sender handed on is its TreeView, whose DataContext is the folder.</summary>
+        private void Suggestion_Drop(object sender, DragEventArgs e) => TreeViewDrop?.Invoke(((FrameworkElement)sender).DataContext, e);
+
+        private void Suggestion_UploadButtonClick(object sender, RoutedEventArgs e) => TreeViewUploadButtonClick?.Invoke(sender, e);
+
+        private void Suggestion_OpenClick(object sender, RoutedEventArgs e) => HideAllAndShowOpenFolderViewEventRecommendations?.Invoke(this, e);
+
+        private void Suggestion_CopyFolderPathClick(object sender, RoutedEventArgs e) => CopyFolderPathClick?.Invoke(sender, e);
+
+        private void Suggestion_OpenInBrowserClick(object sender, RoutedEventArgs e) => FolderOpenInBrowserClick?.Invoke(sender, e);
+
+        private void Suggestion_PinnedClick(object sender, RoutedEventArgs e) => PinnedOrUnpinnedEvent?.Invoke(sender, e);
 
         /// <summary>Opens or closes the popup with a suggestion's location tree.</summary>
         public void SetLocationTreeViewPopupVisibility(bool visible)
