@@ -111,6 +111,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         public TopBarAndContainer()
         {
             InitializeComponent();
+            ConversationHeaderViewModel = new ConversationHeaderViewModel();
+            // The conversation and logged-mail lists are the notification panel's, which the pane fills.
+            LoggedEmailViewModel = ucNotificatonPanel.LoggedEmailViewModel;
+            LoggedSuccessEmailViewModel = ucNotificatonPanel.LoggedSuccessEmailViewModel;
             _logger = SerilogLogger.CreateLogger<TopBarAndContainer>();
             ucSearch.CollapseTaskPaneEvent += CollapsedTaskPane;
             ucSearch.ShowHideSearchControls += ShowOrHideSearchResult;
@@ -157,6 +161,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             ucSearch.MultipleMailUploadEvent += UcSearch_MultipleMailUploadEvent;
             ucRecommendation.MultipleMailUploadEvent += UcRecommendation_MultipleMailUploadEvent;
             ucRecommendation.PinnedOrUnpinnedEvent += Folder_Pinned_Click;
+            ucRecommendation.TreeViewDrop += TrvItem_Drop;
+            ucRecommendation.TreeViewUploadButtonClick += BtnTreeViewSync_Click;
+            ucRecommendation.CopyFolderPathClick += Folder_Copy_Click;
+            ucRecommendation.FolderOpenInBrowserClick += Folder_OpenInBrowser_Click;
             ucNotificatonPanel.HideRecommmendationEvent += UcNotificatonPanel_HideRecommmendationEvent;
             ucNotificatonPanel.ShowRecommendationEvent += UcNotificatonPanel_ShowRecommendationEvent;
             ucNotificatonPanel.ShowLogEmailEvent += UcNotificatonPanel_ShowLogEmailEvent;
