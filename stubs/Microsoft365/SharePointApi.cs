@@ -1,20 +1,271 @@
-// Stand-in for Microsoft 365: the SharePoint part (filled by its issue).
+// Stand-in for SharePoint Online's REST API (/_api/...), written from what this project's SharePoint client (023)
+// and location layer (018) send and read; only those endpoints. Every request needs a bearer token.
+//
+// The tenant folder holds the sites:
+// - tenant.json "sites": [ { "url": "/" | "/sites/Sales", "title", "id"?, "properties": { property bag },
+//       "lists": [ { "title", "url"? (library: the title; list: "Lists/" + title), "baseTemplate": 101 library | 100 list,
+//                    "fields": [ { "name", "title"?, "type": Text|Note|Number|Currency|Boolean|DateTime|Choice|MultiChoice|User|Lookup|URL,
+//                                  "required"?, "hidden"?, "choices"?: [..], "lookupList"? } ],
+//                    "contentTypes": [ { "id": "0x0101...", "name" } ] } ],
+//       "webs": [ subsites, the same shape, "url" relative to the parent ] } ].
+//   A site with no lists gets a "Documents" library at "Shared Documents". The teams' sites ("teams[].site") get one
+//   when tenant.json doesn't list them, and the users' OneDrives ("users[].oneDrive") a "Documents" library at "Documents".
+//   Every list has SharePoint's built-in fields (ID, Title, Created, Modified, Author, Editor, FileLeafRef in libraries...).
+// - sharepoint/files/<server-relative url>: the folders and the files' bytes (files put there by hand get list items);
+//   sharepoint/items.json: the list items (id, unique id, url, field values) and the site users.
+// Replies are Atom XML, or JSON (odata=nometadata) when the Accept header asks for JSON; errors are m:error documents.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Microsoft365.SharePoint;
+using Newtonsoft.Json.Linq;
 
 namespace Microsoft365
 {
-    public sealed class SharePointApi
+    public sealed partial class SharePointApi
     {
         private readonly Tenant _tenant;
+        private readonly SpStore _store;
 
         public SharePointApi(Tenant tenant)
         {
             _tenant = tenant;
+            AddPersonalAndTeamSites(tenant.Json);
+            _store = new SpStore(tenant);
+        }
+
+        private static void AddPersonalAndTeamSites(JObject json)
+        {
+            var sites = json["sites"] as JArray ?? (JArray)(json["sites"] = new JArray());
+            void Add(string url, string library, string libraryUrl)
+            {
+                if (string.IsNullOrEmpty(url) || sites.Any(s => string.Equals(((string)s["url"] ?? "").TrimEnd('/'), url.TrimEnd('/'), StringComparison.OrdinalIgnoreCase)))
+                    return;
+                sites.Add(new JObject { ["url"] = url, ["lists"] = new JArray(new JObject { ["title"] = library, ["url"] = libraryUrl }) });
+            }
+            foreach (var user in (json["users"] as JArray ?? new JArray()))
+                Add((string)user["oneDrive"], "Documents", "Documents");
+            foreach (var team in (json["teams"] as JArray ?? new JArray()))
+                Add((string)team["site"], "Documents", "Shared Documents");
+            foreach (JObject site in sites.OfType<JObject>().Where(s => !(s["lists"] is JArray)))
+                site["lists"] = new JArray(new JObject { ["title"] = "Documents", ["url"] = "Shared Documents" });
+        }
+
+        /// <summary>The request being answered.</summary>
+        private sealed class Call
+        {
+            public HttpListenerContext Context;
+            public string Method;
+            public string ContextUrl;   // server-relative url before /_api
+            public List<string> Segments;
+            public Dictionary<string, string> Query;
+            public byte[] Body;
+            public bool Json;
+            public JObject BodyJson => Body.Length == 0 ? new JObject() : JObject.Parse(Encoding.UTF8.GetString(Body));
+            public ISet<string> Expand => new HashSet<string>(Q("$expand").Split(',').Select(s => s.Trim()), StringComparer.OrdinalIgnoreCase);
+            public string Q(string key) => Query.TryGetValue(key, out var v) ? v : "";
         }
 
         public void Handle(HttpListenerContext context)
         {
-            Microsoft365Server.Write(context, 404, "text/plain", "not served");
+            var auth = context.Request.Headers["Authorization"] ?? "";
+            if (!auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) || auth.Length <= 7)
+            {
+                Error(context, 401, "-2147024891, System.UnauthorizedAccessException", "Access denied: no bearer token.");
+                return;
+            }
+            var rawPath = context.Request.Url.AbsolutePath;
+            var index = rawPath.IndexOf("/_api", StringComparison.OrdinalIgnoreCase);
+            if (index < 0)
+            {
+                Error(context, 404, "-2147024894, System.IO.FileNotFoundException", "Not a REST address.");
+                return;
+            }
+            byte[] body;
+            using (var memory = new MemoryStream())
+            {
+                context.Request.InputStream.CopyTo(memory);
+                body = memory.ToArray();
+            }
+            var method = context.Request.Headers["X-HTTP-Method"] ?? context.Request.HttpMethod;
+            var call = new Call
+            {
+                Context = context,
+                Method = method.ToUpperInvariant(),
+                ContextUrl = "/" + Uri.UnescapeDataString(rawPath.Substring(0, index)).Trim('/'),
+                Segments = SplitSegments(Uri.UnescapeDataString(rawPath.Substring(index + 5).Trim('/'))),
+                Query = ParseQuery(context.Request.Url.Query),
+                Body = body,
+                Json = (context.Request.Headers["Accept"] ?? "").Contains("json"),
+            };
+            Trace(call.Method + " " + context.Request.Url + " " + Encoding.UTF8.GetString(body.Take(600).ToArray()) + "\n");
+            try
+            {
+                Answer(call);
+            }
+            catch (SpError e)
+            {
+                Trace("  -> " + e.Status + " " + e.Message + "\n");
+                Error(context, e.Status, e.Code, e.Message);
+            }
+            catch (Exception e)
+            {
+                Trace("  -> 500 " + e + "\n");
+                throw;
+            }
+        }
+
+        private static readonly string TraceFile = Environment.GetEnvironmentVariable("MICROSOFT365_TRACE");
+
+        private static void Trace(string line)
+        {
+            if (TraceFile != null) System.IO.File.AppendAllText(TraceFile, line);
+        }
+
+        private sealed class SpError : Exception
+        {
+            public SpError(int status, string code, string message) : base(message)
+            {
+                Status = status;
+                Code = code;
+            }
+
+            public int Status { get; }
+            public string Code { get; }
+        }
+
+        private static SpError NotFound(string what) => new SpError(404, "-2147024894, System.IO.FileNotFoundException", "File Not Found: " + what);
+        private static SpError FolderNotFound(string what) => new SpError(404, "-2147024893, System.IO.DirectoryNotFoundException", "File Not Found: " + what);
+        private static SpError BadRequest(string message) => new SpError(400, "-1, Microsoft.SharePoint.Client.InvalidClientQueryException", message);
+
+        private static void Error(HttpListenerContext context, int status, string code, string message)
+        {
+            var m = Entity.M;
+            var doc = new XElement(m + "error", new XAttribute(XNamespace.Xmlns + "m", m),
+                new XElement(m + "code", code), new XElement(m + "message", new XAttribute(XNamespace.Xml + "lang", "en-US"), message));
+            Microsoft365Server.Write(context, status, "application/xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + doc);
+        }
+
+        private static List<string> SplitSegments(string path)
+        {
+            var segments = new List<string>();
+            var current = new StringBuilder();
+            int depth = 0;
+            bool quoted = false;
+            foreach (var c in path)
+            {
+                if (c == '\'') quoted = !quoted;
+                else if (!quoted && c == '(') depth++;
+                else if (!quoted && c == ')') depth--;
+                if (c == '/' && depth == 0 && !quoted)
+                {
+                    if (current.Length > 0) segments.Add(current.ToString());
+                    current.Clear();
+                }
+                else current.Append(c);
+            }
+            if (current.Length > 0) segments.Add(current.ToString());
+            return segments;
+        }
+
+        private static Dictionary<string, string> ParseQuery(string query)
+        {
+            var result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (var pair in query.TrimStart('?').Split('&').Where(p => p.Length > 0))
+            {
+                var at = pair.IndexOf('=');
+                var key = Uri.UnescapeDataString(at < 0 ? pair : pair.Substring(0, at));
+                result[key] = at < 0 ? "" : Uri.UnescapeDataString(pair.Substring(at + 1).Replace('+', ' '));
+            }
+            return result;
+        }
+
+        /// <summary>A segment's name and its arguments: positional ones under "0", "1"..., named ones under their names.</summary>
+        private static string Name(string segment, out Dictionary<string, string> args)
+        {
+            args = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var open = segment.IndexOf('(');
+            if (open < 0) return segment;
+            var inner = segment.Substring(open + 1, segment.LastIndexOf(')') - open - 1);
+            var parts = new List<string>();
+            var current = new StringBuilder();
+            bool quoted = false;
+            foreach (var c in inner)
+            {
+                if (c == '\'') quoted = !quoted;
+                if (c == ',' && !quoted)
+                {
+                    parts.Add(current.ToString());
+                    current.Clear();
+                }
+                else current.Append(c);
+            }
+            if (inner.Length > 0) parts.Add(current.ToString());
+            for (var i = 0; i < parts.Count; i++)
+            {
+                var m = Regex.Match(parts[i], @"^\s*([A-Za-z]\w*)\s*=(.*)$");
+                args[m.Success ? m.Groups[1].Value : i.ToString()] = (m.Success ? m.Groups[2].Value : parts[i]).Trim();
+            }
+            return segment.Substring(0, open);
+        }
+
+        /// <summary>An argument's value: an @alias from the query string, a quoted string, guid'...' or a plain literal.</summary>
+        private static string Arg(Call call, Dictionary<string, string> args, string key)
+        {
+            if (!args.TryGetValue(key, out var value)) return null;
+            if (value.StartsWith("@")) value = call.Q(value);
+            if (value.StartsWith("guid'", StringComparison.OrdinalIgnoreCase)) value = value.Substring(4);
+            if (value.Length >= 2 && value.StartsWith("'") && value.EndsWith("'")) value = value.Substring(1, value.Length - 2).Replace("''", "'");
+            return value;
+        }
+
+        private string Absolute(string serverRelativeUrl) =>
+            _tenant.BaseUrl.TrimEnd('/') + (serverRelativeUrl == "/" ? "" : serverRelativeUrl);
+
+        /// <summary>A url as the client sends it (absolute or server-relative) made server-relative.</summary>
+        private string ServerRelative(string url)
+        {
+            if (url == null) return null;
+            if (url.StartsWith("http", StringComparison.OrdinalIgnoreCase)) url = new Uri(url).AbsolutePath;
+            url = Uri.UnescapeDataString(url);
+            return "/" + url.Trim('/');
+        }
+
+        private void Reply(Call call, object result)
+        {
+            var context = call.Context;
+            switch (result)
+            {
+                case null:
+                    Microsoft365Server.Write(context, 200, "application/xml", "");
+                    break;
+                case byte[] bytes:
+                    context.Response.StatusCode = 200;
+                    context.Response.ContentType = "application/octet-stream";
+                    context.Response.ContentLength64 = bytes.Length;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    break;
+                case JToken json:
+                    Microsoft365Server.Write(context, 200, "application/json;odata=nometadata", json.ToString());
+                    break;
+                case XElement xml:
+                    Microsoft365Server.Write(context, 200, "application/xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + xml);
+                    break;
+                case Entity entity:
+                    if (call.Json) Reply(call, entity.ToJson());
+                    else Microsoft365Server.Write(context, 200, "application/atom+xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + entity.ToAtomEntry());
+                    break;
+                case IEnumerable<Entity> entities:
+                    if (call.Json) Reply(call, new JObject { ["value"] = Entity.JsonValue(entities.ToList()) });
+                    else Microsoft365Server.Write(context, 200, "application/atom+xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + Entity.ToAtomFeed(entities, Absolute(call.ContextUrl)));
+                    break;
+            }
         }
     }
 }
