@@ -8,8 +8,8 @@
 //                                  "required"?, "hidden"?, "choices"?: [..], "lookupList"? } ],
 //                    "contentTypes": [ { "id": "0x0101...", "name" } ] } ],
 //       "webs": [ subsites, the same shape, "url" relative to the parent ] } ].
-//   A site with no lists gets a "Documents" library at "Shared Documents". The teams' sites ("teams[].site") get one
-//   when tenant.json doesn't list them, and the users' OneDrives ("users[].oneDrive") a "Documents" library at "Documents".
+//   A site with no "lists" gets its "Documents" library: at "Documents" for a OneDrive ("/personal/..."), where Graph
+//   hands out a user's drive, else at "Shared Documents", where Graph hands out a team's library.
 //   Every list has SharePoint's built-in fields (ID, Title, Created, Modified, Author, Editor, FileLeafRef in libraries...).
 // - sharepoint/files/<server-relative url>: the folders and the files' bytes (files put there by hand get list items);
 //   sharepoint/items.json: the list items (id, unique id, url, field values) and the site users.
@@ -36,25 +36,7 @@ namespace Microsoft365
         public SharePointApi(Tenant tenant)
         {
             _tenant = tenant;
-            AddPersonalAndTeamSites(tenant.Json);
             _store = new SpStore(tenant);
-        }
-
-        private static void AddPersonalAndTeamSites(JObject json)
-        {
-            var sites = json["sites"] as JArray ?? (JArray)(json["sites"] = new JArray());
-            void Add(string url, string library, string libraryUrl)
-            {
-                if (string.IsNullOrEmpty(url) || sites.Any(s => string.Equals(((string)s["url"] ?? "").TrimEnd('/'), url.TrimEnd('/'), StringComparison.OrdinalIgnoreCase)))
-                    return;
-                sites.Add(new JObject { ["url"] = url, ["lists"] = new JArray(new JObject { ["title"] = library, ["url"] = libraryUrl }) });
-            }
-            foreach (var user in (json["users"] as JArray ?? new JArray()))
-                Add((string)user["oneDrive"], "Documents", "Documents");
-            foreach (var team in (json["teams"] as JArray ?? new JArray()))
-                Add((string)team["site"], "Documents", "Shared Documents");
-            foreach (JObject site in sites.OfType<JObject>().Where(s => !(s["lists"] is JArray)))
-                site["lists"] = new JArray(new JObject { ["title"] = "Documents", ["url"] = "Shared Documents" });
         }
 
         /// <summary>The request being answered.</summary>

@@ -1,38 +1,37 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Cytefen.LocationData.Abstraction.Extensions;
-using Cytefen.LocationData.SharePoint.LocationInfo;
+using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Query;
+using Cytefen.LocationData.SharePoint.LocationInfo;
 using Xunit;
 
 namespace Cytefen.SharePoint.Jobs.Tests
 {
-    [Collection("stand-in")]
     public class BrowseTests
     {
         [Fact]
         public async Task AUrlResolvesToItsSiteLibraryAndFolderAndEachLevelLists()
         {
-            using (var standIn = new StandIn())
-            {
-                var dataSource = standIn.DataSource();
-                var folder = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Root + "/sites/Sales/Shared Documents/Offers"));
-                var resolved = (SharePointLocationInformation)folder.LocationInformation;
-                Assert.Equal(SharePointLocationType.Folder, resolved.LocationType);
-                Assert.Equal(StandIn.Root + "/sites/Sales", resolved.WebUrl);
-                Assert.Equal(StandIn.Root + "/sites/Sales/Shared Documents", resolved.ListUrl);
+            var dataSources = await StandIn.DataSourcesAsync();
+            var info = new SharePointLocationInformation(StandIn.Documents + "/Offers");
+            var dataSource = dataSources.GetDataSourceByLocationInformation(info);
+            var folder = await dataSource.GetContainerLocation(info);
+            var resolved = (SharePointLocationInformation)folder.LocationInformation;
+            Assert.Equal(SharePointLocationType.Folder, resolved.LocationType);
+            Assert.Equal(StandIn.Sales, resolved.WebUrl);
+            Assert.Equal(StandIn.Documents, resolved.ListUrl);
 
-                var files = (await folder.ReadAll()).Items;
-                Assert.Equal("offer.txt", (string)await files.Single().FieldValues["FileLeafRef"].GetValue());
+            var files = (await folder.ReadAll()).Items;
+            Assert.Equal("offer.txt", (string)await files.Single().FieldValues["FileLeafRef"].GetValue());
 
-                var web = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Root + "/sites/Sales"));
-                var children = (await web.QueryPaged(new LocationDataQuery())).Items.Select(i => ((SharePointLocationInformation)i.LocationInformation).LocationUrl).ToList();
-                Assert.Contains(StandIn.Root + "/sites/Sales/Shared Documents", children);
-                Assert.Contains(StandIn.Root + "/sites/Sales/Projects", children);
+            var web = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Sales));
+            var children = (await web.QueryPaged(new LocationDataQuery())).Items.Select(i => ((SharePointLocationInformation)i.LocationInformation).LocationUrl).ToList();
+            Assert.Contains(StandIn.Documents, children);
+            Assert.Contains(StandIn.Sales + "/Projects", children);
 
-                var library = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Root + "/sites/Sales/Shared Documents"));
-                Assert.Equal("Offers", await ((Cytefen.LocationData.Abstraction.Location.IContainerLocation)(await library.ReadAll()).Items.Single()).GetTitle());
-            }
+            var library = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Documents));
+            Assert.Equal("Offers", await ((IContainerLocation)(await library.ReadAll()).Items.Single()).GetTitle());
         }
     }
 }

@@ -1,34 +1,47 @@
 using System;
-using System.Configuration;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System.IO;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Cytefen.Connect.Azure.Base;
+using Cytefen.Connect.Context;
+using Cytefen.Connect.Controllers.Authentication;
 using Cytefen.Connect.Controllers.DataSource;
-using Cytefen.LocationData.SharePoint;
 using Microsoft365;
 using Newtonsoft.Json.Linq;
+using SignIn;
 
 namespace Cytefen.SharePoint.Jobs.Tests
 {
     /// <summary>
-    /// A test-made tenant served by the Microsoft 365 stand-in on the address App.config names, and the SharePoint
-    /// data source built as DataSourceProvider registers it.
+    /// A test-made tenant served by the Microsoft 365 stand-in under the SharePoint Online host name App.config names
+    /// (the proxy setting sends that host to the stand-in on this machine), its first user signed in as the add-in finds
+    /// them (token cache written where Configuration points the program), and the tenant's data source provider as the
+    /// program builds it. The customer id, which the licence check gives, is set here: the tests start behind that check.
     /// </summary>
-    public sealed class StandIn : IDisposable
+    internal static class StandIn
     {
         public static readonly string BaseUrl = ConfigurationManager.AppSettings["Microsoft365StandInUrl"];
         public static readonly string Root = BaseUrl.TrimEnd('/');
+        public static readonly string Sales = Root + "/sites/Sales";
+        public static readonly string Documents = Sales + "/Shared Documents";
+        public static readonly string Folder;
+        private static readonly Microsoft365Server Server;
 
-        public StandIn()
+        static StandIn()
         {
-            Folder = Path.Combine(Path.GetTempPath(), "cytefen-tenant-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder);
-            File.WriteAllText(Path.Combine(Folder, "tenant.json"), new JObject
+            Environment.SetEnvironmentVariable("http_proxy", ConfigurationManager.AppSettings["HttpProxy"]);
+            Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1");
+            Folder = Path.Combine(Path.GetTempPath(), "cytefen-sharepoint-tests-" + Guid.NewGuid().ToString("N"));
+            var tenant = Path.Combine(Folder, "tenant");
+            var offers = Path.Combine(tenant, "sharepoint", "files", "sites", "Sales", "Shared Documents", "Offers");
+            Directory.CreateDirectory(offers);
+            File.WriteAllText(Path.Combine(offers, "offer.txt"), "An offer");
+            File.WriteAllText(Path.Combine(tenant, "tenant.json"), new JObject
             {
-                ["users"] = new JArray(new JObject { ["id"] = Guid.NewGuid(), ["displayName"] = "Ada Lovelace", ["mail"] = "ada@cytefen.test", ["userPrincipalName"] = "ada@cytefen.test", ["oneDrive"] = "/personal/ada_cytefen_test" }),
+                ["users"] = new JArray(new JObject { ["id"] = "u1", ["displayName"] = "Ada Lovelace", ["mail"] = "ada@cytefen.test", ["userPrincipalName"] = "ada@cytefen.test", ["oneDrive"] = "/personal/ada_cytefen_test" }),
                 ["sites"] = new JArray(
                     new JObject { ["url"] = "/", ["title"] = "Home" },
+                    new JObject { ["url"] = "/personal/ada_cytefen_test", ["title"] = "Ada Lovelace" },
                     new JObject
                     {
                         ["url"] = "/sites/Sales", ["title"] = "Sales",
@@ -43,36 +56,27 @@ namespace Cytefen.SharePoint.Jobs.Tests
                                     new JObject { ["name"] = "DocumentType", ["title"] = "Document type", ["type"] = "Choice", ["choices"] = new JArray("Contract", "Offer", "Mail") },
                                     new JObject { ["name"] = "Amount", ["type"] = "Number" }),
                             },
-                            new JObject { ["title"] = "Cases", ["baseTemplate"] = 101, ["url"] = "Cases", ["fields"] = new JArray(new JObject { ["name"] = "Customer", ["required"] = true }) }),
+                            new JObject { ["title"] = "Cases", ["url"] = "Cases", ["fields"] = new JArray(new JObject { ["name"] = "Customer", ["required"] = true }) }),
                         ["webs"] = new JArray(new JObject { ["url"] = "/Projects", ["title"] = "Projects" }),
                     }),
             }.ToString());
-            var offers = Path.Combine(Folder, "sharepoint", "files", "sites", "Sales", "Shared Documents", "Offers");
-            Directory.CreateDirectory(offers);
-            File.WriteAllText(Path.Combine(offers, "offer.txt"), "An offer");
-            Server = new Microsoft365Server(Folder, BaseUrl);
+
+            Configuration.UserAppDataFolder = Path.Combine(Folder, "appdata");
+            Configuration.CytefenTokenCachePathAndFileName = Path.Combine(Configuration.UserAppDataFolder, Configuration.CytefenTokenCacheFileName);
+            SignedInUser.WriteCache("ada@cytefen.test", BaseUrl, Configuration.CytefenTokenCachePathAndFileName);
+
+            Server = new Microsoft365Server(tenant, BaseUrl);
             Server.Start();
+
+            CytefenConnectContext.Instance.UserEmailId = CytefenConnectHttpClientsProvider.Instance.GetLoggedInUserEmail().GetAwaiter().GetResult();
+            CytefenConnectContext.Instance.CustomerId = "I0000042";
         }
 
-        public string Folder { get; }
+        /// <summary>The tenant's data source provider, as the add-in and the Explorer get it.</summary>
+        public static Task<DataSourceProvider> DataSourcesAsync() => GlobalDataSourceProvider.SharePointProviderObjectAsync();
 
-        public Microsoft365Server Server { get; }
-
-        /// <summary>The tenant's data source as DataSourceProvider registers it.</summary>
-        public SharePointDataSource DataSource() =>
-            new SharePointDataSource(new HttpClientProviderWrapper(url => Task.FromResult(Client(url))), Root, null, new SharePointDataSourceOptions());
-
-        private static HttpClient Client(string url)
-        {
-            var client = new HttpClient { BaseAddress = new Uri(url) };
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "test");
-            return client;
-        }
-
-        public void Dispose()
-        {
-            Server.Dispose();
-            Directory.Delete(Folder, true);
-        }
+        /// <summary>A file or folder of the tenant, as the stand-in keeps it on disk.</summary>
+        public static string OnDisk(string absoluteUrl) =>
+            Path.Combine(Folder, "tenant", "sharepoint", "files", new Uri(absoluteUrl).AbsolutePath.Trim('/').Replace("%20", " ").Replace('/', Path.DirectorySeparatorChar));
     }
 }

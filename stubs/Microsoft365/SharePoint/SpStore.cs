@@ -105,7 +105,8 @@ namespace Microsoft365.SharePoint
                 Properties = json["properties"] as JObject ?? new JObject(),
             };
             Webs.Add(web);
-            foreach (JObject list in (json["lists"] as JArray ?? new JArray()).OfType<JObject>())
+            var lists = json["lists"] as JArray ?? new JArray(new JObject { ["title"] = "Documents", ["url"] = url.StartsWith("/personal/") ? "Documents" : "Shared Documents" });
+            foreach (JObject list in lists.OfType<JObject>())
                 web.Lists.Add(CreateList(web, list));
             foreach (JObject sub in (json["webs"] as JArray ?? new JArray()).OfType<JObject>())
                 AddWeb(sub, web);
