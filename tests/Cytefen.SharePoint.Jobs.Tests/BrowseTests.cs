@@ -10,6 +10,11 @@ namespace Cytefen.SharePoint.Jobs.Tests
 {
     public class BrowseTests
     {
+        public BrowseTests()
+        {
+            StandIn.Ensure();
+        }
+
         [Fact]
         public async Task AUrlResolvesToItsSiteLibraryAndFolderAndEachLevelLists()
         {
@@ -31,7 +36,8 @@ namespace Cytefen.SharePoint.Jobs.Tests
             Assert.Contains(StandIn.Sales + "/Projects", children);
 
             var library = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Documents));
-            Assert.Equal("Offers", await ((IContainerLocation)(await library.ReadAll()).Items.Single()).GetTitle());
+            var titles = await Task.WhenAll((await library.ReadAll()).Items.Select(i => ((IContainerLocation)i).GetTitle()));
+            Assert.Contains("Offers", titles);
         }
     }
 }

@@ -72,6 +72,11 @@ namespace Cytefen.SharePoint.Jobs.Tests
             CytefenConnectContext.Instance.CustomerId = "I0000042";
         }
 
+        /// <summary>Runs the start above once, before a test touches the program's classes.</summary>
+        public static void Ensure()
+        {
+        }
+
         /// <summary>The tenant's data source provider, as the add-in and the Explorer get it.</summary>
         public static Task<DataSourceProvider> DataSourcesAsync() => GlobalDataSourceProvider.SharePointProviderObjectAsync();
 

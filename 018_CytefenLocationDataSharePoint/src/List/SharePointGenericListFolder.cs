@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Cytefen.LocationData.Abstraction.HandlerFunctions;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Location.Serialization;
 using Cytefen.LocationData.SharePoint.LocationInfo;
@@ -7,7 +8,7 @@ using JetBrains.Annotations;
 
 namespace Cytefen.LocationData.SharePoint.List
 {
-    internal class SharePointGenericListFolder : SharePointBaseListItem, IContainerLocation
+    internal class SharePointGenericListFolder : SharePointBaseListItem, IContainerLocation, IScope
     {
         /** Public **/
         

@@ -115,9 +115,10 @@ namespace Microsoft365
             if (url.Length == 0) url = "/";
             var web = _store.Webs.FirstOrDefault(w => w.Url.Equals(url, StringComparison.OrdinalIgnoreCase));
             var list = _store.ListOf(url);
-            if (web != null || list != null && list.Url.Equals(url, StringComparison.OrdinalIgnoreCase)
-                            || _store.ItemAt(url)?.FSObjType == 1)
-                return new FolderRef { Url = web?.Url ?? list?.Url ?? _store.ItemAt(url).FileRef, Web = _store.WebOf(url) };
+            var item = _store.ItemAt(url);
+            if (web != null) return new FolderRef { Url = web.Url, Web = web };
+            if (list != null && list.Url.Equals(url, StringComparison.OrdinalIgnoreCase)) return new FolderRef { Url = list.Url, Web = list.Web };
+            if (item?.FSObjType == 1) return new FolderRef { Url = item.FileRef, Web = _store.WebOf(url) };
             throw FolderNotFound(url);
         }
 
