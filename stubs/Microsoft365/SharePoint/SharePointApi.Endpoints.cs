@@ -292,6 +292,7 @@ namespace Microsoft365
                 item.Modified = DateTime.UtcNow;
                 item.Version++;
             }
+            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_store.DiskPath(url)));
             System.IO.File.WriteAllBytes(_store.DiskPath(url), call.Body);
             _store.Save();
             return new FileRef { Item = item };
@@ -321,6 +322,7 @@ namespace Microsoft365
                 Delete(existing);
             }
             var from = item.FileRef;
+            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_store.DiskPath(target)));
             if (copy)
             {
                 var copied = _store.AddItem(targetList, target, item.FSObjType, (string)item.Values["ContentTypeId"], CurrentUserId());
