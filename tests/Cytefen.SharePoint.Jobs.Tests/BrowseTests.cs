@@ -27,8 +27,8 @@ namespace Cytefen.SharePoint.Jobs.Tests
             Assert.Equal(StandIn.Sales, resolved.WebUrl);
             Assert.Equal(StandIn.Documents, resolved.ListUrl);
 
-            var files = (await folder.ReadAll()).Items;
-            Assert.Equal("offer.txt", (string)await files.Single().FieldValues["FileLeafRef"].GetValue());
+            var files = await Task.WhenAll((await folder.ReadAll()).Items.Select(i => i.FieldValues["FileLeafRef"].GetValue()));
+            Assert.Contains("offer.txt", files);
 
             var web = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Sales));
             var children = (await web.QueryPaged(new LocationDataQuery())).Items.Select(i => ((SharePointLocationInformation)i.LocationInformation).LocationUrl).ToList();
@@ -36,7 +36,7 @@ namespace Cytefen.SharePoint.Jobs.Tests
             Assert.Contains(StandIn.Sales + "/Projects", children);
 
             var library = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Documents));
-            var titles = await Task.WhenAll((await library.ReadAll()).Items.Select(i => ((IContainerLocation)i).GetTitle()));
+            var titles = await Task.WhenAll((await library.ReadAll()).Items.OfType<IContainerLocation>().Select(i => i.GetTitle()));
             Assert.Contains("Offers", titles);
         }
     }

@@ -111,6 +111,7 @@ namespace Microsoft365
             properties["Write"] = properties["LastModifiedTime"];
             properties["Created"] = item.Created.ToString("yyyy-MM-ddTHH:mm:ss.fffffffZ", CultureInfo.InvariantCulture);
             properties["Author"] = DisplayValue(item, list.Field("Author"));
+            properties["DisplayAuthor"] = properties["Author"];
             properties["EditorOWSUSER"] = DisplayValue(item, list.Field("Editor"));
             properties["Size"] = properties.TryGetValue("File_x0020_Size", out var size) && size.Length > 0 ? size : "0";
             properties["SiteName"] = Absolute(web.Url);
@@ -140,8 +141,8 @@ namespace Microsoft365
                 var word = term.Groups[4].Value.Trim('"');
                 if (word == "AND" || word.Length == 0) continue;
                 var property = term.Groups[2].Value;
-                bool Matches(string value) => word == "*" || (word.EndsWith("*")
-                    ? value.IndexOf(word.TrimEnd('*'), StringComparison.OrdinalIgnoreCase) >= 0
+                bool Matches(string value) => word.Trim('*').Length == 0 || (word.Contains("*")
+                    ? value.IndexOf(word.Trim('*'), StringComparison.OrdinalIgnoreCase) >= 0
                     : term.Groups[3].Value == "=" || term.Groups[3].Value == "<>" ? value.Equals(word, StringComparison.OrdinalIgnoreCase)
                     : value.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0);
                 var found = property.Length > 0

@@ -1,0 +1,55 @@
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Cytefen.Connect.Controllers.Utility;
+using Cytefen.LocationData.Abstraction.DataSource.Functions;
+using Cytefen.LocationData.Abstraction.HandlerFunctions;
+using Cytefen.LocationData.Abstraction.Schema.Information;
+using Cytefen.LocationData.Abstraction.Schema.Providers;
+using Cytefen.LocationData.Abstraction.Search;
+using Cytefen.LocationData.Query;
+using Cytefen.LocationData.Query.Refiner;
+using Cytefen.LocationData.SharePoint.LocationInfo;
+using Xunit;
+
+namespace Cytefen.SharePoint.Jobs.Tests
+{
+    /// <summary>Search through the data source's search handler, as the open-folder search pages it.</summary>
+    public class SearchTests
+    {
+        public SearchTests()
+        {
+            StandIn.Ensure();
+        }
+
+        [Fact]
+        public async Task SearchPagesItsRowsAndRefinesByFileType()
+        {
+            await new FolderOperations().CreateFolder(StandIn.Documents, "Zephyr");
+            var upload = new UploadFile();
+            foreach (var name in new[] { "zephyr plan.pdf", "zephyr budget.pdf", "zephyr notes.docx" })
+                await upload.UploadSingleFileAsync(StandIn.Documents + "/Zephyr", name, Encoding.UTF8.GetBytes(name));
+
+            var information = new SharePointLocationInformation(StandIn.Sales);
+            var dataSource = (await StandIn.DataSourcesAsync()).GetDataSourceByLocationInformation(information);
+            var site = await dataSource.GetContainerLocation(information);
+            var views = await ((ISearchViewSchemaProvider)dataSource).GetSearchViews(site as IScope);
+            var search = await ((ISearchHandlerProvider)dataSource).GetSearchHandler();
+            var query = new LocationDataQuery { FreeTextFilter = "*zephyr*", Options = new QueryOptions { View = views.Single(v => v.InternalName == "Documents"), RowLimit = 2 } };
+
+            var first = await search.Search(query, site as IScope);
+            Assert.Equal(3, first.TotalAmount);
+            Assert.Equal(2, first.Items.Count);
+            var second = await first.GetNextPage();
+            Assert.Single(second.Items);
+            var fileTypes = first.Refiners.Single(r => r.Name == "FileType");
+            Assert.Equal(new[] { "docx", "pdf" }, fileTypes.Values.Select(v => v.Title).OrderBy(t => t));
+
+            var selection = new RefinerEntryCollection();
+            selection.AddRefiner(fileTypes.Values.Single(v => v.Title == "pdf"));
+            query.Filter = new RefinerEntryCollectionCriteria(selection, RefinerOperator.Or);
+            var pdfs = await search.Search(query, site as IScope);
+            Assert.Equal(2, pdfs.TotalAmount);
+        }
+    }
+}
