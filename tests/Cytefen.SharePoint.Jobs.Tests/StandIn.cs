@@ -56,7 +56,15 @@ namespace Cytefen.SharePoint.Jobs.Tests
                                     new JObject { ["name"] = "DocumentType", ["title"] = "Document type", ["type"] = "Choice", ["choices"] = new JArray("Contract", "Offer", "Mail") },
                                     new JObject { ["name"] = "Amount", ["type"] = "Number" }),
                             },
-                            new JObject { ["title"] = "Cases", ["url"] = "Cases", ["fields"] = new JArray(new JObject { ["name"] = "Customer", ["required"] = true }) }),
+                            new JObject { ["title"] = "Cases", ["url"] = "Cases", ["fields"] = new JArray(new JObject { ["name"] = "Customer", ["required"] = true }) },
+                            new JObject { ["title"] = "Customers", ["baseTemplate"] = 100 },
+                            new JObject
+                            {
+                                ["title"] = "Case list", ["baseTemplate"] = 100, ["url"] = "Lists/CaseList",
+                                ["fields"] = new JArray(
+                                    new JObject { ["name"] = "CaseCustomer", ["title"] = "Customer", ["type"] = "Lookup", ["lookupList"] = "Customers", ["required"] = true },
+                                    new JObject { ["name"] = "CaseStatus", ["title"] = "Status", ["type"] = "Choice", ["choices"] = new JArray("Open", "Closed") }),
+                            }),
                         ["webs"] = new JArray(new JObject { ["url"] = "/Projects", ["title"] = "Projects" }),
                     }),
             }.ToString());

@@ -113,15 +113,18 @@ namespace Microsoft365
             ["MultiChoice"] = 15, ["File"] = 18, ["User"] = 20, ["ContentTypeId"] = 25,
         };
 
-        private Entity FieldEntity(SpList list, SpField field)
-        {
-            var schema = new XElement("Field", new XAttribute("ID", "{" + field.Id + "}"), new XAttribute("Type", field.Type),
+        private static XElement FieldSchema(SpList list, SpField field) =>
+            new XElement("Field", new XAttribute("ID", "{" + field.Id + "}"), new XAttribute("Type", field.Type),
                 new XAttribute("Name", field.InternalName), new XAttribute("StaticName", field.InternalName),
                 new XAttribute("DisplayName", field.Title), new XAttribute("Required", field.Required ? "TRUE" : "FALSE"),
                 field.ReadOnly ? new XAttribute("ReadOnly", "TRUE") : null, field.Hidden ? new XAttribute("Hidden", "TRUE") : null,
                 field.Choices.Count == 0 ? null : new XElement("CHOICES", field.Choices.Select(c => new XElement("CHOICE", c))),
                 field.Type == "Lookup" && field.LookupList != null ? new XAttribute("List", "{" + LookupTarget(list, field)?.Id + "}") : null,
                 field.Type == "Lookup" && field.LookupList != null ? new XAttribute("ShowField", "Title") : null);
+
+        private Entity FieldEntity(SpList list, SpField field)
+        {
+            var schema = FieldSchema(list, field);
             var entity = new Entity(field.Type == "Choice" ? "SP.FieldChoice" : "SP.Field", Absolute(list.Web.Url) + "/_api/Web/Lists(guid'" + list.Id + "')/Fields(guid'" + field.Id + "')")
                 .Set("Id", field.Id).Set("InternalName", field.InternalName).Set("StaticName", field.InternalName)
                 .Set("EntityPropertyName", field.InternalName).Set("Title", field.Title).Set("TypeAsString", field.Type)
@@ -147,7 +150,7 @@ namespace Microsoft365
                 .Set("StringId", (string)ct["id"]).Set("Name", (string)ct["name"]).Set("Hidden", false).Set("Description", "")
                 .Set("Group", "List Content Types").Set("ReadOnly", false).Set("Sealed", false)
                 .Set("SchemaXml", new XElement("ContentType", new XAttribute("ID", (string)ct["id"]), new XAttribute("Name", (string)ct["name"]),
-                    new XElement("FieldRefs", list.Fields.Where(f => !f.Hidden).Select(f => new XElement("FieldRef", new XAttribute("ID", "{" + f.Id + "}"), new XAttribute("Name", f.InternalName))))).ToString(SaveOptions.DisableFormatting)))
+                    new XElement("Fields", list.Fields.Where(f => !f.BuiltIn || f.InternalName == "Title" || f.InternalName == "FileLeafRef").Select(f => FieldSchema(list, f)))).ToString(SaveOptions.DisableFormatting)))
                 .ToList();
 
         private List<Entity> Views(SpList list)
