@@ -86,28 +86,14 @@ namespace Microsoft365
                 Body = body,
                 Json = (context.Request.Headers["Accept"] ?? "").Contains("json"),
             };
-            Trace(call.Method + " " + context.Request.Url + " " + Encoding.UTF8.GetString(body.Take(600).ToArray()) + "\n");
             try
             {
                 Answer(call);
             }
             catch (SpError e)
             {
-                Trace("  -> " + e.Status + " " + e.Message + "\n");
                 Error(context, e.Status, e.Code, e.Message);
             }
-            catch (Exception e)
-            {
-                Trace("  -> 500 " + e + "\n");
-                throw;
-            }
-        }
-
-        private static readonly string TraceFile = Environment.GetEnvironmentVariable("MICROSOFT365_TRACE");
-
-        private static void Trace(string line)
-        {
-            if (TraceFile != null) System.IO.File.AppendAllText(TraceFile, line);
         }
 
         private sealed class SpError : Exception
