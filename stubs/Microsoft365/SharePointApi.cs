@@ -13,7 +13,15 @@
 //   Every list has SharePoint's built-in fields (ID, Title, Created, Modified, Author, Editor, FileLeafRef in libraries...).
 // - sharepoint/files/<server-relative url>: the folders and the files' bytes (files put there by hand get list items);
 //   sharepoint/items.json: the list items (id, unique id, url, field values) and the site users.
-// Replies are Atom XML, or JSON (odata=nometadata) when the Accept header asks for JSON; errors are m:error documents.
+// Endpoints (below any web's /_api/): contextinfo; web (Lists, getList/GetListUsingPath, fields, AllProperties,
+// RegionalSettings, webs/webinfos, siteusers, ensureuser, CurrentUser, GetUserById); site; lists(guid'..') with
+// RootFolder, Fields, ContentTypes, Views, Items(n), GetItems (CAML), RenderListDataAsStream,
+// AddValidateUpdateItemUsingPath; Items(n)/ValidateUpdateListItem (a FileLeafRef value renames), File, Folder, recycle;
+// GetFolderByServerRelativeUrl/Path (Folders, Files, Files/add(UsingPath), ListItemAllFields, ParentFolder, recycle,
+// MoveTo(UsingPath)); web/Folders/add(UsingPath); GetFileByServerRelativeUrl/Path and GetFileById ($value,
+// ListItemAllFields, recycle, MoveTo/CopyTo(UsingPath)); DELETE on those; search/postquery. Collections take $filter,
+// $skip and $top. Replies are Atom XML, or JSON (odata=nometadata) when the Accept header asks for JSON; errors are
+// m:error documents with SharePoint's codes (404 not found, -2130575257 exists, -2130575245 name not permitted).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -37,7 +37,10 @@ namespace Microsoft365
                 var name = Name(segment, out var args).ToLowerInvariant();
                 current = Step(call, current, web, name, args);
             }
-            if (current is Func<object> action) current = action();
+            if (call.Method == "DELETE" && (current is FileRef || current is FolderRef || current is SpItem))
+                current = Delete((current as FileRef)?.Item ?? current as SpItem ?? _store.ItemAt(((FolderRef)current).Url)
+                                 ?? throw BadRequest("A list or web root can't be deleted"));
+            else if (current is Func<object> action) current = action();
             Reply(call, Render(call, current));
         }
 
