@@ -101,7 +101,7 @@ namespace Microsoft365
                         return user;
                     });
                 case "rootfolder": return Folder(web.Url);
-                case "fields": return new Collection { Kind = "fields", Owner = web.Lists.FirstOrDefault() };
+                case "fields": return new Collection { Kind = "webfields", Owner = web };
             }
             throw BadRequest("Unsupported web segment " + name);
         }
@@ -134,7 +134,10 @@ namespace Microsoft365
             switch (name)
             {
                 case "rootfolder": return Folder(list.Url);
-                case "fields": return new Collection { Kind = "fields", Owner = list };
+                case "fields" when args.Count == 0: return new Collection { Kind = "fields", Owner = list };
+                case "fields":
+                    var fieldId = Guid.Parse(Arg(call, args, "0"));
+                    return list.Fields.FirstOrDefault(f => f.Id == fieldId) is SpField field ? FieldEntity(list, field) : throw NotFound(fieldId.ToString());
                 case "contenttypes": return new Collection { Kind = "contenttypes", Owner = list };
                 case "views": return new Collection { Kind = "views", Owner = list };
                 case "items" when args.Count == 0: return new Collection { Kind = "items", Owner = list };

@@ -33,7 +33,10 @@ namespace Microsoft365
                         case "properties": return call.Json ? ((SpWeb)c.Owner).Properties : (object)new Entity("SP.PropertyValues", null).SetAll(((SpWeb)c.Owner).Properties);
                         case "regional": return RegionalSettings(expand);
                         case "users": return _store.Users.Select(UserEntity).ToList();
-                        case "fields": return c.Owner == null ? new List<Entity>() : ((SpList)c.Owner).Fields.Select(f => FieldEntity((SpList)c.Owner, f)).ToList();
+                        case "fields": return ((SpList)c.Owner).Fields.Select(f => FieldEntity((SpList)c.Owner, f)).ToList();
+                        case "webfields": // the site columns: every field the web's lists use, once
+                            return ((SpWeb)c.Owner).Lists.SelectMany(l => l.Fields.Select(f => FieldEntity(l, f)))
+                                .GroupBy(f => (string)f.Get("InternalName")).Select(g => g.First()).ToList();
                         case "contenttypes": return ContentTypes((SpList)c.Owner);
                         case "views": return Views((SpList)c.Owner);
                         case "items": return Page(call, _store.ItemsOf((SpList)c.Owner).Select(i => ItemEntity(i, expand)));
