@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using Cytefen.Connect.Controllers;
 using Cytefen.LocationData.Abstraction.Extensions;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Query;
@@ -36,6 +37,10 @@ namespace Cytefen.SharePoint.Jobs.Tests
             Assert.Contains(StandIn.Sales + "/Projects", children);
 
             var library = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Documents));
+            var oneDrive = new SharePointLocationInformation(await OneDriveController.Instance.GetOneDriveUrlAsync());
+            var drive = await dataSources.GetDataSourceByLocationInformation(oneDrive).GetContainerLocation(oneDrive);
+            Assert.Equal(SharePointLocationType.Library, ((SharePointLocationInformation)drive.LocationInformation).LocationType);
+
             var titles = await Task.WhenAll((await library.ReadAll()).Items.OfType<IContainerLocation>().Select(i => i.GetTitle()));
             Assert.Contains("Offers", titles);
         }
