@@ -37,12 +37,12 @@ namespace Cytefen.SharePoint.Jobs.Tests
             Assert.Contains(StandIn.Sales + "/Projects", children);
 
             var library = await dataSource.GetContainerLocation(new SharePointLocationInformation(StandIn.Documents));
+            var titles = await Task.WhenAll((await library.ReadAll()).Items.OfType<IContainerLocation>().Select(i => i.GetTitle()));
+            Assert.Contains("Offers", titles);
+
             var oneDrive = new SharePointLocationInformation(await OneDriveController.Instance.GetOneDriveUrlAsync());
             var drive = await dataSources.GetDataSourceByLocationInformation(oneDrive).GetContainerLocation(oneDrive);
             Assert.Equal(SharePointLocationType.Library, ((SharePointLocationInformation)drive.LocationInformation).LocationType);
-
-            var titles = await Task.WhenAll((await library.ReadAll()).Items.OfType<IContainerLocation>().Select(i => i.GetTitle()));
-            Assert.Contains("Offers", titles);
         }
     }
 }
