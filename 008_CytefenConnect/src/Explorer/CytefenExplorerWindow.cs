@@ -1,6 +1,9 @@
+using System;
 using System.Windows;
 using Cytefen.Connect.Controllers.DataSource;
 using Cytefen.Connect.Explorer.Modal;
+using Cytefen.Connect.LoggerHelp;
+using Microsoft.Extensions.Logging;
 
 namespace Cytefen.Connect.Explorer
 {
@@ -22,6 +25,22 @@ namespace Cytefen.Connect.Explorer
             var explorerModal = new CytefenExplorerModal();
             explorerModal.CloseEvent += (sender, e) => Close();
             Content = explorerModal;
+
+            // The context (user, customer, settings) is filled first; the quick access lists are
+            // asked for that user and customer.
+            Loaded += async (sender, e) =>
+            {
+                try
+                {
+                    await ExplorerContextLoader.LoadAsync();
+                }
+                catch (Exception ex)
+                {
+                    SerilogLogger.CreateLogger<CytefenExplorerWindow>().LogError(ex.ToString());
+                }
+
+                await explorerModal.LoadQuickAccessListsAsync();
+            };
         }
     }
 }

@@ -23,7 +23,12 @@ using Cytefen.LocationData.Abstraction.Search;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;
 using Cytefen.LocationData.SharePoint.LocationInfo;
+using Cytefen.LocationData.Query.Refiner;
+using Cytefen.Connect.WpfControls;
+using Cytefen.Connect.WpfControls.ModalPopUpUserControl;
+using Cytefen.ServiceModel.Emails;
 using Microsoft.Extensions.Logging;
+using Telerik.Windows;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.Controls;
 
@@ -70,6 +75,8 @@ namespace Cytefen.Connect.Explorer.Modal
             }
 
             var locationInformation = new SharePointLocationInformation(containerLocationUrl);
+            // A reload (ReloadOpenFolderItems) opens this container, not the place opened before.
+            this._locationInformation = null;
             this._formStateHandler.Current.SelectedFavorite = savedSearch;
             this._formStateHandler.Current.ContainerLocation = await GetContainerByLocationInformationAsync(locationInformation);
             ChangeResultSourceToDefaultContainerResultSource();
@@ -97,7 +104,194 @@ namespace Cytefen.Connect.Explorer.Modal
 
             this._lastLoadedTreeViewUrl = siteUrl;
             this.trvFolderView.Visibility = Visibility.Visible;
+            // The tree is queried from the temporary state's container (QueryDataAndUpdateTreeViewAsync).
+            this._formStateHandlerTemp.Current.ContainerLocation = await GetContainerByLocationInformationAsync(new SharePointLocationInformation(siteUrl));
             await QueryDataAndUpdateTreeViewAsync();
+        }
+
+        /// <summary>
+        /// A tree node that is a folder, list or site opens in the grid.
+        /// </summary>
+        private async void TrvFolderView_Selected(object sender, RadRoutedEventArgs e)
+        {
+            if (this.trvFolderView.SelectedItem is Cytefen.Connect.ViewModel.DataGridRowRecord row && row.DictionaryValue?.FieldValueItem is IContainerLocation container)
+            {
+                await OpenContainer(((SharePointLocationInformation)container.LocationInformation).LocationUrl, Convert.ToString(row.Field.ElementAtOrDefault(1)));
+            }
+        }
+
+        /// <summary>
+        /// Scrolled to the end of the grid: the next page of the query or search (009 OpenFolder.OnScrollChanged).
+        /// </summary>
+        private async void OnScrollChanged(object sender, System.Windows.Controls.ScrollChangedEventArgs e)
+        {
+            var scrollViewer = (System.Windows.Controls.ScrollViewer)sender;
+            if (_requestingData || _getNextPageFunction == null || e.VerticalChange <= 0 || scrollViewer.VerticalOffset < scrollViewer.ScrollableHeight)
+            {
+                return;
+            }
+
+            _requestingData = true;
+            try
+            {
+                await _getNextPageFunction();
+            }
+            finally
+            {
+                _requestingData = false;
+            }
+        }
+
+        /// <summary>
+        /// A refiner value ticked or cleared: the selection is rebuilt from every ticked value and the
+        /// search runs again (009 OpenFolder.RefinerCheckBox_Checked). A box that the rebuilt list ticks
+        /// again changes nothing.
+        /// </summary>
+        private async void RefinerCheckBox_Checked(object sender, RoutedEventArgs e)
+        {
+            var box = (System.Windows.Controls.CheckBox)sender;
+            if (!(box.DataContext is Cytefen.Connect.WpfControls.RefinerOptions.IRefinerData refinerData)
+                || (box.IsChecked == true) == (_selectedRefiners.TryGetValue(refinerData.Type, out var name) && name == refinerData.RefinerName))
+            {
+                return;
+            }
+
+            if (box.IsChecked == true)
+            {
+                _selectedRefiners.AddOrUpdate(refinerData.Type, refinerData.RefinerName, (k, v) => refinerData.RefinerName);
+            }
+            else
+            {
+                _selectedRefiners.TryRemove(refinerData.Type, out _);
+            }
+
+            var selection = new RefinerEntryCollection();
+            foreach (var selected in _selectedRefiners)
+            {
+                foreach (var refiner in refinerData.Refiners.Where(r => r.Name == selected.Value))
+                {
+                    foreach (var value in refiner.Values.Where(v => v.Title == selected.Key))
+                    {
+                        selection.AddRefiner(value);
+                    }
+                }
+            }
+
+            _formStateHandler.Current.RefinerSelection = selection;
+            DisableTopBarMenuView();
+            await SearchDataAndUpdateGridAsync(true);
+        }
+
+        /// <summary>
+        /// Back: the previous state of the history, queried or searched again.
+        /// </summary>
+        private async void BtnSearchExplorerBack_Click(object sender, RoutedEventArgs e)
+        {
+            if (_formStateHandler.PopPrevious())
+            {
+                await LoadDataAsync(true);
+            }
+        }
+
+        /// <summary>
+        /// The search beyond the open container: the first result source, which has no container scope.
+        /// </summary>
+        private async void BtnGlobalSearch_Click(object sender, RoutedEventArgs e)
+        {
+            DataBindSearchControls();
+            btnGlobalSearch.Visibility = Visibility.Collapsed;
+            await SearchDataAndUpdateGridAsync(true);
+        }
+
+        /// <summary>
+        /// The search's result sources to choose from; the search runs again in the chosen one.
+        /// </summary>
+        private void BtnViewDropdown_Click(object sender, RoutedEventArgs e)
+        {
+            var menu = new System.Windows.Controls.ContextMenu { PlacementTarget = btnViewDropdown };
+            foreach (var source in _applicationSettings?.SearchResultSources ?? new List<SearchResultSource>())
+            {
+                var item = new System.Windows.Controls.MenuItem { Header = source.Title, IsChecked = source == _formStateHandler.Current.ResultSource };
+                item.Click += async (s, a) =>
+                {
+                    _formStateHandler.Current.ResultSource = source;
+                    await SearchDataAndUpdateGridAsync(true);
+                };
+                menu.Items.Add(item);
+            }
+
+            menu.IsOpen = true;
+        }
+
+        /// <summary>
+        /// The company links, my links and teams of the quick access lists (the window calls this once
+        /// the context is filled). A list that fails to load stays empty.
+        /// </summary>
+        public async Task LoadQuickAccessListsAsync()
+        {
+            async Task<System.Collections.IEnumerable> Load(Func<Task<System.Collections.IEnumerable>> load)
+            {
+                try
+                {
+                    return await load();
+                }
+                catch (Exception ex)
+                {
+                    _loggerOld.LogError(ex.ToString());
+                    return null;
+                }
+            }
+
+            lstCompanyLinks.ItemsSource = await Load(async () => await QuickAccessExplorerController.Instance.LoadCompanyLinks());
+            lstMyLinks.ItemsSource = await Load(async () => await QuickAccessExplorerController.Instance.LoadMyLinks());
+            lstTeams.ItemsSource = await Load(async () => await QuickAccessExplorerController.Instance.GetTeamsAsync());
+        }
+
+        /// <summary>
+        /// A team opens at its library (a relative library URL lies under the team's site).
+        /// </summary>
+        private async void Teams_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (lstTeams.SelectedItem is Team team)
+            {
+                await OpenContainer(team.LibraryUrl?.Contains(team.WebUrl) == true ? team.LibraryUrl : team.WebUrl + team.LibraryUrl, team.Name);
+            }
+        }
+
+        /// <summary>
+        /// Files dropped on a company link, my link, team or pinned folder go there; the item's Tag names its list.
+        /// </summary>
+        private void QuickAccessItem_OnDrop(object sender, System.Windows.DragEventArgs e)
+        {
+            this.UploadFileAsync(sender, e, (string)((FrameworkElement)sender).Tag);
+        }
+
+        /// <summary>
+        /// Files dropped on the grid go to the open folder.
+        /// </summary>
+        private void TelerikSearchGrid_Drop(object sender, System.Windows.DragEventArgs e)
+        {
+            this.UploadFileAsync(sender, e, "Grid");
+        }
+
+        /// <summary>
+        /// The new-folder button: the name from the create-folder dialog, the folder made in the open
+        /// folder by CreateFolder.
+        /// </summary>
+        private void BtnNewFolder_Click(object sender, RoutedEventArgs e)
+        {
+            var parentFolderUrl = CurrentFolderUrl;
+            Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog dialog = null;
+            dialog = ModalPopUpHelper.CreateModalDialogObject(ModalPopUpHelper.CreateDialogModelObjectForCreateFolder(parentFolderUrl, async parameter =>
+            {
+                dialog?.Close();
+                var folderName = ((parameter as DialogModel)?.UserControl as CreateFolderPopUpUserControl)?.FolderName;
+                if (!string.IsNullOrEmpty(parentFolderUrl) && !string.IsNullOrEmpty(folderName))
+                {
+                    await CreateFolder(parentFolderUrl, folderName, true);
+                }
+            }, parameter => dialog?.Close()), null, Application.Current.MainWindow);
+            dialog?.ShowDialog();
         }
 
         /// <summary>
@@ -168,7 +362,80 @@ namespace Cytefen.Connect.Explorer.Modal
         private void InitializeRowContextMenuItems()
         {
             var pinItem = new RadMenuItem { Header = CytefenResource.Pin };
-            this.TelerikSearchGrid.ContextMenu = new System.Windows.Controls.ContextMenu { ItemsSource = new[] { pinItem } };
+            pinItem.Click += async (s, e) => await PinSelectedRowAsync();
+            var newFolderItem = new RadMenuItem { Header = CytefenResource.NewFolder };
+            newFolderItem.Click += (s, e) =>
+            {
+                var createFolder = new CreateFolderClosure { owner = this, parentFolderUrl = CurrentFolderUrl };
+                createFolder.dialog = ModalPopUpHelper.CreateModalDialogObject(ModalPopUpHelper.CreateDialogModelObjectForCreateFolder(CurrentFolderUrl, createFolder.OnCreateFolderConfirmed, createFolder.OnCreateFolderCancelled), null, Application.Current.MainWindow);
+                createFolder.dialog?.ShowDialog();
+            };
+            var renameItem = new RadMenuItem { Header = CytefenResource.Rename };
+            renameItem.Click += (s, e) =>
+            {
+                var url = SelectedRowLocation()?.LocationUrl;
+                if (url == null)
+                {
+                    return;
+                }
+
+                var folderUrl = url.Substring(0, url.LastIndexOf('/'));
+                var rename = new RenameItemClosure
+                {
+                    owner = this,
+                    fileName = Outlook.VSTOAddIn.Tools.GetTheFileName(url),
+                    fileWebUrl = SelectedRowLocation().WebUrl,
+                    currentFolderUrLfull = folderUrl,
+                    currentFolderUrl = folderUrl.Replace(new Uri(folderUrl).GetLeftPart(UriPartial.Authority), string.Empty)
+                };
+                rename.dialog = ModalPopUpHelper.CreateModalDialogObject(ModalPopUpHelper.CreateDialogModelForRename(rename.fileName, rename.OnRenameConfirmed, rename.OnRenameCancelled), null, Application.Current.MainWindow);
+                rename.dialog?.ShowDialog();
+            };
+            var deleteItem = new RadMenuItem { Header = CytefenResource.Delete };
+            deleteItem.Click += (s, e) =>
+            {
+                var url = SelectedRowLocation()?.LocationUrl;
+                if (url != null)
+                {
+                    var deleteFile = new DeleteFileClosure { owner = this, fileAbsoluteUrl = url };
+                    deleteFile.dialog = ModalPopUpHelper.ShowDeleteModal(Application.Current.MainWindow, Outlook.VSTOAddIn.Tools.GetTheFileName(url), 1, deleteFile.OnDeleteConfirmed);
+                    deleteFile.dialog?.ShowDialog();
+                }
+            };
+            this.TelerikSearchGrid.ContextMenu = new System.Windows.Controls.ContextMenu { ItemsSource = new[] { pinItem, newFolderItem, renameItem, deleteItem } };
+        }
+
+        /// <summary>
+        /// The location of the grid's selected row (a list item or a search result), or null.
+        /// </summary>
+        private SharePointLocationInformation SelectedRowLocation()
+        {
+            var item = (this.TelerikSearchGrid.SelectedItem as Cytefen.Connect.ViewModel.DataGridRowRecord)?.DictionaryValue?.FieldValueItem;
+            return (SharePointLocationInformation)(item is ISearchItem searchItem ? searchItem.LocationInformation : (item as IHandlerItem)?.LocationInformation);
+        }
+
+        /// <summary>
+        /// Pins the selected row, or the open container, in the e-mail tracking service (as 009
+        /// OpenFolder.AddToFavoriteFromTreeview builds the pin).
+        /// </summary>
+        private async Task PinSelectedRowAsync()
+        {
+            var location = SelectedRowLocation() ?? (SharePointLocationInformation)_formStateHandler.Current.ContainerLocation?.LocationInformation;
+            if (location == null)
+            {
+                return;
+            }
+
+            var pinnedFolder = new PinnedFolderData
+            {
+                FolderName = Uri.UnescapeDataString(Outlook.VSTOAddIn.Tools.GetTheFileName(location.LocationUrl.TrimEnd('/'))),
+                ClientId = CytefenConnectContext.Instance.CustomerId,
+                Location = location.LocationUrl,
+                ParentLocation = location.ListUrl,
+                UserId = CytefenConnectContext.Instance.UserEmailId,
+                WebUrl = location.SiteUrl,
+            };
+            await EmailTrackingApiHelper.SavePinnedFolderAsync(pinnedFolder, await _authHandler.GetTenantUrl());
         }
 
         /// <summary>
@@ -192,7 +459,9 @@ namespace Cytefen.Connect.Explorer.Modal
             bool confirmed = false;
             try
             {
-                confirmed = await PinnedFoldersController.Instance.DeletePinnedFolderAsync(folderAbsoluteUrl).ConfigureAwait(false);
+                // The pin is deleted by its key (the list holds each pin's Url relative to its WebUrl).
+                var pin = this.ObjNavigateViewModel.PinnedFolders.FirstOrDefault(p => folderAbsoluteUrl == (p.Url.StartsWith("/") ? p.WebUrl + p.Url : p.Url));
+                confirmed = pin != null && await EmailController.DeletePinnedFolderAsync(pin.RowKey).ConfigureAwait(false);
 
                 var pinnedFolders = await EmailController.GetPinnedFoldersAsync(_currentUserEMail, CytefenConnectContext.Instance.CustomerId);
                 this.Dispatcher.Invoke(() =>
@@ -221,7 +490,28 @@ namespace Cytefen.Connect.Explorer.Modal
         {
             args.AllowedEffects = DragDropEffects.Copy;
             var gridView = (Telerik.Windows.Controls.GridView.GridViewDataControl)sender;
-            if (gridView.SelectedItems.Count > CytefenConnectSettings.Instance.DragFileCount)
+            if (gridView.SelectedItems.Count <= CytefenConnectSettings.Instance.DragFileCount)
+            {
+                // The rows' files are downloaded to a new temporary folder first and handed over as a
+                // file drop (009 OpenFolder.DownloadFileFromSharePoint).
+                var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+                Directory.CreateDirectory(folder);
+                var files = new List<string>();
+                foreach (var row in gridView.SelectedItems.OfType<Cytefen.Connect.ViewModel.DataGridRowRecord>())
+                {
+                    var item = row.DictionaryValue?.FieldValueItem;
+                    var location = (SharePointLocationInformation)(item is ISearchItem searchItem ? searchItem.LocationInformation : (item as IHandlerItem)?.LocationInformation);
+                    if (location?.LocationType == SharePointLocationType.File)
+                    {
+                        var filePath = Path.Combine(folder, Uri.UnescapeDataString(Outlook.VSTOAddIn.Tools.GetTheFileName(location.LocationUrl)));
+                        File.WriteAllBytes(filePath, Task.Run(() => FileOperations.GetFileContentAsync(location.LocationUrl)).GetAwaiter().GetResult());
+                        files.Add(filePath);
+                    }
+                }
+
+                args.Data = new System.Windows.DataObject(System.Windows.DataFormats.FileDrop, files.ToArray());
+            }
+            else
             {
                 args.Data = null;
                 args.DragVisual = null;
@@ -290,6 +580,18 @@ namespace Cytefen.Connect.Explorer.Modal
                 var uploadResults = new List<IUploadStatus>();
                 foreach (var filePath in GlobalVar.SelectedFiles)
                 {
+                    // A dropped folder is made in the target, and its tree copied into it.
+                    if (Directory.Exists(filePath))
+                    {
+                        var folderName = Path.GetFileName(filePath.TrimEnd('\\', '/'));
+                        if (await CreateFolder(folderUrl, folderName, false))
+                        {
+                            await CreateFolderRecursive(folderUrl + "/" + Outlook.VSTOAddIn.Tools.SanitizeFileName(folderName), filePath, false);
+                        }
+
+                        continue;
+                    }
+
                     var (uploadStatus, _) = await EmailController.UploadEmailAttachmentsByPath(filePath, Path.GetFileName(filePath), folderUrl);
                     uploadResults.Add(uploadStatus);
                 }
@@ -302,6 +604,8 @@ namespace Cytefen.Connect.Explorer.Modal
                 }
 
                 GlobalVar.SelectedFiles = null;
+                // The reload opens the folder uploaded to.
+                _locationInformation = (await GetContainerByLocationInformationAsync(new SharePointLocationInformation(folderUrl))).LocationInformation;
                 await ReloadOpenFolderItems();
             }
             catch (Exception ex)
@@ -312,6 +616,40 @@ namespace Cytefen.Connect.Explorer.Modal
             {
                 HideLoader();
             }
+        }
+
+        /// <summary>
+        /// The create-folder closure (CytefenExplorerModal.4) reloads the container that the form
+        /// state holds.
+        /// </summary>
+        private Task ReloadOpenFolderItems(bool? getContainer)
+        {
+            if (getContainer == true)
+            {
+                _locationInformation = null;
+            }
+
+            return ReloadOpenFolderItems();
+        }
+
+        /// <summary>
+        /// The rename closure (CytefenExplorerModal.4) reloads the open folder, which holds the renamed
+        /// file or folder.
+        /// </summary>
+        private Task ReloadOpenFolderItems(SharePointLocationType locationType)
+        {
+            return ReloadOpenFolderItems();
+        }
+
+        /// <summary>
+        /// The search closure of CytefenExplorerModal.4: the screen it shows results on, and whether the
+        /// search came from the back button.
+        /// </summary>
+        private sealed partial class SearchViewClosure
+        {
+            public CytefenExplorerModal ui;
+
+            public bool fromBackButton;
         }
     }
 }

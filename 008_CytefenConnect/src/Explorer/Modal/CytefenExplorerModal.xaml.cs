@@ -334,6 +334,8 @@ namespace Cytefen.Connect.Explorer.Modal
                 DataSourceProvider sharePointProvider = await GlobalDataSourceProvider.SharePointProviderObjectAsync().ConfigureAwait(false);
 
                 DataSourceProvider = sharePointProvider;
+                // FileController and QuickAccessExplorerController read the window's provider.
+                CytefenExplorerWindow.DataSourceProvider = sharePointProvider;
             }
             catch
             {

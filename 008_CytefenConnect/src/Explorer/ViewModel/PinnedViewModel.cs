@@ -1,3 +1,5 @@
+using Cytefen.Connect.ViewModel;
+
 namespace Cytefen.Connect.Explorer
 {
     /// <summary>
@@ -21,5 +23,18 @@ namespace Cytefen.Connect.Explorer
         public string WebUrl { get; set; }
 
         public string Location2 { get; set; }
+
+        /// <summary>
+        /// The pin as the folder tile that the quick-access click and drop handlers read: the pinned
+        /// Url (relative once the screen strips WebUrl) under its WebUrl, with its key for unpinning.
+        /// </summary>
+        public FolderViewModel Folder => new FolderViewModel
+        {
+            LogLocationName = DisplayName,
+            LogLocationPath = Url,
+            RootFolderPath = WebUrl,
+            PinnedOrUnpinnedMenu = Cytefen.Connect.Resources.Resources.CytefenResource.Unpin,
+            PinnedFolderData = new PinnedFolderInfo { FolderName = DisplayName, Location = Url, WebUrl = WebUrl, Rowkey = RowKey }
+        };
     }
 }
