@@ -209,8 +209,8 @@ namespace Cytefen.Connect.Explorer.Modal
                 }
 
                 this._currentSearchPage = searchResult;
-                // Paging calls this method again with the same flags.
-                this._getNextPageFunction = () => this.LoadNextSearchPageAsync(fromBackButton, pushToHistory);
+                // Paging asks for the next page of this search, in this view (NextPageClosure).
+                this._getNextPageFunction = new NextPageClosure { view = view, searchView = new SearchViewClosure { ui = this, fromBackButton = fromBackButton } }.LoadNextPageAsync;
 
                 // The selection is cloned before the push, so later ticks on the live state do not
                 // change the entry saved in history. The grid filter is reset because a new search
