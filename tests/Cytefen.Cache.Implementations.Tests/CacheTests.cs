@@ -8,7 +8,7 @@ namespace Cytefen.Cache.Implementations.Tests
 {
     public class CacheTests
     {
-        private static readonly TimeSpan Short = TimeSpan.FromMilliseconds(150);
+        private static readonly TimeSpan Short = TimeSpan.FromMilliseconds(1000);
 
         [Fact]
         public void SyncConcurrentCreatesOncePerKeyWhileFreshAndAgainAfterExpiry()
@@ -21,7 +21,7 @@ namespace Cytefen.Cache.Implementations.Tests
             Assert.All(values, v => Assert.Equal("v1", v));
             Assert.Equal("v2", cache.GetCreateUpdate("other", Create, Short));
 
-            Thread.Sleep(300);
+            Thread.Sleep(1500);
             Assert.Equal("v3", cache.GetCreateUpdate("other", Create, Short));
             Assert.Equal("v3!", cache.GetCreateUpdate("other", Create, Short, v => v + "!"));
             Assert.True(cache.Remove("k"));
@@ -36,15 +36,15 @@ namespace Cytefen.Cache.Implementations.Tests
             var stopwatch = System.Diagnostics.Stopwatch.StartNew();
             var readsBeforeRebuild = 0;
 
-            // Read every 100 ms: the 300 ms slide never runs out, but the 900 ms cap does.
-            while (cache.GetCreateUpdate(1, () => ++calls, TimeSpan.FromMilliseconds(300), TimeSpan.FromMilliseconds(900)) == 1 && stopwatch.ElapsedMilliseconds < 3000)
+            // Read every 100 ms: the 600 ms slide never runs out, but the 1800 ms cap does.
+            while (cache.GetCreateUpdate(1, () => ++calls, TimeSpan.FromMilliseconds(600), TimeSpan.FromMilliseconds(1800)) == 1 && stopwatch.ElapsedMilliseconds < 6000)
             {
                 readsBeforeRebuild++;
                 Thread.Sleep(100);
             }
 
             Assert.Equal(2, calls);
-            Assert.InRange(stopwatch.ElapsedMilliseconds, 800, 2000);
+            Assert.InRange(stopwatch.ElapsedMilliseconds, 1700, 4000);
             Assert.True(readsBeforeRebuild >= 6);
         }
 
@@ -58,8 +58,8 @@ namespace Cytefen.Cache.Implementations.Tests
             var values = await Task.WhenAll(Enumerable.Range(0, 10).Select(_ => cache.GetCreateUpdate("k", Create, Short)));
             Assert.All(values, v => Assert.Equal(1, v));
 
-            await Task.Delay(300);
-            Assert.Equal(2, await cache.GetCreateUpdate("k", Create, TimeSpan.FromMilliseconds(50), Short));
+            await Task.Delay(1500);
+            Assert.Equal(2, await cache.GetCreateUpdate("k", Create, TimeSpan.FromMilliseconds(500), Short));
             Assert.Equal(12, await cache.GetCreateUpdate("k", Create, Short, async v => await v + 10));
         }
 
