@@ -5,6 +5,9 @@ using Cytefen.Connect.Azure.Base;
 using Cytefen.Connect.Context;
 using Xunit;
 
+// Mono loads the program's types racily when test classes run side by side (TypeLoadException): one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cytefen.Connect.Explorer.Tests
 {
     /// <summary>

@@ -17,6 +17,9 @@ using Newtonsoft.Json;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
 
+// Mono loads the program's types racily when test classes run side by side (TypeLoadException): one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
 {
     /// <summary>

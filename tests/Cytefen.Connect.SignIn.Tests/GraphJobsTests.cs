@@ -4,6 +4,9 @@ using Cytefen.Connect.Controllers;
 using Cytefen.Connect.Controllers.Authentication;
 using Xunit;
 
+// Mono loads the program's types racily when test classes run side by side (TypeLoadException): one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cytefen.Connect.SignIn.Tests
 {
     /// <summary>

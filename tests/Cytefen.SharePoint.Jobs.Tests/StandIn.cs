@@ -10,6 +10,9 @@ using Microsoft365;
 using Newtonsoft.Json.Linq;
 using SignIn;
 
+// Mono loads the program's types racily when test classes run side by side (TypeLoadException): one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cytefen.SharePoint.Jobs.Tests
 {
     /// <summary>
