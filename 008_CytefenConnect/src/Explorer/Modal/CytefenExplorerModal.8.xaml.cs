@@ -410,7 +410,15 @@ namespace Cytefen.Connect.Explorer.Modal
         /// </summary>
         private SharePointLocationInformation SelectedRowLocation()
         {
-            var item = (this.TelerikSearchGrid.SelectedItem as Cytefen.Connect.ViewModel.DataGridRowRecord)?.DictionaryValue?.FieldValueItem;
+            return RowLocation(this.TelerikSearchGrid.SelectedItem);
+        }
+
+        /// <summary>
+        /// The location of a grid row (a list item or a search result), or null.
+        /// </summary>
+        private static SharePointLocationInformation RowLocation(object row)
+        {
+            var item = (row as Cytefen.Connect.ViewModel.DataGridRowRecord)?.DictionaryValue?.FieldValueItem;
             return (SharePointLocationInformation)(item is ISearchItem searchItem ? searchItem.LocationInformation : (item as IHandlerItem)?.LocationInformation);
         }
 
@@ -497,10 +505,9 @@ namespace Cytefen.Connect.Explorer.Modal
                 var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
                 Directory.CreateDirectory(folder);
                 var files = new List<string>();
-                foreach (var row in gridView.SelectedItems.OfType<Cytefen.Connect.ViewModel.DataGridRowRecord>())
+                foreach (var row in gridView.SelectedItems)
                 {
-                    var item = row.DictionaryValue?.FieldValueItem;
-                    var location = (SharePointLocationInformation)(item is ISearchItem searchItem ? searchItem.LocationInformation : (item as IHandlerItem)?.LocationInformation);
+                    var location = RowLocation(row);
                     if (location?.LocationType == SharePointLocationType.File)
                     {
                         var filePath = Path.Combine(folder, Uri.UnescapeDataString(Outlook.VSTOAddIn.Tools.GetTheFileName(location.LocationUrl)));
