@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Cytefen.Connect.Controllers.Utility;
 using Cytefen.Connect.DataProvider.Base;
+using Cytefen.Connect.Resources.Resources;
 using Xunit;
 
 namespace Cytefen.SharePoint.Jobs.Tests
@@ -30,6 +31,18 @@ namespace Cytefen.SharePoint.Jobs.Tests
             var deleted = await FolderOperations.DeleteFolderAsync(StandIn.Documents + "/Quotes 2026");
             Assert.True(deleted.isSuccess, deleted.message);
             Assert.False(Directory.Exists(StandIn.OnDisk(StandIn.Documents + "/Quotes 2026")));
+        }
+
+        [Fact]
+        public async Task RenamingAFolderOntoATakenNameGivesTheAlreadyExistsMessage()
+        {
+            await new FolderOperations().CreateFolder(StandIn.Documents, "Taken");
+            await new FolderOperations().CreateFolder(StandIn.Documents, "Moving");
+
+            var renamed = await FolderOperations.RenameFolder(StandIn.Sales, StandIn.Documents, "/sites/Sales/Shared Documents", "Moving", "Taken");
+            Assert.False(renamed.isSuccess);
+            Assert.Equal(CytefenResource.FolderAlreadyExistsMessage, renamed.message);
+            Assert.True(Directory.Exists(StandIn.OnDisk(StandIn.Documents + "/Moving")));
         }
 
         [Fact]

@@ -30,7 +30,7 @@ public class SetMetadataResult : ISetMetadataResult
         Success = failed.Count == 0;
         if (!Success)
         {
-            ErrorMessage = string.Join(Environment.NewLine, failed.Select(f => $"{f.FieldName}: {f.ErrorMessage}"));
+            ErrorMessage = string.Join(Environment.NewLine, failed.Select(f => $"{f.FieldName}: {f.ErrorMessage} ({f.ErrorCode})"));
         }
     }
 
