@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -50,6 +51,26 @@ namespace Cytefen.SharePoint.Jobs.Tests
             query.Filter = new RefinerEntryCollectionCriteria(selection, RefinerOperator.Or);
             var pdfs = await search.Search(query, site as IScope);
             Assert.Equal(2, pdfs.TotalAmount);
+        }
+
+        [Fact]
+        public async Task TheModifiedRefinerKeepsSharePointsDatesAndReadsThemAsDays()
+        {
+            await new FolderOperations().CreateFolder(StandIn.Documents, "Quasar");
+            foreach (var name in new[] { "quasar one.txt", "quasar two.txt" })
+                await new UploadFile().UploadSingleFileAsync(StandIn.Documents + "/Quasar", name, Encoding.UTF8.GetBytes(name));
+
+            var information = new SharePointLocationInformation(StandIn.Sales);
+            var dataSource = (await StandIn.DataSourcesAsync()).GetDataSourceByLocationInformation(information);
+            var site = await dataSource.GetContainerLocation(information);
+            var views = await ((ISearchViewSchemaProvider)dataSource).GetSearchViews(site as IScope);
+            var search = await ((ISearchHandlerProvider)dataSource).GetSearchHandler();
+            var query = new LocationDataQuery { FreeTextFilter = "*quasar*", Options = new QueryOptions { View = views.Single(v => v.InternalName == "Documents") } };
+
+            var modified = (await search.Search(query, site as IScope)).Refiners.Single(r => r.Name == "LastModifiedTime");
+            Assert.Equal(2, modified.Values.Sum(v => v.Count));
+            Assert.All(modified.Values, v => Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d(\.\d+)?Z$", v.Value));
+            Assert.Equal(new[] { DateTime.Now.ToShortDateString() }, modified.Values.Select(v => v.Title).Distinct());
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using JetBrains.Annotations;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Cytefen.Restful.Shenanigans.Information.Search.Result;
@@ -43,7 +44,8 @@ public class PostQueryResult
     {
         if (json == null) throw new ArgumentNullException(nameof(json));
 
-        var root = JObject.Parse(json);
+        // Dates stay the ISO text SharePoint sent (018 reads refiner dates in that form).
+        var root = JsonConvert.DeserializeObject<JObject>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
         var body = (root["d"]?["postquery"] ?? root["postquery"] ?? root) as JObject;
         var primary = body?["PrimaryQueryResult"] as JObject;
         if (primary == null) return new PostQueryResult();
