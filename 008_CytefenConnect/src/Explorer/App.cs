@@ -1,17 +1,30 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows;
+using System.Windows.Threading;
 using Microsoft.Shell;
+using Microsoft.VisualStudio.Threading;
 
 namespace Cytefen.Connect.Explorer
 {
     /// <summary>
     /// The Cytefen Connect Explorer program (started by the add-in's ribbon button): one instance
-    /// per user, showing CytefenExplorerWindow.
+    /// per user, showing CytefenExplorerWindow. Like the add-in's CytefenConnectWpfApp it is an
+    /// ICytefenConnectWpfApplication, the app the screen's folder queries switch back to the UI thread through.
     /// </summary>
-    public class App : Application, ISingleInstanceApp
+    public class App : Application, ISingleInstanceApp, Cytefen.Connect.Lormenex.WpfApplications.ICytefenConnectWpfApplication
     {
         private const string UniqueName = "Cytefen.Connect.Explorer";
+
+        public App()
+        {
+            // Built by Main on the UI thread before Run, when that thread has no SynchronizationContext yet
+            // (a factory without one never switches threads): the context is the app's Dispatcher.
+            JoinableTaskFactory = new JoinableTaskFactory(new JoinableTaskContext(Thread.CurrentThread, new DispatcherSynchronizationContext(Dispatcher)));
+        }
+
+        public JoinableTaskFactory JoinableTaskFactory { get; }
 
         [STAThread]
         public static void Main()
