@@ -71,12 +71,14 @@ namespace Cytefen.Connect.Explorer.Modal
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
 
+            // The recent and pinned lists bind to these collections while the XAML loads, and
+            // NavigateViewModel raises no change, so they exist first.
+            this.ObjNavigateViewModel.RecentFolders = new ObservableCollection<FolderViewModel>();
+            this.ObjNavigateViewModel.PinnedFolders = new ObservableCollection<PinnedViewModel>();
             this.InitializeComponent();
             this.LoaderViewModel = new LoaderViewModel();
             this.LoaderLocalViewModel = new LoaderViewModel();
             this.NavigateActionsViewModel = new NavigateActionsViewModel();
-            this.ObjNavigateViewModel.RecentFolders = new ObservableCollection<FolderViewModel>();
-            this.ObjNavigateViewModel.PinnedFolders = new ObservableCollection<PinnedViewModel>();
             this.grdSearchExplorerResult.Visibility = Visibility.Visible;
             this.openFolderPart.Visibility = Visibility.Collapsed;
             // A missing setting converts to 0 because Convert.ToInt32 returns 0 for null. A value
