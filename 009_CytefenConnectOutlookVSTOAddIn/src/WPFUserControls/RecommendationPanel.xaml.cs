@@ -4,7 +4,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 using Cytefen.Connect.LoggerHelp;
 using Cytefen.Connect.Outlook.VSTOAddIn.Controller;
 using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel;
@@ -102,13 +104,26 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 
         private void LstSuggestions_MouseDoubleClick(object sender, MouseButtonEventArgs e) => RaiseOnSuggestion(HideAllAndShowOpenFolderViewEventRecommendationsDoubleClick, e);
 
-        /// <summary>Raises the event only when the mouse is on a suggestion (not the scroll bar or empty space).</summary>
+        /// <summary>
+        /// Raises the event only when the mouse is on a suggestion (not the scroll bar or empty space) and not on its
+        /// upload button or in its menu, which do only what they do themselves.
+        /// </summary>
         private void RaiseOnSuggestion(EventHandler handler, MouseButtonEventArgs e)
         {
-            if (e.OriginalSource is DependencyObject source && ItemsControl.ContainerFromElement(lstSuggestions, source) != null)
+            if (e.OriginalSource is DependencyObject source && ItemsControl.ContainerFromElement(lstSuggestions, source) != null && !OnButtonOrMenu(source))
             {
                 handler?.Invoke(this, e);
             }
+        }
+
+        private static bool OnButtonOrMenu(DependencyObject element)
+        {
+            for (; element != null && !(element is ListBoxItem); element = element is ContentElement ? LogicalTreeHelper.GetParent(element) : VisualTreeHelper.GetParent(element))
+            {
+                if (element is ButtonBase || element is ContextMenu)
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>A drop on a suggestion: the sender handed on is its TreeView, whose DataContext is the folder.</summary>
