@@ -26,19 +26,10 @@ namespace Cytefen.SharePoint.Jobs.Tests
         [Fact]
         public async Task SearchPagesItsRowsAndRefinesByFileType()
         {
-            await new FolderOperations().CreateFolder(StandIn.Documents, "Zephyr");
-            var upload = new UploadFile();
-            foreach (var name in new[] { "zephyr plan.pdf", "zephyr budget.pdf", "zephyr notes.docx" })
-                await upload.UploadSingleFileAsync(StandIn.Documents + "/Zephyr", name, Encoding.UTF8.GetBytes(name));
+            var (search, query, site) = await UploadAndQueryAsync("Zephyr", "*zephyr*", "zephyr plan.pdf", "zephyr budget.pdf", "zephyr notes.docx");
+            query.Options.RowLimit = 2;
 
-            var information = new SharePointLocationInformation(StandIn.Sales);
-            var dataSource = (await StandIn.DataSourcesAsync()).GetDataSourceByLocationInformation(information);
-            var site = await dataSource.GetContainerLocation(information);
-            var views = await ((ISearchViewSchemaProvider)dataSource).GetSearchViews(site as IScope);
-            var search = await ((ISearchHandlerProvider)dataSource).GetSearchHandler();
-            var query = new LocationDataQuery { FreeTextFilter = "*zephyr*", Options = new QueryOptions { View = views.Single(v => v.InternalName == "Documents"), RowLimit = 2 } };
-
-            var first = await search.Search(query, site as IScope);
+            var first = await search.Search(query, site);
             Assert.Equal(3, first.TotalAmount);
             Assert.Equal(2, first.Items.Count);
             var second = await first.GetNextPage();
@@ -49,28 +40,35 @@ namespace Cytefen.SharePoint.Jobs.Tests
             var selection = new RefinerEntryCollection();
             selection.AddRefiner(fileTypes.Values.Single(v => v.Title == "pdf"));
             query.Filter = new RefinerEntryCollectionCriteria(selection, RefinerOperator.Or);
-            var pdfs = await search.Search(query, site as IScope);
+            var pdfs = await search.Search(query, site);
             Assert.Equal(2, pdfs.TotalAmount);
         }
 
         [Fact]
         public async Task TheModifiedRefinerKeepsSharePointsDatesAndReadsThemAsDays()
         {
-            await new FolderOperations().CreateFolder(StandIn.Documents, "Quasar");
-            foreach (var name in new[] { "quasar one.txt", "quasar two.txt" })
-                await new UploadFile().UploadSingleFileAsync(StandIn.Documents + "/Quasar", name, Encoding.UTF8.GetBytes(name));
+            var (search, query, site) = await UploadAndQueryAsync("Quasar", "*quasar*", "quasar one.txt", "quasar two.txt");
 
-            var information = new SharePointLocationInformation(StandIn.Sales);
-            var dataSource = (await StandIn.DataSourcesAsync()).GetDataSourceByLocationInformation(information);
-            var site = await dataSource.GetContainerLocation(information);
-            var views = await ((ISearchViewSchemaProvider)dataSource).GetSearchViews(site as IScope);
-            var search = await ((ISearchHandlerProvider)dataSource).GetSearchHandler();
-            var query = new LocationDataQuery { FreeTextFilter = "*quasar*", Options = new QueryOptions { View = views.Single(v => v.InternalName == "Documents") } };
-
-            var modified = (await search.Search(query, site as IScope)).Refiners.Single(r => r.Name == "LastModifiedTime");
+            var modified = (await search.Search(query, site)).Refiners.Single(r => r.Name == "LastModifiedTime");
             Assert.Equal(2, modified.Values.Sum(v => v.Count));
             Assert.All(modified.Values, v => Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d(\.\d+)?Z$", v.Value));
             Assert.Equal(new[] { DateTime.Now.ToShortDateString() }, modified.Values.Select(v => v.Title).Distinct());
+        }
+
+        /// <summary>Files uploaded into a new folder of Documents, and a query for them in the site's "Documents" search view.</summary>
+        private static async Task<(ISearchHandler search, LocationDataQuery query, IScope site)> UploadAndQueryAsync(string folder, string term, params string[] names)
+        {
+            await new FolderOperations().CreateFolder(StandIn.Documents, folder);
+            var upload = new UploadFile();
+            foreach (var name in names)
+                await upload.UploadSingleFileAsync(StandIn.Documents + "/" + folder, name, Encoding.UTF8.GetBytes(name));
+
+            var information = new SharePointLocationInformation(StandIn.Sales);
+            var dataSource = (await StandIn.DataSourcesAsync()).GetDataSourceByLocationInformation(information);
+            var site = await dataSource.GetContainerLocation(information) as IScope;
+            var views = await ((ISearchViewSchemaProvider)dataSource).GetSearchViews(site);
+            var search = await ((ISearchHandlerProvider)dataSource).GetSearchHandler();
+            return (search, new LocationDataQuery { FreeTextFilter = term, Options = new QueryOptions { View = views.Single(v => v.InternalName == "Documents") } }, site);
         }
     }
 }
