@@ -35,12 +35,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         }
 
         /// <summary>
-        /// Empties the grid before a new search fills it.
+        /// Empties the grid and hides the not-found notice of the last search before a new search fills it.
         /// </summary>
         private void ClearSearchGrid()
         {
             SearchRecords.Clear();
             DataGridRowViewModel.SearchResults = null;
+            txtBlockNoItem.Visibility = Visibility.Hidden;
         }
 
         private void ShowNoSearchResults()
