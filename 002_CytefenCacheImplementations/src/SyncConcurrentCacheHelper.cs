@@ -23,7 +23,7 @@ namespace Cytefen.Cache.Implementations
                 semaphoreAwaiter.Invoke();
                 try
                 {
-                    item = updateItem(item);
+                    item = updateItem(cache.TryGetValue(key, out TItem current) ? current : item);
                     return updateCache(item);
                 }
                 finally
