@@ -61,7 +61,7 @@ namespace Cytefen.Connect.DataProvider.SharePoint
                 var lib = await this.TryGetLibraryFromWeb(webUrl, folders[0]);
                 if (lib is null)
                 {
-                    lib = await this.TryGetWeb(folderAbosolutleUrl);
+                    lib = (await this.TryGetWeb(folderAbosolutleUrl))?["d"] as JObject;
                 }
 
                 if (lib != null)
