@@ -59,7 +59,8 @@ namespace Cytefen.Connect.Common.Authentication
             {
                 var emailTrackingServiceScopes = Common.Constants.CytefenCommonConstants.AzureAuthentication.SettingsServiceScopes.Split(',').Select(scope => $"{Common.Constants.CytefenCommonConstants.AzureAuthentication.SettingsEmailServiceResourceID}/{scope}");
                 var auth = AuthenticationProviders.GetOrAdd(Common.Constants.CytefenCommonConstants.AzureAuthentication.SettingsEmailServiceResourceID, (resId) => new AzureAuthentication(emailTrackingServiceScopes.ToArray(), Azure.Base.Configuration.CytefenTokenCachePathAndFileName));
-                await auth.LoginAsync(false).ConfigureAwait(false);
+                if (!await auth.LoginAsync(false).ConfigureAwait(false))
+                    return false;
             }
             catch (System.Exception ex)
             {
