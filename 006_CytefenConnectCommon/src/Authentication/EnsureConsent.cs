@@ -63,6 +63,7 @@ namespace Cytefen.Connect.Common.Authentication
         private readonly IAccount _account;
         private readonly ILogger _logger;
         private readonly Lazy<Task> _doItOnlyOnce;
+        private bool _isFullConsentRetry;
 
         /// <summary>
         /// Returns the same task for the whole process; the first caller's account and logger win,
@@ -167,6 +168,8 @@ namespace Cytefen.Connect.Common.Authentication
                 if (msalServiceException.ErrorCode == "consent_required" ||
                     msalServiceException.ErrorCode == "invalid_client")
                 {
+                    if (_isFullConsentRetry)
+                        throw;
                     // After minimal consent succeeds, the full check starts again through a new
                     // instance.
                     await EnsureMinimalAndThenFullConsentAsync(_logger, _account);
@@ -189,7 +192,7 @@ namespace Cytefen.Connect.Common.Authentication
                     .ConfigureAwait(false);
                 // Runs a separate new instance, so the process-wide Lazy and the cached task stay
                 // unchanged.
-                await EnsureMeStaticallyAsync(account, logger);
+                await new EnsureConsent(account, logger) { _isFullConsentRetry = true }.EnsureConsentAsync();
             }
             catch (Exception e)
             {
@@ -250,7 +253,7 @@ namespace Cytefen.Connect.Common.Authentication
                             .WithAccount(account)
                             .WithPrompt(Prompt.NoPrompt);
                     var token = await secondTokenGetter.ExecuteAsync().ConfigureAwait(false);
-                    if (HasScopes(token, expectedScopes))
+                    if (!HasScopes(token, expectedScopes))
                     {
                         // Short pause before the forced refresh, which is then used to re-read the
                         // granted scopes.
