@@ -47,6 +47,7 @@ namespace Cytefen.Connect.Controllers.Authentication
             };
 
         private readonly AsyncLazy<bool> _doItOnlyOnce;
+        private bool _minimalConsentDone;
 
         public EnsureConsent(MsalCacheHelper cacheHelper, IAccount account, ILogger logger)
         {
@@ -143,6 +144,11 @@ namespace Cytefen.Connect.Controllers.Authentication
                 // fall through and the method still returns true.
                 if (me.ErrorCode == "consent_required" || me.ErrorCode == "invalid_client")
                 {
+                    if (_minimalConsentDone)
+                    {
+                        throw;
+                    }
+
                     await EnsureMinimalAndThenFullConsentAsync(_logger, _account);
                 }
             }
@@ -160,8 +166,8 @@ namespace Cytefen.Connect.Controllers.Authentication
             try
             {
                 await new EnsureMinimalConsent(_cacheHelper, logger, account).EnsureConsentAsync().ConfigureAwait(false);
-                // Recursive re-entry: if consent is still refused, this path can run again.
-                await EnsureMeStaticallyAsync(_cacheHelper, account, logger);
+                // The full check is rerun once; if consent is still refused, the error is rethrown.
+                await new EnsureConsent(_cacheHelper, account, logger) { _minimalConsentDone = true }.EnsureConsentAsync();
             }
             catch
             {
@@ -229,6 +235,10 @@ namespace Cytefen.Connect.Controllers.Authentication
                             await ForceConsent(account, client, scopes).ConfigureAwait(false);
                         }
                     }
+                    else
+                    {
+                        await ForceConsent(account, client, scopes).ConfigureAwait(false);
+                    }
                 }
                 else
                 {
@@ -271,7 +281,7 @@ namespace Cytefen.Connect.Controllers.Authentication
                 return scope;
             }
 
-            var i = scope.IndexOf("/", StringComparison.Ordinal);
+            var i = scope.LastIndexOf("/", StringComparison.Ordinal);
             if (i > -1)
             {
                 scope = scope.Substring(i + 1);
