@@ -124,13 +124,13 @@ namespace Cytefen.Connect.Controllers
                     openType = fileAssociation.Default;
                 }
 
-                if (openType?.ToLower() == "application")
+                if (openType?.ToLower() == "application" && fileAssociation.Application != null)
                 {
                     FileAssociationApplication application = fileAssociation.Application;
                     string applicationName = application.Type;
                     // Arguments and the file URL are joined with "|"; e.g. Type "ms-word",
                     // Arguments "ofe" gives "ms-word:ofe|" plus the URL.
-                    var applicationArgs = application.Arguments.EndsWith("|") ? application.Arguments : application.Arguments + "|";
+                    var applicationArgs = application.Arguments == null ? string.Empty : (application.Arguments.EndsWith("|") ? application.Arguments : application.Arguments + "|");
                     fileUrlEncoded = applicationName + ":" + applicationArgs + fileUrl?.EncodeUrlForSpecialChars();
                 }
             }
@@ -147,7 +147,7 @@ namespace Cytefen.Connect.Controllers
         }
 
         /// <summary>
-        /// Unlike OpenFile, tolerates null Arguments and does not encode fileUrl.
+        /// Unlike OpenFile, does not encode fileUrl.
         /// </summary>
         public static string GetFileApplicationUrl(string fileUrl, FileAssociation fileAssociation)
         {
