@@ -36,9 +36,9 @@ namespace Cytefen.Connect.Controllers
                 }
 
                 Logger.LogVerbose("[GetTelrikMenuItemPropertiesForPDF] getting exe path");
-                // Registry.GetValue returns null when the key does not exist, so ToString would
-                // throw here instead of returning false.
-                if(string.IsNullOrEmpty(Registry.GetValue(keyPath, keyValue, string.Empty).ToString()))
+                // Registry.GetValue returns null when the key does not exist; that is treated
+                // as an empty value and returns false.
+                if(string.IsNullOrEmpty(Convert.ToString(Registry.GetValue(keyPath, keyValue, string.Empty))))
                 {
                     return false;
                 }
