@@ -74,7 +74,7 @@ namespace Cytefen.Connect.Controllers
                 }
                 // Removes the literal two-character sequences backslash-r and backslash-n, not
                 // real line breaks.
-                settingValue = settingValue.Replace(@"\r", "").Replace(@"\n", "");
+                settingValue = (settingValue ?? string.Empty).Replace(@"\r", "").Replace(@"\n", "");
                 var masterOneDriveLink = await oneDriveTask;
                 // The OneDrive link is added only when it is not already in the settings and the
                 // lookup did not return "na".
