@@ -173,11 +173,11 @@ namespace Cytefen.Connect.Controllers
             try
             {
                 var httpClient = _authHandler.GetEmailTrackingHttpClient();
-                // Only hostUrl is URL-encoded. userId and customerId go into the query string as
-                // they are.
+                // hostUrl and userId are URL-encoded. customerId goes into the query string as
+                // it is.
                 var url = $"{EmailTrackingBaseUrl}/_api/emailtracking/GetPinnedFoldersAsync?hostUrl=" +
                           $"{HttpUtility.UrlEncode(CytefenConnectContext.Instance.TenantUrl)}" +
-                          $"&userId={CytefenConnectContext.Instance.UserEmailId}" +
+                          $"&userId={HttpUtility.UrlEncode(CytefenConnectContext.Instance.UserEmailId)}" +
                           $"&customerId={CytefenConnectContext.Instance.CustomerId}";
 
                 var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url);
