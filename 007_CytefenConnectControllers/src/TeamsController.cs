@@ -66,7 +66,7 @@ namespace Cytefen.Connect.Controllers
         /// <summary>
         /// Teams whose group drive returned ResourceNotFound are skipped on later fetches. The set
         /// is static and is never cleared during the process. It is written from parallel tasks,
-        /// and HashSet is not thread-safe.
+        /// so every Add and lookup is done under a lock on the set.
         /// </summary>
         private static HashSet<string> BrokenTeams = new();
 
@@ -241,7 +241,10 @@ namespace Cytefen.Connect.Controllers
                                 // silently.
                                 if (e.Error.Code.Equals("ResourceNotFound"))
                                 {
-                                    BrokenTeams.Add(graphTeamItem.Id);
+                                    lock (BrokenTeams)
+                                    {
+                                        BrokenTeams.Add(graphTeamItem.Id);
+                                    }
                                 }
                                 else throw;
                             }
@@ -318,7 +321,13 @@ namespace Cytefen.Connect.Controllers
             foreach (var graphTeam in graphTeams)
             {
 
-                if (BrokenTeams.Contains(item: graphTeam.Id))
+                bool isBroken;
+                lock (BrokenTeams)
+                {
+                    isBroken = BrokenTeams.Contains(item: graphTeam.Id);
+                }
+
+                if (isBroken)
                 {
                     graphTeamsWithDrive.Remove(item: graphTeam);
                 }
