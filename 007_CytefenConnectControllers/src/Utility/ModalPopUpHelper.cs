@@ -120,10 +120,10 @@ namespace Cytefen.Connect.Controllers.Utility
         public static void ShowConfirmationMessage(String message, String header, Action<object> actionOnClick, Window controlObj)
         {
             ModalDialog dialog = null;
-            // Yes and No resource texts are passed here as resource keys, because
+            // Yes and No resource key names are passed here, because
             // CreateModalButton looks its first argument up again; the button appears only if that
             // lookup finds a string.
-            IDialogModel modelObject = CreateDialogModelObjectForConfirmationMessage(message, CytefenResource.Yes, CytefenResource.No, header, paramter =>
+            IDialogModel modelObject = CreateDialogModelObjectForConfirmationMessage(message, nameof(CytefenResource.Yes), nameof(CytefenResource.No), header, paramter =>
             {
                 if (dialog != null)
                 {
