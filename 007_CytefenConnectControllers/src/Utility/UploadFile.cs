@@ -152,10 +152,10 @@ namespace Cytefen.Connect.Controllers.Utility
                         int fileSuffixNo = 0;
                         if (int.TryParse(fileSuffix, out fileSuffixNo))
                         {
-                            // The update path stores the suffix without adding one. It only runs
-                            // when the same name appears twice in the input, so a repeated name
-                            // gets a different value than its first entry did.
-                            fileNames.AddOrUpdate(fileName, fileSuffixNo + 1, (k, v) => fileSuffixNo);
+                            // The update path stores the same next number as the add path. It only
+                            // runs when the same name appears twice in the input, so a repeated
+                            // name gets the same value as its first entry did.
+                            fileNames.AddOrUpdate(fileName, fileSuffixNo + 1, (k, v) => fileSuffixNo + 1);
                         }
                         else
                         {
@@ -224,8 +224,16 @@ namespace Cytefen.Connect.Controllers.Utility
                     var httpRequestExceptionWithCode = ex.InnerException as HttpRequestExceptionWithCode;
                     // The error body is expected to be XML. It is converted to JSON so the message
                     // text can be read from the m:error/m:message node. A body that is not XML
-                    // throws again from inside this catch.
-                    var jObject = JsonConvert.DeserializeObject<JObject>(JsonConvert.SerializeXNode(XDocument.Parse(httpRequestExceptionWithCode.ResponseBody)));
+                    // leaves the message empty, so the exception message is used.
+                    JObject jObject = null;
+                    try
+                    {
+                        jObject = JsonConvert.DeserializeObject<JObject>(JsonConvert.SerializeXNode(XDocument.Parse(httpRequestExceptionWithCode.ResponseBody)));
+                    }
+                    catch (Exception parseEx)
+                    {
+                        Logger.LogError($"[UploadFile][UploadSingleFileAsync] - Error body not parsed - {parseEx.Message}");
+                    }
                     var message = string.Empty;
                     if (jObject != null)
                     {
