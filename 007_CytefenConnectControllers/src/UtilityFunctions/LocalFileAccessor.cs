@@ -118,7 +118,7 @@ namespace Cytefen.Connect.Controllers.UtilityFunctions
 
             // Thrown only if no attempt succeeded; an earlier failure before a later success is
             // cleared by didWrite ending the loop and is not rethrown.
-            if (latestIoException != null)
+            if (!didWrite && latestIoException != null)
             {
                 // Rethrowing the stored exception resets its stack trace to this line.
                 throw latestIoException;
