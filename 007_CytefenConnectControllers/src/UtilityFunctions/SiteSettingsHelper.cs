@@ -12,8 +12,11 @@ namespace Cytefen.Connect.Controllers.UtilityFunctions
         {
             var data = await Utility.FileOperations.GetFileContentAsync(siteSettingsListUrl + "/SiteSettings.xml").ConfigureAwait(true);
 
-            // Decoded as ASCII, so any non-ASCII bytes in the settings file become "?".
-            return XDocument.Parse(System.Text.Encoding.ASCII.GetString(data));
+            // Loaded from the raw bytes so the encoding is detected from the BOM or XML declaration.
+            using (var stream = new System.IO.MemoryStream(data))
+            {
+                return XDocument.Load(stream);
+            }
         }
 
         public static async Task<ProjectsInAdditionalTab> GetProjectsInAdditionalTabAsync(string siteSettingsListUrl)
