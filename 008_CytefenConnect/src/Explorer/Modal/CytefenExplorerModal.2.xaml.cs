@@ -673,8 +673,8 @@ namespace Cytefen.Connect.Explorer.Modal
         {
 
             // Serialises grid queries so overlapping loads do not interleave grid updates.
-            // ConfigureAwait(false) is why a switch back to the main thread comes later.
-            await SemaphoreSlimQueryResults.WaitAsync().ConfigureAwait(false);
+            // A later ConfigureAwait(false) is why a switch back to the main thread comes later.
+            await SemaphoreSlimQueryResults.WaitAsync().ConfigureAwait(true);
             try
             {
                 ShowLoader();
