@@ -96,7 +96,7 @@ namespace Cytefen.Connect.Explorer.Modal
                 }
 
                 // This runs even when view is null, because the branch above does not return.
-                this.Dispatcher?.Invoke(() => this.btnViewDropdown.Content = new TextBlock { Text = view.Title });
+                this.Dispatcher?.Invoke(() => this.btnViewDropdown.Content = new TextBlock { Text = view?.Title });
                 this.TelerikSearchGrid.IsFilteringAllowed = false;
                 var dynamicListSource = new DynamicListSource(view, null);
                 // This branch does not return either, so the panel is collapsed and then made
