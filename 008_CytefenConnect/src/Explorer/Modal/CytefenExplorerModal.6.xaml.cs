@@ -36,15 +36,16 @@ namespace Cytefen.Connect.Explorer.Modal
 
     /// <summary>
     /// Runs on every left-button release in the company links list. The async void handler returns
-    /// to WPF at the first await, so the rest runs later on the UI thread. There is no try/catch
-    /// here, so an exception from OpenContainer or from a null Location is not caught in this
-    /// method.
+    /// to WPF at the first await, so the rest runs later on the UI thread. An exception from
+    /// OpenContainer or from a null Location is caught and logged in this method.
     /// </summary>
     private async void SearchExplorerListView_PreviewMouseLeftButtonUp(object sender, RoutedEventArgs e)
     {
       // Dispatches on the runtime type name of the element under the pointer, not on the type
       // itself, so a subclass with a different name falls to the default case. The cast in each
       // case matches the name, so it cannot throw.
+      try
+      {
       switch (e.OriginalSource.GetType().Name)
       {
         case "TextBlock":
@@ -91,13 +92,18 @@ namespace Cytefen.Connect.Explorer.Modal
         default:
           break;
       }
+      }
+      catch (Exception ex)
+      {
+        _loggerOld.LogError(ex.ToString());
+      }
 
       // Runs after any click, including one that opened nothing, so the result grid is shown and
       // the open-folder part is hidden either way.
       grdSearchExplorerResult.Visibility = Visibility.Visible;
       openFolderPart.Visibility = Visibility.Collapsed;
-      // Removes the loading indicator on the normal path only. If OpenContainer throws, this line
-      // is never reached.
+      // Removes the loading indicator. An exception from OpenContainer is logged above, so this
+      // line is still reached.
       HideLoader();
     }
 
