@@ -285,7 +285,7 @@ namespace Cytefen.Connect.Explorer.Modal
             CurrentViewId = defaultView?.Id ?? Guid.NewGuid();
             fields = fields
                     ?.Where(f => !ShouldHideColumnFromGridView(f))
-                    .ToList();
+                    .ToList() ?? new List<IField>();
 
             // Column 0 is fixed and kept across reloads; every later column is rebuilt from the
             // field list, so the binding map is cleared only when there are old columns to drop.
@@ -381,6 +381,9 @@ namespace Cytefen.Connect.Explorer.Modal
                     }
                 }
 
+
+                if (TelerikSearchGrid.Columns.Count < 2)
+                    return;
 
                 // Only one of the first two columns is shown. Column 1 is visible only for a
                 // favourite with the "sp_itgen" icon when no DocIcon column exists; every other
