@@ -592,6 +592,7 @@ namespace Cytefen.Connect.Explorer.Modal
             try
             {
                 string[] dirs = Directory.GetDirectories(path);
+                bool filesUploaded = false;
 
                 foreach (string folder in dirs)
                 {
@@ -605,10 +606,11 @@ namespace Cytefen.Connect.Explorer.Modal
                     // sibling folders are not copied.
                     if (!isSuccess)
                     {
-                        return;
+                        break;
                     }
 
-                    string[] files = Directory.GetFiles(path);
+                    string[] files = filesUploaded ? new string[0] : Directory.GetFiles(path);
+                    filesUploaded = true;
                     for (int i = 0; i < files.Length; i++)
                     {
                         string file = files[i];
@@ -645,9 +647,9 @@ namespace Cytefen.Connect.Explorer.Modal
                     await this.CreateFolderRecursive(parentFolderForLog10, folder, true);
                 }
 
-                // A folder with no subfolders still has its own files uploaded here, because the
-                // loop above only runs when subfolders exist.
-                if (dirs.Length == 0)
+                // A folder whose own files were not uploaded in the loop above (no subfolders, or
+                // the first subfolder could not be created) has them uploaded here.
+                if (!filesUploaded)
                 {
                     string[] files = Directory.GetFiles(path);
                     {
