@@ -67,22 +67,31 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             if (settingsXml == null)
             {
                 ShowProgressBar();
-                // Absolute expiry: the settings are fetched again at most once a day, however
-                // often the panel opens.
-                var policy = new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.AddDays(1) };
-                // Must run before GetUserDetails, which reads CurrentUserEmail; with nothing
-                // selected the email stays at its previous value.
-                CurrentUser();
-                _userDetail = SettingsController.GetUserDetails(CurrentUserEmail);
-                // The client id always comes from the add-in context, whatever the user details
-                // hold.
-                _userDetail.ClientId =  CytefenConnectContext.Instance.CustomerId;
-                var settings = await SettingsController.Instance.GetUserSettingsAsync(_userDetail.ClientId, _userDetail.UserId);
-                settingsXml = settings.SettingXml;
-                _cache.Set("AboutUsSettings", settingsXml, policy);
-                // Only reached when the fetch succeeds; an exception before here leaves the loader
-                // shown.
-                HideProgressBar();
+                try
+                {
+                    // Absolute expiry: the settings are fetched again at most once a day, however
+                    // often the panel opens.
+                    var policy = new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.AddDays(1) };
+                    // Must run before GetUserDetails, which reads CurrentUserEmail; with nothing
+                    // selected the email stays at its previous value.
+                    CurrentUser();
+                    _userDetail = SettingsController.GetUserDetails(CurrentUserEmail);
+                    // The client id always comes from the add-in context, whatever the user details
+                    // hold.
+                    _userDetail.ClientId =  CytefenConnectContext.Instance.CustomerId;
+                    var settings = await SettingsController.Instance.GetUserSettingsAsync(_userDetail.ClientId, _userDetail.UserId);
+                    settingsXml = settings.SettingXml;
+                    _cache.Set("AboutUsSettings", settingsXml, policy);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                finally
+                {
+                    // The loader is hidden whether or not the fetch succeeds.
+                    HideProgressBar();
+                }
             }
 
 
@@ -135,6 +144,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             // Outlook collections are 1-based, so index 1 is the first selected item.
             var item = selection[1] as Microsoft.Office.Interop.Outlook.MailItem;
+            if (item == null)
+            {
+                return;
+            }
             var currentUser = item.UserProperties.Session.CurrentUser.AddressEntry;
             var currentUserEmail = string.Empty;
             // Exchange entries carry an internal address, so the primary SMTP address is read from
