@@ -245,7 +245,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             foreach (var addedItem in e.AddedItems)
             {
-                LoadResult(((ListBoxItem)addedItem).Content.ToString(), _isDesc);
+                _filter = ((ListBoxItem)addedItem).Content.ToString();
+                LoadResult(_filter, _isDesc);
             }
         }
 
@@ -474,12 +475,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             var selectedIsCompany = ((TextBlock)itemsControl.FindName("IsCompany")).Text;
                             LoadContactDetails(String.Empty, "false", false);
                         }
+                        else
+                        {
+                            Globals.ThisAddIn.TpControl.HideLoader();
+                        }
 
                     }
                     else
                     {
-                        // The loader is hidden here only for an empty result; in the other branch
-                        // it is hidden at the end of LoadContactDetails.
+                        // The loader is hidden here for an empty result; in the other branch it is
+                        // hidden by LoadContactDetails, or directly when no row container exists yet.
                         Globals.ThisAddIn.TpControl.HideLoader();
                         NoResults.Visibility = Visibility.Visible;
                         // With no results, the filter and sort row is collapsed together with
@@ -847,8 +852,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         /// <summary>
         /// Writes the whole directory as CSV: one line per contact per address, then company lines.
-        /// Values are joined with commas and are not quoted, so a comma inside a value shifts the
-        /// columns.
+        /// Values are joined with commas; a value holding a comma, quote or line break is quoted.
         /// </summary>
         public void GenerateCsv(ExportContact contactItems)
         {
@@ -940,9 +944,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                  .Select(m => m.Field<string>("Email").ToString())
                  .ToArray();
 
-                // An id with more than three emails matches none of the branches and gets no pivot
-                // row.
-                if (res.Count() == 3)
+                // An id with more than three emails keeps its first three in the pivot row.
+                if (res.Count() >= 3)
                 {
                     dtContactEmail1.Rows.Add(item, res[0], res[1], res[2]);
                 }
@@ -958,25 +961,27 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
             }
-            // The contact export uses inner joins, so a contact appears only if it has at least
-            // one address and at least one pivoted email row; two addresses give two lines.
-            var contactJoin = dtContact.AsEnumerable().Join(dtContactAdd.AsEnumerable(),
+            // The contact export uses left joins, so a contact with no address or email still
+            // gets one line with blank fields; two addresses give two lines.
+            var contactJoin = dtContact.AsEnumerable().GroupJoin(dtContactAdd.AsEnumerable(),
                         contactT => contactT["Id"].ToString(), contactAddT => contactAddT["ContactId"].ToString(),
-                (contactT, contactAddT) => new { contactT, contactAddT })
-                .Join(dtContactEmail1.AsEnumerable(), a => a.contactT["Id"].ToString(), contactEmail => contactEmail["ContactId"].ToString(),
-                (a, contactEmail) => new {
-                    Id = a.contactT["Id"],
-                    Name = a.contactT["ContactName"],
-                    CompanyName = a.contactT["CompanyName"],
-                    OrganizationNumber = a.contactT["OrganizationNumber"],
-                    Address = a.contactAddT["Address"],
-                    PostalCode = a.contactAddT["PostalCode"],
-                    City = a.contactAddT["City"],
-                    StateProvince = a.contactAddT["StateProvince"],
-                    CountryRegion = a.contactAddT["CountryRegion"],
-                    Email1 = contactEmail["Email1"],
-                    Email2 = contactEmail["Email2"],
-                    Email3 = contactEmail["Email3"]
+                (contactT, tempJoin) => new { contactT, tempJoin })
+                .SelectMany(t => t.tempJoin.DefaultIfEmpty(), (t, contactAddT) => new { t.contactT, contactAddT })
+                .GroupJoin(dtContactEmail1.AsEnumerable(), a => a.contactT["Id"].ToString(), contactEmail => contactEmail["ContactId"].ToString(),
+                (a, tempEmailJoin) => new { a, tempEmailJoin })
+                .SelectMany(t => t.tempEmailJoin.DefaultIfEmpty(), (t, contactEmail) => new {
+                    Id = t.a.contactT["Id"],
+                    Name = t.a.contactT["ContactName"],
+                    CompanyName = t.a.contactT["CompanyName"],
+                    OrganizationNumber = t.a.contactT["OrganizationNumber"],
+                    Address = t.a.contactAddT?["Address"],
+                    PostalCode = t.a.contactAddT?["PostalCode"],
+                    City = t.a.contactAddT?["City"],
+                    StateProvince = t.a.contactAddT?["StateProvince"],
+                    CountryRegion = t.a.contactAddT?["CountryRegion"],
+                    Email1 = contactEmail?["Email1"],
+                    Email2 = contactEmail?["Email2"],
+                    Email3 = contactEmail?["Email3"]
                 });
 
             //--------Company Details Table
@@ -1051,7 +1056,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                  .ToArray();
 
 
-                if (res.Count() == 3)
+                if (res.Count() >= 3)
                 {
                     dtCompanyEmail1.Rows.Add(item, res[0], res[1], res[2]);
                 }
@@ -1102,9 +1107,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             //Contact
             foreach (var item in contactJoin)
             {
-                var content = "Contact," + item.Name?.ToString() +  "," +
-                              item.CompanyName?.ToString() + "," +
-                              item.OrganizationNumber?.ToString() + "," + item.Address?.ToString() + "," + item.PostalCode?.ToString() + "," + item.City?.ToString() + "," + item.StateProvince?.ToString() + "," + item.CountryRegion?.ToString() + "," + item.Email1?.ToString() + "," + item.Email2?.ToString() + "," + item.Email3?.ToString();
+                var content = "Contact," + CsvValue(item.Name) +  "," +
+                              CsvValue(item.CompanyName) + "," +
+                              CsvValue(item.OrganizationNumber) + "," + CsvValue(item.Address) + "," + CsvValue(item.PostalCode) + "," + CsvValue(item.City) + "," + CsvValue(item.StateProvince) + "," + CsvValue(item.CountryRegion) + "," + CsvValue(item.Email1) + "," + CsvValue(item.Email2) + "," + CsvValue(item.Email3);
                 sb.AppendLine(content);
             }
 
@@ -1113,7 +1118,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // The third column is left empty for companies, and Name holds the table's
                 // ContactName column.
-                var content = "Company," +  item.Name?.ToString() + ",," +  item.OrganizationNumber?.ToString() + "," + item.Address + "," + item.PostalCode + "," + item.City + "," + item.StateProvince + "," + item.CountryRegion + "," + item.Email1 + "," + item.Email2 + "," + item.Email3;
+                var content = "Company," +  CsvValue(item.Name) + ",," +  CsvValue(item.OrganizationNumber) + "," + CsvValue(item.Address) + "," + CsvValue(item.PostalCode) + "," + CsvValue(item.City) + "," + CsvValue(item.StateProvince) + "," + CsvValue(item.CountryRegion) + "," + CsvValue(item.Email1) + "," + CsvValue(item.Email2) + "," + CsvValue(item.Email3);
                 sb.AppendLine(content);
             }
 
@@ -1121,6 +1126,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // Write errors are ignored, so a failed save gives no message.
             LocalFileAccessor.WriteTextFileIgnoreExceptions(fileName, sb.ToString());
 
+        }
+
+        private static string CsvValue(object value)
+        {
+            var text = value?.ToString() ?? string.Empty;
+            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            {
+                return text;
+            }
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         private void BtnNewContact_Click(object sender, RoutedEventArgs e)
