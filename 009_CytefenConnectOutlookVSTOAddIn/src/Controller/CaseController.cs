@@ -231,12 +231,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     ?.Attribute("FieldValue")?.Value;
             // The postfix field name comes from the bucket's AppendEmailPostFix action; the value
             // read from the case item is appended to the uploaded mail.
-            var postFix = await caseItem.FieldValues[appendEmailPostFix].GetValue().ConfigureAwait(false);
+            var postFix = appendEmailPostFix == null
+                ? string.Empty
+                : await caseItem.FieldValues[appendEmailPostFix].GetValue();
 
             var currentOutlookNameSpace = Globals.ThisAddIn.Application.GetNamespace("MAPI");
             var currentOutlookExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
             var currentSelection = currentOutlookExplorer.Selection;
-            var (mailItemsEntryIdList, mailItemsConversationId) = await EmailController.GetLatestIncomingMailItemByConversation().ConfigureAwait(false);
+            var (mailItemsEntryIdList, mailItemsConversationId) = await EmailController.GetLatestIncomingMailItemByConversation();
             List<IUploadStatus> uploadStatuses = new List<IUploadStatus>();
             try
             {
