@@ -573,6 +573,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         {
             Logger.LogInformation("Entered in method {FileDetails}", Logger.GetCallingMemberDetailsWithFilePath());
             var errMsg = string.Empty;
+            var isSaved = false;
             try
             {
                 if (notInContactViewModel.ContactNotExistSelected != null)
@@ -616,6 +617,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                                 model.IsBusy = true;
                                 Logger.LogVerbose("[ContactsController][ShowAddNewDialogAsync][Save] Calling save contact");
                                 await CallAddNewSaveAsync(notInContactViewModel, newContact);
+                                var savedContact = await GetContactFromBackEndAsync(newContact.Email);
+                                isSaved = savedContact != null && !savedContact.IsDeleted;
                             }
                             catch(Exception ex)
                             {
@@ -653,9 +656,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             }
 
             Logger.LogInformation("Exited in method {FileDetails}", Logger.GetCallingMemberDetailsWithFilePath());
-            // Always returns -1 as the code. Callers look only at the message, which is empty
-            // unless an exception was caught here.
-            return (-1, errMsg);
+            // Returns 0 as the code when the contact was saved and can be found, otherwise -1.
+            // The message is empty unless an exception was caught here.
+            return (isSaved ? 0 : -1, errMsg);
         }
 
         /// <summary>
@@ -837,9 +840,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 Logger.LogInformation("Entered in method {FileDetails}", Logger.GetCallingMemberDetailsWithFilePath());
 
                 Logger.LogVerbose("[ContactsController][TriggerAddNewAsync] showing AddContact form");
-                // Success means that no exception message came back from the form. Cancelling the
-                // form also returns an empty message and so counts as added.
-                if (string.IsNullOrEmpty((await ShowAddNewDialogAsync(notInContactViewModel).ConfigureAwait(false)).errorMessage))
+                // Success means that the form saved a contact that can now be found and no
+                // exception message came back. Cancelling the form does not count as added.
+                var addResult = await ShowAddNewDialogAsync(notInContactViewModel).ConfigureAwait(false);
+                if (addResult.responseCode == 0 && string.IsNullOrEmpty(addResult.errorMessage))
                 {
                     Logger.LogVerbose("[ContactsController][TriggerAddNewAsync] contact added successfully");
                     return true;
