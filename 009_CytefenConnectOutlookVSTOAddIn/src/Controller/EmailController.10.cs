@@ -133,7 +133,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         // WhenAny returns a task that has already completed, so reading Result
                         // does not block the dispatcher.
                         var firstFinishedTask = await Task.WhenAny(uploadTasks);
-                        var uploadResults = firstFinishedTask.Result;
+                        if (firstFinishedTask.IsFaulted)
+                        {
+                            Logger.LogError(firstFinishedTask.Exception, firstFinishedTask.Exception.Message);
+                        }
+                        var uploadResults = firstFinishedTask.Status == TaskStatus.RanToCompletion ? firstFinishedTask.Result : null;
                         if (uploadResults != null && uploadResults.Count > 0)
                         {
                             // The message is found through the EntryId of the first status in the
