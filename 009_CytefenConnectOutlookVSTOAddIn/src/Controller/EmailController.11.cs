@@ -67,7 +67,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 					IUploadStatus emailUploadResult = null;
 					if (uploadMail)
 					{
-						emailUploadResult = await UploadEmailNewAsync(eMail.EntryID, fileName, emailTempFilePath, folderUrl, false, isCase, defaultValuesContext).ConfigureAwait(false);
+						emailUploadResult = await UploadEmailNewAsync(eMail.EntryID, fileName, emailTempFilePath, folderUrl, false, isCase, defaultValuesContext);
 						if (emailUploadResult.Status == UploadStatus.Error)
 						{
 							Logger.LogError("MailUpload - " + emailUploadResult.Error, "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
@@ -119,7 +119,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
 					// Every attachment task has finished after this, so the .Result reads below do
 					// not block.
-					await Task.WhenAll(uploadTaskAttachmentsList).ConfigureAwait(false);
+					await Task.WhenAll(uploadTaskAttachmentsList);
 
 					var auditTasks = new List<Task>();
 					var itemsToDocLink = new List<IContainerLocationItem>();
@@ -220,7 +220,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
 								if (uploadEmailTask != null)
 								{
-									emailUploadResult = await uploadEmailTask.ConfigureAwait(false);
+									emailUploadResult = await uploadEmailTask;
 									if (emailUploadResult.Status == UploadStatus.Error)
 									{
 										Globals.ThisAddIn.Dispatcher.Invoke(() => ModalPopUpHelper.ShowMessage(emailUploadResult.Error, Resources.Resources.CytefenResource.UploadError, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle));
@@ -273,7 +273,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 							}
 						}
 
-						await Task.WhenAll(listExpiredLinkAttachmentTasks).ConfigureAwait(false);
+						await Task.WhenAll(listExpiredLinkAttachmentTasks);
 
 						foreach (var result in listExpiredLinkAttachmentTasks)
 						{
@@ -365,9 +365,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 							ListUploadStatus = uploadLinks
 						};
 
-						await ProcessContactDetailsAsync(contactInfo).ConfigureAwait(false);
+						await ProcessContactDetailsAsync(contactInfo);
 
-						await UpdateEmailTrackingChangesAsync(emailTempFilePath, auditTasks).ConfigureAwait(false);
+						await UpdateEmailTrackingChangesAsync(emailTempFilePath, auditTasks);
 
 						if (string.IsNullOrEmpty(postFix))
 						{
@@ -415,7 +415,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
 						emailLoggingData.SyncStatus = emailStatus.ToString();
 						emailLoggingData.Icon = emailIcon;
-						await RecordEmailUplodTransactionAsync(emailLoggingData, eMailParser).ConfigureAwait(false);
+						await RecordEmailUplodTransactionAsync(emailLoggingData, eMailParser);
 
 						// Ensure all transaction related task are completed
 						await Task.WhenAll(transactionAuditTasks);
@@ -438,7 +438,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 					// The temp folder, holding the saved email and attachments, is deleted even
 					// after an error or an early return. tempPath stays empty if the failure came
 					// before it was set.
-					await Task.Factory.StartNew(path => Directory.Delete(Convert.ToString(path), true), tempPath);
+					try
+					{
+						await Task.Factory.StartNew(path => Directory.Delete(Convert.ToString(path), true), tempPath);
+					}
+					catch (Exception ex)
+					{
+						Logger.LogError(ex, ex.Message);
+					}
 				}
 			}
 
