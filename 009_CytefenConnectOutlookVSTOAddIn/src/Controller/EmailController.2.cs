@@ -472,8 +472,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 if (!string.IsNullOrEmpty(folderPath))
                 {
                     // The temp folder is deleted recursively whether the filing succeeded or not.
-                    // If the delete fails, the exception is not caught here.
-                    await Task.Factory.StartNew((object path) => { Directory.Delete(Convert.ToString(path), true); }, folderPath);
+                    // If the delete fails, the exception is logged and the results are still returned.
+                    try
+                    {
+                        await Task.Factory.StartNew((object path) => { Directory.Delete(Convert.ToString(path), true); }, folderPath);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogError(ex.ToString(), "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
+                    }
                 }
             }
 
