@@ -202,9 +202,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 		}
 		private static async Task CreateCompanyDocumentAsync(IDictionary<int, string> companyDomain, Contact contactResult, IUploadStatus emailUploadResult, MailItem eMail, EmailLoggingData fullMailData) {
 			// companyDomain is shared across all uploads of one mail, so each company gets only
-			// one company document. The company id must be numeric, and at least one company
-			// mapping must exist, because index 0 is read before the Count checks below.
-			if (!companyDomain.ContainsKey(Convert.ToInt32(contactResult.CompanyContactMapping[0].Company.Id)))
+			// one company document. The company id must be numeric. A contact with no company
+			// mapping gets no company document.
+			if (contactResult.CompanyContactMapping.Count > 0 && !companyDomain.ContainsKey(Convert.ToInt32(contactResult.CompanyContactMapping[0].Company.Id)))
 			{
 				{
 					// The key is added before the first await. Because of this, the calls started
