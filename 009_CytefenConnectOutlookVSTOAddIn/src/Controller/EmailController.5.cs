@@ -870,7 +870,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                                     Globals.ThisAddIn.TpControl?.ObjMainWindow?.ucContainer?.RetryEmailsListCount();
                                 }
                             }
-                            else if (emailLoggingData?.Entity1Ids.StartsWith("00000000-0000-0000-0000-000000000000",
+                            else if (emailLoggingData?.Entity1Ids?.StartsWith("00000000-0000-0000-0000-000000000000",
                                 StringComparison.OrdinalIgnoreCase) == true)
                             {
                                 mailItem?.Move(CytefenConnectContext.Instance.GlobalOutlook.GetNamespace("MAPI")
