@@ -52,10 +52,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     emailWrapper,
                     CytefenConnectSettings.Instance.MaxAllowedUserMentions,
                     EmailHelpers.ExtractDomainsFromEmailAddresses(CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail),
-                    true).ConfigureAwait(false);
+                    true);
 
                 //** Extracts the sender details
-                var (senderEmail, firstName, lastName, senderUserId) = await emailParserPlugin.GetSenderDetails(emailWrapper).ConfigureAwait(false);
+                var (senderEmail, firstName, lastName, senderUserId) = await emailParserPlugin.GetSenderDetails(emailWrapper);
 
                 var mailingList = new List<string> { senderEmail };
 
