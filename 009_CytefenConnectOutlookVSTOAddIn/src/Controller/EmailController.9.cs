@@ -333,6 +333,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 saveEmailUpload.ExistingFilesCollection = existingFiles;
                 saveEmailUpload.SelectAll = true;
                 saveEmailUpload.OverwriteAll = overWrite;
+                // The user's answers are returned only when the prompt is confirmed; cancelling
+                // returns an empty list, so nothing is retried.
+                Globals.ThisAddIn.Dispatcher.Invoke(() =>
+                {
+                    Cytefen.Connect.Controllers.Utility.ModalPopUpHelper.ExistingFileOverwritePopUp(saveEmailUpload, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle, null,
+                        _ => itemCollection.AddRange(saveEmailUpload.ExistingFilesCollection));
+                });
 
                 LoggerNew.LogVerbose(
                     "[EmailController][ProcessExistingFilesWithNewPopUpAsync] existing file count is {Count}",
