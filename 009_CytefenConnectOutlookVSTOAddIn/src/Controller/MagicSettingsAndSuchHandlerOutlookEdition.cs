@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Ribbon;
 using System;
+using Exception = System.Exception;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
