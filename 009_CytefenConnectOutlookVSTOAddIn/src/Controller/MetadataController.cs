@@ -96,9 +96,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
                 var author = await fileItem.FieldValues["Author"].GetValue();
                 uploadStatus.Author = author.ToString();
-                // This overwrites the numeric ID set above, so ItemId ends up holding the GUID
-                // string.
-                uploadStatus.ItemId = guid.ToString();
                 var contentTypeId = await fileItem.FieldValues["ContentTypeId"].GetValue().ConfigureAwait(false);
                 uploadStatus.ContentTypeId = contentTypeId.ToString();
 
