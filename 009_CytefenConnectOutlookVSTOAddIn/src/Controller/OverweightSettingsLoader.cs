@@ -213,11 +213,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         var maxAllowedCount =
                         xmlDocAdmin.Element("Settings")?.Element("MaxAllowedUserMentions")?.Attribute("Value")?.Value;
                         // When the element is absent or empty, the previous MaxAllowedUserMentions
-                        // is kept. The value is parsed without removing quotes, so a quoted number
-                        // throws.
+                        // is kept. Quote characters are removed before parsing.
                         if (!string.IsNullOrEmpty(maxAllowedCount))
                         {
-                            CytefenConnectSettings.Instance.MaxAllowedUserMentions = Convert.ToInt32(maxAllowedCount);
+                            CytefenConnectSettings.Instance.MaxAllowedUserMentions = Convert.ToInt32(maxAllowedCount.Replace(@"""", ""));
                         }
 
                         //Multiple company
@@ -302,9 +301,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         {
                             // Only options the admin list has checked are copied. FirstOrDefault
                             // returns null for a user option whose name is missing from the admin
-                            // list. Reading IsChecked on it then throws, and the outer catch ends
-                            // the whole load at this point.
-                            if (Globals.ThisAddIn.AdminQuickAccessItemList.Where(x => x.Key == orderedQuickAccessOption.Name).FirstOrDefault().IsChecked)
+                            // list, and such an option is skipped.
+                            if (Globals.ThisAddIn.AdminQuickAccessItemList.Where(x => x.Key == orderedQuickAccessOption.Name).FirstOrDefault()?.IsChecked == true)
                             {
                                 var citem = new CheckBoxItem(orderedQuickAccessOption.Name, orderedQuickAccessOption.IsSelected, orderedQuickAccessOption.Name);
                                 if (citem != null && !Globals.ThisAddIn.QuickAccessItemList.ToList().Exists(c => c.Key == citem.Key))
