@@ -350,6 +350,13 @@ namespace Cytefen.Connect.WpfControls.ModalPopUpUserControl
                                 {
                                     companyCollection = await SearchAndFillTag(vm.CompanyName);
                                 }
+                                else
+                                {
+                                    Dispatcher.Invoke(new Action(() =>
+                                    {
+                                        ModalPopUpHelper.ShowMessage(CytefenResource.CreateCompanyFailureToast, CytefenResource.NewCompany, ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                                    }));
+                                }
                             }
 
                             if (companyCollection.Count() > 0)
