@@ -220,9 +220,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
-            // ConfigureAwait(false) lets everything after this await, including OpenContainer and
-            // the upload, resume off the UI thread.
-            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
+            // ConfigureAwait(true) keeps everything after this await, including OpenContainer and
+            // the upload, on the UI thread.
+            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(true);
             var data = (QuickAccessFolderEventArgs)e;
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(data.FolderUrl, data.FolderUrl);
             // The upload is started only after OpenContainer completes, so the mails go into the
