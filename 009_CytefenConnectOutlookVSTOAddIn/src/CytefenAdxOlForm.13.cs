@@ -347,7 +347,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     else
                     {
 
-                        (List<string> batch1, List<string> batch2) = await EmailController.GetLatestIncomingMailItemByConversation().ConfigureAwait(false);
+                        (List<string> batch1, List<string> batch2) = await EmailController.GetLatestIncomingMailItemByConversation();
 
                         foreach (string mailId in batch1)
                         {
