@@ -152,7 +152,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
-            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
+            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(true);
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             // The folder is opened first, and then the selected mails are uploaded into it.
             await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(uploadEventArgs.FolderUrl, uploadEventArgs.FolderUrl, null, false, false, false, false, "");
@@ -166,7 +166,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
             }));
-            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(false);
+            await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.ExpandMultipleFileUploadPanelWithTimer(15).ConfigureAwait(true);
             MultipleMailUploadEventArgs uploadEventArgs = (MultipleMailUploadEventArgs)e;
             mainWindow.ucOpenFolder.LoadQuickAccessTreeView(false);
             await LoadPinned();
