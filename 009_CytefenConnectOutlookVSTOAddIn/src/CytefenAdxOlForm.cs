@@ -819,7 +819,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private async Task ShowMostUsed()
         {
             mainWindow.ucOpenFolder.mostUsedItemSourceBorder.IsEnabled = false;
-            await LoadMostUsed().ConfigureAwait(false);
+            await LoadMostUsed();
             mainWindow.ucOpenFolder.mostUsedItemSource.ItemsSource = NavigateQuickAccessViewModel.MostUsedFolders;
 
             mainWindow.ucOpenFolder.mostUsedItemSourceBorder.IsEnabled = true;
@@ -827,7 +827,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private async Task LoadMostUsed()
         {
-            List<Cytefen.Connect.ViewModel.Location> mostUsedFolders = await QuickAccessAddInController.Instance.GetMostUsedFoldersAsync(false).ConfigureAwait(false);
+            List<Cytefen.Connect.ViewModel.Location> mostUsedFolders = await QuickAccessAddInController.Instance.GetMostUsedFoldersAsync(false);
 
             NavigateQuickAccessViewModel.MostUsedFolders.Clear();
             foreach (Cytefen.Connect.ViewModel.Location itemMostUsed in mostUsedFolders)
@@ -1093,8 +1093,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             mainWindow.ucOpenFolder.RecentAndMostUsed();
 
-          await LoadRecent().ConfigureAwait(false);
-          await LoadMostUsed().ConfigureAwait(false);
+          await LoadRecent();
+          await LoadMostUsed();
         }
 
         /// <summary>
@@ -1119,7 +1119,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             EnableQuickAccessControls();
 
-            await LoadTeams().ConfigureAwait(false);
+            await LoadTeams();
 
             mainWindow.ucOpenFolder.TeamsTreeView();
         }
