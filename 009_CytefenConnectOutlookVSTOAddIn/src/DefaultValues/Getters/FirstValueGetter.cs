@@ -15,7 +15,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues.Getters
         }
 
         /// <summary>
-        /// Returns the first non-null result of the child getters, in document order.
+        /// Returns the first non-null, non-empty result of the child getters, in document order.
         /// </summary>
         public override async Task<object> GetValueAsync(DefaultValuesContext defaultValuesContext)
         {
@@ -31,9 +31,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues.Getters
                     if (getter != null)
                     {
                         var getResult = await getter.GetValueAsync(defaultValuesContext);
-                        // An empty string is not null, so a child that found nothing still wins
-                        // and stops the search.
-                        if (getResult != null)
+                        // A child that found nothing returns an empty string, so it is skipped
+                        // and the search continues.
+                        if (getResult != null && !Equals(getResult, string.Empty))
                         {
                             return getResult;
                         }
