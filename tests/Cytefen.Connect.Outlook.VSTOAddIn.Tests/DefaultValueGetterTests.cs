@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues;
@@ -19,5 +20,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
             Assert.Equal("Offer.pdf", await getter.GetValueAsync(context));
         }
 
+        [Fact]
+        public async Task ConditionalRuleMatchesAnyOfItsFileExtensions()
+        {
+            var context = new DefaultValuesContext { FileDetails = new FileDetails { FileExtension = "PDF" } };
+            var getter = GetterFactory.CreateGetter(XElement.Parse(
+                "<Conditional><Rule><Values><Value>Other</Value></Values></Rule>" +
+                "<Rule><Conditions><Condition Type='FileExtension' Value='pdf' /><Condition Type='FileExtension' Value='docx' /></Conditions>" +
+                "<Values><Value>Contract</Value></Values></Rule></Conditional>"));
+
+            Assert.Equal(new[] { "Contract" }, (IEnumerable<string>)await getter.GetValueAsync(context));
+        }
     }
 }

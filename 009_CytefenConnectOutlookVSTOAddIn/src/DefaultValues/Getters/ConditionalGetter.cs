@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 
@@ -49,10 +50,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues.Getters
           
             string priority = rule.Attribute("Priority")?.Value;
 
-            var conditions = conditionsElement?.Elements("Condition");
+            var conditions = conditionsElement?.Elements("Condition") ?? Enumerable.Empty<XElement>();
             bool isRuleMatched = false;
-            // Only the last condition decides the match; earlier results are overwritten, and any
-            // type other than FileExtension clears it.
+            // The rule matches when any condition matches; a condition of any type other than
+            // FileExtension does not match.
             foreach (XElement condition in conditions)
             {
               string conditionType = condition.Attribute("Type").Value;
@@ -65,6 +66,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues.Getters
                     defaultValuesContext.FileDetails.FileExtension.ToLower() == conditionValue)
                 {
                   isRuleMatched = true;
+                  break;
                 }
                 else
                 {
