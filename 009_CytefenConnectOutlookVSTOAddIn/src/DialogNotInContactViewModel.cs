@@ -350,7 +350,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 if (!_searchEmail.ContainsKey(searchText))
                 {
                     _searchEmail.Add(searchText, contactObject);
-                    ContactSearchData = contactObject;
+                    if (string.Equals(_contactNotExistSelected?.AddContact?.Email, searchText))
+                        ContactSearchData = contactObject;
                 }
             }
         }
