@@ -75,7 +75,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // With more than one mail selected, the drop becomes a batch upload through the
                 // multiple-files flow. Only a single selection, or a drag from the unfiled list,
                 // is uploaded here one mail at a time.
-                if (selectedmail.Count > 1)
+                if (selectedmail.Count > 1 && !e.Data.GetDataPresent("dragEmailID"))
                 {
                     CurrentFolderUrl = currentFolderPathURl;
                     ParentFolderUrl = currentFolderPathURl;
@@ -116,8 +116,20 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             foreach (var mail in unloggedMailIds)
                             {
 #pragma warning disable CS0168
-                                var mailItemN = Globals.ThisAddIn.Application.GetNamespace("MAPI")
-                                    .GetItemFromID(mail, Type.Missing) as MailItem;
+                                MailItem mailItemN = null;
+                                try
+                                {
+                                    mailItemN = Globals.ThisAddIn.Application.GetNamespace("MAPI")
+                                        .GetItemFromID(mail, Type.Missing) as MailItem;
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(Folder_OnDrop), lineNo: 3465, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
+                                }
+                                if (mailItemN == null)
+                                {
+                                    continue;
+                                }
 #pragma warning restore CS0168
                                 // The file is named from the subject plus ".eml", so two mails
                                 // with the same subject get the same file name.
@@ -322,9 +334,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                         // Takes the text after the last dot, in lower case:
                                         // "Report.PDF" gives type "pdf" and base name "Report".
                                         // With no dot, LastIndexOf returns -1, so the whole name
-                                        // comes back and equals Name.
+                                        // comes back.
                                         var extn = Name.Substring(Name.LastIndexOf('.') + 1).ToLower();
-                                        if (Name == extn)
+                                        if (Name.LastIndexOf('.') < 0)
                                         {
                                             // For a name without a dot, the type is empty and
                                             // FileNameWithoutExtension is left unset.
