@@ -197,10 +197,21 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 foreach (var item1 in unloggedMailIdList)
                 {
                   // GetItemFromID returns null for an ID that is no longer valid, and the as-cast
-                  // returns null for anything that is not a mail item. The next call then throws
-                  // on mailItem.Subject, and the outer catch stops the remaining uploads.
-                  Outlook.MailItem mailItem =
-                    Globals.ThisAddIn.Application.GetNamespace("MAPI").GetItemFromID(item1) as Outlook.MailItem;
+                  // returns null for anything that is not a mail item. Such IDs are skipped so the
+                  // remaining mails are still uploaded.
+                  Outlook.MailItem mailItem = null;
+                  try
+                  {
+                    mailItem = Globals.ThisAddIn.Application.GetNamespace("MAPI").GetItemFromID(item1) as Outlook.MailItem;
+                  }
+                  catch (Exception caught)
+                  {
+                    Logger.LogError(caught, "Failed to get mail item from ID in {file}", Logger.GetCallingMemberDetailsWithFilePath());
+                  }
+                  if (mailItem == null)
+                  {
+                    continue;
+                  }
 
                   fileUploadStatus = await Controller.EmailController.UploadMailAndAttachmentAsync(
                       mailItem,
