@@ -200,6 +200,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         {
                             var item =
                                 Globals.ThisAddIn.Application.GetNamespace("MAPI").GetItemFromID(mailId) as MailItem;
+                            if (item == null) continue;
                             // Each mail is uploaded as "<Subject>.eml". The mails are uploaded one
                             // after another, and their statuses are collected so the path-too-long
                             // check afterwards covers all of them.
