@@ -214,11 +214,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 bool needLogging = false;
                 while (tasksList.Count > 0)
                 {
-                    // ConfigureAwait(false) means the code after this may run off the UI thread,
-                    // which is why the later UI update goes through Dispatcher. task.Result does
+                    // ConfigureAwait(true) keeps the code after this on the UI thread, where the
+                    // mail items and rows are updated. task.Result does
                     // not block here, because WhenAny returns only a task that has already
                     // completed.
-                    Task<List<IUploadStatus>> task = await Task.WhenAny(tasksList).ConfigureAwait(false);
+                    Task<List<IUploadStatus>> task = await Task.WhenAny(tasksList).ConfigureAwait(true);
                     uploadResults = task.Result;
                     if (uploadResults != null && uploadResults.Count > 0)
                     {
@@ -227,16 +227,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         // identifies the row to update.
                         selectedFile = selectedEmailItems?.FirstOrDefault(x => x.EntryId == uploadResults[0].EntryId);
 
-                        if (selectedFile != null && selectedFile.Selected)
+                        if (selectedFile != null && selectedFile.Selected && uploadResults[0].Status != BaseUploadStatus.Error && uploadResults[0].Status != BaseUploadStatus.MailAlreadyExist)
                         {
                             selectedFile.UploadStatus = UploadStatus.Success;
                         }
 
                         foreach (IUploadFile attachmentFile in MultipleFileUploadViewModel.Files)
                         {
-                            // Selected attachments of that email are marked Success even when the
-                            // status returned is Error or MailAlreadyExist.
-                            if (!attachmentFile.IsEmail && attachmentFile.Selected && attachmentFile.EntryId == selectedFile.EntryId)
+                            // Selected attachments of that email are marked Success only when the
+                            // status returned is neither Error nor MailAlreadyExist.
+                            if (!attachmentFile.IsEmail && attachmentFile.Selected && attachmentFile.EntryId == selectedFile.EntryId && uploadResults[0].Status != BaseUploadStatus.Error && uploadResults[0].Status != BaseUploadStatus.MailAlreadyExist)
                             {
                                 attachmentFile.UploadStatus = UploadStatus.Success;
                             }
