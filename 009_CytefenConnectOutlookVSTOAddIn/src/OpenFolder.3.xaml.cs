@@ -65,7 +65,7 @@ public partial class OpenFolder
 
         // A null field, or one whose internal name is on the hide list, is dropped here. That
         // keeps it out of both the columns and the row values, so their positions stay matched.
-        fields = fields?.Where(predicate: f => !ShouldHideColumnFromGridView(field: f)).ToList();
+        fields = fields?.Where(predicate: f => !ShouldHideColumnFromGridView(field: f)).ToList() ?? new List<IField>();
 
         var count = TelerikSearchGrid.Columns.Count;
 
@@ -177,6 +177,12 @@ public partial class OpenFolder
                 }
             }
 
+            if (TelerikSearchGrid.Columns.Count < 2)
+            {
+                TelerikSearchGrid.Columns[index: 0].IsVisible = true;
+                return;
+            }
+
             // Column 0 and column 1 are always shown one at a time. The fixed column is hidden
             // only for the "sp_itgen" favourite when the location has no DocIcon field. In that
             // case column 1 is the first data column.
@@ -214,24 +220,26 @@ public partial class OpenFolder
         {
             var rec = new DataGridRowRecord();
 
-            // The icon value is added only when the page has a view. Without a view, data values
-            // start at "Field[0]" while the columns may expect "Field[1]".
-            if (gridPage.View != null)
+            // The icon value is added first, so it lines up with the "Field[0]" icon column.
+            if (fields != null)
             {
                 foreach (var field in fields!)
                 {
                     if (field.TypeAsString != "DocIcon") continue;
-                    // Every entry whose key matches is added. A missing key adds nothing, and
-                    // every later value in the row then moves down one position.
+                    // Every entry whose key matches is added. A missing key adds an empty value,
+                    // so later values in the row keep their positions.
+                    var found = false;
                     foreach (var item in row.FieldValueItem.FieldValues)
                     {
                         if (item.Key == field.InternalName)
                         {
                             var value = await item.Value.GetDisplayValue();
                             rec.Field.Add(item: value);
+                            found = true;
                         }
                     }
 
+                    if (!found) rec.Field.Add(item: null);
                     break;
                 }
             }
@@ -239,6 +247,7 @@ public partial class OpenFolder
             foreach (var field in fields)
             {
                 if (field.TypeAsString == "DocIcon") continue;
+                var found = false;
                 foreach (var item in row.FieldValueItem.FieldValues)
                 {
                     if (item.Key == field.InternalName)
@@ -263,8 +272,11 @@ public partial class OpenFolder
                         #endregion
 
                         rec.Field.Add(item: value);
+                        found = true;
                     }
                 }
+
+                if (!found) rec.Field.Add(item: null);
             }
 
             rec.DictionaryValue = row;
