@@ -165,7 +165,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
                 else
                 {
-                    await Cytefen.Connect.Controllers.Utility.FileOperations.DeleteMultipleFiles(new List<string> { url });
+                    if (await Cytefen.Connect.Controllers.Utility.FileOperations.DeleteMultipleFiles(new List<string> { $"{url}{_splitChar}{fileWebUrl}" }))
+                    {
+                        LogHistoryCacheClear(e);
+                    }
+                    else
+                    {
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            ModalPopUpHelper.ShowMessage(Resources.Resources.CytefenResource.DeleteFileErrorMessage, Resources.Resources.CytefenResource.Error, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                        });
+                    }
                 }
 
 
@@ -277,10 +287,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                           var recycleBinId = _folderAndFileToStorageResponseData.FolderAndFileItemsToStorage[0].RecycleBinId;
                                           if (recycleBinId != null && recycleBinId != Guid.Empty)
                                           {
+                                              successUrl = url;
                                               LogItemRemovedHistory(fileWebUrl, Path.GetFileName(successUrl), RestEnum.RecycleBinItemType.Folder);
                                               // Takes the path after the last ":" and drops its
                                               // first character. This is applied to successUrl,
-                                              // which is still empty at this point in the loop.
+                                              // which holds the deleted folder url at this point.
                                               string folderPathAfterUrl = successUrl.Substring(successUrl.LastIndexOf(":") + 1).Substring(1);
 
                                               var singleRecycleBinInfoResponse = await restRepo.GetSingleRecycleBinItem(item.SiteUrl, folderPathAfterUrl, recycleBinId);
@@ -629,7 +640,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                     {
                                         await ApplicationContext.Instance.QueueASyncPinnedItemsSync().ContinueWith(async (task) =>
                                         {
-                                            LoadQuickAccessTreeView();
+                                            this.Dispatcher.Invoke(() => LoadQuickAccessTreeView());
 
                                         });
                                     }
