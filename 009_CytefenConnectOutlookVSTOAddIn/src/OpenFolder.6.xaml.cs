@@ -239,8 +239,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             this._formStateHandler.Current.GridFilter = null;
             this._formStateHandler.Current.QueryState = QueryState.Query;
 
-            // Passing true binds the grid to _previousSearchResult without running a new query.
-            await this.QueryDataAndUpdateGridAsync(true);
+            // Passing false runs a new query for the opened container.
+            await this.QueryDataAndUpdateGridAsync(false);
             TelerikSearchGrid.Visibility = Visibility.Visible;
             // The cast assumes a SharePoint-backed container; any other location type throws here.
             var folderLocation = (SharePointLocationInformation)this._formStateHandler.Current.ContainerLocation.LocationInformation;
@@ -529,10 +529,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             var watch = Stopwatch.StartNew();
             this._currentSearchPage = await this._currentSearchPage.GetNextPage();
             var view = this.GetViewFromCurrentSearchPage();
-            var dynamicSource = new DynamicListSource(view);
+            var dynamicSource = this._items as DynamicListSource ?? new DynamicListSource(view);
             await dynamicSource.AddItemsAsync(this._currentSearchPage.Items);
 
-            // The grid source is replaced with a source built from the newly fetched page.
+            // The newly fetched page is appended to the current grid source.
             await this.SetGridDataAsync(dynamicSource);
 
             this.HideLocalProgressBar();
