@@ -123,14 +123,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             this.Dispatcher.Invoke(() => Globals.ThisAddIn.TpControl.ShowLoader());
 
-            // ConfigureAwait(false) means the code after this await may run off the UI thread,
-            // which is why the loader and other UI calls below go through the Dispatcher.
-            var (isDeleted, errorMessage) = await FolderOperations.DeleteFolderAsync(locationAbsoluteUrl).ConfigureAwait(false);
+            // The code after this await stays on the UI thread, where the reload below touches
+            // the view.
+            var (isDeleted, errorMessage) = await FolderOperations.DeleteFolderAsync(locationAbsoluteUrl);
             if (!isDeleted)
             {
                 // Deletion failures are reported using the main window as owner, while
                 // file-operation errors use the Outlook window handle.
-                ModalPopUpHelper.ShowMessage($"{CytefenResource.DeleteFolderErrorMessage}: {errorMessage}", CytefenResource.Delete, Application.Current.MainWindow);
+                this.Dispatcher.Invoke(() => ModalPopUpHelper.ShowMessage($"{CytefenResource.DeleteFolderErrorMessage}: {errorMessage}", CytefenResource.Delete, Application.Current.MainWindow));
             }
 
             this.Dispatcher.Invoke(() => Globals.ThisAddIn.TpControl.HideLoader());
@@ -221,7 +221,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             this.Dispatcher.Invoke(() => Globals.ThisAddIn.TpControl.ShowLoader());
 
-            var isDeleted = await FileOperations.DeleteSingleFileBasedOnUrl(fileAbsoluteUrl).ConfigureAwait(false);
+            var isDeleted = await FileOperations.DeleteSingleFileBasedOnUrl(fileAbsoluteUrl);
 
             if (isDeleted)
             {
