@@ -272,7 +272,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         var fileName = GetTheFileName(fileLocationPath);
                         var extension = GetTheExtension(fileLocationPath);
 
-                        var downloadLocation = uniqueTempFolderPath + "\\" + fileName;
+                        var fileFolderPath = Path.Combine(uniqueTempFolderPath, Guid.NewGuid().ToString());
+                        Directory.CreateDirectory(fileFolderPath);
+                        var downloadLocation = fileFolderPath + "\\" + fileName;
 
                         var aTask = CreateDownloadTask(file, downloadLocation);
                         allDownloadTask.Add(aTask);
@@ -340,7 +342,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
             allTheDownloadExceptions = from aDoneTask in allDoneTasks
-                                       where (aDoneTask.Result.Item1 != null)
+                                       where (aDoneTask.Result.Item1 is CytefenConnectFileDownloadException)
                                        select ((CytefenConnectFileDownloadException)aDoneTask.Result.Item1);
 
             var errorMessage = GetErrorMessagesIfAny(allTheDownloadExceptions);
@@ -568,6 +570,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             if (locationInformation is null)
             {
                 LogHistoryCacheClearEvent?.Invoke(null, null);
+                return;
             }
 
             if (isNavigateFromSearch)
