@@ -205,6 +205,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // Convert.ToInt32 turns a null SelectedValue into 0, so a cleared selection fails the
             // check below and does nothing.
             int selectedCustomerId = Convert.ToInt32(cmb.SelectedValue);
+            try
+            {
             if (selectedCustomerId > 0)
             {
                 ShowProgressBar();
@@ -264,6 +266,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     CmbAvailableToSwitch.SelectionChanged += CmbAvailableToSwitch_SelectionChanged;
                     HideProgressBar();
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Something went wrong in {methodName}", nameof(CmbAvailableToSwitch_SelectionChanged));
+                Globals.ThisAddIn.TpControl.ObjMainWindow.ucBottomBar.btnHome.IsEnabled = true;
+                HideProgressBar();
+                ModalPopUpHelper.ShowMessage(CytefenResource.CouldNotSwitchMessage, CytefenResource.CouldNotSwitchHeader, currentOutlookHandle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
             }
         }
 
@@ -934,9 +944,16 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             if (settingsObject != null)
                 settingsObject.IsSelected = false;
 
-            if (settingsObject != null)
-                SettingsController.Instance.SaveSettingValueAsync(_userDetail, _isAdminView, settingsObject.TagName, "false", SourceControlType.Checkbox, existingSettings).ConfigureAwait(false);
-            OverweightSettingsLoader.LoadSettingsAsync(true);
+            try
+            {
+                if (settingsObject != null)
+                    await SettingsController.Instance.SaveSettingValueAsync(_userDetail, _isAdminView, settingsObject.TagName, "false", SourceControlType.Checkbox, existingSettings).ConfigureAwait(false);
+                await OverweightSettingsLoader.LoadSettingsAsync(true);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Something went wrong in {methodName}", nameof(ToggleButtonNew_UnChecked));
+            }
 
             ShowUpdateSettingsNotification();
         }
@@ -1151,6 +1168,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, "[Feedback_Click] error");
+                    Dispatcher.Invoke(() =>
+                    {
+                        HideProgressBar();
+                        ModalPopUpHelper.ShowMessage(CytefenResource.GenericErrorMessage, CytefenResource.Error, currentOutlookHandle: Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
+                    });
                 }
             });
 
