@@ -533,8 +533,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
                 this.LogTime = Utility.DateTimeFormat(emailLogData.LogTime, CytefenConnectSettings.Instance.TimeFormatSetting, true);
                 this.LogUserEmail = emailLogData.LogUserEmail;
                 this.LogUserName = emailLogData.LogUserName;
-                // A null attachment list counts as zero here, but GetAttachmentsName and the URL
-                // projection below dereference it directly and would throw on null.
+                // A null attachment list counts as zero here, and the names and URLs below treat
+                // it as empty.
                 this.AttachmentsCount = emailLogData.Attachments?.Count ?? 0;
                 this.ConversationTopic = emailLogData.EmailData.ConversationTopic;
                 this.Subject = emailLogData.EmailData.Subject;
@@ -542,8 +542,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
                 // The display string above is built from the raw LogTime, while LogTimeDate keeps
                 // a local-time copy.
                 this.LogTimeDate = emailLogData.LogTime.ToLocalTime();
-                this.AttachmentsNames = this.GetAttachmentsName(emailLogData.Attachments);
-                this.AttachmentsUrls = emailLogData.Attachments.Select(attachment => attachment.Url).ToList();
+                this.AttachmentsNames = this.GetAttachmentsName(emailLogData.Attachments ?? new List<EmailAttachment>());
+                this.AttachmentsUrls = emailLogData.Attachments?.Select(attachment => attachment.Url).ToList() ?? new List<string>();
                 this.EmailDirection = emailLogData.EmailData.EmailDirection;
                 // ToUsers is set after EmailDirection, so Contact resolves against the final
                 // values only once both are assigned.
