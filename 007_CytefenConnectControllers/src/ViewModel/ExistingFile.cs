@@ -116,6 +116,7 @@ namespace Cytefen.Connect.ViewModel
                 _selected = value;
                 _overwrite = value;
                 SignalPropertyChanged(nameof(Selected));
+                SignalPropertyChanged(nameof(OverwriteDisabled));
                 SignalPropertyChanged(nameof(Overwrite));
                 SignalPropertyChanged(nameof(RenameTextDisabled));
                 SignalPropertyChanged(nameof(RenameTextEnable));
