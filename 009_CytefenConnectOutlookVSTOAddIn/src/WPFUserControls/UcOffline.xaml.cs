@@ -114,8 +114,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         {
             Dispatcher?.Invoke(() =>
             {
-                // Only the whole control is hidden here; GridNoInternet keeps its Visible state.
-                this.GridNoInternet.Visibility = Visibility.Visible;
+                // The no-internet panel and the whole control are hidden here.
+                this.GridNoInternet.Visibility = Visibility.Hidden;
                 this.Visibility = Visibility.Hidden;
             });
         }
