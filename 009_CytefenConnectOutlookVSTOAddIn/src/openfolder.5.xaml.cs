@@ -27,7 +27,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             = DependencyProperty.Register(
                 "NavigateQuickAccessViewModel",
                 typeof(NavigateQuickAccessViewModel),
-                typeof(BottomBar),
+                typeof(OpenFolder),
                 new PropertyMetadata(null));
 
         private static readonly LoggerHelpSingleton Logger = LoggerHelpSingleton.Instance;
@@ -114,13 +114,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 refiners = context.Refiners;
             }
 
-            if (currentBox.IsChecked == true)
+            if (context != null && currentBox.IsChecked == true)
             {
                 // One selection is kept per refiner Type; checking again replaces the stored name,
                 // and unchecking drops that Type's entry entirely.
                 _selectedRefiners.AddOrUpdate(context.Type, context.RefinerName, (k ,v) => context.RefinerName);
             }
-            else
+            else if (context != null)
             {
                 _selectedRefiners.TryRemove(context.Type, out _);
             }    
