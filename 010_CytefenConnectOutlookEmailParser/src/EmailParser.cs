@@ -167,7 +167,7 @@ namespace Cytefen.Connect.OutlookEmailParser
             try
             {
                 var emailPath = SaveEmailAndReturnFullPath(entryId, true);
-                stream = File.OpenRead(emailPath);
+                stream = new FileStream(emailPath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete, 4096, FileOptions.DeleteOnClose);
             }
             catch (Exception e)
             {
@@ -226,7 +226,7 @@ namespace Cytefen.Connect.OutlookEmailParser
             try
             {
                 var emailPath = SaveEmailAndReturnFullPath(entryId, false);
-                stream = File.OpenRead(emailPath);
+                stream = new FileStream(emailPath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete, 4096, FileOptions.DeleteOnClose);
             }
             catch (Exception e)
             {
@@ -591,28 +591,26 @@ namespace Cytefen.Connect.OutlookEmailParser
         {
             if (folder?.Items != null)
             {
-                // An empty match ends this folder early, so its subfolders are not searched
-                // either.
+                // An empty match skips this folder's items, but its subfolders are still
+                // searched.
                 var filteredItems = folder?.Items.Restrict(filter);
-                if (filteredItems == null || filteredItems.Count < 1)
+                if (filteredItems != null && filteredItems.Count >= 1)
                 {
-                    return;
-                }
-
-                for (var message = filteredItems.GetFirst(); message != null; message = filteredItems.GetNext())
-                {
-                    var isLoggedProperty = ((IRDOUserProperties)message.UserProperties)?.Find("CytefenIsLogged");
-                    // Mails already marked by TagMailAsLoggedAsync with the value "1" are skipped;
-                    // any other value is treated as unlogged.
-                    if (isLoggedProperty != null && isLoggedProperty.Value == "1")
+                    for (var message = filteredItems.GetFirst(); message != null; message = filteredItems.GetNext())
                     {
-                        continue;
-                    }
+                        var isLoggedProperty = ((IRDOUserProperties)message.UserProperties)?.Find("CytefenIsLogged");
+                        // Mails already marked by TagMailAsLoggedAsync with the value "1" are skipped;
+                        // any other value is treated as unlogged.
+                        if (isLoggedProperty != null && isLoggedProperty.Value == "1")
+                        {
+                            continue;
+                        }
 
-                    var logData = GetLoggingData(message);
-                    if (logData != null)
-                    {
-                        mailData?.Add(logData);
+                        var logData = GetLoggingData(message);
+                        if (logData != null)
+                        {
+                            mailData?.Add(logData);
+                        }
                     }
                 }
             }

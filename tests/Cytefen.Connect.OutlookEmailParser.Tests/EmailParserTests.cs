@@ -107,6 +107,17 @@ namespace Cytefen.Connect.OutlookEmailParser.Tests
         }
 
         [Fact]
+        public async Task UnloggedScanReachesSubfoldersOfAQuietInbox()
+        {
+            var inbox = _session.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
+            Mail("Nested", DateTime.Now, ((FolderClass)inbox).Folders.Add("Projects"));
+
+            var unlogged = await _parser.GetUnloggedEmailsFromOutlook();
+
+            Assert.Equal("Nested", Assert.Single(unlogged).EmailData.Subject);
+        }
+
+        [Fact]
         public async Task AttachmentsAreListedAndTheExportCanLeaveThemOut()
         {
             var mail = Mail("Files", DateTime.Now);
