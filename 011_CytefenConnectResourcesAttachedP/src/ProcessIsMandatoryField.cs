@@ -39,7 +39,7 @@ namespace Cytefen.Connect.Resources.AttachedProperty
                 var oldText = textBlock.Text.TrimEnd(' ', '*');
                 // SetCurrentValue changes the text without replacing a binding or local value on
                 // TextProperty.
-                textBlock.SetCurrentValue(System.Windows.Controls.TextBlock.TextProperty, $"{oldText} *");
+                textBlock.SetCurrentValue(System.Windows.Controls.TextBlock.TextProperty, (bool)value ? $"{oldText} *" : oldText);
             }
             return value;
         }
