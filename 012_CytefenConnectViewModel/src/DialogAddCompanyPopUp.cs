@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Cytefen.Connect.LoggerHelp;
@@ -179,10 +180,9 @@ namespace Cytefen.Connect.ViewModel
         /// </summary>
         public bool HasErrors
         {
-            // This counts dictionary entries, not messages. ValidateProperty adds an entry even
-            // when the value passes, so that entry still counts here until ValidateFields replaces
-            // the dictionary.
-            get { return _validationErrors.Count > 0; }
+            // This counts only entries that hold at least one message. ValidateProperty adds an
+            // entry even when the value passes, but such an empty entry is not counted here.
+            get { return _validationErrors.Values.Any(errors => errors.Count > 0); }
         }
 
         #endregion
