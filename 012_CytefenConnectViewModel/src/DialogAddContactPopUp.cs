@@ -32,7 +32,7 @@ namespace Cytefen.Connect.ViewModel
         /// Regular expression for validating email format.
         /// </summary>
         private readonly Regex _regEMail =
-            new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$");
+            new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,}$");
 
         #endregion
 

@@ -80,6 +80,14 @@ namespace Cytefen.Connect.ViewModel.Tests
         }
 
         [Fact]
+        public void AddContact_AcceptsEmailWithLongTopLevelDomain()
+        {
+            var contact = new DialogAddContactPopUp { LastName = "Nordmann", Email = "ola@nordmann.online" };
+
+            Assert.False(contact.ValidateFields());
+        }
+
+        [Fact]
         public void AddCompany_NeedsNonBlankName()
         {
             var company = new DialogAddCompanyPopUp { CompanyName = "   " };
