@@ -314,7 +314,7 @@ namespace Cytefen.Connect.ViewModel
                         AddError(nameof(CompanyLinkUrl), CytefenResource.RequiredErrorMessage);
                         errorListPropertyName.Add(nameof(CompanyLinkUrl));
                     }
-                    else if (!Regex.IsMatch(CompanyLinkUrl, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+[.com|.in|.org]+(\[\?%&=]*)?",
+                    else if (!Regex.IsMatch(CompanyLinkUrl, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+(:\d+)?([/?#]\S*)?$",
                         RegexOptions.IgnoreCase))
                     {
                         AddError(nameof(CompanyLinkUrl), "Url is not in valid format.");
@@ -447,7 +447,7 @@ namespace Cytefen.Connect.ViewModel
           
             if (propertyName == "CompanyLinkUrl")
             {
-                if (!Regex.IsMatch(CompanyLinkUrl, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+[.com|.in|.org]+(\[\?%&=]*)?",
+                if (!Regex.IsMatch(CompanyLinkUrl, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+(:\d+)?([/?#]\S*)?$",
                     RegexOptions.IgnoreCase) && (ValidationErrors.ContainsKey(propertyName)))
                 {
                     Logger.LogVerbose("Regex is not valid for the data");

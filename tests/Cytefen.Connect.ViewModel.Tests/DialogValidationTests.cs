@@ -32,6 +32,16 @@ namespace Cytefen.Connect.ViewModel.Tests
         }
 
         [Fact]
+        public void CompanyLink_AcceptsAnyTopLevelDomainAndPath()
+        {
+            var link = new DialogCompanyLink { LinkTypeSelectedValue = CompanyLinkUiTypes.SharePoint, CompanyLinkTitle = "Partner", CompanyLinkUrl = "https://partner.de" };
+            Assert.False(link.ValidateFields());
+
+            link.CompanyLinkUrl = "https://en.wikipedia.org/wiki/Oslo_(city)";
+            Assert.False(link.ValidateFields());
+        }
+
+        [Fact]
         public void CompanyLink_Linklist_AlsoNeedsLocationAndPostfix()
         {
             var link = new DialogCompanyLink { LinkTypeSelectedValue = CompanyLinkUiTypes.Linklist, CompanyLinkTitle = "Cases", CompanyLinkUrl = "https://contoso.sharepoint.com/sites/cases" };
