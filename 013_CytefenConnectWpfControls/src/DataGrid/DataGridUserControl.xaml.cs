@@ -76,7 +76,9 @@ namespace Cytefen.Connect.WpfControls.DataGrid
             }
             catch
             {
-                // ignored
+                // A filter that cannot be evaluated is dropped so the other filters keep working.
+                if (sender is TextBox failedTextBox)
+                    _filterDictionary.Remove("[" + failedTextBox.DataContext + "]");
             }
         }
 
