@@ -53,13 +53,20 @@ namespace Cytefen.Connect.WpfControls
         }
 
         /// <summary>
-        /// Handlers are added on every change of the value, whatever the new value is.
+        /// Handlers are removed on every change of the value and added again only when it is true.
         /// </summary>
         private static void OnIsEnabledPropertyChanged(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs e)
         {
             var item = dependencyObject as RadGridView;
             if (item is null) return;
+            DragDropManager.RemoveDragInitializeHandler(item, OnGridViewRowDragInitialize);
+            DragDropManager.RemoveDragDropCompletedHandler(item, OnGridViewRowDragDropCompleted);
+            DragDropManager.RemoveDragEnterHandler(item, OnGridViewRowDragEntered);
+            DragDropManager.RemoveDragLeaveHandler(item, OnGridViewRowDragLeave);
+            DragDropManager.RemoveDragOverHandler(item, OnGridViewRowDragOver);
+            DragDropManager.RemoveGiveFeedbackHandler(item, OnGridViewRowFeedback);
+            if (!(bool) e.NewValue) return;
             DragDropManager.AddDragInitializeHandler(item, OnGridViewRowDragInitialize);
             DragDropManager.AddDragDropCompletedHandler(item, OnGridViewRowDragDropCompleted);
             DragDropManager.AddDragEnterHandler(item, OnGridViewRowDragEntered);

@@ -150,6 +150,24 @@ namespace Telerik.Windows.DragDrop
             HookTarget(element);
         }
 
+        public static void RemoveDragInitializeHandler(DependencyObject element, DragInitializeEventHandler handler)
+            => AsUIElement(element).RemoveHandler(DragInitializeEvent, handler);
+
+        public static void RemoveDragDropCompletedHandler(DependencyObject element, DragDropCompletedEventHandler handler)
+            => AsUIElement(element).RemoveHandler(DragDropCompletedEvent, handler);
+
+        public static void RemoveGiveFeedbackHandler(DependencyObject element, GiveFeedbackEventHandler handler)
+            => AsUIElement(element).RemoveHandler(GiveFeedbackEvent, handler);
+
+        public static void RemoveDragEnterHandler(DependencyObject element, DragEventHandler handler)
+            => AsUIElement(element).RemoveHandler(DragEnterEvent, handler);
+
+        public static void RemoveDragLeaveHandler(DependencyObject element, DragEventHandler handler)
+            => AsUIElement(element).RemoveHandler(DragLeaveEvent, handler);
+
+        public static void RemoveDragOverHandler(DependencyObject element, DragEventHandler handler)
+            => AsUIElement(element).RemoveHandler(DragOverEvent, handler);
+
         private static UIElement AsUIElement(DependencyObject element)
         {
             return element as UIElement ?? throw new ArgumentException("Drag and drop handlers attach to UI elements.", nameof(element));
