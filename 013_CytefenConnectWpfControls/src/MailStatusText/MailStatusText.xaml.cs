@@ -21,13 +21,14 @@ namespace Cytefen.Connect.WpfControls.MailStatusText
 
         #endregion
         /// <summary>
-        /// The control is its own DataContext, so the XAML binds directly to Header, Description
-        /// and MailIcon.
+        /// The control's root content element uses the control as its DataContext, so the XAML binds
+        /// directly to Header, Description and MailIcon.
         /// </summary>
         public MailStatusText()
         {
             InitializeComponent();
-            this.DataContext = this;
+            var root = this.Content as FrameworkElement;
+            if (root != null) root.DataContext = this;
         }
 
         public string Header
