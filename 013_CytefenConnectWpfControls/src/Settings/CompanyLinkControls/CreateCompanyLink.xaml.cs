@@ -210,10 +210,9 @@ namespace Cytefen.Connect.WpfControls.Settings.CompanyLinkControls
                 {
                     this.ShowSitesComboBox.ItemsSource = ShowSitesTypes.AllTypes;
                 }
-                // The regex only has to match at the start of the text, so trailing input is not
-                // checked. The bracket part is a character class of the letters c, o, m, i, n, r,
-                // g, '.' and '|', not a list of alternative domain suffixes.
-                MatchCollection url = Regex.Matches(this.txtUrl.Text, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+[.com|.in|.org]+(\[\?%&=]*)?");
+                // The regex has to match the whole text: an optional scheme, a dotted host name with
+                // any ending, an optional port and an optional path, query or fragment.
+                MatchCollection url = Regex.Matches(this.txtUrl.Text, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+(:\d+)?([/?#].*)?$");
                 // An empty URL fails, and so does a URL the pattern does not match at all.
                 if (string.IsNullOrEmpty(this.txtUrl.Text) || url.Count == 0)
                 {
