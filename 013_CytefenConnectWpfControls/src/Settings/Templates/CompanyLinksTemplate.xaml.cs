@@ -31,13 +31,12 @@ namespace Cytefen.Connect.WpfControls.Settings.Templates
             new PropertyMetadata(Visibility.Visible));
 
         /// <summary>
-        /// Backed by a plain field, not the registered property, so bindings never see changes made
-        /// through this setter.
+        /// Backed by the registered property, so bindings see changes made through this setter.
         /// </summary>
         public Visibility ExpandCompanyLinkVisibility
         {
-            get { return _expandCompanyLinkVisibility; }
-            set { _expandCompanyLinkVisibility = value; }
+            get { return (Visibility)GetValue(ExpandCompanyLinkVisibilityProperty); }
+            set { SetValue(ExpandCompanyLinkVisibilityProperty, value); }
         }
 
         private Visibility _expandCompanyLinkVisibility;
