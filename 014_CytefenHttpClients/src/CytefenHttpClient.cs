@@ -166,7 +166,7 @@ namespace Cytefen.HttpClients
             _logger.LogDebug("GetStringAsync: {requestUri}", requestUri);
 
             // The response is disposed on return, so the body is fully read into the result before
-            // leaving; the stream overload returns a stream from an already disposed response.
+            // leaving; the stream overload leaves its response undisposed so the stream stays readable.
             using var request = new HttpRequestMessage(HttpMethod.Get, requestUri);
             using var response = await SendAsyncWithThrottlingAndRetryCoreAsync(request).ConfigureAwait(false);
             var result = await GetStringFromResponseMessageAsync(response).ConfigureAwait(false);
@@ -230,7 +230,7 @@ namespace Cytefen.HttpClients
             _logger.LogDebug("GetStreamAsync: {requestUri}", requestUri);
 
             using var request = new HttpRequestMessage(HttpMethod.Get, requestUri);
-            using var response = await SendAsyncWithThrottlingAndRetryCoreAsync(request).ConfigureAwait(false);
+            var response = await SendAsyncWithThrottlingAndRetryCoreAsync(request).ConfigureAwait(false);
             var result = await GetStreamFromResponseMessageAsync(response).ConfigureAwait(false);
             return result;
         }

@@ -59,6 +59,16 @@ namespace Cytefen.HttpClients.Tests
         }
 
         [Fact]
+        public async Task StreamAnswerCanBeRead()
+        {
+            using var server = new LocalServer(context => LocalServer.WriteAsync(context, 200, "file body"));
+
+            using var stream = await CreateClient(server).GetStreamAsync(server.Root + "file.txt");
+
+            Assert.Equal("file body", new StreamReader(stream).ReadToEnd());
+        }
+
+        [Fact]
         public async Task AtMostFiveRequestsRunAtOnceForOneHost()
         {
             var running = 0;
