@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.LocationData.SharePoint.LocationInfo;
 using Xunit;
@@ -41,6 +42,14 @@ namespace Cytefen.LocationData.SharePoint.Tests
             Assert.Equal(SharePointLocationType.Unknown, back.LocationType);
             Assert.Equal(Host + "/sites/a/Docs", back.LocationUrl);
             Assert.Throws<SerializationException>(() => _serializer.DeSerialize(XElement.Parse("<Location><Id>3</Id></Location>")));
+        }
+
+        [Fact]
+        public async Task AUrlOnlyLocationHasItsParentUrlAsParent()
+        {
+            var parent = await new SharePointLocationInformation(Host + "/sites/a/Docs").GetParentLocationInformation();
+
+            Assert.Equal(Host + "/sites/a", ((SharePointLocationInformation)parent).LocationUrl);
         }
     }
 }

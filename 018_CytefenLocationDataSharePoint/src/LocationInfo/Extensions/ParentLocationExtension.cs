@@ -49,8 +49,8 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
         
         private static (string parentUrl, string containerWebUrl) GetParentUrl(SharePointLocationInformation locationInformation)
         {
-            // SiteUrl must not be null here; it is dereferenced without a check.
-            var containerWebUrl = locationInformation.SiteUrl.TrimEnd('/');
+            // SiteUrl may be null for locations built from a URL alone.
+            var containerWebUrl = locationInformation.SiteUrl?.TrimEnd('/');
             var siteCollectionUrl = UrlHelperMethods.GetAuthority(locationInformation.LocationUrl).TrimEnd('/');
             var locationUrl = locationInformation.LocationUrl.TrimEnd('/');
             if (locationUrl.Equals(siteCollectionUrl))
