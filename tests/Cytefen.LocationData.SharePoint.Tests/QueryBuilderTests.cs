@@ -56,5 +56,13 @@ namespace Cytefen.LocationData.SharePoint.Tests
             Assert.Equal("$filter=WebTemplate ne 'APP'", RestQueryBuilder.BuildQuery(new LocationDataQuery(DefaultWebFilter.Create())));
             Assert.Equal("", RestQueryBuilder.BuildQuery(new LocationDataQuery()));
         }
+
+        [Fact]
+        public void RestBeginsWithFilterUsesFunctionSyntax()
+        {
+            var query = new LocationDataQuery(new FieldFilterCriteria(new TitleField(), FilterOperator.BeginsWith, "Sales"));
+
+            Assert.Equal("$filter=startswith(Title, 'Sales')", RestQueryBuilder.BuildQuery(query));
+        }
     }
 }

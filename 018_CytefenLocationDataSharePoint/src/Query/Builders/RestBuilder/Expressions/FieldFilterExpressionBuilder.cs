@@ -26,6 +26,12 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
                 return CreateContainsFilterExpression(criteria);
             }
 
+            if (criteria.FilterOperator == FilterOperator.BeginsWith)
+            {
+                var value = criteria.Value?.ToString()?.Replace("'", "''") ?? "";
+                return OperatorStringLookup[criteria.FilterOperator] + "(" + criteria.Field.InternalName + ", '" + value + "')";
+            }
+
             return CreateDefaultFilterExpression(criteria);
         }
 
