@@ -23,7 +23,7 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.UserSearchBuilder
             {
                 // Only a single field criterion gives text. Combined criteria give "", and their
                 // nested values are ignored.
-                searchText = HandleBaseFilterCriteria(query.Filter);
+                searchText = HandleBaseFilterCriteria(query.Filter) ?? string.Empty;
             }
 
             if (!string.IsNullOrWhiteSpace(query?.FreeTextFilter))
@@ -45,8 +45,7 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.UserSearchBuilder
         {
             if (criteria is FieldFilterCriteria fieldFilterCriteria)
             {
-                // A value that is not a string yields null, and appending to null later in the
-                // caller still gives a string.
+                // A value that is not a string yields null, which the caller treats as empty text.
                 return fieldFilterCriteria.Value as string;
             }
 
