@@ -159,12 +159,12 @@ namespace Cytefen.LocationData.SharePoint.Schema.List.CytefenAutoComplete
         /// <summary>
         /// The first mapping flagged as the key mapping, or null if none is flagged.
         /// </summary>
-        public FieldMapping KeyMapping => FieldMappings.FirstOrDefault(f => f.IsKeyMapping);
+        public FieldMapping KeyMapping => FieldMappings?.FirstOrDefault(f => f.IsKeyMapping);
 
         /// <summary>
         /// The mapping whose Target equals this field's own internal name. Comparison is ordinal
         /// and case-sensitive.
         /// </summary>
-        public FieldMapping SelfMapping => FieldMappings.FirstOrDefault(f => f.Target.Equals(InternalFieldName));
+        public FieldMapping SelfMapping => FieldMappings?.FirstOrDefault(f => f.Target?.Equals(InternalFieldName) == true);
     }
 }
