@@ -88,12 +88,12 @@ namespace Cytefen.LocationData.SharePoint.Schema.Search
             // Defaults to 50 rows when RowLimit is absent.
             var rowLimit = viewXml.GetElementValueAsInt(XmlNames.RowLimit) ?? 50;
 
-            // Without a Name attribute, Id falls back to a new GUID but InternalName stays null,
-            // so the provider's dictionary key would be null.
+            // Without a Name attribute, Id and InternalName both fall back to the same new GUID.
+            var viewName = viewXml.GetAttributeValueAsString(XmlNames.Name) ?? Guid.NewGuid().ToString();
             var view = new SharePointSearchView()
             {
-                Id = viewXml.GetAttributeValueAsString(XmlNames.Name) ?? Guid.NewGuid().ToString(),
-                InternalName = viewXml.GetAttributeValueAsString(XmlNames.Name),
+                Id = viewName,
+                InternalName = viewName,
                 Title = LocalizationHelper.GetLocalizedTitle(viewXml),
                 IsDefaultView = viewXml.GetAttributeValueAsBool(XmlNames.Default) ?? false,
                 Fields = viewFields,
