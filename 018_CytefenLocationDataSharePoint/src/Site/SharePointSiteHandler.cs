@@ -463,7 +463,7 @@ namespace Cytefen.LocationData.SharePoint.Site
 
                         // Another page is offered only while the server still has web pages or
                         // webs are buffered.
-                        if (nextWebPage?.GetNextPage != null || nextPage.NextPageItems?.Count > 0)
+                        if (nextWebPage?.GetNextPage != null || nextPageItems.Count > 0)
                         {
                             nextPage.GetNextPage = () =>
                                 QueryListsAndWebs(query, containerLocationInformation, nextPage);
