@@ -45,6 +45,7 @@ namespace Cytefen.LocationData.SharePoint.Site
             
             // FieldValues stays null until CreateFieldValueCollection has run, so that call must
             // come first.
+            CreateFieldValueCollection();
             this.FieldValues.TryGetValue("Title", out IFieldValue title);
 
             if (title != null)
