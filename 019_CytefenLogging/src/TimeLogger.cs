@@ -32,6 +32,7 @@ namespace Cytefen.Logging
                 var childSettings = settings.Elements().FirstOrDefault();
                 var childLogger = factory.CreateLogger(childSettings);
                 _logger = childLogger ?? new NullLogger();
+                _disposeChildren = true;
             }
             _stopWatch = new Stopwatch();
             // Timing starts at construction, not at the first Log call.
@@ -76,7 +77,7 @@ namespace Cytefen.Logging
 
         public override void Dispose()
         {
-            // Loggers built from settings leave this false, so their child is never disposed here.
+            // Loggers built from settings set this true, since they own the child they created.
             if (_disposeChildren)
                 _logger?.Dispose();
 
