@@ -301,13 +301,12 @@ namespace Cytefen.MagicMirror.AssemblyIndexerObjects
                         {
                             try
                             {
-                                // Otherwise a single value is wrapped as a one-element sequence;
-                                // note this result is not passed through
-                                // ConvertToCompatibleEnumerableType.
+                                // Otherwise a single value is wrapped as a one-element sequence,
+                                // then shaped into this type's collection form.
                                 var element = genericParameterOrNull.MakeValueCompatible(value);
                                 var elements = new[] { element };
                                 var asEnumerableResult = ValueConverter.ConvertEnumerable(elements, genericParameterOrNull);
-                                return asEnumerableResult;
+                                return ValueConverter.ConvertToCompatibleEnumerableType(asEnumerableResult, asEnumerable);
                             }
                             catch (IncompatibilityException)
                             {
