@@ -24,8 +24,8 @@ namespace Cytefen.MagicMirror
         {
             string codeBase = Assembly.GetExecutingAssembly().CodeBase;
             var uri = new UriBuilder(codeBase);
-            // The returned path is always lower-cased, whatever its case on disk.
-            string path = Uri.UnescapeDataString(uri.Uri.LocalPath).ToLowerInvariant();
+            // The returned path keeps its case as on disk.
+            string path = Uri.UnescapeDataString(uri.Uri.LocalPath);
             var info = new FileInfo(path);
             return info.Directory;
         }
@@ -40,7 +40,7 @@ namespace Cytefen.MagicMirror
             if (assembly == null) return null;
             string codeBase = assembly.CodeBase;
             var uri = new UriBuilder(codeBase);
-            string path = Uri.UnescapeDataString(uri.Uri.LocalPath).ToLowerInvariant();
+            string path = Uri.UnescapeDataString(uri.Uri.LocalPath);
             var info = new FileInfo(path);
             return info.Directory;
         }
