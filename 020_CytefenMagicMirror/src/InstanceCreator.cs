@@ -177,13 +177,13 @@ namespace Cytefen.MagicMirror
 
             // The cache key sorts the deduplicated names and joins them with the type's full name,
             // so the same set of names in any order maps to one entry. For example, names "b", "A"
-            // on type X give "X|A|b". Names are sorted with the default ordering, not the
-            // comparer, so the key still depends on the casing of the names given.
-            var cacheKey = $"{typeDetails.TypeFullName}|{string.Join("|", from p in parameterAndPropertyNamesHashSet orderby p select p)}";
+            // on type X give "X|A|b" after the comparer part. Names are sorted with the default
+            // ordering, not the comparer, so the key still depends on the casing of the names given.
+            var cacheKey = $"{stringComparer?.GetType().FullName}:{stringComparer?.GetHashCode()}|{typeDetails.TypeFullName}|{string.Join("|", from p in parameterAndPropertyNamesHashSet orderby p select p)}";
 
             // Entries are never removed, so every distinct type and name set adds an entry for the
-            // life of the process. The key does not include the comparer, so a result computed
-            // with one comparer is reused for calls that pass another.
+            // life of the process. The key also identifies the comparer, so results are kept apart
+            // for calls that pass different comparers.
             var hasFoundConstructorList = FindBestConstructorMatchesCache.GetOrAdd(cacheKey, _ =>
             {
                 var valuesCount = parameterAndPropertyNamesHashSet.Count;
@@ -246,10 +246,10 @@ namespace Cytefen.MagicMirror
 
             if (!notSatisfiedByConstructor.Any()) return true;
 
-            // This check counts every property, settable or not. CreateInstance later checks
-            // separately that the leftover values map to settable properties.
+            // This check counts only settable properties, matching the later check in
+            // CreateInstance that the leftover values map to settable properties.
             var availableProperties =
-                new HashSet<string>(typeDetails.Properties.Select(p => p.Name), stringComparer);
+                new HashSet<string>(typeDetails.Properties.Where(p => p.CanSet).Select(p => p.Name), stringComparer);
 
             return notSatisfiedByConstructor.All(k => availableProperties.Contains(k));
         }
