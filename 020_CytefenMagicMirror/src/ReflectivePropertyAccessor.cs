@@ -120,10 +120,13 @@ namespace Cytefen.MagicMirror
 					BindingFlags.FlattenHierarchy);
 				foreach (var propertyInfo in propertyInfos)
 				{
-					// Add throws on a duplicate name, so a type whose hierarchy exposes two
-					// properties of the same name (such as a hidden base property) makes the
-					// lookup throw.
-					dictionary.Add(propertyInfo.Name, propertyInfo);
+					// When the hierarchy exposes two properties of the same name (such as a hidden
+					// base property or several indexers), a non-indexer from the most derived type wins.
+					if (!dictionary.TryGetValue(propertyInfo.Name, out var existing) ||
+						(propertyInfo.GetIndexParameters().Length == 0 &&
+						 (existing.GetIndexParameters().Length > 0 ||
+						  propertyInfo.DeclaringType.IsSubclassOf(existing.DeclaringType))))
+						dictionary[propertyInfo.Name] = propertyInfo;
 				}
 
 				return dictionary;
