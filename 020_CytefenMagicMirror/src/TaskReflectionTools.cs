@@ -27,8 +27,8 @@ namespace Cytefen.MagicMirror
 
 			// Find the TResult of Task<TResult> (where TResult is the type of object that this task returns):
 			var taskReturnType = taskType.GenericTypeArguments.FirstOrDefault();
-			// A non-generic Task has no type arguments, so it yields null.
-			if (taskReturnType != null)
+			// A non-generic Task has no type arguments, or carries the internal VoidTaskResult placeholder; both yield null.
+			if (taskReturnType != null && taskReturnType.FullName != "System.Threading.Tasks.VoidTaskResult")
 			{
 				var taskResultProperty = TaskType.MakeGenericType(taskReturnType).GetProperty(nameof(Task<object>.Result));
 				var value = taskResultProperty.GetValue(task);
