@@ -242,6 +242,7 @@ namespace Cytefen.Model.SharePoint
       get
       {
         if (Items == null) Items = new ItemsInfo {SPItems = new List<ISPItem>()};
+        if (Items.SPItems == null) Items.SPItems = new List<ISPItem>();
         return Items.SPItems;
       }
       set
