@@ -242,7 +242,8 @@ namespace Cytefen.Model.SharePoint
             get
             {
                 var standardNavigationSource = StandardNavigationSource.PortalProvider;
-                Enum.TryParse(GlobalNavigationSourceAsString, true, out standardNavigationSource);
+                StandardNavigationSource parsed;
+                if (Enum.TryParse(GlobalNavigationSourceAsString, true, out parsed)) standardNavigationSource = parsed;
                 return standardNavigationSource;
             }
         }
