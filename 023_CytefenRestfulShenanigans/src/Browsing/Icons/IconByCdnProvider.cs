@@ -90,6 +90,8 @@ namespace Cytefen.Restful.Shenanigans.Browsing.Icons
             extension = extension.Trim('.');
             if (!IconExtensionMappingList.Mappings.ContainsKey(extension))
                 extension = IconNames.GenericFile;
+            else
+                extension = IconExtensionMappingList.Mappings[extension];
 
             return string.Format(IconCdn, extension);
         }
