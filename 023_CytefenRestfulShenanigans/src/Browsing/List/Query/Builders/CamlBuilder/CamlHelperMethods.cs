@@ -93,8 +93,8 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder
         }
 
         /// <summary>
-        /// Replaces any ViewFields inside Query, but always adds the new ViewFields directly under
-        /// View.
+        /// Replaces any ViewFields inside Query or directly under View, and always adds the new
+        /// ViewFields directly under View.
         /// </summary>
         public static void AddOrReplaceViewFields(
             XElement view,
@@ -113,6 +113,7 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder
                         fieldName)));
 
             existingViewFields?.Remove();
+            view.Element(CamlNames.ViewFields)?.Remove();
 
             view.Add(
                 new XElement(CamlNames.ViewFields, fieldRefs));
