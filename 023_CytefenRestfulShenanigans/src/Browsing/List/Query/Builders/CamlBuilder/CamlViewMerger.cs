@@ -92,7 +92,8 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder
             if (where1 == null && where2 == null) return null;
             // When only one side has conditions, that side's Where is reused unchanged and the
             // operator is not applied.
-            if (where1?.HasElements != true || where2?.HasElements != true) return where1 ?? where2;
+            if (where1?.HasElements != true) return where2 ?? where1;
+            if (where2?.HasElements != true) return where1;
 
             // Both Where bodies are wrapped under one And or Or node. Each Where normally holds a
             // single expression, so the result has two children.
