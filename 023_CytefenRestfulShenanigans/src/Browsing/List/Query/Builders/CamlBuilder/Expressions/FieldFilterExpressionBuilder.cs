@@ -61,7 +61,9 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder.E
 
             // This look-up uses the internal name as a dictionary key, so the schema must also
             // contain each field under its internal name, or this throws.
-            var filterValue = GetFilterValue(field.InternalName, criteria.Value);
+            var filterValue = filterOperation is FilterOperator.IsNull or FilterOperator.IsNotNull
+                ? null
+                : GetFilterValue(field.InternalName, criteria.Value);
 
             // A lookup or user field compares by ID only when the value is an int; a string
             // compares against the displayed value.
