@@ -54,7 +54,7 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Schema
         /// <summary>
         /// Gets the type of the field as a string.
         /// </summary>
-        public string TypeAsString => SourceField.JSLink?.IndexOf(CytefenAutoCompleteJsLinkFileName, StringComparison.CurrentCultureIgnoreCase) > 0
+        public string TypeAsString => SourceField.JSLink?.IndexOf(CytefenAutoCompleteJsLinkFileName, StringComparison.CurrentCultureIgnoreCase) >= 0
             ? "CytefenLookup"
             : SourceField.FieldType == SharePointFieldType.ComputedField
                 ? ComputedFieldMappings.MapComputedFieldToType(SourceField)
@@ -86,9 +86,9 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Schema
         /// <returns>Task containing the collection of distinct values.</returns>
         public System.Threading.Tasks.Task<System.Collections.Generic.IReadOnlyList<DistinctValue>> GetDistinctValuesAsync( System.Nullable<System.Threading.CancellationToken> cancellationToken = default )
         {
-            // Only refine-capable fields reach the provider; if it is null for such a field this
-            // throws NullReferenceException.
-            if ( HasRefineSupport )
+            // Only refine-capable fields reach the provider; if it is null the empty list below
+            // is returned.
+            if ( HasRefineSupport && _distinctValueProvider != null )
                 return _distinctValueProvider.GetValuesAsync( cancellationToken );
             
             // Fields without refine support get an empty list rather than null, so callers can
