@@ -113,9 +113,9 @@ namespace Cytefen.Restful.Shenanigans.Browsing.Web.Query.Builders.RestBuilder.Ex
         private string CreateNumberFilterExpression(FieldFilterCriteria criteria)
         {
             var op = OperatorStringLookup[criteria.FilterOperator];
-            // The value is written unquoted through its default ToString, which follows the
-            // current culture, so 1.5 can come out as "1,5".
-            return $"{criteria.Field} {op} {criteria.Value}";
+            // The value is written unquoted using the invariant culture, so 1.5 always comes out
+            // as "1.5".
+            return FormattableString.Invariant($"{criteria.Field} {op} {criteria.Value}");
         }
 
         private string CreateDateFilterExpression(FieldFilterCriteria criteria)
