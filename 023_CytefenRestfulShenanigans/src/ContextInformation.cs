@@ -20,8 +20,9 @@ namespace Cytefen.Restful.Shenanigans
             {
                 return null;
             }
-            // Blocks on .Result. The body is parsed whatever the status code.
+            // Blocks on .Result. A failing status code throws rather than being parsed.
             var response = httpClient.PostAsync(url + "/_api/contextinfo", null).Result;
+            response.EnsureSuccessStatusCode();
             var contextInfoXmlString = response.Content.ReadAsStringAsync().Result;
             return ParseContextInfo(contextInfoXmlString);
         }
@@ -39,6 +40,7 @@ namespace Cytefen.Restful.Shenanigans
             }
             // The POST has no body. The digest and urls come back as XML in the response.
             var response = await httpClient.PostAsync(url + "/_api/contextinfo", null).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
             var contextInfoXmlString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             return ParseContextInfo(contextInfoXmlString);
         }
