@@ -324,15 +324,16 @@ namespace Cytefen.Restful.Shenanigans.Extensions.Json
                 throw new ArgumentException(
                     $"{nameof(JsonElement)}'s {nameof(JsonValueKind)} must be {JsonValueKind.Number}",
                     nameof(jsonElement));
-            // Only a decimal point marks a double; exponent forms such as 1e3 reach GetInt64 and
-            // throw FormatException.
+            // A decimal point marks a double; exponent forms such as 1e3 and integers beyond the
+            // long range also fall back to a double below.
             if (jsonElement.GetRawText().IndexOf('.') >= 0)
             {
                 return jsonElement.GetDouble();
             }
 
             // The value is a whole number
-            var result = jsonElement.GetInt64();
+            if (!jsonElement.TryGetInt64(out var result))
+                return jsonElement.GetDouble();
             // Fits in int gives a boxed int, so 5 returns int while 5000000000 returns long;
             // consumers must handle both types.
             if (result <= int.MaxValue && result >= int.MinValue)
