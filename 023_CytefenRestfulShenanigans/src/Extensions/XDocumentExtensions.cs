@@ -36,9 +36,9 @@ namespace Cytefen.Restful.Shenanigans.Extensions
         {
             var value = defaultValue;
             var boolVal = GetElementValue(parentElm, elementName);
-            // TryParse sets value to false on failure, so a missing or unparsable element returns
-            // false whatever defaultValue was passed.
-            bool.TryParse(boolVal, out value);
+            // A missing or unparsable element returns defaultValue.
+            if (bool.TryParse(boolVal, out var parsedBool))
+                value = parsedBool;
 
             return value;
         }
@@ -53,8 +53,9 @@ namespace Cytefen.Restful.Shenanigans.Extensions
         public static int GetElementValueAsInt(this XElement parentElm, XName elementName, int defaultValue = -1)
         {
             var value = defaultValue;
-            // On failure TryParse writes 0, so a missing element returns 0, not the -1 default.
-            _ = int.TryParse(GetElementValue(parentElm, elementName), out value);
+            // A missing or non-numeric element returns defaultValue.
+            if (int.TryParse(GetElementValue(parentElm, elementName), out var parsedInt))
+                value = parsedInt;
 
             return value;
         }
