@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Extensions.Caching.Memory;
@@ -443,8 +444,8 @@ namespace Cytefen.Restful.Shenanigans.Information.Attachment
 
         /// <summary>
         /// Delete and re-add run only when the first add failed with FileAlreadyExistsException.
-        /// Between the two steps the item has no attachment of that name. No result is returned, so
-        /// failed add results never reach the caller.
+        /// Between the two steps the item has no attachment of that name. No result is returned; a
+        /// failed add result is rethrown as its exception.
         /// </summary>
         public async Task AddOrReplaceAttachmentAsync( [NotNull] string listUrl,
                                                        int itemId,
@@ -460,8 +461,13 @@ namespace Cytefen.Restful.Shenanigans.Information.Attachment
                 await DeleteAttachmentAsync( listUrl, itemId, attachmentName, logger )
                     .ConfigureAwait( false );
 
-                await AddAttachmentAsync( listUrl, itemId, attachmentName, attachmentData, logger )
+                addAttachmentResult = await AddAttachmentAsync( listUrl, itemId, attachmentName, attachmentData, logger )
                     .ConfigureAwait( false );
+            }
+
+            if (!addAttachmentResult.Success)
+            {
+                ExceptionDispatchInfo.Capture( addAttachmentResult.Exception ).Throw();
             }
         }
     }
