@@ -72,14 +72,15 @@ namespace Cytefen.Restful.Shenanigans.Information.AutoComplete
             if (searchFields?.Any() != true)
                 throw new CytefenAutocompleteParseException($"No SearchFields specified");
 
-            // ViewFields may be null when the element is absent; it is passed on with a
-            // null-forgiving operator and the constructor's guard will then reject it.
+            // ViewFields becomes an empty list when the element is absent, so the constructor's
+            // guard always receives a list.
             var viewFields =
                 autoCompleteFieldSchemaElement
                     .Element("ViewFields")?
                     .Elements("Field")
                     .Where(e => !string.IsNullOrWhiteSpace(e.Attribute("Name")?.Value))
-                    .Select(vfe => new Field(vfe.Attribute("Name").Value, vfe.Attribute("DisplayName")?.Value)).ToList();
+                    .Select(vfe => new Field(vfe.Attribute("Name").Value, vfe.Attribute("DisplayName")?.Value)).ToList()
+                ?? new List<Field>();
 
             var mappings = new List<Mapping>();
             
