@@ -53,6 +53,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Changes.Objects
 					Rename = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.Rename),
 					Restore = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.Restore),
 					RoleAssignmentAdd = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.RoleAssignmentAdd),
+					RoleAssignmentDelete = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.RoleAssignmentDelete),
 					RoleDefinitionAdd = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.RoleDefinitionAdd),
 					RoleDefinitionDelete = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.RoleDefinitionDelete),
 					RoleDefinitionUpdate = !supplyFilteredTypes || filteredTypes.Contains(ChangeRequestType.RoleDefinitionUpdate),
