@@ -346,8 +346,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Field
                         ReadOnlyField = contentPropertyElement.GetElementValueAsBool(XmlNames.ReadOnlyField) ?? false,
                         Required = contentPropertyElement.GetElementValueAsBool(XmlNames.Required) ?? false,
                         SchemaXml =
-                            XElement.Parse(contentPropertyElement.GetElementAsStringWithNullCheck(XmlNames.SchemaXml) ??
-                                string.Empty),
+                            ParseSchemaXmlOrNull(contentPropertyElement.GetElementAsStringWithNullCheck(XmlNames.SchemaXml)),
                         Scope = contentPropertyElement.GetElementAsStringWithNullCheck(XmlNames.Scope),
                         Sealed = contentPropertyElement.GetElementValueAsBool(XmlNames.Sealed) ?? false,
                         ShowInFiltersPane = contentPropertyElement.GetElementValueAsInt(XmlNames.ShowInFiltersPane) ?? 0,
@@ -552,6 +551,11 @@ namespace Cytefen.Restful.Shenanigans.Information.Field
                     };
 
                 return field;
+            }
+
+            private static XElement ParseSchemaXmlOrNull(string schemaXml)
+            {
+                return string.IsNullOrWhiteSpace(schemaXml) ? null : XElement.Parse(schemaXml);
             }
 
             /// <summary>
