@@ -148,7 +148,7 @@ namespace Cytefen.Restful.Shenanigans.Information.File
             else
             {
                 //URL --- Is not supported prior to SharePoint Online May 2019 release and on-premises version of SharePoint Server 2013 Feature Pack 2
-                var hostRelativeFileUrlEscaped = Uri.EscapeDataString((string) fileCytefenUrl);
+                var hostRelativeFileUrlEscaped = Uri.EscapeDataString((string) fileCytefenUrl.GetHostRelativeUrl());
 
                 query = UrlTools.CombineUrls(webUrl, "/_api/web/GetFileByServerRelativeUrl(@f)?" + $"@f='{hostRelativeFileUrlEscaped}'");
             }
@@ -1125,9 +1125,9 @@ namespace Cytefen.Restful.Shenanigans.Information.File
         /// <param name="folderUrl">Escaped or unescaped full url to the folder.</param>
         public virtual async Task<bool> EnsureFileExistAsync(CytefenHttpClient client, string webUrl, string folderUrl, string fileName, bool overWrite, string? requestDigest)
         {
-            // Returns true when the file already exists, so the caller will not delete it during
-            // cleanup.
-            if (await FileExistsAsync(client, webUrl, folderUrl, fileName))
+            // Returns true when the file already exists and may be overwritten, so the caller will
+            // not delete it during cleanup. Without overwrite, the add below is refused by the server.
+            if (overWrite && await FileExistsAsync(client, webUrl, folderUrl, fileName))
                 return true;
                 
             var folderCytefenUrl = new CytefenUrl(folderUrl);

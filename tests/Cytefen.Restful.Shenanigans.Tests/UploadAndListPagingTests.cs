@@ -1,0 +1,56 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Cytefen.Authentication.HttpClientProvider;
+using Cytefen.HttpClients;
+using Cytefen.Restful.Shenanigans.Exceptions;
+using Cytefen.Restful.Shenanigans.Information.File;
+using Xunit;
+
+namespace Cytefen.Restful.Shenanigans.Tests
+{
+    /// <summary>
+    /// A chunked upload's placeholder step, against a SharePoint Online web whose replies the
+    /// test gives.
+    /// </summary>
+    public class UploadAndListPagingTests
+    {
+        private const string Web = "https://contoso.sharepoint.com/sites/s";
+
+        [Fact]
+        public async Task AChunkedUploadWithoutOverwriteDoesNotTakeOverAnExistingFile()
+        {
+            // Docs/report.pdf exists: the file lookup finds it, and an add without overwrite is refused.
+            var server = new Server(request => request.Method == HttpMethod.Get ? "{}"
+                : request.RequestUri.ToString().Contains("overwrite=false") ? null : "{}");
+            var provider = new FileOperationProvider(new CytefenHttpClientProvider(server, Web));
+            var client = new CytefenHttpClient(server.Client, new Uri(Web));
+
+            await Assert.ThrowsAsync<EnsureFileExistsException>(() => provider.EnsureFileExistAsync(client, Web, Web + "/Docs", "report.pdf", false, "digest"));
+        }
+
+        /// <summary>Answers each request with the JSON the reply function gives, or 400 for null.</summary>
+        private sealed class Server : HttpMessageHandler, IHttpClientProvider
+        {
+            private readonly Func<HttpRequestMessage, string> _reply;
+
+            public Server(Func<HttpRequestMessage, string> reply)
+            {
+                _reply = reply;
+                Client = new HttpClient(this) { BaseAddress = new Uri(Web) };
+            }
+
+            public HttpClient Client { get; }
+
+            public Task<HttpClient> GetHttpClientAsync(string baseUrl) => Task.FromResult(Client);
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                var json = _reply(request);
+                return Task.FromResult(new HttpResponseMessage(json == null ? HttpStatusCode.BadRequest : HttpStatusCode.OK) { Content = new StringContent(json ?? "") });
+            }
+        }
+    }
+}
