@@ -172,7 +172,7 @@ public class FolderEnsurer : IDisposable
 		{
 			folderUrl = RestfulUrlTools.EncodeValueForRestStringParameter( folderUrl );
 			url = UrlTools.CombineUrls( webUrl,
-				$"/_api/web/GetFileByServerRelativeUrl(@u)?@u='{folderUrl}'" );
+				$"/_api/web/GetFolderByServerRelativeUrl(@u)?@u='{folderUrl}'" );
 		}
 
 		try
