@@ -475,18 +475,20 @@ namespace Cytefen.Restful.Shenanigans.Information.Folder
             // The capabilities request is started before the client is awaited, so the two run at
             // the same time.
             var supportsServerRelativePathsTask = _contextProvider.GetCapabilitiesAsync();
-            var client = await _contextProvider.GetCytefenHttpClientAsync(webUrl).ConfigureAwait(false);
             FolderInformation folderInfo;
             ItemInformationWithMetadata itemInformation;
-            // Resource-path servers take the decoded path in the URL. Older servers take the path
-            // in a JSON body.
-            if ((await supportsServerRelativePathsTask.ConfigureAwait(false)).SupportsResourcePaths)
+            using (var client = await _contextProvider.GetCytefenHttpClientAsync(webUrl).ConfigureAwait(false))
             {
-                (folderInfo, itemInformation) = await AddUsingServerRelativePath(client, webUrl, folderUrl, true, logger).ConfigureAwait(false);
-            }
-            else
-            {
-                (folderInfo, itemInformation) = await AddUsingServerRelativeUrl(client, webUrl, folderUrl, true, logger).ConfigureAwait(false);
+                // Resource-path servers take the decoded path in the URL. Older servers take the path
+                // in a JSON body.
+                if ((await supportsServerRelativePathsTask.ConfigureAwait(false)).SupportsResourcePaths)
+                {
+                    (folderInfo, itemInformation) = await AddUsingServerRelativePath(client, webUrl, folderUrl, true, logger).ConfigureAwait(false);
+                }
+                else
+                {
+                    (folderInfo, itemInformation) = await AddUsingServerRelativeUrl(client, webUrl, folderUrl, true, logger).ConfigureAwait(false);
+                }
             }
 
             // The list item id is needed to write the metadata. That is why the create call above
@@ -522,18 +524,20 @@ namespace Cytefen.Restful.Shenanigans.Information.Folder
             // As in the metadata overload, the capabilities lookup overlaps with obtaining the
             // client.
             var supportsServerRelativePathsTask = _contextProvider.GetCapabilitiesAsync();
-            var client = await _contextProvider.GetCytefenHttpClientAsync(webUrl).ConfigureAwait(false);
-            if ((await supportsServerRelativePathsTask.ConfigureAwait(false)).SupportsResourcePaths)
+            using (var client = await _contextProvider.GetCytefenHttpClientAsync(webUrl).ConfigureAwait(false))
             {
-                // The list item is not expanded here because only the folder information is
-                // returned.
-                var x = await AddUsingServerRelativePath(client, webUrl, folderUrl, false, logger).ConfigureAwait(false);
-                return x.FolderInfo;
-            }
-            else
-            {
-                var x = await AddUsingServerRelativeUrl(client, webUrl, folderUrl, false, logger).ConfigureAwait(false);
-                return x.FolderInfo;
+                if ((await supportsServerRelativePathsTask.ConfigureAwait(false)).SupportsResourcePaths)
+                {
+                    // The list item is not expanded here because only the folder information is
+                    // returned.
+                    var x = await AddUsingServerRelativePath(client, webUrl, folderUrl, false, logger).ConfigureAwait(false);
+                    return x.FolderInfo;
+                }
+                else
+                {
+                    var x = await AddUsingServerRelativeUrl(client, webUrl, folderUrl, false, logger).ConfigureAwait(false);
+                    return x.FolderInfo;
+                }
             }
         }
 
@@ -675,13 +679,13 @@ namespace Cytefen.Restful.Shenanigans.Information.Folder
                 restUrl = UrlTools.CombineUrls(webUrl, $"_api/web/GetFolderByServerRelativeUrl(@u)/recycle()?@u='{msg}'");
             }
 
-            var request = new HttpRequestMessage(HttpMethod.Delete, restUrl);
+            var request = new HttpRequestMessage(HttpMethod.Post, restUrl);
 
             // The request digest comes from the context of the folder's web and is required for
-            // the delete.
+            // the recycle.
             request.Headers.Add("X-RequestDigest", contextInformation.FormDigestValue);
-            // The method override header repeats DELETE so that it matches the HTTP method.
-            request.Headers.Add("X-HTTP-Method", "DELETE");
+            // The method override header repeats POST so that it matches the HTTP method.
+            request.Headers.Add("X-HTTP-Method", "POST");
             using (var client = await _contextProvider.GetCytefenHttpClientAsync(webUrl).ConfigureAwait(false))
             {
                 try
