@@ -1026,8 +1026,8 @@ namespace Cytefen.Restful.Shenanigans.Information.Item
 
 			if (camlQuery != null)
 			{
-				// The query is placed inside a JSON string without escaping. A double quote would
-				// end the string early, so only single quotes are accepted.
+				// The query is placed inside a JSON string. Double quotes are still refused, so only
+				// single quotes are accepted.
 				if (camlQuery.Contains("\""))
 				{
 					throw new ArgumentException($"Caml query cannot contain \". Use ' instead: {camlQuery}");
@@ -1081,7 +1081,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Item
 			// A null query leaves out ViewXml, and the server then uses its default view.
 			var viewXmlClause = camlQuery == null
 				? ""
-				: $"\"ViewXml\":\"{camlQuery}\"," ;
+				: $"\"ViewXml\":{JsonConvert.ToString(camlQuery)}," ;
 
 			// The same body is sent for every page. Only the URL changes, through NextHref.
 			var queryPayloadBody = "{ "
@@ -1345,7 +1345,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Item
 			var userInformation = await _userOperationProvider.GetCurrentUserAsync(listUrl);
 
 			// Get item ID from list view for latest item created
-			var filter = $"Author eq {userInformation.Id}";
+			var filter = $"AuthorId eq {userInformation.Id}";
 
 			// Ordering by Id descending with a row limit of 1 returns only the newest item by that
 			// author.
