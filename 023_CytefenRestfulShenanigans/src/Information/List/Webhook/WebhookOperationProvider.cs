@@ -103,7 +103,7 @@ namespace Cytefen.Restful.Shenanigans.Information.List.Webhook
             // This URL is also sent as the subscription's resource in the payload.
             var objectRestUrl = $"{contextInformation.WebFullUrl}/_api/web/lists(@l)?@l='{listInformation.Id}'";
 
-            var subscriptionRestUrl = $"{objectRestUrl}/subscriptions";
+            var subscriptionRestUrl = $"{contextInformation.WebFullUrl}/_api/web/lists(@l)/subscriptions?@l='{listInformation.Id}'";
 
             var body = new StringContent(CreateWebHookPayload(expirationDateTime, notificationUrl, clientState, objectRestUrl), Encoding.UTF8);
 
