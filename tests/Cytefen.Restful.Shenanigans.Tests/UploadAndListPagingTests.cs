@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -7,13 +8,14 @@ using Cytefen.Authentication.HttpClientProvider;
 using Cytefen.HttpClients;
 using Cytefen.Restful.Shenanigans.Exceptions;
 using Cytefen.Restful.Shenanigans.Information.File;
+using Cytefen.Restful.Shenanigans.Information.RenderList;
 using Xunit;
 
 namespace Cytefen.Restful.Shenanigans.Tests
 {
     /// <summary>
-    /// A chunked upload's placeholder step, against a SharePoint Online web whose replies the
-    /// test gives.
+    /// A chunked upload's placeholder step and the pages of RenderListDataAsStream, against a
+    /// SharePoint Online web whose replies the test gives.
     /// </summary>
     public class UploadAndListPagingTests
     {
@@ -29,6 +31,19 @@ namespace Cytefen.Restful.Shenanigans.Tests
             var client = new CytefenHttpClient(server.Client, new Uri(Web));
 
             await Assert.ThrowsAsync<EnsureFileExistsException>(() => provider.EnsureFileExistAsync(client, Web, Web + "/Docs", "report.pdf", false, "digest"));
+        }
+
+        [Fact]
+        public async Task ItemsHeldOverFromTheLastServerBatchComeOnTheNextPage()
+        {
+            var batches = new[] { "{\"Row\":[{\"ID\":\"1\"}],\"NextHref\":\"?Paged=TRUE&p_ID=1\"}", "{\"Row\":[{\"ID\":\"2\"},{\"ID\":\"3\"}]}" };
+            var sent = 0;
+            var reader = new RenderListDataAsStream(new CytefenHttpClientProvider(new Server(request => batches[sent++]), Web));
+
+            var page = await reader.GetItemsAsync(Web + "/Docs", pageSize: 2, webUrl: Web);
+            var next = page.GetNextPageWithCancelSupport == null ? null : await page.GetNextPageWithCancelSupport(null);
+
+            Assert.Equal(new[] { 1, 2, 3 }, page.Items.Concat(next?.Items ?? Array.Empty<Information.Item.ItemInformationWithMetadata>()).Select(i => i.Id));
         }
 
         /// <summary>Answers each request with the JSON the reply function gives, or 400 for null.</summary>

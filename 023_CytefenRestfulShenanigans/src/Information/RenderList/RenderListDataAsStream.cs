@@ -260,7 +260,7 @@ namespace Cytefen.Restful.Shenanigans.Information.RenderList
             page.Items = items.Take(pageSize).ToList();
             page.ItemsForNextPage = items.Skip(pageSize).ToList();
 
-            if (page.NextPageToken != null)
+            if (page.NextPageToken != null || page.ItemsForNextPage.Count > 0)
             {
                 // This passes webUrl null, so the next page resolves the context again. The
                 // cancel-supporting variant reuses the known webUrl.
