@@ -120,7 +120,7 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.Cachi
                     return (url, result);
                 }
 
-                url = url.IndexOf("/", StringComparison.OrdinalIgnoreCase) > 0
+                url = url.LastIndexOf("/", StringComparison.Ordinal) > 0
                     ? url.Substring(0, url.LastIndexOf("/", StringComparison.CurrentCulture))
                     : string.Empty;
             }
