@@ -39,15 +39,15 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Solutions.SiteL
         }
 
         /// <summary>
-        /// Results are shared per web URL through TaskCache, so concurrent calls for URLs in the
-        /// same web reuse one pending task for up to TaskCacheTimeToLive.
+        /// Results are shared per request URL through TaskCache, so concurrent calls for the
+        /// same URL reuse one pending task for up to TaskCacheTimeToLive.
         /// </summary>
         public override async Task<UrlInformation.CytefenUrlInformation> GetUrlInformationAsync(string url)
         {
             var contextInformation = await ContextInformationProvider.GetOrCreateContextInformationProvidersForAzureContextProvider(ClientProvider)
                                                                      .GetContextInformationAsync(url).ConfigureAwait(false);
 
-            return await TaskCache.GetOrAddAsync(contextInformation.WebFullUrl, async ce =>
+            return await TaskCache.GetOrAddAsync(url, async ce =>
             {
                 ce.AbsoluteExpirationRelativeToNow = TaskCacheTimeToLive;
 
