@@ -187,8 +187,8 @@ namespace Cytefen.Restful.Shenanigans.Tools
             listUrl = listUrl.Substring(webUrl.Length).TrimStart('/');
 
             var startFolderNamePos = 0;
-            // This check is case sensitive, so "Lists/tasks/x" keeps only "Lists".
-            if (listUrl.StartsWith("lists/"))
+            // This check ignores case, so "Lists/tasks/x" keeps "Lists/tasks".
+            if (listUrl.StartsWith("lists/", StringComparison.OrdinalIgnoreCase))
             {
                 startFolderNamePos = 6;
             }
