@@ -60,22 +60,26 @@ namespace Cytefen.UrlUtilities
             var protocolIndex = url.IndexOf(ProtocolSeparator);
             if (protocolIndex >= 0)
             {
-                // The host ends at the first '/' after "://". Any ":port" stays inside HostName
-                // here, and Port keeps its default.
+                // The host ends at the first '/' after "://". A numeric ":port" is moved out of
+                // HostName into Port.
                 var firstSlashAfterProtocol = url.IndexOf(FolderSeparator, protocolIndex + ProtocolSeparator.Length);
                 if (firstSlashAfterProtocol >= 0)
                 {
                     var hostNameAndPort = url.Substring(0, firstSlashAfterProtocol);
                     HostName = hostNameAndPort.Substring(protocolIndex + ProtocolSeparator.Length);
                     Protocol = hostNameAndPort.Substring(0, protocolIndex);
+                    SplitPortFromHostName();
 
                     url = url.Substring(firstSlashAfterProtocol + 1);
                 }
                 else
                 {
-                    HostName = url.Substring(protocolIndex + ProtocolSeparator.Length);
+                    var queryAfterHost = url.IndexOf(QueryStringStart, protocolIndex + ProtocolSeparator.Length);
+                    var hostEnd = queryAfterHost >= 0 ? queryAfterHost : url.Length;
+                    HostName = url.Substring(protocolIndex + ProtocolSeparator.Length, hostEnd - protocolIndex - ProtocolSeparator.Length);
                     Protocol = url.Substring(0, protocolIndex);
-                    url = string.Empty;
+                    SplitPortFromHostName();
+                    url = url.Substring(hostEnd);
                 }
             }
             else if (url.First() != FolderSeparator)
@@ -106,6 +110,16 @@ namespace Cytefen.UrlUtilities
             }
 
             FolderPath = url;
+        }
+
+        private void SplitPortFromHostName()
+        {
+            var portStart = HostName.LastIndexOf(PortSeparator);
+            if (portStart >= 0 && ushort.TryParse(HostName.Substring(portStart + 1), out var port))
+            {
+                Port = port;
+                HostName = HostName.Substring(0, portStart);
+            }
         }
 
         #endregion Constructors
@@ -243,7 +257,7 @@ namespace Cytefen.UrlUtilities
                 // Assigning a path replaces the whole Folders list, and empty segments are
                 // removed.
                 var folders = (value ?? string.Empty).Split(FolderSeparatorInAnArray, StringSplitOptions.RemoveEmptyEntries);
-                Folders = folders;
+                Folders = folders.ToList();
             }
         }
 

@@ -22,6 +22,15 @@ namespace Cytefen.UrlUtilities.Tests
         }
 
         [Fact]
+        public void PortIsSplitFromTheHostName()
+        {
+            var url = new CytefenUrl("http://127.0.0.1:8080/sites/a") { Port = 9090 };
+
+            Assert.Equal("127.0.0.1", url.HostName);
+            Assert.Equal("http://127.0.0.1:9090/sites/a", url.ToString());
+        }
+
+        [Fact]
         public void CombinesAndRelativisesUrls()
         {
             Assert.Equal("https://t/sites/a/b/c", UrlTools.CombineUrls("https://t/sites/ ", "/a/", "b/", null, "/c"));
