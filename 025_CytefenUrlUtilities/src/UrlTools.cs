@@ -203,11 +203,11 @@ namespace Cytefen.UrlUtilities
 
 
             var currentPosition = folderUrl.IndexOf("://", StringComparison.OrdinalIgnoreCase);
-            // With no protocol, IndexOf gives -1, so the search floor becomes 2 rather than 0.
-            var prefixIndex = Math.Max(0, currentPosition + 3);
+            // With no protocol, IndexOf gives -1, so the search floor becomes 0.
+            var prefixIndex = currentPosition < 0 ? 0 : currentPosition + 3;
 
             // The backward search never goes past the host part, so a bare host url has no parent.
-            var lastForwardSlashIndex = folderUrl.LastIndexOf('/', folderUrl.Length - 1, folderUrl.Length - 1 - prefixIndex);
+            var lastForwardSlashIndex = folderUrl.LastIndexOf('/', folderUrl.Length - 1, folderUrl.Length - prefixIndex);
             if (lastForwardSlashIndex < 0)
                 throw new IsHostUrlException(url, "Can't get Parent Folder of a HostUrl.");
 
