@@ -28,7 +28,7 @@ namespace Cytefen.Cache.Implementations
 
                     try
                     {
-                        cachedVersion = await updateItem(Task.FromResult(cachedVersion)).ConfigureAwait(false);
+                        cachedVersion = await updateItem(Task.FromResult(cache.TryGetValue(key, out TItem current) ? current : cachedVersion)).ConfigureAwait(false);
                         cachedVersion = updateCache(cachedVersion);
                     }
                     finally
