@@ -296,7 +296,7 @@ namespace Cytefen.Connect.Common.Authentication
         {
             // Null, empty or whitespace scopes are returned unchanged.
             if (string.IsNullOrWhiteSpace(scope)) return scope;
-            var index = scope.IndexOf("/", StringComparison.Ordinal);
+            var index = scope.LastIndexOf("/", StringComparison.Ordinal);
             if (index > -1) scope = scope.Substring(index + 1);
             scope = scope.ToLowerInvariant();
             return scope;
