@@ -97,9 +97,8 @@ namespace Cytefen.Model.SharePoint
       get
       {
         Cytefen.Model.Enums.NavigationLinkType ret = Cytefen.Model.Enums.NavigationLinkType.SimpleLink;
-        // TryParse sets ret to default on failure, so SimpleLink holds only if it is the enum's
-        // zero value.
-        System.Enum.TryParse(LinkTypeAsString, true, out ret);
+        Cytefen.Model.Enums.NavigationLinkType parsed;
+        if (System.Enum.TryParse(LinkTypeAsString, true, out parsed)) ret = parsed;
         return ret;
       }
     }
@@ -178,7 +177,8 @@ namespace Cytefen.Model.SharePoint
       get
       {
         Cytefen.Model.Enums.NavigationLinkType ret = Cytefen.Model.Enums.NavigationLinkType.SimpleLink;
-        System.Enum.TryParse(LinkTypeAsString, true, out ret);
+        Cytefen.Model.Enums.NavigationLinkType parsed;
+        if (System.Enum.TryParse(LinkTypeAsString, true, out parsed)) ret = parsed;
         return ret;
       }
     }
