@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Cytefen.Connect.LoggerHelp;
@@ -208,9 +209,9 @@ namespace Cytefen.Connect.ViewModel
         /// </summary>
         public bool HasErrors
         {
-            // This counts entries, not messages. An entry left empty by a passing setter check
-            // still makes this true until ValidateFields resets the dictionary.
-            get { return _validationErrors.Count > 0; }
+            // This counts only entries that hold at least one message; an entry left empty by a
+            // passing setter check is not counted.
+            get { return _validationErrors.Values.Any(errors => errors.Count > 0); }
         }
 
         /// <summary>
