@@ -394,7 +394,7 @@ namespace Cytefen.Connect.ViewModel
         /// <summary>
         /// Implementation of <see cref="INotifyDataErrorInfo" />.
         /// </summary>
-        public bool HasErrors => ValidationErrors.Count > 0;
+        public bool HasErrors => ValidationErrors.Values.Any(errors => errors.Count > 0);
 
         /// <summary>
         /// Return the Error collection for the perticular perporty.
