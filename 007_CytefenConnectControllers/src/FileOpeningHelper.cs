@@ -152,6 +152,11 @@ namespace Cytefen.Connect.Controllers
         public static string GetFileApplicationUrl(string fileUrl, FileAssociation fileAssociation)
         {
             FileAssociationApplication application = fileAssociation.Application;
+            if (application == null)
+            {
+                return fileUrl;
+            }
+
             string applicationName = application.Type;
             string applicationArgs = string.Empty;
             if (application.Arguments != null)
