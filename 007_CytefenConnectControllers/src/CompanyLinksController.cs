@@ -71,7 +71,7 @@ namespace Cytefen.Connect.Controllers
                 // The verbatim strings remove the literal two-character sequences backslash-r and
                 // backslash-n, not real line breaks. For example, "a\r\nb" written as text becomes
                 // "ab".
-                companyLinks = companyLinks.Replace(@"\r", string.Empty).Replace(@"\n", string.Empty);
+                companyLinks = (companyLinks ?? string.Empty).Replace(@"\r", string.Empty).Replace(@"\n", string.Empty);
 
                 /////Get Onedrive link
                 var oneDriveUrl = await onedriveTask;
