@@ -336,7 +336,7 @@ namespace Cytefen.Connect.Controllers
                     var httpClient = _authHandler.GetEmailTrackingHttpClient();
 
                     var url = $"{EmailTrackingBaseUrl}/_api/emailtracking/DeletePinnedFolderAsync?hostUrl={CytefenConnectContext.Instance.TenantUrl}" +
-                              $"&userId={CytefenConnectContext.Instance.UserEmailId}" +
+                              $"&userId={HttpUtility.UrlEncode(CytefenConnectContext.Instance.UserEmailId)}" +
                               $"&rowKey={rowKey}" +
                               $"&customerId={CytefenConnectContext.Instance.CustomerId}";
 
