@@ -179,7 +179,7 @@ namespace Cytefen.Connect.Controllers
 
                 var url = $"{EmailTrackingBaseUrl}/_api/emailtracking/GetRecentFoldersAsync?hostUrl=" +
                           $"{CytefenConnectContext.Instance.TenantUrl}" +
-                          "&" + $"logUserEmail={CytefenConnectContext.Instance.UserEmailId}&count={noOfFolders}" +
+                          "&" + $"logUserEmail={HttpUtility.UrlEncode(CytefenConnectContext.Instance.UserEmailId)}&count={noOfFolders}" +
                           $"&customerId={CytefenConnectContext.Instance.CustomerId}";
 
                 var customerId = CytefenConnectContext.Instance.ConnectedCompanyId;
@@ -339,7 +339,7 @@ namespace Cytefen.Connect.Controllers
 
                 var url = $"{EmailTrackingBaseUrl}/_api/emailtracking/GetPinnedFolderbyLocationAsync?hostUrl=" +
                           $"{CytefenConnectContext.Instance.TenantUrl}" +
-                          $"&userId={CytefenConnectContext.Instance.UserEmailId}" +
+                          $"&userId={HttpUtility.UrlEncode(CytefenConnectContext.Instance.UserEmailId)}" +
                           $"&location={HttpUtility.UrlEncode(location)}" +
                           $"&customerId={CytefenConnectContext.Instance.CustomerId}";
 
