@@ -87,8 +87,9 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
         {
             var op = OperatorStringLookup[criteria.FilterOperator];
 
-            // The number is written unquoted, using its ToString output.
-            return $"{criteria.Field.InternalName} {op} {criteria.Value}";
+            // The number is written unquoted using the invariant culture, so 1.5 always comes out
+            // as "1.5".
+            return System.FormattableString.Invariant($"{criteria.Field.InternalName} {op} {criteria.Value}");
         }
 
         private string CreateDateFilterExpression(FieldFilterCriteria criteria)
