@@ -107,8 +107,9 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.CamlBuilder.Expressions
                 return valueXCData;
             }
 
-            // Null becomes empty text.
-            return criteria.Value?.ToString() ?? "";
+            // Null becomes empty text; a number is written with the invariant culture, so 1.5
+            // always comes out as "1.5".
+            return System.Convert.ToString(criteria.Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private object GetLookupFilterValueAsString(LookupFieldFilterCriteria criteria)
