@@ -48,13 +48,14 @@ namespace Cytefen.Connect.WpfControls.PanelHeader
 
         #endregion
         /// <summary>
-        /// The control is its own DataContext, so XAML binds directly to HeaderText, HelpText and
-        /// ExpandCollapseIcon.
+        /// The control's root content element uses the control as its DataContext, so XAML binds
+        /// directly to HeaderText, HelpText and ExpandCollapseIcon.
         /// </summary>
         public Header()
         {
             InitializeComponent();
-            DataContext = this;
+            var root = this.Content as FrameworkElement;
+            if (root != null) root.DataContext = this;
         }
 
         #region Event to propogate
