@@ -82,7 +82,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 IUploadStatus emailUploadResult = null;
                 if (uploadMail)
                 {
-                    emailUploadResult = await UploadEmailNewAsync(eMail.EntryID, fileName, filePath, folderUrl, isCase: isCase, defaultValuesContext: defaultValuesContext).ConfigureAwait(false);
+                    emailUploadResult = await UploadEmailNewAsync(eMail.EntryID, fileName, filePath, folderUrl, isCase: isCase, defaultValuesContext: defaultValuesContext);
                     // A failed mail upload stops the whole filing before any attachment is sent,
                     // and the caller gets an empty list.
                     if (emailUploadResult.Status == BaseTypes.UploadStatus.Failed)
@@ -91,8 +91,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         // An error that names the location-information type is shown to the user
                         // as an invalid link instead of as raw type text.
                         var errorMessage = emailUploadResult.Error.Contains("Cytefen.LocationData.SharePoint.LocationInfo.SharePointLocationInformation") ? CytefenResource.InvalidLink : emailUploadResult.Error;
-                        // Message boxes have to run on the add-in dispatcher because this code may
-                        // continue on a pool thread after ConfigureAwait(false).
+                        // Message boxes have to run on the add-in dispatcher because a caller may
+                        // run this code on a pool thread.
                         Globals.ThisAddIn.Dispatcher.Invoke(() =>
                         {
                             ModalPopUpHelper.ShowMessage(errorMessage, CytefenResource.UploadError, Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
@@ -142,7 +142,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
 
                 // All first-pass uploads run at the same time. Reading .Result below does not
                 // block, because WhenAll has already completed.
-                await Task.WhenAll(attachmentUploadTasks).ConfigureAwait(false);
+                await Task.WhenAll(attachmentUploadTasks);
 
                 List<Task> emailTrackingAttachmentTasks = new List<Task>();
                 List<IContainerLocationItem> attachmentItems = new List<IContainerLocationItem>();
@@ -246,7 +246,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                             emailAttachmentUpload = UploadEmailNewAsync(eMail.EntryID, tempFileName, filePath, folderUrl, existingEmailViewModel.Overwrite, isCase: isCase, defaultValuesContext: defaultValuesContext);
                             if (emailAttachmentUpload != null)
                             {
-                                emailUploadResult = await emailAttachmentUpload.ConfigureAwait(false);
+                                emailUploadResult = await emailAttachmentUpload;
                                 if (emailUploadResult.Status == Connect.DataProvider.Base.BaseTypes.UploadStatus.Failed)
                                 {
                                     Globals.ThisAddIn.Dispatcher.Invoke(() =>
@@ -307,7 +307,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         }
                     }
 
-                    await Task.WhenAll(attachmentUploadRetryTasks).ConfigureAwait(false);
+                    await Task.WhenAll(attachmentUploadRetryTasks);
                     foreach (Task<(IUploadStatus uploadStatus, EmailAttachment attachment)> uploadTask in attachmentUploadRetryTasks)
                     {
                         (IUploadStatus attachmentUploadResult, EmailAttachment emailAttachment) = uploadTask.Result;
@@ -405,8 +405,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     dataRowContact.EmailId = senderEmailId;
                     dataRowContact.EmailLoggingData = fullMailData;
                     dataRowContact.ListUploadStatus = uploadResults;
-                    await ProcessContactDetailsAsync(dataRowContact).ConfigureAwait(false);
-                    await UpdateEmailTrackingChangesAsync(filePath, emailTrackingAttachmentTasks).ConfigureAwait(false);
+                    await ProcessContactDetailsAsync(dataRowContact);
+                    await UpdateEmailTrackingChangesAsync(filePath, emailTrackingAttachmentTasks);
 
                     // A postFix supplied by the caller wins. Otherwise the case number is looked
                     // up from the target folder.
