@@ -232,7 +232,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             var outlookAddinEmailParserHelper = eMail.CreateMailItemWrapper();
             var emailLoggingData = await emailParser.GetMailLogDataAsync(
             outlookAddinEmailParserHelper, CytefenConnectSettings.Instance.MaxAllowedUserMentions
-        , EmailHelpers.ExtractDomainsFromEmailAddresses([CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail]), true).ConfigureAwait(false);
+        , EmailHelpers.ExtractDomainsFromEmailAddresses([CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail]), true);
             LoggerNew.LogVerbose("[EmailController][GettingMailDataAsync] Getting sender details");
             // The fourth value from the sender details is discarded. The tuple returned is logging
             // data, sender email, sender name and To recipients, in that order.
