@@ -93,10 +93,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 							caseValueDictionary.Add("ContentTypeId", contentTypeId.Id);
 						}
 						CreateCaseModal.LoggerNew.LogVerbose("[CreateCaseModal][btnCreate_Click] creating case item", Array.Empty<object>());
-						// ConfigureAwait(false) means later steps may run off the UI thread, so UI
-						// work after this point goes through the Dispatcher.
-						IContainerLocationItem newCaseItem = await CaseController.CreateCaseItemAsync(this.CaseListContainer, this.CaseListDataSource, caseValueDictionary).ConfigureAwait(false);
-						ILocationInformation folderContainer = await CaseController.GetCaseFolderContainerAsync(this.SelectedCaseBucket.FileContainer, this.SelectedCaseBucket.CaseContainer.PollCase, newCaseItem, this.CaseListDataSource).ConfigureAwait(false);
+						// The case item and folder are awaited back on the UI thread, because the
+						// mail upload below uses Outlook's object model. After the upload's
+						// ConfigureAwait(false), UI work goes through the Dispatcher.
+						IContainerLocationItem newCaseItem = await CaseController.CreateCaseItemAsync(this.CaseListContainer, this.CaseListDataSource, caseValueDictionary);
+						ILocationInformation folderContainer = await CaseController.GetCaseFolderContainerAsync(this.SelectedCaseBucket.FileContainer, this.SelectedCaseBucket.CaseContainer.PollCase, newCaseItem, this.CaseListDataSource);
 						// The mail is uploaded only when a case folder was found; the case item
 						// itself is already created either way.
 						if (folderContainer != null)
