@@ -234,9 +234,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 uploadStatus.CreatedDateTime = DateTime.Now.ToLocalTime();
             }
             uploadStatus.CreatedTime = uploadStatus.CreatedDateTime.ToString();
-            // This overwrites the list item ID set above with the GUID, so ItemId always ends up
-            // holding the GUID string and the "ID" lookup only affects the earlier assignment.
-            uploadStatus.ItemId = guid.ToString();
 
             var contentTypeId = await fileItem.FieldValues["ContentTypeId"].GetValue().ConfigureAwait(false);
             uploadStatus.ContentTypeId = contentTypeId.ToString();
