@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Criteria;
@@ -177,10 +178,10 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder.E
                     }
                 default:
                     // CDATA is kept as a node so its text is not escaped; null becomes an empty
-                    // string.
+                    // string, and numbers are written in the invariant culture, so 1.5 stays "1.5".
                     return value is XCData xmlCdata
                         ? xmlCdata
-                        : value?.ToString() ?? "";
+                        : Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
             }
         }
     }
