@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Criteria;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Operators;
@@ -120,8 +121,9 @@ namespace Cytefen.Restful.Shenanigans.Browsing.Search.Query.Builders.SearchBuild
 			}
 
 			// Values are inserted without escaping, so a quote inside a value ends the quoted
-			// literal early. Null becomes an empty string.
-			var result = value?.ToString() ?? string.Empty;
+			// literal early. Null becomes an empty string, and numbers are written in the
+			// invariant culture, so 1.5 stays "1.5".
+			var result = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
 
 			return result;
 		}
