@@ -365,9 +365,9 @@ namespace Cytefen.Restful.Shenanigans.Information.File
                 requestUrl = UrlTools.CombineUrls(webUrl, "_api/web/GetFileByServerRelativeUrl(@u)/recycle()" + "?" + $"@u='{hostRelativeFileUrlEncoded}'");
             }
 
-            var request = new HttpRequestMessage(HttpMethod.Delete, requestUrl);
+            var request = new HttpRequestMessage(HttpMethod.Post, requestUrl);
             request.Headers.Add("X-RequestDigest", contextInformation.FormDigestValue);
-            request.Headers.Add("X-HTTP-Method", "DELETE");
+            request.Headers.Add("X-HTTP-Method", "POST");
             // The eTag makes recycling conditional in the same way as deletion.
             if (!string.IsNullOrWhiteSpace(eTag))
                 request.Headers.Add("IF-Match", RestfulUrlTools.EncodeETagForRequestHeader(eTag));
