@@ -82,10 +82,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         foreach (var iMailId in list)
                         {
                             // If the id resolves to something other than a MailItem, the cast
-                            // gives null. Reading Subject then throws, which ends the whole loop
-                            // in the outer catch.
+                            // gives null, and that id is skipped so the remaining ones are still
+                            // uploaded.
                             var mailItem =
                                 session.GetItemFromID(iMailId, Type.Missing) as MailItem;
+                            if (mailItem == null) continue;
 
                             var tmpStatusList = await EmailController.UploadMailAndAttachmentAsync(
                                 eMail: mailItem,
@@ -141,8 +142,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                     //process linked emails
                     var (mailIdList, conversationIdList) =
-                        await EmailController.GetLatestIncomingMailItemByConversation()
-                            .ConfigureAwait(false);
+                        await EmailController.GetLatestIncomingMailItemByConversation();
 
                     foreach (var mailId in mailIdList)
                     {
