@@ -283,10 +283,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                         foreach (var emailId in selectedEmailid)
                         {
-                            // GetItemFromID returns non-mail items as null through the "as" cast,
-                            // and mailItem.Subject would then throw, ending the whole loop in the
-                            // outer catch.
+                            // GetItemFromID returns non-mail items as null through the "as" cast;
+                            // such ids are skipped so the remaining mails are still uploaded.
                             var mailItem = outlookNameSpace.GetItemFromID(emailId, Type.Missing) as MailItem;
+                            if (mailItem == null) continue;
                             var uploadResult = await EmailController.UploadMailAndAttachmentAsync(mailItem,
                                 WebUrl, FolderUrl, mailItem.Subject + ".eml",
                                 uploadAttachments: CytefenConnectSettings.Instance.SettingUploadAttachments,
