@@ -200,10 +200,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     .Element("WebUrl")?.Value;
                     var parentUrl = node.Url;
 
-                    // When more than one mail is selected, the upload goes through the multi-file
-                    // path, which reads the folder URLs set just above, so those three assignments
-                    // must stay before the upload call.
-                    if (selectedMails.Count > 1)
+                    // When more than one mail is selected, and no mail is dragged from the unfiled
+                    // list, the upload goes through the multi-file path, which reads the folder URLs
+                    // set just above, so those three assignments must stay before the upload call.
+                    if (selectedMails.Count > 1 && !e.Data.GetDataPresent("dragEmailID"))
                     {
                         this.CurrentFolderUrl = parentUrl;
                         this.ParentFolderUrl = parentUrl;
@@ -254,6 +254,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             foreach (var id in mailIds)
                             {
                                 var mailItemCp = ns.GetItemFromID(id) as MailItem;
+                                if (mailItemCp == null) continue;
                                 uploadStatusesCp = await EmailController.UploadMailAndAttachmentAsync(mailItemCp, fields, parentUrl,
                                                                                                       mailItemCp.Subject + ".eml", uploadAttachment, null, "", false, true);
                                 uploadStatuses.AddRange(uploadStatusesCp);
