@@ -149,9 +149,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
           XElement location = myLink.Location;
           string parentWebUrl = location.Element("WebUrl")?.Value;
 
-          // A drop of several selected mails goes through the multi-file upload path; the code
-          // below handles a single item.
-          if (selection.Count > 1)
+          // A drop of several selected mails goes through the multi-file upload path, unless a
+          // mail was dragged from the unfiled list; the code below handles that or a single item.
+          if (selection.Count > 1 && !e.Data.GetDataPresent("dragEmailID"))
           {
             CurrentFolderUrl = myLink.Url;
             ParentFolderUrl = myLink.Url;
