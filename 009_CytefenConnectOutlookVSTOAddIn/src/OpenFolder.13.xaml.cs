@@ -143,10 +143,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     parentFolderUrl = curTask.WebUrl + curTask.LibraryUrl;
                 }
                 
-                // With more than one mail selected, the upload goes through the multi-file path
-                // and returns early. The loader and the attachment setting below are not used on
-                // that path.
-                if (selection.Count > 1)
+                // With more than one mail selected, and no mail dragged from the unfiled list, the
+                // upload goes through the multi-file path and returns early. The loader and the
+                // attachment setting below are not used on that path.
+                if (selection.Count > 1 && !e.Data.GetDataPresent("dragEmailID"))
                 {
                     this.CurrentFolderUrl = parentFolderUrl;
                     ParentFolderUrl = parentFolderUrl;
