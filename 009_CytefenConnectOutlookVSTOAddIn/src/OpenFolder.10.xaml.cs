@@ -275,10 +275,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                         string currentUserName = CytefenConnectContext.Instance.CurrentUserName;
                         IEmailParser emailParser = new OutlookEmailParser.EmailParser(() => currentUserEMail, () => currentUserName, getSession: () => Globals.ThisAddIn.Application.Session.MAPIOBJECT);
 
-                        // Because of ConfigureAwait(false), the code after this await may run off
-                        // the UI thread. That is why the final assignment goes through
-                        // Dispatcher.Invoke.
-                        var emailLoggingData = await emailParser.GetMailLogDataAsync(mi.CreateMailItemWrapper(), CytefenConnectSettings.Instance.MaxAllowedUserMentions, Lormenex.Tools.EmailHelpers.ExtractDomainsFromEmailAddresses(CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail), false).ConfigureAwait(false);
+                        // The code after this await stays on the calling (UI) thread, where the
+                        // mail items' attachments and the icons are read.
+                        var emailLoggingData = await emailParser.GetMailLogDataAsync(mi.CreateMailItemWrapper(), CytefenConnectSettings.Instance.MaxAllowedUserMentions, Lormenex.Tools.EmailHelpers.ExtractDomainsFromEmailAddresses(CytefenConnectContext.Instance.UserEmailId, CytefenConnectContext.Instance.CurrentOutlookEmail), false);
                         IUploadFile mailLoggingDataUploadFile = new  UploadFile()
                         {
                             IsEmail = true,
