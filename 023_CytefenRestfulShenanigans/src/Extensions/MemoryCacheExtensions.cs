@@ -32,9 +32,9 @@ namespace Cytefen.Restful.Shenanigans.Extensions
           return (key, result);
         }
 
-        // A key whose first '/' is at index 0 or missing ends the search. This means "/a" is tried
+        // A key whose last '/' is at index 0 or missing ends the search. This means "/a" is tried
         // but "" never is.
-        key = key.IndexOf("/", StringComparison.OrdinalIgnoreCase) > 0 ? key.Substring(0, key.LastIndexOf("/", StringComparison.CurrentCulture)) : string.Empty;
+        key = key.LastIndexOf("/", StringComparison.Ordinal) > 0 ? key.Substring(0, key.LastIndexOf("/", StringComparison.CurrentCulture)) : string.Empty;
       }
 
       return (default, default);
@@ -61,9 +61,9 @@ namespace Cytefen.Restful.Shenanigans.Extensions
           return (key, result);
         }
 
-        // A key whose first '/' is at index 0 or missing ends the search. This means "/a" is tried
+        // A key whose last '/' is at index 0 or missing ends the search. This means "/a" is tried
         // but "" never is.
-        key = key.IndexOf("/", StringComparison.OrdinalIgnoreCase) > 0 ? key.Substring(0, key.LastIndexOf("/", StringComparison.CurrentCulture)) : string.Empty;
+        key = key.LastIndexOf("/", StringComparison.Ordinal) > 0 ? key.Substring(0, key.LastIndexOf("/", StringComparison.CurrentCulture)) : string.Empty;
       }
 
       return (default, default);
