@@ -32,9 +32,6 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.CamlBuilder.Expressions
         private XElement DefaultFilterExpression(FilterOperator filterOperation, FieldFilterCriteria criteria)
         {
             var op = OperatorStringLookup[filterOperation];
-            // The value is computed before the null checks, so a DateTime field with an unparsable
-            // value throws even for IsNull and IsNotNull.
-            var value = GetFilterValueAsString(criteria);
 
             // IsNull and IsNotNull take only the FieldRef and no Value element.
             if (filterOperation == FilterOperator.IsNotNull || filterOperation == FilterOperator.IsNull)
@@ -43,6 +40,8 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.CamlBuilder.Expressions
                     new XElement(CamlNames.FieldRef,
                         new XAttribute(CamlNames.Name, criteria.Field.InternalName)));
             }
+
+            var value = GetFilterValueAsString(criteria);
 
             return new XElement(op,
                 new XElement(CamlNames.FieldRef,
