@@ -57,10 +57,9 @@ namespace Cytefen.LocationData.SharePoint.Schema.List
 				if (InternalName == "DocLink")
 					return "DocLink";
 
-				// The check is "> 0", not ">= 0", so a JSLink that starts with the file name is
-				// not treated as an auto-complete field; a field listed in DisableForFields keeps
-				// its stored type.
-				if (_fieldInformation.JSLink?.IndexOf(CytefenAutoCompleteJsLinkFileName, StringComparison.CurrentCultureIgnoreCase) > 0 &&
+				// A JSLink that names the file anywhere, also at its start, marks an auto-complete
+				// field; a field listed in DisableForFields keeps its stored type.
+				if (_fieldInformation.JSLink?.IndexOf(CytefenAutoCompleteJsLinkFileName, StringComparison.CurrentCultureIgnoreCase) >= 0 &&
 					!_sharePointDataSource.SharePointDataSourceOptions.List.CytefenAutoComplete.DisableForFields.Contains(
 						InternalName))
 					return "CytefenLookup";
