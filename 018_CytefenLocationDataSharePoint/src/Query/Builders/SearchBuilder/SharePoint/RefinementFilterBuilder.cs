@@ -132,7 +132,7 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.SearchBuilder.SharePoin
             if (value is DateTime date)
                 return $"{date.ToUniversalTime():yyyy-MM-ddTHH:mm:ss.FFFZ}";
 
-            return value?.ToString() ?? string.Empty;
+            return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty;
         }
 
         /// <summary>
