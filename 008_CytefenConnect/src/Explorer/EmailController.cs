@@ -79,11 +79,10 @@ namespace Cytefen.Connect.Explorer
             }
             var httpClient = AuthHandler.GetEmailTrackingHttpClient();
             IEnumerable<RecentFolder> emailLoggingData = new List<RecentFolder>();
-            // Only location and hostUrl are URL-encoded anywhere in this class. Email and customer
-            // values go into the query string as they are, so characters such as '+' or '&' in
-            // them reach the service unescaped.
+            // The user's email and location are URL-encoded in this class. Customer values go
+            // into the query string as they are.
             var url = EmailTrackingBaseUrl + "/_api/emailtracking/GetRecentFoldersAsync?hostUrl=" + TenantUrl + "&" +
-                 string.Format("logUserEmail={0}&count={1}&customerId={2}", currentUserEMail, noOfFolders, CustomerId);
+                 string.Format("logUserEmail={0}&count={1}&customerId={2}", System.Web.HttpUtility.UrlEncode(currentUserEMail), noOfFolders, CustomerId);
             var tenantId = CytefenConnectContext.Instance.ConnectedCompanyId;
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
             // Every tracking request carries the connected company id in the X-CUSTID header. The
@@ -244,7 +243,7 @@ namespace Cytefen.Connect.Explorer
                 TenantUrl = await AuthHandler.GetTenantUrl().ConfigureAwait(false);
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
                 var url = EmailTrackingBaseUrl + "/_api/emailtracking/GetPinnedFolderByLocationAsync?hostUrl=" + TenantUrl +
-                          "&userId=" + CytefenConnectContext.Instance.UserEmailId + "&location=" + System.Web.HttpUtility.UrlEncode(location) +
+                          "&userId=" + System.Web.HttpUtility.UrlEncode(CytefenConnectContext.Instance.UserEmailId) + "&location=" + System.Web.HttpUtility.UrlEncode(location) +
                           "&customerId=" + CytefenConnectContext.Instance.CustomerId;
 
                 var tenantId = CytefenConnectContext.Instance.ConnectedCompanyId;
@@ -302,7 +301,7 @@ namespace Cytefen.Connect.Explorer
             {
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
                 var url = EmailTrackingBaseUrl + "/_api/emailtracking/GetPinnedFolderByLocationAsync?hostUrl=" + TenantUrl +
-                          "&userId=" + currentUserEmail + "&location=" + System.Web.HttpUtility.UrlEncode(location) +
+                          "&userId=" + System.Web.HttpUtility.UrlEncode(currentUserEmail) + "&location=" + System.Web.HttpUtility.UrlEncode(location) +
                           "&customerId=" + customerId;
                 var tenantId = CytefenConnectContext.Instance.ConnectedCompanyId;
                 var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
@@ -373,9 +372,17 @@ namespace Cytefen.Connect.Explorer
                 {
                     Logger.LogError(exception.ToString(), "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails());
                     // The service error body is XML. It is converted to JSON so the nested
-                    // m:error/m:message text can be read. If that text is missing, the exception
-                    // message is used.
-                    var exceptionObject = JsonConvert.DeserializeObject<JObject>(JsonConvert.SerializeXNode(System.Xml.Linq.XDocument.Parse(((Cytefen.HttpClients.Exceptions.HttpRequestExceptionWithCode)exception.InnerException).ResponseBody)));
+                    // m:error/m:message text can be read. If that text is missing, or the body is
+                    // not XML, the exception message is used.
+                    JObject exceptionObject = null;
+                    try
+                    {
+                        exceptionObject = JsonConvert.DeserializeObject<JObject>(JsonConvert.SerializeXNode(System.Xml.Linq.XDocument.Parse(((Cytefen.HttpClients.Exceptions.HttpRequestExceptionWithCode)exception.InnerException).ResponseBody)));
+                    }
+                    catch (Exception)
+                    {
+                        // The upload error itself is logged above.
+                    }
                     string message = string.Empty;
                     if (exceptionObject != null)
                     {
@@ -443,9 +450,6 @@ namespace Cytefen.Connect.Explorer
                 }
                 uploadStatus.CreatedTime = (await fileItem.FieldValues["Created"].GetValue())?.ToString();
                 uploadStatus.Author = (await fileItem.FieldValues["Author"].GetDisplayValue())?.ToString();
-                // ItemId is overwritten here with the GUID. The "ID" value read just above does
-                // not survive.
-                uploadStatus.ItemId = (await fileItem.FieldValues["GUID"].GetValue())?.ToString();
                 uploadStatus.ContentTypeId = (await fileItem.FieldValues["ContentTypeId"].GetValue())?.ToString();
 
                 var uploadedFileDefaultValues = FileController.ConvertFieldValues(fileItem.FieldValues.Values.ToList());
@@ -484,7 +488,7 @@ namespace Cytefen.Connect.Explorer
             {
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
                 var url = EmailTrackingBaseUrl + "/_api/emailtracking/GetPinnedFoldersAsync?hostUrl=" + System.Web.HttpUtility.UrlEncode(TenantUrl) +
-                          "&userId=" + currentUserEmail + "&customerId=" + customerId;
+                          "&userId=" + System.Web.HttpUtility.UrlEncode(currentUserEmail) + "&customerId=" + customerId;
                 var tenantId = CytefenConnectContext.Instance.ConnectedCompanyId;
                 var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
                 requestMessage.Headers.Add("X-CUSTID", tenantId.ToString());
@@ -580,7 +584,7 @@ namespace Cytefen.Connect.Explorer
             {
                 TenantUrl = await AuthHandler.GetTenantUrl().ConfigureAwait(false);
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
-                var url = EmailTrackingBaseUrl + "/_api/emailtracking/DeletePinnedFolderAsync?hostUrl=" + TenantUrl + "&userId=" + CytefenConnectContext.Instance.UserEmailId + "&rowKey=" + rowKey + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
+                var url = EmailTrackingBaseUrl + "/_api/emailtracking/DeletePinnedFolderAsync?hostUrl=" + TenantUrl + "&userId=" + System.Web.HttpUtility.UrlEncode(CytefenConnectContext.Instance.UserEmailId) + "&rowKey=" + rowKey + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
                 var tenantId = CytefenConnectContext.Instance.ConnectedCompanyId;
                 var requestMessage = new HttpRequestMessage(HttpMethod.Delete, url);
                 requestMessage.Headers.Add("X-CUSTID", tenantId.ToString());
