@@ -134,10 +134,18 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             {
                 Logger.LogError(ex.ToString(), "Something went wrong in {methodName}", LoggerHelpSingleton.Instance.GetCallingMemberDetails("UploadFileAsync"));
                 // The response body is parsed as XML and converted to JSON, so the message is read
-                // through the "m:error"/"m:message"/"#text" keys; a non-XML body makes
-                // XDocument.Parse throw out of this catch block.
-                var convertedXml = JsonConvert.SerializeXNode(XDocument.Parse(httpRequestExceptionWithCode.ResponseBody));
-                var objSharePointException = JsonConvert.DeserializeObject<JObject>(convertedXml);
+                // through the "m:error"/"m:message"/"#text" keys; a non-XML body leaves the
+                // message empty.
+                JObject objSharePointException = null;
+                try
+                {
+                    var convertedXml = JsonConvert.SerializeXNode(XDocument.Parse(httpRequestExceptionWithCode.ResponseBody));
+                    objSharePointException = JsonConvert.DeserializeObject<JObject>(convertedXml);
+                }
+                catch (Exception)
+                {
+                    // The upload error itself is logged above.
+                }
                 var errorMessage = string.Empty;
 
                 if (objSharePointException != null)
