@@ -57,7 +57,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 // The conversation topic is always sent empty, so the lookup is not narrowed by
                 // topic.
                 string emailtrackingApiPath = EmailTrackingBaseUrl + "/_api/emailtracking/GetLookupSegmentedAsync?hostUrl=" + System.Uri.EscapeDataString(TenantUrl)
-                    + "&mailId=" + CurrentUserEmail + "&conversationTopic=" + System.Uri.EscapeDataString(string.Empty)
+                    + "&mailId=" + HttpUtility.UrlEncode(CurrentUserEmail) + "&conversationTopic=" + System.Uri.EscapeDataString(string.Empty)
                     + "&customerId=" + CytefenConnectContext.Instance.CustomerId + "&syncStatus=" + syncStatus + "&continuationToken=" + continuationToken;
                 int companyId = CytefenConnectContext.Instance.ConnectedCompanyId;
                 var request = new HttpRequestMessage(HttpMethod.Get, emailtrackingApiPath);
@@ -121,7 +121,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             {
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
                 string emailtrackingApiPath = EmailTrackingBaseUrl + "/_api/emailtracking/GetLookupAsync?hostUrl=" + System.Uri.EscapeDataString(TenantUrl)
-                    + "&mailId=" + CurrentUserEmail + "&conversationTopic=" + System.Uri.EscapeDataString(string.Empty)
+                    + "&mailId=" + HttpUtility.UrlEncode(CurrentUserEmail) + "&conversationTopic=" + System.Uri.EscapeDataString(string.Empty)
                     + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
                 int companyId = CytefenConnectContext.Instance.ConnectedCompanyId;
 
@@ -191,7 +191,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             {
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
                 string emailtrackingApiPath = EmailTrackingBaseUrl + "/_api/emailtracking/GetPinnedFolderByLocationAsync?hostUrl=" + TenantUrl
-                    + "&userId=" + CurrentUserEmail + "&location=" + HttpUtility.UrlEncode(location) + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
+                    + "&userId=" + HttpUtility.UrlEncode(CurrentUserEmail) + "&location=" + HttpUtility.UrlEncode(location) + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
                 int companyId = CytefenConnectContext.Instance.ConnectedCompanyId;
 
                 var request = new HttpRequestMessage(HttpMethod.Get, emailtrackingApiPath);
@@ -293,7 +293,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 var httpClient = AuthHandler.GetEmailTrackingHttpClient();
 
                 var deletePinnedFolderPath = EmailTrackingBaseUrl + "/_api/emailtracking/DeletePinnedFolderAsync?hostUrl=" + TenantUrl
-                    + "&userId=" + CurrentUserEmail + "&rowKey=" + rowKey + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
+                    + "&userId=" + HttpUtility.UrlEncode(CurrentUserEmail) + "&rowKey=" + rowKey + "&customerId=" + CytefenConnectContext.Instance.CustomerId;
                 int companyId = CytefenConnectContext.Instance.ConnectedCompanyId;
 
                 var request = new HttpRequestMessage(HttpMethod.Delete, deletePinnedFolderPath);
