@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Logging;
@@ -25,20 +24,21 @@ namespace Cytefen.Restful.Shenanigans.Extensions
     {
       var fileInformation = await fileOperationProvider.GetFileInformationAsync(fileUrl, cytefenLogger);
       // A missing file is logged and returns null instead of throwing. Invalid XML still throws
-      // from Parse.
+      // from Load.
       if (!fileInformation.Exists)
       {
         cytefenLogger?.Log($"File not found {fileUrl}", Severity.Error);
         return null;
       }
 
-      // The bytes are decoded as UTF-8 whatever encoding the XML declaration names.
+      // Loaded from the raw bytes so the encoding is detected from the BOM or XML declaration.
       var fileBytes  = await fileOperationProvider.DownloadFileAsync(fileInformation, cytefenLogger);
 
      // Parse XML - Will throw exception if xml format is off.
-      var xDoc = XElement.Parse(Encoding.UTF8.GetString(fileBytes));
-
-      return xDoc;
+      using (var stream = new System.IO.MemoryStream(fileBytes))
+      {
+        return XElement.Load(stream);
+      }
     }
   }
 }
