@@ -278,11 +278,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (WebException webException)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()}, {webException.GetExceptionMessageWithInner()}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()}, {webException.GetExceptionMessageWithInner()}");
             }
             catch (Exception error)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()}, {error.ToStringWithInner()}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()}, {error.ToStringWithInner()}");
             }
             finally
             {
@@ -462,7 +462,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (Exception ex)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex.ToString()}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()} Error Message: {ex.ToString()}");
                 // The folder name is logged with the null-conditional operator, so a null folder
                 // still produces a log line.
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
@@ -470,7 +470,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                     ADXBeforeFolderSelectEventArgs ev = e as ADXBeforeFolderSelectEventArgs;
                     CytefenNavigateFolder selectedFolder = ev.Folder;
-                    _logger.LogError($@"{GetCallerName.LIIME()} Invalid folder : {selectedFolder?.FolderName}, Exception: {ex.ToString()}");
+                    _logger.LogError($@"{GetCallerName.MemberFileAndLine()} Invalid folder : {selectedFolder?.FolderName}, Exception: {ex.ToString()}");
                 }
 #endif
             }
@@ -482,14 +482,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             try
             {
                 // This logs before the delete runs, so confirmed is always false at this point.
-                _logger.LogInformation($@"{GetCallerName.LIIME()}: confirmed={confirmed}, folderToDelete=''");
+                _logger.LogInformation($@"{GetCallerName.MemberFileAndLine()}: confirmed={confirmed}, folderToDelete=''");
 
                 // The pane asks, unpins and reloads the pinned list.
                 confirmed = await HandleDeletePinnedFolderAsync(folderAbsoluteUrl).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()} :Error while opening sub folder {ex}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()} :Error while opening sub folder {ex}");
             }
 
             // This returns false when the delete throws; otherwise it returns the result of
@@ -552,7 +552,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (Exception ex)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()} Error Message: {ex}");
             }
             finally
             {
@@ -812,7 +812,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (Exception ex)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()} Error Message: {ex}");
             }
         }
 
@@ -1043,7 +1043,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (Exception ex)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()} Error Message: {ex}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()} Error Message: {ex}");
             }
         }
 
@@ -1129,7 +1129,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             catch (Exception error)
             {
-                _logger.LogError($@"{GetCallerName.LIIME()}Error Message: {error}");
+                _logger.LogError($@"{GetCallerName.MemberFileAndLine()}Error Message: {error}");
             }
         }
 

@@ -11,7 +11,7 @@ namespace Cytefen.Connect.LoggerHelp
         /// <summary>
         /// "Member (File.cs:line)" of the caller.
         /// </summary>
-        public static string LIIME([CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string MemberFileAndLine([CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             return $"{memberName} ({Path.GetFileName(sourceFilePath)}:{sourceLineNumber})";
         }
