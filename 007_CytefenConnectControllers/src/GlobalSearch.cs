@@ -59,14 +59,14 @@ namespace Cytefen.Connect.Controllers
             // fileExtension is compared as given against lower-cased Ext values, so callers must
             // pass it lower-case without a leading dot.
             var fileAssociation = fileAssociations.Where(fa => fa.Ext.ToLower() == fileExtension).FirstOrDefault();
-            var fileProgramVorwader = string.Empty;
+            var programFileName = string.Empty;
             if (fileAssociation != null
-                && fileAssociation.Application.OtherAttributes.TryGetValue("FileName", out fileProgramVorwader))
+                && fileAssociation.Application.OtherAttributes.TryGetValue("FileName", out programFileName))
             {
                 Logger.LogVerbose("[OpenPDFFile] fileAssociation is not null");
                 Process p = new Process();
                 p.StartInfo.Arguments = "\"" + fileUrl + "\"";
-                p.StartInfo.FileName = fileProgramVorwader;
+                p.StartInfo.FileName = programFileName;
                 p.Start();
             }
             Logger.LogVerbose("Exited {Method}", Logger.GetCallingMemberDetailsWithFilePath());
