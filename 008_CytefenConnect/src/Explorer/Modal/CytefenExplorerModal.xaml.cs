@@ -643,8 +643,8 @@ namespace Cytefen.Connect.Explorer.Modal
 
                     // The server-side parent for the recursion is built with forward slashes,
                     // unlike the local path.
-                    string parentFolderForLog10 = parentFolder + "/" + folderName;
-                    await this.CreateFolderRecursive(parentFolderForLog10, folder, true);
+                    string serverParentFolder = parentFolder + "/" + folderName;
+                    await this.CreateFolderRecursive(serverParentFolder, folder, true);
                 }
 
                 // A folder whose own files were not uploaded in the loop above (no subfolders, or
