@@ -462,19 +462,19 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void PeopleSearchCallbackTimer(object state)
         {
-            if (_peoplePickerQueue.TryDequeue(out var searchStuff))
+            if (_peoplePickerQueue.TryDequeue(out var searchTask))
             {
                 // The task is not awaited, so the timer callback returns at once and the search
                 // continues on its own.
-                DoSearchStuffAsync(searchStuff);
+                RunPeoplePickerSearchAsync(searchTask);
             }
         }
 
-        private async Task DoSearchStuffAsync(PeoplePickerSearchTask searchStuff)
+        private async Task RunPeoplePickerSearchAsync(PeoplePickerSearchTask searchTask)
         {
-            var peopleField = searchStuff.PeopleField;
-            var searchString = searchStuff.SearchString;
-            var peoplePickerObject = searchStuff.TargetCollection;
+            var peopleField = searchTask.PeopleField;
+            var searchString = searchTask.SearchString;
+            var peoplePickerObject = searchTask.TargetCollection;
 
             // The continuation may run off the UI thread, because this chain starts on a timer
             // thread. SetThePeoplePickerSearchResults marshals to the UI itself.

@@ -168,60 +168,60 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 case "Image":
                     var img = (Image)((RoutedEventArgs)e).OriginalSource;
-                    var vm2 = (img?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
-                    var favoriteData2 = new Favorite(title: vm2.Title, icon: vm2.Icon, location: vm2.Location,
-                                        settings: vm2.Settings, type: vm2.Type, list: null, showSites: vm2.ShowSitesType);
-                    var xElement = vm2.Location.Element("LocationUrl");
+                    var imageCompanyLink = (img?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
+                    var imageFavorite = new Favorite(title: imageCompanyLink.Title, icon: imageCompanyLink.Icon, location: imageCompanyLink.Location,
+                                        settings: imageCompanyLink.Settings, type: imageCompanyLink.Type, list: null, showSites: imageCompanyLink.ShowSitesType);
+                    var xElement = imageCompanyLink.Location.Element("LocationUrl");
                     // Absent LocationUrl element gives a null URL, which is handed on unchanged.
                     var locationUrl = xElement == null ? null : xElement.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrl,
-                        vm2.Title, favoriteData2);
+                        imageCompanyLink.Title, imageFavorite);
 
                     break;
                 case "TextBlock":
                     var txtBlock = (TextBlock)((RoutedEventArgs)e).OriginalSource;
-                    var vm3 = (txtBlock?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
-                    var favoriteData3 = new Favorite(title: vm3.Title, icon: vm3.Icon, location: vm3.Location,
-                                        settings: vm3.Settings, type: vm3.Type, list: null, showSites: vm3.ShowSitesType);
-                    var locationUrlTxtBlock = vm3.Location.Element("LocationUrl")?.Value;
+                    var textBlockCompanyLink = (txtBlock?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
+                    var textBlockFavorite = new Favorite(title: textBlockCompanyLink.Title, icon: textBlockCompanyLink.Icon, location: textBlockCompanyLink.Location,
+                                        settings: textBlockCompanyLink.Settings, type: textBlockCompanyLink.Type, list: null, showSites: textBlockCompanyLink.ShowSitesType);
+                    var locationUrlTxtBlock = textBlockCompanyLink.Location.Element("LocationUrl")?.Value;
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlTxtBlock,
-                        vm3.Title, favoriteData3);
+                        textBlockCompanyLink.Title, textBlockFavorite);
 
                     break;
                 case "Grid":
                     var grd = (Grid)((RoutedEventArgs)e).OriginalSource;
-                    var vm4 = (grd?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
-                    var favoriteData4 = new Favorite(title: vm4.Title, icon: vm4.Icon, location: vm4.Location,
-                                        settings: vm4.Settings, type: vm4.Type, list: null, showSites: vm4.ShowSitesType);
-                    var locationUrlGrd = vm4.Location.Element("LocationUrl")?.Value;
+                    var gridCompanyLink = (grd?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
+                    var gridFavorite = new Favorite(title: gridCompanyLink.Title, icon: gridCompanyLink.Icon, location: gridCompanyLink.Location,
+                                        settings: gridCompanyLink.Settings, type: gridCompanyLink.Type, list: null, showSites: gridCompanyLink.ShowSitesType);
+                    var locationUrlGrd = gridCompanyLink.Location.Element("LocationUrl")?.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlGrd,
-                        vm4.Title, favoriteData4);
+                        gridCompanyLink.Title, gridFavorite);
 
                     break;
                 case "Path":
                     var drawingPath = (Path)((RoutedEventArgs)e).OriginalSource;
 
-                    var vm = (drawingPath?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
-                    var favoriteData = new Favorite(title: vm.Title, icon: vm.Icon, location: vm.Location,
-                                        settings: vm.Settings, type: vm.Type, list: null, showSites: vm.ShowSitesType);
-                    var locationUrlPath = vm.Location.Element("LocationUrl")?.Value;
+                    var pathCompanyLink = (drawingPath?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
+                    var pathFavorite = new Favorite(title: pathCompanyLink.Title, icon: pathCompanyLink.Icon, location: pathCompanyLink.Location,
+                                        settings: pathCompanyLink.Settings, type: pathCompanyLink.Type, list: null, showSites: pathCompanyLink.ShowSitesType);
+                    var locationUrlPath = pathCompanyLink.Location.Element("LocationUrl")?.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlPath,
-                        vm.Title, favoriteData);
+                        pathCompanyLink.Title, pathFavorite);
 
 
                     break;
                 case "Border":
                     var brd = (Border)((RoutedEventArgs)e).OriginalSource;
-                    var vm5 = (brd?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
-                    var favoriteData5 = new Favorite(title: vm5.Title, icon: vm5.Icon, location: vm5.Location,
-                                        settings: vm5.Settings, type: vm5.Type, list: null, showSites: vm5.ShowSitesType);
-                    var locationUrlBrd = vm5.Location.Element("LocationUrl")?.Value;
+                    var borderCompanyLink = (brd?.DataContext as FrameworkElement)?.DataContext as ICompanyLink;
+                    var borderFavorite = new Favorite(title: borderCompanyLink.Title, icon: borderCompanyLink.Icon, location: borderCompanyLink.Location,
+                                        settings: borderCompanyLink.Settings, type: borderCompanyLink.Type, list: null, showSites: borderCompanyLink.ShowSitesType);
+                    var locationUrlBrd = borderCompanyLink.Location.Element("LocationUrl")?.Value;
 
                     await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrlBrd,
-                        vm5.Title, favoriteData5);
+                        borderCompanyLink.Title, borderFavorite);
                     break;
             }
             // Runs after every branch, so the search result view replaces the open-folder part
@@ -266,7 +266,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 // The folder view model sits two data contexts above the clicked element, matching
                 // the company link layout.
-                var tnrl = (((FrameworkElement)frameworkElementClicked?.DataContext).DataContext as FolderViewModel)
+                var rootFolderPath = (((FrameworkElement)frameworkElementClicked?.DataContext).DataContext as FolderViewModel)
                     ?.RootFolderPath;
                 var locationUrl = (((FrameworkElement)frameworkElementClicked?.DataContext).DataContext as FolderViewModel)
                     ?.PinnedFolderData.Location;
@@ -274,7 +274,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     ?.PinnedFolderData.FolderName;
                 if (locationUrl.StartsWith("/"))
                 {
-                    locationUrl = tnrl + locationUrl;
+                    locationUrl = rootFolderPath + locationUrl;
                 }
                 object source2 = frameworkElementClicked?.DataContext;
 

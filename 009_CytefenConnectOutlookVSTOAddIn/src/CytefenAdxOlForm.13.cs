@@ -84,31 +84,31 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 case "TextBlock":
                     // The DataContext is cast directly, so the clicked element must carry a
                     // SearchViewModel or this throws.
-                    var data = (TextBlock)((RoutedEventArgs)e).OriginalSource;
-                    var dataResult = (ViewModel.SearchViewModel)data.DataContext;
+                    var clickedTextBlock = (TextBlock)((RoutedEventArgs)e).OriginalSource;
+                    var textBlockSearchItem = (ViewModel.SearchViewModel)clickedTextBlock.DataContext;
                     // Trimming the default list view page turns the search result's link into the
                     // library URL that OpenContainer expects.
-                    location = dataResult.LocationLink.Replace("/Forms/AllItems.aspx", "");
-                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, dataResult.Title, null, true);
+                    location = textBlockSearchItem.LocationLink.Replace("/Forms/AllItems.aspx", "");
+                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, textBlockSearchItem.Title, null, true);
                     break;
 
                 case "Grid":
-                    var data1 = (Grid)((RoutedEventArgs)e).OriginalSource;
-                    var dataResult1 = (ViewModel.SearchViewModel)data1.DataContext;
-                    location = dataResult1.LocationLink.Replace("/Forms/AllItems.aspx", "");
-                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, dataResult1.Title, null, true);
+                    var clickedGrid = (Grid)((RoutedEventArgs)e).OriginalSource;
+                    var gridSearchItem = (ViewModel.SearchViewModel)clickedGrid.DataContext;
+                    location = gridSearchItem.LocationLink.Replace("/Forms/AllItems.aspx", "");
+                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, gridSearchItem.Title, null, true);
                     break;
                 case "Border":
-                    var data2 = (Border)((RoutedEventArgs)e).OriginalSource;
-                    var dataResult2 = (ViewModel.SearchViewModel)data2.DataContext;
-                    location = dataResult2.LocationLink.Replace("/Forms/AllItems.aspx", "");
-                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, dataResult2.Title, null, true);
+                    var clickedBorder = (Border)((RoutedEventArgs)e).OriginalSource;
+                    var borderSearchItem = (ViewModel.SearchViewModel)clickedBorder.DataContext;
+                    location = borderSearchItem.LocationLink.Replace("/Forms/AllItems.aspx", "");
+                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, borderSearchItem.Title, null, true);
                     break;
                 case "Image":
-                    var data3 = (Image)((RoutedEventArgs)e).OriginalSource;
-                    var dataResult3 = (ViewModel.SearchViewModel)data3.DataContext;
-                    location = dataResult3.LocationLink.Replace("/Forms/AllItems.aspx", "");
-                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, dataResult3.Title, null, true);
+                    var clickedImage = (Image)((RoutedEventArgs)e).OriginalSource;
+                    var imageSearchItem = (ViewModel.SearchViewModel)clickedImage.DataContext;
+                    location = imageSearchItem.LocationLink.Replace("/Forms/AllItems.aspx", "");
+                    await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(location, imageSearchItem.Title, null, true);
                     break;
             }
 

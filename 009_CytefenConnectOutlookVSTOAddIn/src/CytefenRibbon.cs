@@ -179,15 +179,15 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private void FocusProcess(string procName)
         {
             Logger.LogInformation("Entered in {Method}", Logger.GetCallingMemberDetailsWithFilePath());
-            var bset = System.Diagnostics.Process.GetProcessesByName(procName);
-            if (bset.Length != 0)
+            var processes = System.Diagnostics.Process.GetProcessesByName(procName);
+            if (processes.Length != 0)
             {
                 IntPtr winHandle = IntPtr.Zero;
                 // A process with no main window yet gives a zero handle here, and the restore and
                 // foreground calls then have no window to act on.
-                winHandle = bset[0].MainWindowHandle;
+                winHandle = processes[0].MainWindowHandle;
                 ShowWindowAsync(new HandleRef(null, winHandle), SwRestore);
-                SetForegroundWindow(bset[0].MainWindowHandle);
+                SetForegroundWindow(processes[0].MainWindowHandle);
             }
             else
             {

@@ -725,7 +725,7 @@ public partial class OpenFolder
         .GetClickedElement<GridViewHeaderCell>();
     private GridViewRow ClickedRow => GridContextMenu.GetClickedElement<GridViewRow>();
 
-    private FrameworkElement ClickedRow2 => TreeViewContextMenu
+    private FrameworkElement ClickedTreeViewElement => TreeViewContextMenu
         .GetClickedElement<FrameworkElement>();
 
     private void Button_Click(object sender, RoutedEventArgs e)

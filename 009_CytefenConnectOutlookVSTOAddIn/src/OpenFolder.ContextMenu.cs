@@ -45,7 +45,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             foreach (var item in TreeViewContextMenuItems ?? new ObservableCollection<TelerikMenuItem>())
             {
-                item.FileOpenUrl = (ClickedRow2?.DataContext as SiteNode)?.LocationUrl;
+                item.FileOpenUrl = (ClickedTreeViewElement?.DataContext as SiteNode)?.LocationUrl;
             }
             TreeViewContextMenu.ItemsSource = TreeViewContextMenuItems;
         }

@@ -1461,8 +1461,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             var gettersElement = element.Element("LocationInformationBuilder")?.Element("Location")?.Element("LocationUrl")?.Element("Getters");
             var gettersString = gettersElement.ToString();
 
-            Uri usrU = new Uri(url);
-            var authority = usrU.Scheme + Uri.SchemeDelimiter + usrU.Authority;
+            Uri linkUri = new Uri(url);
+            var authority = linkUri.Scheme + Uri.SchemeDelimiter + linkUri.Authority;
 
             string[] postFix = null;
             // countPostFix stays at -1 when there is no postfix, so every getter gets an empty
@@ -1498,8 +1498,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             var gettersElement = element.Element("LocationInformationBuilder")?.Element("Location")?.Element("LocationUrl")?.Element("Getters");
             var gettersString = gettersElement.ToString();
 
-            Uri usrU = new Uri(newCompanyLink.Url);
-            var authority = usrU.Scheme + Uri.SchemeDelimiter + usrU.Authority;
+            Uri linkUri = new Uri(newCompanyLink.Url);
+            var authority = linkUri.Scheme + Uri.SchemeDelimiter + linkUri.Authority;
 
             var postFixString = newCompanyLink.PostFix;
             var locationLookupFields = newCompanyLink.LocationLookupField.Split('|');

@@ -256,10 +256,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             }
 
             // This replaces the shared _authenticatedClient, which TryGetWebAsync reads directly
-            // rather than taking the client passed to Parse2Async; the assignment must stay before
-            // Parse2Async or the web lookup uses a client for another host.
+            // rather than taking the client passed to ParseLocationAsync; the assignment must stay before
+            // ParseLocationAsync or the web lookup uses a client for another host.
             _authenticatedClient = AuthHandler.GetSharePointHttpClient(rootUrl);
-            uploadStatus.Locations = await Parse2Async(_authenticatedClient, locationInfomation.SiteUrl, folderWebRelativeUrl).ConfigureAwait(false);
+            uploadStatus.Locations = await ParseLocationAsync(_authenticatedClient, locationInfomation.SiteUrl, folderWebRelativeUrl).ConfigureAwait(false);
 
             return uploadStatus;
         }
@@ -269,7 +269,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         /// each linked through SubLocation. Returns null for a blank site URL or when any step
         /// throws.
         /// </summary>
-        public static async Task<LocationObject> Parse2Async(HttpClient authenticatedClient, string rootFolderUrl, string targetFolderRelativeUrl)
+        public static async Task<LocationObject> ParseLocationAsync(HttpClient authenticatedClient, string rootFolderUrl, string targetFolderRelativeUrl)
         {
             var webUrl = rootFolderUrl;
             var folderRelativeUrl = targetFolderRelativeUrl;
