@@ -18,7 +18,7 @@ namespace Cytefen.Connect.ViewModel
         #region Field
         private IUploadStatus _attachmentObject;
         private string _attachmentFileName;
-        private string _attachmentSizeValueyVar;
+        private string _attachmentSizeValue;
         /// <summary>
         /// The text time and CreatedDateTime are set separately and are not kept in step here.
         /// </summary>
@@ -67,10 +67,10 @@ namespace Cytefen.Connect.ViewModel
         /// </summary>
         public string AttachmentSizeValue
         {
-            get => _attachmentSizeValueyVar;
+            get => _attachmentSizeValue;
             set
             {
-                _attachmentSizeValueyVar = value;
+                _attachmentSizeValue = value;
                 SignalPropertyChanged(nameof(AttachmentSizeValue));
             }
         }
