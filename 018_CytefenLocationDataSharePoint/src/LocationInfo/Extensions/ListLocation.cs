@@ -16,11 +16,11 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
         /// </summary>
         public static SharePointLocationInformation CreateListLocationInfoByUrl(string siteUrl, string webUrl, string url)
         {
-            var url2 = url.Substring(webUrl.Length);
+            var webRelativeUrl = url.Substring(webUrl.Length);
 
             // Only exactly "/" is rejected; an empty remainder passes and yields listUrl ending in
             // "/".
-            if (url2.Equals("/"))
+            if (webRelativeUrl.Equals("/"))
             {
                 throw new Exception($"Specified Url {webUrl} is not a valid list location");
             }
@@ -28,9 +28,9 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
             var type = SharePointLocationType.Library;
             string listUrl;
             string parentListUrl;
-            if (url2.StartsWith(ListUrlPrefix, StringComparison.CurrentCultureIgnoreCase))
+            if (webRelativeUrl.StartsWith(ListUrlPrefix, StringComparison.CurrentCultureIgnoreCase))
             {
-                parentListUrl = url2.Substring(ListUrlPrefix.Length);
+                parentListUrl = webRelativeUrl.Substring(ListUrlPrefix.Length);
                 type = SharePointLocationType.List;
                 if (parentListUrl.Contains("/"))
                 {
@@ -46,7 +46,7 @@ namespace Cytefen.LocationData.SharePoint.LocationInfo.Extensions
             {
                 // Libraries sit directly under the web, e.g. "/Docs/Sub" gives listUrl webUrl +
                 // "/Docs".
-                parentListUrl = url2.TrimStart(new char[]{'/'});
+                parentListUrl = webRelativeUrl.TrimStart(new char[]{'/'});
                 if (parentListUrl.Contains("/"))
                 {
                     parentListUrl = parentListUrl.Substring(0, parentListUrl.IndexOf("/", StringComparison.CurrentCultureIgnoreCase));
