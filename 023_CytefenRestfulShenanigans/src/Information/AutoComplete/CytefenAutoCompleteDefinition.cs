@@ -210,7 +210,7 @@ namespace Cytefen.Restful.Shenanigans.Information.AutoComplete
                 throw new ArgumentException("Can not contain null entries", nameof(searchFields));
 
             Guard.IsNotNull(viewFields, nameof(viewFields));
-            if (viewFields.Any(sf => sf == null))
+            if (viewFields.Any(vf => vf == null))
                 throw new ArgumentException("Can not contain null entries", nameof(viewFields));
 
             Guard.IsNotNull(mappings, nameof(mappings));

@@ -124,9 +124,9 @@ public class ContextInformationProvider : IContextInformationProvider
         {
             logger.Log("Doing ContextInfo request with url: " + requestUrl);
             // A failing status code throws here rather than being parsed.
-            ContextInformation contextInformation2 = ContextInformation.RestXmlFactory.CreateContextInformation(await ((await client.PostAsync(requestUrl, (HttpContent)null).ConfigureAwait(continueOnCapturedContext: false)).EnsureSuccessStatusCode() ?? throw new InvalidOperationException()).Content.ReadAsXElementAsync().ConfigureAwait(continueOnCapturedContext: false));
-            _contextUrlReducer.RegisterContextInfo(contextInformation2);
-            return contextInformation2;
+            ContextInformation contextInformation = ContextInformation.RestXmlFactory.CreateContextInformation(await ((await client.PostAsync(requestUrl, (HttpContent)null).ConfigureAwait(continueOnCapturedContext: false)).EnsureSuccessStatusCode() ?? throw new InvalidOperationException()).Content.ReadAsXElementAsync().ConfigureAwait(continueOnCapturedContext: false));
+            _contextUrlReducer.RegisterContextInfo(contextInformation);
+            return contextInformation;
         }
     }
 
@@ -168,13 +168,13 @@ public class ContextInformationProvider : IContextInformationProvider
     {
         // Only urls containing /sites/ are handled; other urls throw
         // CouldNotDetermineSiteCollectionException.
-        var num = url.IndexOf("/sites/", StringComparison.InvariantCultureIgnoreCase);
-        if (num > -1)
+        var sitesIndex = url.IndexOf("/sites/", StringComparison.InvariantCultureIgnoreCase);
+        if (sitesIndex > -1)
         {
             // Requires a slash after the site name; for a url ending at the site name, IndexOf
             // gives -1 and Substring throws.
-            var num2 = url.IndexOf("/", num + "/sites/".Length, StringComparison.InvariantCultureIgnoreCase);
-            return url.Substring(0, num2);
+            var siteEndIndex = url.IndexOf("/", sitesIndex + "/sites/".Length, StringComparison.InvariantCultureIgnoreCase);
+            return url.Substring(0, siteEndIndex);
         }
 
         throw new CouldNotDetermineSiteCollectionException(url);

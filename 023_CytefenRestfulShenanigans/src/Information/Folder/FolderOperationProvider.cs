@@ -822,21 +822,21 @@ namespace Cytefen.Restful.Shenanigans.Information.Folder
             var capability = await _contextProvider.GetCapabilitiesAsync().ConfigureAwait(false);
             if (capability.SupportsResourcePaths)
             {
-                var msg1 = RestfulUrlTools.EncodeValueForRestDecodedUrlParameter(currentFolderUrl.ToString());
-                var msg2 = RestfulUrlTools.EncodeValueForRestDecodedUrlParameter(targetFolderUrl);
+                var sourceUrlParameter = RestfulUrlTools.EncodeValueForRestDecodedUrlParameter(currentFolderUrl.ToString());
+                var targetUrlParameter = RestfulUrlTools.EncodeValueForRestDecodedUrlParameter(targetFolderUrl);
                 // Both the source and the target go through aliases, @u and @t, each escaped for a
                 // decoded-URL parameter.
-                restUrl = UrlTools.CombineUrls(webUrl, $"_api/web/GetFolderByServerRelativePath(decodedUrl=@u)/MoveToUsingPath(decodedUrl=@t)?@u='{msg1}'&@t='{msg2}'");
+                restUrl = UrlTools.CombineUrls(webUrl, $"_api/web/GetFolderByServerRelativePath(decodedUrl=@u)/MoveToUsingPath(decodedUrl=@t)?@u='{sourceUrlParameter}'&@t='{targetUrlParameter}'");
             }
             else
             {
-                var msg1 = currentFolderUrl.ToString();
-                msg1 = Uri.EscapeUriString(msg1);
-                msg1 = RestfulUrlTools.EncodeValueForRestStringParameter(msg1);
-                var msg2 = targetFolderUrl;
-                msg2 = Uri.EscapeUriString(msg2);
-                msg2 = RestfulUrlTools.EncodeValueForRestStringParameter(msg2);
-                restUrl = UrlTools.CombineUrls(webUrl, $"_api/web/GetFolderByServerRelativeUrl(@u)/MoveTo(@t)?@u='{msg1}'&@t='{msg2}'");
+                var sourceUrlParameter = currentFolderUrl.ToString();
+                sourceUrlParameter = Uri.EscapeUriString(sourceUrlParameter);
+                sourceUrlParameter = RestfulUrlTools.EncodeValueForRestStringParameter(sourceUrlParameter);
+                var targetUrlParameter = targetFolderUrl;
+                targetUrlParameter = Uri.EscapeUriString(targetUrlParameter);
+                targetUrlParameter = RestfulUrlTools.EncodeValueForRestStringParameter(targetUrlParameter);
+                restUrl = UrlTools.CombineUrls(webUrl, $"_api/web/GetFolderByServerRelativeUrl(@u)/MoveTo(@t)?@u='{sourceUrlParameter}'&@t='{targetUrlParameter}'");
             }
 
             using (var request = new HttpRequestMessage(HttpMethod.Post, restUrl))

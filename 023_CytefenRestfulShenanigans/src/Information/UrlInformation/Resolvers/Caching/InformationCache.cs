@@ -38,8 +38,8 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.Cachi
 
         public bool ContainsKey(string key)
         {
-            object key1 = _keyNormalizer?.Invoke(key) ?? key;
-            return _cache.ContainsKey(key1);
+            object normalizedKey = _keyNormalizer?.Invoke(key) ?? key;
+            return _cache.ContainsKey(normalizedKey);
         }
 
         public bool TryGetValue(string key, out TValue item)
