@@ -57,7 +57,6 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <summary>
         /// Navigate the location from seaarch result
         /// 
-        /// Ticket: 6576
         /// Changes: The explorer container didn't show quick access folder view. Navigate the location.
         /// 
         /// </summary>

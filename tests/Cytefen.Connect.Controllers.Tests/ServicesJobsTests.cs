@@ -19,7 +19,7 @@ using Xunit;
 namespace Cytefen.Connect.Controllers.Tests
 {
     /// <summary>
-    /// The jobs that use the product's web services (issue 19), through the 007 controllers as the program joins
+    /// The jobs that use the product's web services, through the 007 controllers as the program joins
     /// them, signed in through the program's own MSAL path, against the services stand-in.
     /// </summary>
     public class ServicesJobsTests

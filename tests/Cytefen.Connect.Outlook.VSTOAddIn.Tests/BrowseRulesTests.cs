@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
 {
-    // A favourite's saved query (its Query element) as the open-folder view lists a company link with it (issue 12).
+    // A favourite's saved query (its Query element) as the open-folder view lists a company link with it.
     public class BrowseRulesTests
     {
         private static readonly IReadOnlyDictionary<string, IField> Fields = new Dictionary<string, IField>

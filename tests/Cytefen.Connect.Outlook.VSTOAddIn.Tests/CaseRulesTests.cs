@@ -11,7 +11,7 @@ using SchemaField = Cytefen.LocationData.Abstraction.Schema.Information.IField;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
 {
-    // Rules of the create-case form (issue 12, "create a case") that run without WPF.
+    // Rules of the create-case form ("create a case") that run without WPF.
     public class CaseRulesTests
     {
         private sealed class Schema : SchemaField

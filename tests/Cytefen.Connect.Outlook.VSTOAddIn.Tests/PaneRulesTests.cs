@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
 {
-    // Rules of the pane's controllers and view models that run without WPF (issue 11).
+    // Rules of the pane's controllers and view models that run without WPF.
     public class PaneRulesTests
     {
         [Fact]

@@ -23,7 +23,7 @@ using Task = System.Threading.Tasks.Task;
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
 {
     /// <summary>
-    /// The add-in's jobs on the product's web services (issue 19) where they touch no WPF type: the record of a logged mail and what is read back from it, the contacts' CSV export data.
+    /// The add-in's jobs on the product's web services where they touch no WPF type: the record of a logged mail and what is read back from it, the contacts' CSV export data.
     /// Signed in and served by the stand-ins (SignedInServices, linked from the controllers' tests).
     /// </summary>
     public class ServicesJobsTests

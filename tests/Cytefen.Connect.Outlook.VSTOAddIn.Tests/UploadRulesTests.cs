@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
 {
-    // Rules of the upload of dropped mails and attachments that run without WPF (issues 11/12).
+    // Rules of the upload of dropped mails and attachments that run without WPF.
     public class UploadRulesTests
     {
         [Fact]
