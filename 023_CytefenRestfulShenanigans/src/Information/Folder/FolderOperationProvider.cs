@@ -275,7 +275,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Folder
                     // empty list.
                     var sharePointCodeAndMessage = httpRequestExceptionWithCode.GetSharePointResponseAndCode();
                     // List view threshold exceeded
-                    if (sharePointCodeAndMessage.Code == -2147024860)
+                    if (sharePointCodeAndMessage.Code == SharePointExceptionCodes.Throttling)
                         throw new ExceedsListDisplayThresholdException(sharePointCodeAndMessage);
 
                     // As with the single-folder lookup, "not found" yields an empty list, so a
