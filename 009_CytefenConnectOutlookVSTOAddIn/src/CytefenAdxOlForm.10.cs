@@ -276,9 +276,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 {
                     locationUrl = rootFolderPath + locationUrl;
                 }
-                object source2 = frameworkElementClicked?.DataContext;
-
-                var folderData = ((FrameworkElement)source2).DataContext as FolderViewModel;
+                var folderData = ((FrameworkElement)frameworkElementClicked?.DataContext).DataContext as FolderViewModel;
 
                 // ConfigureAwait(true) keeps the continuation on the UI thread because the pane's
                 // controls are changed right after.

@@ -115,11 +115,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 					{
 						orderByCriteria = _formStateHandler.Current.OrderByList.FieldOrders.Select((OrderCriteria itm) => new OrderByCriteria(itm.Field, itm.Order));
 					}
-					IEnumerable<OrderByCriteria> orderBy = orderByCriteria;
 					LocationDataQuery locationDataQuery = new LocationDataQuery(_formStateHandler.Current.GridFilter, null, null)
 					{
 						Select = selectCriteria.ToArray(),
-						OrderBy = orderBy,
+						OrderBy = orderByCriteria,
 						Options = new QueryOptions
 						{
 							RowLimit = ((view.RowLimit >= 50) ? view.RowLimit : 50),

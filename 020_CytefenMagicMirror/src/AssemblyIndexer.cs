@@ -429,8 +429,7 @@ namespace Cytefen.MagicMirror
                     "Could not find all implementing classes of interface: " + interfaceDetails.FullName, ex);
             }
 
-            IReadOnlyList<TypeDetails> result = returnList;
-            return result;
+            return returnList;
         }
     }
 }

@@ -84,8 +84,7 @@ namespace Cytefen.MagicMirror
                 }
             }
 
-            IReadOnlyList<Type> result = toReturn;
-            return result;
+            return toReturn;
         }
     }
 }

@@ -69,14 +69,12 @@ namespace Cytefen.Restful.Shenanigans.Information.Attachment
                 if (propertiesElement == null)
                     throw new MalformedXmlException("Attachment.RestXmlFactory: Can't find entry.content.properties", attachmentEntryElement);
 
-                var element = propertiesElement;
-
                 // The object's REST address is taken from the entry element itself, not from the
                 // properties.
                 string objectRestUrl = RestfulUrlTools.DetermineListItemRestUrlFromEntryElement(attachmentEntryElement);
 
-                var fileNameAsPathElement = element.Element(XmlNames.FileNameAsPath);
-                var serverRelativePathElement = element.Element(XmlNames.ServerRelativePath);
+                var fileNameAsPathElement = propertiesElement.Element(XmlNames.FileNameAsPath);
+                var serverRelativePathElement = propertiesElement.Element(XmlNames.ServerRelativePath);
 
                 // FileName is the only required property; the path properties are null when their
                 // elements are absent, and ServerRelativeUrl depends on what the parser returns
@@ -84,9 +82,9 @@ namespace Cytefen.Restful.Shenanigans.Information.Attachment
                 return new Attachment
                 {
                     ObjectRestUrl = objectRestUrl,
-                    FileName = StringParser.Instance.Parse(element.Element(XmlNames.FileName)) ?? throw new MalformedXmlException($"Attachment Properties-element does not container FileName", element),
+                    FileName = StringParser.Instance.Parse(propertiesElement.Element(XmlNames.FileName)) ?? throw new MalformedXmlException($"Attachment Properties-element does not container FileName", propertiesElement),
                     FileNameAsPath = fileNameAsPathElement != null ? ResourcePathParser.Instance.Parse(fileNameAsPathElement) : null,
-                    ServerRelativeUrl = StringParser.Instance.Parse(element.Element(XmlNames.ServerRelativeUrl)),
+                    ServerRelativeUrl = StringParser.Instance.Parse(propertiesElement.Element(XmlNames.ServerRelativeUrl)),
                     ServerRelativePath = serverRelativePathElement != null ? ResourcePathParser.Instance.Parse(serverRelativePathElement) : null,
                 };
             }

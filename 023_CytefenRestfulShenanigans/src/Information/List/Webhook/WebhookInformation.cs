@@ -86,8 +86,6 @@ namespace Cytefen.Restful.Shenanigans.Information.List.Webhook
                     throw new MalformedXmlException("ListInformation.RestXmlFactory: Can't find entry.content.properties", webHookElement);
                 }
 
-                var propertiesElement2 = propertiesElement;
-
                 // A missing id becomes Guid.Empty, and a missing expiration becomes
                 // DateTime.MinValue, so callers cannot tell absent values from a real zero.
                 var webhookInformation = new T
@@ -97,7 +95,7 @@ namespace Cytefen.Restful.Shenanigans.Information.List.Webhook
                     Id = propertiesElement.GetElementValueAsGuid(XmlNames.Id) ?? Guid.Empty,
                     NotificationUrl = propertiesElement.GetElementAsStringWithNullCheck(XmlNames.NotificationUrl),
                     Resource = propertiesElement.GetElementAsStringWithNullCheck(XmlNames.Resource),
-                    ExpirationDateTime = propertiesElement2.GetElementValueAsDateTime(XmlNames.ExpirationDateTime) ?? DateTime.MinValue
+                    ExpirationDateTime = propertiesElement.GetElementValueAsDateTime(XmlNames.ExpirationDateTime) ?? DateTime.MinValue
                 };
 
                 return webhookInformation;
