@@ -170,7 +170,7 @@ namespace Cytefen.Connect.Controllers.Controllers
 
                     var source = _dataSourceProvider.GetDataSourceByLocationInformation(locationInformation);
 
-                    var container = await ((IContainerLocationProvider)source).GetContainerLocation(locationInformation);
+                    var container = await source.GetContainerLocation(locationInformation);
 
                     var caseBucketContainerLocInfo = (container.LocationInformation as SharePointLocationInformation).SiteUrl;
 
@@ -211,7 +211,7 @@ namespace Cytefen.Connect.Controllers.Controllers
                     {
                         foreach (var cytefenSite in cytefenSitesToSyncItems)
                         {
-                            var siteName = (string)await ((IFieldValuesItem)cytefenSite).FieldValues["Title"].GetValue();
+                            var siteName = (string)await cytefenSite.FieldValues["Title"].GetValue();
                             caseSites.Add(siteName);
                         }
                     }

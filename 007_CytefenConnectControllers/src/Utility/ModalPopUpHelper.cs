@@ -179,10 +179,10 @@ namespace Cytefen.Connect.Controllers.Utility
         {
             DialogModel modalDialogModal = new DialogModel();
             modalDialogModal.WindowHeader = CytefenResource.CreateFolder;
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
+            modalDialogModal.SecondaryButton = CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
             // The Create button is disabled until a non-blank folder name is typed that does not
             // match the illegal name pattern; a null command parameter also keeps it disabled.
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Create), actionOnClick, parameter =>
+            modalDialogModal.PrimaryButton = CreateModalButton(nameof(CytefenResource.Create), actionOnClick, parameter =>
             {
                 if (parameter == null)
                 {
@@ -206,10 +206,10 @@ namespace Cytefen.Connect.Controllers.Utility
         {
             DialogModel modalDialogModal = new DialogModel();
             modalDialogModal.WindowHeader = CytefenResource.Rename;
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
+            modalDialogModal.SecondaryButton = CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
             // "Update" is a literal resource key; the Rename button is enabled only while the new
             // name is non-blank and passes the illegal name pattern.
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton("Update", actionOnClick,
+            modalDialogModal.PrimaryButton = CreateModalButton("Update", actionOnClick,
                 (parameter) =>
                 {
                     if (parameter == null)
@@ -251,10 +251,10 @@ namespace Cytefen.Connect.Controllers.Utility
         {
             DialogModel modalDialogModal = new DialogModel();
             modalDialogModal.WindowHeader = isNew ? CytefenResource.SavePinAs : CytefenResource.RenamePin;
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
+            modalDialogModal.SecondaryButton = CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
             // New pins use the Save key and existing ones use "Update"; the button is enabled only
             // for a non-blank name, with no illegal character check.
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton(isNew ? nameof(CytefenResource.Save) : "Update", actionOnClick,
+            modalDialogModal.PrimaryButton = CreateModalButton(isNew ? nameof(CytefenResource.Save) : "Update", actionOnClick,
                 (parameter) =>
                 {
                     if (parameter == null)
@@ -289,7 +289,7 @@ namespace Cytefen.Connect.Controllers.Utility
 
             // Cancelling clears SelectAll on the collection before closing, so the selection made
             // in the popup is not kept.
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Cancel), (parameter) =>
+            modalDialogModal.SecondaryButton = CreateModalButton(nameof(CytefenResource.Cancel), (parameter) =>
             {
                 if (fileCollection != null)
                 {
@@ -300,7 +300,7 @@ namespace Cytefen.Connect.Controllers.Utility
                     dialog.Close();
                 }
             }, null);
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton("Ok", (parameter) =>
+            modalDialogModal.PrimaryButton = CreateModalButton("Ok", (parameter) =>
             {
                 // Errors from actionOnClick are logged rather than rethrown, and the finally block
                 // always closes the dialog, even after a failure.
@@ -340,8 +340,8 @@ namespace Cytefen.Connect.Controllers.Utility
             DialogModel modalDialogModal = new DialogModel();
             modalDialogModal.ShowLogo = false;
             modalDialogModal.WindowHeader = CytefenResource.Delete;
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Delete), actionOnClick, null);
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
+            modalDialogModal.PrimaryButton = CreateModalButton(nameof(CytefenResource.Delete), actionOnClick, null);
+            modalDialogModal.SecondaryButton = CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
             DeleteWarning popUpUserControl = new DeleteWarning();
             // For several files the message names the first file and the count of the remaining
             // ones; for example 4 files fill the placeholders with the first name and 3.
@@ -374,8 +374,8 @@ namespace Cytefen.Connect.Controllers.Utility
             modalDialogModal.ShowLogo = false;
             // An empty or null header falls back to the Delete resource text.
             modalDialogModal.WindowHeader = string.IsNullOrEmpty(windowHeader) ? CytefenResource.Delete : windowHeader;
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Delete), actionOnClick, null);
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
+            modalDialogModal.PrimaryButton = CreateModalButton(nameof(CytefenResource.Delete), actionOnClick, null);
+            modalDialogModal.SecondaryButton = CreateModalButton(nameof(CytefenResource.Cancel), cancelOnClick, null);
             DeleteWarning popUpUserControl = new DeleteWarning();           
             popUpUserControl.Message = message;           
             modalDialogModal.UserControl = popUpUserControl;
@@ -387,7 +387,7 @@ namespace Cytefen.Connect.Controllers.Utility
             modalDialogModal.ShowLogo = false;
             modalDialogModal.WindowHeader = header;
             // A message dialog has only an OK button; it has no secondary button.
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton(nameof(CytefenResource.Ok), actionOnClick, null);
+            modalDialogModal.PrimaryButton = CreateModalButton(nameof(CytefenResource.Ok), actionOnClick, null);
             CytefenMessageBox popUpUserControl = new CytefenMessageBox();
             popUpUserControl.Message = message;
             modalDialogModal.UserControl = popUpUserControl;
@@ -400,8 +400,8 @@ namespace Cytefen.Connect.Controllers.Utility
             modalDialogModal.WindowHeader = header;
             // okButtonText and cancelButtonText are treated as resource key names, not as literal
             // captions.
-            modalDialogModal.PrimaryButton = (IDialogButtonDef)CreateModalButton(okButtonText, actionOnClick, null);
-            modalDialogModal.SecondaryButton = (IDialogButtonDef)CreateModalButton(cancelButtonText, cancelOnClick, null);
+            modalDialogModal.PrimaryButton = CreateModalButton(okButtonText, actionOnClick, null);
+            modalDialogModal.SecondaryButton = CreateModalButton(cancelButtonText, cancelOnClick, null);
             CytefenMessageBox popUpUserControl = new CytefenMessageBox();
             popUpUserControl.Message = message;
             modalDialogModal.UserControl = popUpUserControl;

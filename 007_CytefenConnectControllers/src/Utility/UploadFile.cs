@@ -355,7 +355,7 @@ namespace Cytefen.Connect.Controllers.Utility
                 // fileSuffixes, or the indexer throws.
                 if (fileSuffixes != null && fileSuffixes.Count > 0)
                 {
-                    existingFile.DuplicateFileSuffix = (int)fileSuffixes[fileName];
+                    existingFile.DuplicateFileSuffix = fileSuffixes[fileName];
                     fileSuffixes[fileName] = fileSuffixes[fileName] + 1;
                 }
                 else
