@@ -69,7 +69,7 @@ namespace Cytefen.Connect.Explorer.Modal
             // The parent URL is wrapped as a location only to pick the data source and resolve the
             // container that will hold the new folder.
             ILocationInformation testLocation = new SharePointLocationInformation(parentFolderUrl);
-            var folderLocation = await ((IContainerLocationProvider)DataSourceProvider.GetDataSourceByLocationInformation(testLocation)).GetContainerLocation(testLocation);
+            var folderLocation = await DataSourceProvider.GetDataSourceByLocationInformation(testLocation).GetContainerLocation(testLocation);
 
             // Creates an unsaved container item in memory; nothing exists on the server until
             // SaveHandlerItem runs.
@@ -666,7 +666,7 @@ namespace Cytefen.Connect.Explorer.Modal
 
         private Task<IContainerLocation> GetContainerByLocationInformationAsync(ILocationInformation locationInfo)
         {
-            return ((IContainerLocationProvider)DataSourceProvider.GetDataSourceByLocationInformation(locationInfo)).GetContainerLocation(locationInfo);
+            return DataSourceProvider.GetDataSourceByLocationInformation(locationInfo).GetContainerLocation(locationInfo);
         }
 
         private async Task QueryDataAndUpdateGridAsync(bool pushToHistory = true)

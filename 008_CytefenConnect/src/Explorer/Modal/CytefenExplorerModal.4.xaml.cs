@@ -253,7 +253,7 @@ namespace Cytefen.Connect.Explorer.Modal
 				// is shown before it.
 				if (!(await FileOperations.DeleteSingleFileBasedOnUrl(fileAbsoluteUrl).ConfigureAwait(continueOnCapturedContext: false)))
 				{
-					owner.Dispatcher.Invoke((Action)delegate
+					owner.Dispatcher.Invoke(delegate
 					{
 						ModalPopUpHelper.ShowMessage(global::Cytefen.Connect.Resources.Resources.CytefenResource.DeleteFileErrorMessage, global::Cytefen.Connect.Resources.Resources.CytefenResource.Error, System.Windows.Application.Current.MainWindow);
 					});

@@ -302,7 +302,7 @@ namespace Cytefen.Connect.Explorer.Modal
                 // The schema built from the item decides which data source deserializes it. The
                 // result is the location information of the item's container, not of the item
                 // itself.
-                ILocationInformation locationInformation = ((ISerializationProvider)this.DataSourceProvider.GetDataSourceByLocationSchema(locationSchema))
+                ILocationInformation locationInformation = this.DataSourceProvider.GetDataSourceByLocationSchema(locationSchema)
                     .LocationInformationSerializer.DeSerialize(locationSchema);
                 IContainerLocation container = await this.GetContainerByLocationInformationAsync(locationInformation);
                 return container.LocationInformation;

@@ -116,7 +116,7 @@ namespace Cytefen.Connect.Explorer.Modal
                                 var rowID = (int)await vr.FieldValueItem.FieldValues["ID"].GetValue();
                                 var resultItem = await TriggerCompanyEventReceiverToCreateFolder(_formStateHandler.Current.SelectedFavorite, rowID);
                                 IHandlerItem handlerItem = resultItem;
-                                xElementValue = await builder.BuildAsync((IFieldValuesItem)handlerItem, DataSourceProvider);
+                                xElementValue = await builder.BuildAsync(handlerItem, DataSourceProvider);
                                 // Polls until the folder shows up. With 31 attempts (30 down to 0)
                                 // at 500 ms each, it waits about 15.5 seconds at most.
                                 int trycount = 30;
@@ -126,9 +126,9 @@ namespace Cytefen.Connect.Explorer.Modal
                                     await Task.Delay(delay);
                                     // Each attempt re-reads the item so that a LocationUrl written
                                     // in the meantime is picked up by the next build.
-                                    var resultItemInner = await ((IContainerLocationItemProvider)ds).GetContainerLocationItem(handlerItem.LocationInformation);
+                                    var resultItemInner = await ds.GetContainerLocationItem(handlerItem.LocationInformation);
                                     handlerItem = resultItemInner;
-                                    xElementValue = await builder.BuildAsync((IFieldValuesItem)handlerItem, DataSourceProvider);
+                                    xElementValue = await builder.BuildAsync(handlerItem, DataSourceProvider);
                                     trycount--;
                                 }
                                 // If the folder still has no URL after polling, it gives up
@@ -139,7 +139,7 @@ namespace Cytefen.Connect.Explorer.Modal
                                 }
                             }
 
-                            var locationInformation = ((ISerializationProvider)(DataSourceProvider.GetDataSourceByLocationSchema(xElementValue))).LocationInformationSerializer.DeSerialize(xElementValue);
+                            var locationInformation = DataSourceProvider.GetDataSourceByLocationSchema(xElementValue).LocationInformationSerializer.DeSerialize(xElementValue);
                             var tempCurrent = _formStateHandler.Current;
                             var container = await GetContainerByLocationInformationAsync(locationInformation);
                             tempCurrent.ContainerLocation = container;
@@ -148,8 +148,8 @@ namespace Cytefen.Connect.Explorer.Modal
                             _formStateHandler.Current.SelectedFavorite = null;
                             _formStateHandler.Current.OrderByList = null;
                             _formStateHandler.Current.GridFilter = null;
-                            SharePointLocationInformation LI = ((SharePointLocationInformation)(((IHandlerItem)_formStateHandler.Current.ContainerLocation).LocationInformation));
-                            _locationInformation = ((IHandlerItem)_formStateHandler.Current.ContainerLocation).LocationInformation;
+                            SharePointLocationInformation LI = ((SharePointLocationInformation)(_formStateHandler.Current.ContainerLocation.LocationInformation));
+                            _locationInformation = _formStateHandler.Current.ContainerLocation.LocationInformation;
                             CurrentFolderUrl = LI.FolderUrl;
                             CurrentWebUrl = LI.WebUrl;
                             // Some locations have no folder URL, so the location URL is used
@@ -234,7 +234,7 @@ namespace Cytefen.Connect.Explorer.Modal
                 // after the click, whether or not it changed.
                 if (_formStateHandler.Current.ContainerLocation != null)
                 {
-                    var info = (SharePointLocationInformation)((IHandlerItem)_formStateHandler.Current.ContainerLocation).LocationInformation;
+                    var info = (SharePointLocationInformation)_formStateHandler.Current.ContainerLocation.LocationInformation;
                     var isOneDrive = await OneDriveUrlVerifier.IsOneDriveUrl(info.ListUrl);
                     if (isNavigated)
                     {
