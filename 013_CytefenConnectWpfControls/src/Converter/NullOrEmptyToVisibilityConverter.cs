@@ -62,7 +62,7 @@ namespace Cytefen.Connect.WpfControls.Converter
                     if (System.Convert.ToBoolean(parameter))
                     {
                         // Example: an empty list with parameter "True" gives Visible.
-                        _isEmpty = _isEmpty == null ? (bool?)null : !_isEmpty.Value;
+                        _isEmpty = _isEmpty == null ? null : !_isEmpty.Value;
                     }
                 }
                 catch

@@ -31,7 +31,7 @@ namespace Cytefen.Connect.WpfControls.Settings.Templates
         public IChoice Choices
         {
             get => (IChoice)GetValue(ChoicesProperty);
-            set => SetValue(ChoicesProperty, (IChoice)value);
+            set => SetValue(ChoicesProperty, value);
         }
 
         public RadioButtonTemplate()
