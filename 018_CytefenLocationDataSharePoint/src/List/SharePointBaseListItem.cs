@@ -92,7 +92,7 @@ namespace Cytefen.LocationData.SharePoint.List
           if (value != null && !string.IsNullOrWhiteSpace(field.InternalName))
           {
             value.ReadValuesFromItem();
-            FieldValuesInternal.Add(field.InternalName, (IFieldValue)value);
+            FieldValuesInternal.Add(field.InternalName, value);
           }
         }
       }

@@ -31,7 +31,7 @@ namespace Cytefen.LocationData.SharePoint.List.FieldValues
                     return (int)d;
                 default:
                     return int.TryParse(value.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var result)
-                        ? (object)result
+                        ? result
                         : null;
             }
         }

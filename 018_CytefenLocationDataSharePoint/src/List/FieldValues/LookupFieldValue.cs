@@ -51,7 +51,7 @@ namespace Cytefen.LocationData.SharePoint.List.FieldValues
             if (Field.AllowMultipleValues)
                 return ids;
 
-            return ids.Count > 0 ? (object)ids[0] : null;
+            return ids.Count > 0 ? ids[0] : null;
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Cytefen.LocationData.SharePoint.List.FieldValues
                     if (string.IsNullOrWhiteSpace(text))
                         return null;
                     return double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result)
-                        ? (object)result
+                        ? result
                         : null;
             }
         }
