@@ -28,7 +28,7 @@ namespace Cytefen.MagicMirror.AssemblyIndexerObjects
         [Pure]
         internal static TypeDetails GetOrAdd(TypeInfo typeInfo)
         {
-            if ((Type)typeInfo == null) throw new ArgumentNullException(nameof(typeInfo));
+            if (typeInfo == null) throw new ArgumentNullException(nameof(typeInfo));
             // Under a race the factory may run more than once, but only one instance is stored and
             // returned to every caller.
             return TypeDetailsCache.GetOrAdd(typeInfo, (typeInfoKey) => new TypeDetails(typeInfoKey));
