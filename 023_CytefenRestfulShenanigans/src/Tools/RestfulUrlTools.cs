@@ -228,7 +228,7 @@ namespace Cytefen.Restful.Shenanigans.Tools
         /// </summary>
         private static string GetBaseUrl(XElement entryElement)
         {
-            var d = (XNamespace)ItemInformation.RestXmlFactory.XmlNames.XmlNameSpace;
+            var d = ItemInformation.RestXmlFactory.XmlNames.XmlNameSpace;
             var baseUrl = entryElement.Attribute(d + "base")?.Value;
             if (string.IsNullOrWhiteSpace(baseUrl))
             {
@@ -253,7 +253,7 @@ namespace Cytefen.Restful.Shenanigans.Tools
                 throw new ArgumentException(nameof(entryElement));
             }
 
-            var rootDataNamespace = (XNamespace)ItemInformation.RestXmlFactory.XmlNames.RootNameSpace;
+            var rootDataNamespace = ItemInformation.RestXmlFactory.XmlNames.RootNameSpace;
 
             var baseUrl = GetBaseUrl(entryElement);
 

@@ -466,7 +466,7 @@ namespace Cytefen.Restful.Shenanigans.FileOpen.Web
             // The origin is joined to the root folder's server-relative URL, read through
             // IFileSystemObject, to give the absolute list root. For example, O plus
             // "/sites/a/Docs" gives "O/sites/a/Docs".
-            string sharepointUrlAuthority = url.GetOrigin() + ((IFileSystemObject)list.RootFolder).ServerRelativeUrl;
+            string sharepointUrlAuthority = url.GetOrigin() + list.RootFolder.ServerRelativeUrl;
             var fileHostRelativeSlashSep = url.GetHostRelativeUrl();
             var fileParentHostRelativeSlashSep = url.GetParentUrl();
 

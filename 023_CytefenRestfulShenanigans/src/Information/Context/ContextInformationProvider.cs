@@ -124,7 +124,7 @@ public class ContextInformationProvider : IContextInformationProvider
         {
             logger.Log("Doing ContextInfo request with url: " + requestUrl);
             // A failing status code throws here rather than being parsed.
-            ContextInformation contextInformation = ContextInformation.RestXmlFactory.CreateContextInformation(await ((await client.PostAsync(requestUrl, (HttpContent)null).ConfigureAwait(continueOnCapturedContext: false)).EnsureSuccessStatusCode() ?? throw new InvalidOperationException()).Content.ReadAsXElementAsync().ConfigureAwait(continueOnCapturedContext: false));
+            ContextInformation contextInformation = ContextInformation.RestXmlFactory.CreateContextInformation(await ((await client.PostAsync(requestUrl, null).ConfigureAwait(continueOnCapturedContext: false)).EnsureSuccessStatusCode() ?? throw new InvalidOperationException()).Content.ReadAsXElementAsync().ConfigureAwait(continueOnCapturedContext: false));
             _contextUrlReducer.RegisterContextInfo(contextInformation);
             return contextInformation;
         }

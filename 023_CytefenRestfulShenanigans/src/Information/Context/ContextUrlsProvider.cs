@@ -256,7 +256,7 @@ namespace Cytefen.Restful.Shenanigans.Information.Context
 				contextInfo.WebFullUrl,
 				listFullUrl);
 
-			this._contextUrlReducer.RegisterContextInfo((IContextSiteAndWebAndListUrlInformation) result);
+			this._contextUrlReducer.RegisterContextInfo(result);
 
 			// As with sites, a deeper requested address also caches the result under the list's
 			// own address.

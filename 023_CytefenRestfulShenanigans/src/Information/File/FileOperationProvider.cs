@@ -712,11 +712,11 @@ namespace Cytefen.Restful.Shenanigans.Information.File
             // MAX_LAST_CHUNK_SIZE and cuts the request count. For 55 MiB, ceil(5.5) = 6 chunks
             // minus 4 gives 2: one 10 MiB start chunk and one 45 MiB finish chunk.
             var chunksToSkip = lastChunkSize == 0 ? 0 : (MAX_LAST_CHUNK_SIZE - lastChunkSize) / CHUNK_SIZE;
-            var numberOfChunks = (int) Math.Ceiling((double) data.Length / (double) CHUNK_SIZE);
+            var numberOfChunks = (int) Math.Ceiling((double) data.Length / CHUNK_SIZE);
             // Only files over CHUNKING_LIMIT get here, so the ceiling is at least 6 and at most 4
             // chunks are skipped. At least 2 chunks always remain, so the loop sends a start chunk
             // before the finish.
-            numberOfChunks -= (int) chunksToSkip;
+            numberOfChunks -= chunksToSkip;
             // This starts as true so that a failure before EnsureFileExistAsync returns never
             // deletes a file that was already on the server.
             var didFileExist = true;
@@ -772,7 +772,7 @@ namespace Cytefen.Restful.Shenanigans.Information.File
             byte[] remainingChunkData;
             try
             {
-                var remainingByteCount = ((int) data.Length - remainingFileOffset);
+                var remainingByteCount = (data.Length - remainingFileOffset);
                 remainingChunkData = new byte[remainingByteCount];
                 Buffer.BlockCopy(data, remainingFileOffset, remainingChunkData, 0, remainingByteCount);
 

@@ -129,7 +129,7 @@ namespace Cytefen.Restful.Shenanigans.Browsing.List.Schema
             // Schema fields are only the selected columns, while views describe all their own
             // columns.
             return new ListBrowsingContextSchema(
-                viewFields.Values.Select(f => browsingFieldsAsDictionary[f.InternalName]).ToDictionary(k => k.InternalName, v => (Interfaces.IBrowsingField)v),
+                viewFields.Values.Select(f => browsingFieldsAsDictionary[f.InternalName]).ToDictionary(k => k.InternalName, v => v),
                 browsingViews);
 
         }

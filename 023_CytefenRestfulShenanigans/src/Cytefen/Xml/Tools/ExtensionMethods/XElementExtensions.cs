@@ -38,40 +38,40 @@ namespace Cytefen.Xml.Tools.ExtensionMethods
             ToBool(element.GetElementValueAsString(elementName));
 
         public static int? GetElementValueAsInt([CanBeNull] this XElement element, [NotNull] XName elementName) =>
-            int.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (int?) null;
+            int.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : null;
 
         public static long? GetElementValueAsLong([CanBeNull] this XElement element, [NotNull] XName elementName) =>
-            long.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (long?) null;
+            long.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : null;
 
         public static short? GetElementValueAsShort([CanBeNull] this XElement element, [NotNull] XName elementName) =>
-            short.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (short?) null;
+            short.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : null;
 
         public static byte? GetElementValueAsByte([CanBeNull] this XElement element, [NotNull] XName elementName) =>
-            byte.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (byte?) null;
+            byte.TryParse(element.GetElementValueAsString(elementName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : null;
 
         public static double? GetElementValueAsDouble([CanBeNull] this XElement element, [NotNull] XName elementName) =>
             ToDouble(element.GetElementValueAsString(elementName));
 
         public static Guid? GetElementValueAsGuid([CanBeNull] this XElement element, [NotNull] XName elementName) =>
-            Guid.TryParse(element.GetElementValueAsString(elementName), out var v) ? v : (Guid?) null;
+            Guid.TryParse(element.GetElementValueAsString(elementName), out var v) ? v : null;
 
         /// <summary>
         /// ISO 8601 text as SharePoint sends it; a trailing Z gives a UTC value.
         /// </summary>
         public static DateTime? GetElementValueAsDateTime([CanBeNull] this XElement element, [NotNull] XName elementName) =>
-            DateTime.TryParse(element.GetElementValueAsString(elementName), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var v) ? v : (DateTime?) null;
+            DateTime.TryParse(element.GetElementValueAsString(elementName), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var v) ? v : null;
 
         public static bool? GetAttributeValueAsBool([CanBeNull] this XElement element, [NotNull] XName attributeName) =>
             ToBool(element.GetAttributeValueAsString(attributeName));
 
         public static int? GetAttributeValueAsInt([CanBeNull] this XElement element, [NotNull] XName attributeName) =>
-            int.TryParse(element.GetAttributeValueAsString(attributeName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (int?) null;
+            int.TryParse(element.GetAttributeValueAsString(attributeName), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : null;
 
         public static double? GetAttributeValueAsDouble([CanBeNull] this XElement element, [NotNull] XName attributeName) =>
             ToDouble(element.GetAttributeValueAsString(attributeName));
 
         public static Guid? GetAttributeValueAsGuid([CanBeNull] this XElement element, [NotNull] XName attributeName) =>
-            Guid.TryParse(element.GetAttributeValueAsString(attributeName), out var v) ? v : (Guid?) null;
+            Guid.TryParse(element.GetAttributeValueAsString(attributeName), out var v) ? v : null;
 
         /// <summary>
         /// "true"/"false" in any case (CAML writes TRUE/FALSE), or the XML forms "1"/"0".
@@ -87,6 +87,6 @@ namespace Cytefen.Xml.Tools.ExtensionMethods
         }
 
         private static double? ToDouble([CanBeNull] string value) =>
-            double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : (double?) null;
+            double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : null;
     }
 }

@@ -27,7 +27,7 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.Cachi
         public void Add(string key, TValue item, DateTime? expires = null)
         {
             key = _keyNormalizer?.Invoke(key) ?? key;
-            var cacheEntryOptions = (CytefenMemoryCacheEntry)_cache.CreateEntry(key);
+            var cacheEntryOptions = _cache.CreateEntry(key);
             cacheEntryOptions.AbsoluteExpiration = expires;
             cacheEntryOptions.Value = item;
             // Each entry counts as size 1, so a size limit in the options caps the number of
