@@ -30,7 +30,7 @@ namespace Microsoft365
                         case "site": return SiteEntity((SpWeb)c.Owner);
                         case "lists": return Page(call, ((SpWeb)c.Owner).Lists.Select(l => ListEntity(l, expand)));
                         case "webs": return Page(call, _store.Webs.Where(w => w.Parent == c.Owner).Select(WebEntity));
-                        case "properties": return call.Json ? ((SpWeb)c.Owner).Properties : (object)new Entity("SP.PropertyValues", null).SetAll(((SpWeb)c.Owner).Properties);
+                        case "properties": return call.Json ? ((SpWeb)c.Owner).Properties : new Entity("SP.PropertyValues", null).SetAll(((SpWeb)c.Owner).Properties);
                         case "regional": return RegionalSettings(expand);
                         case "users": return _store.Users.Select(UserEntity).ToList();
                         case "fields": return ((SpList)c.Owner).Fields.Select(f => FieldEntity((SpList)c.Owner, f)).ToList();
@@ -228,9 +228,9 @@ namespace Microsoft365
                     case "FSObjType": case "UniqueId": case "File_x0020_Size": case "ContentType": case "ContentTypeId": break;
                     default:
                         var value = item.Values[field.InternalName];
-                        if (field.Type == "User" || field.Type == "Lookup") entity.Set(field.InternalName + "Id", value?.Type == JTokenType.Integer ? (int)value : (object)null);
+                        if (field.Type == "User" || field.Type == "Lookup") entity.Set(field.InternalName + "Id", value?.Type == JTokenType.Integer ? (int)value : null);
                         else if (field.Type == "MultiChoice") entity.Set(field.InternalName, value?.ToObject<List<string>>() ?? new List<string>());
-                        else if (field.Type == "DateTime") entity.Set(field.InternalName, value == null || value.Type == JTokenType.Null ? null : (object)(DateTime)value);
+                        else if (field.Type == "DateTime") entity.Set(field.InternalName, value == null || value.Type == JTokenType.Null ? null : (DateTime)value);
                         else if (field.Type == "URL") entity.Set(field.InternalName, value == null || value.Type == JTokenType.Null ? null
                             : new Entity("SP.FieldUrlValue", null).Set("Description", (string)value["Description"]).Set("Url", (string)value["Url"]));
                         else entity.Set(field.InternalName, (value as JValue)?.Value);

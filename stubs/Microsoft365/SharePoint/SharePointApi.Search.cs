@@ -127,7 +127,7 @@ namespace Microsoft365
         }
 
         private static IComparable SortValue(Dictionary<string, string> row, string property) =>
-            row.TryGetValue(property, out var v) ? (double.TryParse(v, NumberStyles.Any, CultureInfo.InvariantCulture, out var d) && property != "Title" ? (IComparable)d : v) : "";
+            row.TryGetValue(property, out var v) ? (double.TryParse(v, NumberStyles.Any, CultureInfo.InvariantCulture, out var d) && property != "Title" ? d : v) : "";
 
         /// <summary>KQL as the client writes it: words and "quoted phrases" (all must match some property, * a prefix),
         /// Property:value, Property=value and Property<>value terms, AND/OR between them.</summary>
