@@ -532,7 +532,7 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnSelectedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            foreach (var item in e.OldItems ?? (IList)Array.Empty<object>())
+            foreach (var item in e.OldItems ?? Array.Empty<object>())
             {
                 if (ItemContainerGenerator.ContainerFromItem(item) is GridViewRow row)
                 {
@@ -546,7 +546,7 @@ namespace Telerik.Windows.Controls.GridView
                     row.IsSelected = false;
                 }
             }
-            foreach (var item in e.NewItems ?? (IList)Array.Empty<object>())
+            foreach (var item in e.NewItems ?? Array.Empty<object>())
             {
                 if (ItemContainerGenerator.ContainerFromItem(item) is GridViewRow row)
                 {
