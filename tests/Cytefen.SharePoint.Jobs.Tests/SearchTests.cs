@@ -66,7 +66,7 @@ namespace Cytefen.SharePoint.Jobs.Tests
             var information = new SharePointLocationInformation(StandIn.Sales);
             var dataSource = (await StandIn.DataSourcesAsync()).GetDataSourceByLocationInformation(information);
             var site = await dataSource.GetContainerLocation(information) as IScope;
-            var views = await ((ISearchViewSchemaProvider)dataSource).GetSearchViews(site);
+            var views = await dataSource.GetSearchViews(site);
             var search = await ((ISearchHandlerProvider)dataSource).GetSearchHandler();
             return (search, new LocationDataQuery { FreeTextFilter = term, Options = new QueryOptions { View = views.Single(v => v.InternalName == "Documents") } }, site);
         }
