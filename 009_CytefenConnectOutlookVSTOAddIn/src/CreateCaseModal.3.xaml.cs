@@ -63,7 +63,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             var requestUrl = $@"{baseServiceUrl}/Lists/{autoCompleteDefinition.TargetListRootFolderName}"; ;
             var locationInformation = new SharePointLocationInformation(requestUrl);
             var dataSource = _dataSourceProvider.GetDataSourceByLocationInformation(locationInformation);
-            var projeContainer = await ((IContainerLocationProvider)dataSource).GetContainerLocation(locationInformation);
+            var projeContainer = await dataSource.GetContainerLocation(locationInformation);
             var fieldHandlers = await projeContainer.GetLocationHandlerFields();
 
             // Splits on single spaces only and drops blank pieces, so "acme  north " gives the two
@@ -158,11 +158,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // The dialog may be closed from a background continuation, so closing is
                 // marshalled onto the control's UI thread. If the control is not hosted in a
                 // window, nothing happens.
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     Window parentWindow = Window.GetWindow(this);
                     parentWindow?.Close();
-                }));
+                });
             }
             catch
             {

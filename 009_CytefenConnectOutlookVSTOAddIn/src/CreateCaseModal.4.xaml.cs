@@ -223,7 +223,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private async Task<string> GetSiteUrlAsync(string caseListUrl)
         {
             SharePointLocationInformation locationInformation = new SharePointLocationInformation(caseListUrl);
-            var containerLocation = await ((IContainerLocationProvider)_dataSourceProvider.GetDataSourceByLocationInformation(locationInformation)).GetContainerLocation(locationInformation);
+            var containerLocation = await _dataSourceProvider.GetDataSourceByLocationInformation(locationInformation).GetContainerLocation(locationInformation);
             // The result is null when the container location is not a SharePoint location.
             return (containerLocation.LocationInformation as SharePointLocationInformation)?.SiteUrl;
         }

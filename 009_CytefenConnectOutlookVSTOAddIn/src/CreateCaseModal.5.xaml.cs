@@ -107,7 +107,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 						string caseValueField = this.SelectedCaseBucket?.CaseContainer?.CaseValueField;
 						// The case number is read from the field named by the bucket's
 						// CaseValueField; the value comes back as a Task that must be awaited.
-						object caseNumber = await ((Task<object>)newCaseItem.FieldValues[caseValueField].GetValue()).ConfigureAwait(false);
+						object caseNumber = await newCaseItem.FieldValues[caseValueField].GetValue().ConfigureAwait(false);
 						// When no folder exists the method falls through and returns two empty
 						// strings, the same as after an error.
 						if (folderContainer != null)
@@ -118,7 +118,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 							// item.
 							string str = this.SelectedCaseBucket?.CaseContainer?.Location.Element((XName)"LocationUrl")?.Value;
 							SharePointLocationInformation sharePointLocationInformation = new SharePointLocationInformation(str);
-							IContainerLocation containerLocation = await ((IContainerLocationProvider)this._dataSourceProvider.GetDataSourceByLocationInformation(sharePointLocationInformation)).GetContainerLocation(sharePointLocationInformation);
+							IContainerLocation containerLocation = await this._dataSourceProvider.GetDataSourceByLocationInformation(sharePointLocationInformation).GetContainerLocation(sharePointLocationInformation);
 							SharePointLocationInformation sharePointLocationInformation2 = containerLocation.LocationInformation as SharePointLocationInformation;
 							// Both placeholders are replaced with plain string substitution; a
 							// template lacking either token passes that part through unchanged.
@@ -190,7 +190,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			try
 			{
 				RadAutoCompleteBox radAutobox = (RadAutoCompleteBox)sender;
-				PeoplePickerTemplate peoplePicker = ((FrameworkElement)radAutobox).DataContext as PeoplePickerTemplate;
+				PeoplePickerTemplate peoplePicker = radAutobox.DataContext as PeoplePickerTemplate;
 				IPeoplePickerObject peoplePickerObject = peoplePicker.PeoplePickerObject;
 				IList addedItems = e.AddedItems;
 				// Only a single added item is handled; clearing the selection below raises this

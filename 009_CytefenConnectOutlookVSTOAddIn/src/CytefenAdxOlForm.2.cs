@@ -191,11 +191,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
             // After ConfigureAwait(false) the code may no longer be on the UI thread, so Invoke
             // marshals the notice update to the form's thread.
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 mainWindow.ucOpenFolder.GrdMessageNotification.Visibility = Visibility.Visible;
                 mainWindow.ucOpenFolder.txtMessageNotification.Text = Resources.Resources.CytefenResource.MetadataMultipleUpdateNotification;
-            }));
+            });
             OpenFolderStartTimer();
         }
         private void OpenFolderStartTimer()
@@ -215,10 +215,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             try
             {
-                Invoke((Action)(() =>
+                Invoke(() =>
                 {
                     mainWindow.ucOpenFolder.GrdMessageNotification.Visibility = Visibility.Hidden;
-                }));
+                });
                 _timer.Stop();
             }
             catch (Exception ex)
@@ -244,11 +244,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             // This runs after the awaited status update, which may have resumed off the UI thread,
             // so the notice is set through Invoke.
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 mainWindow.ucOpenFolder.GrdMessageNotification.Visibility = Visibility.Visible;
                 mainWindow.ucOpenFolder.txtMessageNotification.Text = Resources.Resources.CytefenResource.MetadataMultipleUpdateNotification;
-            }));
+            });
 
             OpenFolderStartTimer();
             // The log history is refreshed only after the notice is shown and its timer started,
@@ -375,12 +375,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 _logger.LogError(error.ToString());
                 // The error popup is shown through Invoke and is parented to the current Outlook
                 // window handle.
-                Invoke((Action)(() =>
+                Invoke(() =>
                 {
                     ModalPopUpHelper.ShowMessage(Resources.Resources.CytefenResource.GenericErrorMessage,
                         Resources.Resources.CytefenResource.Error,
                         Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle);
-                }));
+                });
             }
         }
         #region Event Navigate
@@ -590,10 +590,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             Globals.ThisAddIn.PreviousBottomBarButtonSelection = "contact";
             BottomBarClearSelection();
             HideAllScreens();
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 Globals.ThisAddIn.TpControl.Width = SizeController.GetCompletelyExpandedTaskPaneWidth();
-            }));
+            });
             mainWindow.MainContent.Visibility = Visibility.Visible;
             mainWindow.ucContactContainer.Visibility = Visibility.Visible;
             // reload contact
@@ -619,13 +619,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             // The four main screens are hidden first, then the open-folder view, which uses its
             // own Invoke.
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 mainWindow.ucContainer.Visibility = Visibility.Hidden;
                 mainWindow.ucContactContainer.Visibility = Visibility.Hidden;
                 mainWindow.ucSetting.Visibility = Visibility.Hidden;
                 mainWindow.ucHistory.Visibility = Visibility.Hidden;
-            }));
+            });
             HideOpenFolderView();
         }
 
@@ -1146,12 +1146,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void HideOpenFolderView()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 mainWindow.ucOpenFolder.Visibility = Visibility.Hidden;
                 mainWindow.ucOpenFolder.TelerikSearchGrid.Visibility = Visibility.Hidden;
                 mainWindow.ucOpenFolder.SearchTermTextBox.Text = string.Empty;
-            }));
+            });
         }
         #endregion
 
@@ -1161,13 +1161,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void HideBottomBarMessages()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 // These inner calls use Invoke themselves, so nested calls here run on the form's
                 // thread.
                 HideNotificationBar();
                 HideMessageNotification();
-            }));
+            });
         }
 
         /// <summary>
@@ -1175,10 +1175,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void HideMessageNotification()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 mainWindow.ucContainer.GrdMessageNotificationParent.Visibility = Visibility.Hidden;
-            }));
+            });
         }
 
         /// <summary>
@@ -1186,13 +1186,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void HideMetadataMessageNotifiation()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 // The height is set to zero along with hiding, so the hidden grid takes no layout
                 // space.
                 mainWindow.ucContainer.GrdMetadataMessageNotification.Height = 0;
                 mainWindow.ucContainer.GrdMetadataMessageNotification.Visibility = Visibility.Hidden;
-            }));
+            });
         }
 
         /// <summary>
@@ -1200,12 +1200,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void HideContactToastNotifiation()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 // The height is set to zero so the hidden toast leaves no gap in the contact pane.
                 mainWindow.ucContactContainer.GridContactToastMessageParent.Height = 0;
                 mainWindow.ucContactContainer.GridContactToastMessageParent.Visibility = Visibility.Hidden;
-            }));
+            });
         }
 
         /// <summary>
@@ -1213,11 +1213,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void ShowBottomBar()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 bottombar.Visibility = Visibility.Visible;
                 bottombar.grdBottomBar.Visibility = Visibility.Visible;
-            }));
+            });
         }
 
         /// <summary>
@@ -1229,11 +1229,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // on the current thread.
             if (IsHandleCreated)
             {
-                Invoke((Action)(() =>
+                Invoke(() =>
                 {
                     bottombar.Visibility = Visibility.Hidden;
                     bottombar.grdBottomBar.Visibility = Visibility.Hidden;
-                }));
+                });
             }
             else
             {
@@ -1248,7 +1248,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void BottomBarSelectHome()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 // The stored value is one of "home", "notification", "history", "contact" or
                 // "setting".
@@ -1257,7 +1257,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 ObjMainWindow.ucOpenFolder.IsNavigateFromSearch = false;
                 bottombar.btnHome.Background = System.Windows.Application.Current.TryFindResource("ButtonSelected") as System.Windows.Media.SolidColorBrush;
                 bottombar.btnHome.Image = System.Windows.Application.Current.TryFindResource("Image-Home-Selected") as System.Windows.Media.ImageSource;
-            }));
+            });
         }
         /// <summary>
         /// This does not use Invoke, so callers must already be on the UI thread.
@@ -1278,12 +1278,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private void BottomBarSelectHistory()
         {
-            Invoke((Action)(() =>
+            Invoke(() =>
             {
                 Globals.ThisAddIn.PreviousBottomBarButtonSelection = "history";
                 bottombar.btnBottomBarHistory.Background = System.Windows.Application.Current.TryFindResource("ButtonSelected") as System.Windows.Media.SolidColorBrush; ;
                 bottombar.btnBottomBarHistory.Image = System.Windows.Application.Current.TryFindResource("Image-History-Selected") as System.Windows.Media.ImageSource;
-            }));
+            });
         }
 
         /// <summary>

@@ -322,12 +322,12 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var test = await Controller.CaseController.GetVerifyAndGetCaseNoFromFolderAsync(item.LogSuggestionData.LoglocationPath, item.LogSuggestionData.RootFolderPath);
                     if (test.IsCaseNumber)
                     {
-                        ((IFolderItem)item.LogSuggestionData).RootFolderDisplayName = $"{item.RootFolderName} > {test.CaseTitleFull}";
-                        ((IFolderItem)item.LogSuggestionData).RootFolderInitials = test.CaseTitleFull;
+                        item.LogSuggestionData.RootFolderDisplayName = $"{item.RootFolderName} > {test.CaseTitleFull}";
+                        item.LogSuggestionData.RootFolderInitials = test.CaseTitleFull;
                     }
                     else
                     {
-                        ((IFolderItem)item.LogSuggestionData).RootFolderInitials = ((IFolderItem)item.LogSuggestionData).RootFolderDisplayName;
+                        item.LogSuggestionData.RootFolderInitials = item.LogSuggestionData.RootFolderDisplayName;
                     }
                 }
             }
@@ -448,7 +448,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             loggedEmailViewModel.SyncErrorVisibility = emailDataContainer.SyncErrorVisibility;
             loggedEmailViewModel.EmailDataContainer = emailDataContainer;
             loggedEmailViewModel.LogSuggestionData = Controller.EmailController.GenerateFolderViewData(emailDataContainer.EmailStatusData);
-            ((IFolderItem)loggedEmailViewModel.LogSuggestionData).RootFolderInitials = ((IFolderItem)loggedEmailViewModel.LogSuggestionData).RootFolderDisplayName;
+            loggedEmailViewModel.LogSuggestionData.RootFolderInitials = loggedEmailViewModel.LogSuggestionData.RootFolderDisplayName;
             // Each entry gets its own tree model so expanding one entry's location tree does not
             // affect the others.
             loggedEmailViewModel.TreeViewModel = new RecommendationsTreeViewModel();

@@ -556,7 +556,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         private void ADXPowerPointTaskPane1_ADXDPIChanged(object sender, AddinExpress.OL.ADXOlForm.ADXDPIChangedEventArgs e)
         {
             // Make a percentage from the double based on the initial 96 DPI (basis of 100%)
-            var scaleFactorPercentage = ((double)e.DPI) / (double)96;
+            var scaleFactorPercentage = ((double)e.DPI) / 96;
             SetWpfScale(scaleFactorPercentage);
         }
 

@@ -221,7 +221,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 SharePointLocationInformation locationInformation = new SharePointLocationInformation(locationUrl);
                 // The container location is resolved before the folder opens. If the link cannot
                 // be resolved, this throws and the invalid-link message is shown.
-                await ((IContainerLocationProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationInformation)).GetContainerLocation(locationInformation);
+                await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationInformation).GetContainerLocation(locationInformation);
                 await Globals.ThisAddIn.TpControl.ObjMainWindow.ucOpenFolder.OpenContainer(locationUrl, companyLink.Title, favorite, true, false, false, false, "");
             }
             catch (Exception ex)

@@ -36,7 +36,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 			{
 				if (view != null)
 				{
-					SharePointLocationInformation locationInformation = (SharePointLocationInformation)((IHandlerItem)_formStateHandler.Current.ContainerLocation).LocationInformation;
+					SharePointLocationInformation locationInformation = (SharePointLocationInformation)_formStateHandler.Current.ContainerLocation.LocationInformation;
 					string viewScope = view.ViewScope;
 					IEnumerable<SelectCriteria> selectCriteria = view.Fields.Select((IField f) => new SelectCriteria(f));
 					IReadOnlyDictionary<string, IField> fields = await _formStateHandler.Current.ContainerLocation.GetLocationHandlerFields();
@@ -171,7 +171,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 						_formStateHandler.Current.ContainerLocation = null;
 					}
 					Stopwatch watch = Stopwatch.StartNew();
-					IReadOnlyList<IView> views = await ((ISearchViewSchemaProvider)_formStateHandler.Current.ResultSource.DataSource).GetSearchViews(_formStateHandler.Current.ContainerLocation as IScope);
+					IReadOnlyList<IView> views = await _formStateHandler.Current.ResultSource.DataSource.GetSearchViews(_formStateHandler.Current.ContainerLocation as IScope);
 					IView view = views.FirstOrDefault((IView v) => v.IsDefaultView);
 					// An explicitly configured view overrides the default one; if its id is not
 					// found, view becomes null and the not-found message is shown below.

@@ -116,14 +116,14 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             IContainerLocation containerLocation = dictionaryValue.FieldValueItem as IContainerLocation;
                             if (containerLocation != null)
                             {
-                                _locationInformation = ((IHandlerItem)containerLocation).LocationInformation;
+                                _locationInformation = containerLocation.LocationInformation;
                             }
                             else
                             {
                                 ISearchContainer searchContainer = dictionaryValue.FieldValueItem as ISearchContainer;
                                 if (searchContainer != null)
                                 {
-                                    _locationInformation = ((ISearchItem)searchContainer).LocationInformation;
+                                    _locationInformation = searchContainer.LocationInformation;
                                 }
                                 else
                                 {

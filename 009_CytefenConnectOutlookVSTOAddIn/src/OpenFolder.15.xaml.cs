@@ -68,7 +68,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 bool goIntoFolder = false;
 
-                var data = (DictionaryValue)((DataGridRowRecord)((GridViewRow)sender).DataContext).DictionaryValue;
+                var data = ((DataGridRowRecord)((GridViewRow)sender).DataContext).DictionaryValue;
 
                 // A double click only opens files. Folders, sites and search locations are entered
                 // on a single click instead, so double-clicking them does nothing here.
@@ -159,7 +159,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                 IHandlerItem containerLocationItem = containerLocationItemFirstInstance;
 
                                 locationSchema =
-                                    await builder.BuildAsync((IFieldValuesItem)containerLocationItem, Globals.ThisAddIn.DataSourceProvider);
+                                    await builder.BuildAsync(containerLocationItem, Globals.ThisAddIn.DataSourceProvider);
 
                                 // A counter of zero or less falls back to 120 retries, and a
                                 // timeout of zero or less falls back to 1000 ms.
@@ -181,9 +181,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                             .LocationInformation);
                                     // The re-read item is cast back to a container location item.
                                     // A different result type throws, and the inner catch logs it.
-                                    containerLocationItem = (IContainerLocationItem)containerLocationItemSecondInstance;
+                                    containerLocationItem = containerLocationItemSecondInstance;
 
-                                    locationSchema = await builder.BuildAsync((IFieldValuesItem)containerLocationItem,
+                                    locationSchema = await builder.BuildAsync(containerLocationItem,
                                         Globals.ThisAddIn.DataSourceProvider);
 
                                     numberOfRetries -= 1;

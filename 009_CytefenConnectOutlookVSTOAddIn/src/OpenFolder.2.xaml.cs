@@ -39,7 +39,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             IsNavigateFromSearch = true;
             // The body runs on the UI thread because it clears bound lists and changes controls;
             // Invoke returns the lambda's Task, which is awaited so callers see its completion.
-            await Dispatcher.Invoke((Func<Task>)(async () =>
+            await Dispatcher.Invoke(async () =>
             {
                 FileLocationPathList.Clear();
                 FolderLocationPathList.Clear();
@@ -65,7 +65,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // sorting back on.
                 TelerikSearchGrid.Columns[0].IsSortable = false;
                 TelerikSearchGrid.Visibility = Visibility.Visible;
-            }));
+            });
         }
         /// <summary>
         /// Picks the first configured result source; First throws if none are configured.

@@ -100,7 +100,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // From a context menu, the item comes from the clicked menu item's DataContext.
                 // Otherwise it comes from the first selected path, stored as
                 // "fileUrl<split>webUrl".
-                dataContext = ((FrameworkElement)((Telerik.Windows.RadRoutedEventArgs)telerikRoutedEventArgs).OriginalSource as RadMenuItem).DataContext as Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem;
+                dataContext = ((FrameworkElement)telerikRoutedEventArgs.OriginalSource as RadMenuItem).DataContext as Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem;
                 url = dataContext.ItemUrl; // File Url
                 fileWebUrl = dataContext.WebUrl; // Web Url
 
@@ -392,7 +392,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 Telerik.Windows.RadRoutedEventArgs telerikRoutedEventArgs = e as Telerik.Windows.RadRoutedEventArgs;
                 if (telerikRoutedEventArgs != null)
                 {
-                    var dataContext = ((FrameworkElement)((Telerik.Windows.RadRoutedEventArgs)telerikRoutedEventArgs).OriginalSource as RadMenuItem).DataContext as Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem;
+                    var dataContext = ((FrameworkElement)telerikRoutedEventArgs.OriginalSource as RadMenuItem).DataContext as Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.TelerikMenuItem;
                     var url = dataContext.ItemUrl;
                     fileWebUrl = dataContext.WebUrl;
                     fileName = Cytefen.Connect.Outlook.VSTOAddIn.Tools.GetTheFileName(url); //Marketing.jpeg

@@ -136,7 +136,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // in any case, so that one entry decides the menu for every unknown file type.
                     if (fileAssociation == null)
                         fileAssociation = Globals.ThisAddIn.FileAssociations
-                            .Where((Func<FileAssociation, bool>)(fa => fa.Ext.ToLower() == "default")).FirstOrDefault();
+                            .Where(fa => fa.Ext.ToLower() == "default").FirstOrDefault();
 
                     var webUri = string.Empty;
                     // Browser and desktop entries each appear only when the chosen association
@@ -308,7 +308,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                 .Where(x => x.Ext.Contains(fileExtension)).FirstOrDefault();
                             if (fileAssociation == null)
                                 fileAssociation = Globals.ThisAddIn.FileAssociations
-                                    .Where((Func<FileAssociation, bool>)(fa => fa.Ext.ToLower() == "default")).FirstOrDefault();
+                                    .Where(fa => fa.Ext.ToLower() == "default").FirstOrDefault();
                             var webUri = string.Empty;
                             if (fileAssociation.Web != null)
                             {
@@ -435,7 +435,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // Pin data comes from the container's location, which for a document is its parent
             // folder rather than the document.
             var sharePointLocationInformationParent =
-                (SharePointLocationInformation)((IHandlerItem)containerLocation).LocationInformation;
+                (SharePointLocationInformation)containerLocation.LocationInformation;
             // The naming dialog is shown only when a title exists; an empty title leaves nothing
             // pinned and no message shown.
             if (!string.IsNullOrEmpty(title))

@@ -47,7 +47,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             #region extracting data from url
 
             var locationdata = new SharePointLocationInformation(locationUrl);
-            var containerlocation = await ((IContainerLocationProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationdata)).GetContainerLocation(locationdata);
+            var containerlocation = await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationdata).GetContainerLocation(locationdata);
             var folderdata = containerlocation;
             var folderName = await folderdata.GetTitle();
 
@@ -58,7 +58,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // A title on the selected link-list item takes precedence over the folder's
                     // own title. A failure while reading it is logged and the folder title is
                     // kept.
-                    var title = await (Task<object>)this._selectedLinkListItem?.FieldValues["Title"]?.GetValue() as string;
+                    var title = await this._selectedLinkListItem?.FieldValues["Title"]?.GetValue() as string;
                     if (string.IsNullOrEmpty(title).Equals(false))
                     {
                         folderName = title;
@@ -70,7 +70,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 Logger.LogError(exception, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath());
             }
 
-            var data = (SharePointLocationInformation)((IHandlerItem)folderdata).LocationInformation;
+            var data = (SharePointLocationInformation)folderdata.LocationInformation;
             #endregion
 
             // Nothing is pinned when no name can be found from either the folder title or the link
@@ -156,7 +156,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The dialog variable is declared before assignment so the close callback can capture
             // it and receive the window that raised it. The name shown is the text after the last
             // '/'.
-            dialog = (RadWindow)ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
+            dialog = ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
                                                                  fileAbsoluteUrl.Substring(fileAbsoluteUrl.LastIndexOf("/") + 1),
                                                                  1,
                                                                  result => this.DeleteFile((Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog)dialog, fileAbsoluteUrl, e));
@@ -175,7 +175,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var menuItem = ((RadMenuItem)eventArgs.OriginalSource).DataContext as TelerikMenuItem;
                     locationAbsoluteUrl = menuItem.ItemUrl;
                     RadWindow dialog = null;
-                    dialog = (RadWindow)ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
+                    dialog = ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle,
                                                                          locationAbsoluteUrl.Substring(locationAbsoluteUrl.LastIndexOf("/") + 1),
                                                                          1,
                                                                          result => this.DeleteFolder((Cytefen.Connect.WpfControls.ModalPopUps.ModalDialog)dialog, locationAbsoluteUrl));

@@ -241,7 +241,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         public async Task Instance_DisplaySearchResultAsync(object sender, EventArgs e)
         {
-            await Dispatcher.Invoke((Func<Task>)(async () =>
+            await Dispatcher.Invoke(async () =>
             {
                 StopSearch();
                 txtBlockNoItem.Visibility = Visibility.Collapsed;
@@ -251,7 +251,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 _filters.Clear();
                 _formStateHandler.Current.SearchValue = SearchTermTextBox.Text;
                 await SearchEverything();
-            }));
+            });
         }
 
         /// <summary>

@@ -1355,7 +1355,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // The link URL is resolved to its SharePoint container so the stored location
                     // is the serialized container, not the raw URL.
                     var location = new Cytefen.LocationData.SharePoint.LocationInfo.SharePointLocationInformation(newCompanylink.Url);
-                    var containerLocation = await ((IContainerLocationProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(location)).GetContainerLocation(location);
+                    var containerLocation = await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(location).GetContainerLocation(location);
 
                     var serializedlocation = containerLocation.Serialize();
                     string title = newCompanylink.Title;
@@ -1862,7 +1862,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 LoggerNew.LogVerbose("Link type is Sharepoint module");
                 var location = new Cytefen.LocationData.SharePoint.LocationInfo.SharePointLocationInformation(compPopUp.CompanyLinkUrl);
-                var containerLocation = await ((IContainerLocationProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(location)).GetContainerLocation(location);
+                var containerLocation = await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(location).GetContainerLocation(location);
 
                 var serializedlocation = containerLocation.Serialize();
 

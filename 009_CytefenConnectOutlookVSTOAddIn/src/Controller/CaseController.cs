@@ -192,7 +192,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             while (string.IsNullOrWhiteSpace(caseTitle as string) && retries-- >= 0)
             {
                 await Task.Delay(retryTimeOut);
-                newCaseItem = await ((IContainerLocationItemProvider)dataSource).GetContainerLocationItem(newCaseItem.LocationInformation);
+                newCaseItem = await dataSource.GetContainerLocationItem(newCaseItem.LocationInformation);
                 folderUrl = await newCaseItem.FieldValues["DocumentFolderRelativeUrl"].GetValue();
                 caseTitle = string.IsNullOrEmpty(caseTitleFieldName)
                     ? folderUrl
@@ -205,10 +205,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             // filled in the title.
             var folderLocationXml = await LocationBuilderFactory.CreatBuilder(
                 fileContainerLocationXml.Element("LocationInformationBuilder")).BuildAsync(newCaseItem, Globals.ThisAddIn.DataSourceProvider);
-            var folderLocationInformation = ((ISerializationProvider)dataSource).LocationInformationSerializer.DeSerialize(folderLocationXml);
+            var folderLocationInformation = dataSource.LocationInformationSerializer.DeSerialize(folderLocationXml);
             // Resolving the container confirms that the built location exists and returns its
             // canonical location information.
-            var folderContainer = await ((IContainerLocationProvider)dataSource).GetContainerLocation(folderLocationInformation).ConfigureAwait(false);
+            var folderContainer = await dataSource.GetContainerLocation(folderLocationInformation).ConfigureAwait(false);
             return folderContainer.LocationInformation;
         }
 
@@ -300,7 +300,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                 {
                     var uri = new Uri(containerLocationUrl);
                     var locationInformation = new SharePointLocationInformation(containerLocationUrl);
-                    var caseContainer = await ((IContainerLocationProvider)GetCaseListDataSource(containerLocationXml)).GetContainerLocation(locationInformation);
+                    var caseContainer = await GetCaseListDataSource(containerLocationXml).GetContainerLocation(locationInformation);
                     var containerProperties = await caseContainer.GetLocationHandlerFields();
 
                     var views = await caseContainer.GetLocationHandlerViews("Display");
@@ -401,7 +401,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                         var caseListDataSource =
                             Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(locationInformation);
                         var containerLocation =
-                            await ((IContainerLocationProvider)caseListDataSource).GetContainerLocation(
+                            await caseListDataSource.GetContainerLocation(
                                 locationInformation);
 
                         var caseListContainerFields = await containerLocation.GetLocationHandlerFields();

@@ -176,7 +176,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     // The item is re-read after the delay because the copy held from the upload
                     // predates the doc link field being filled in, and setting a value on that
                     // stale copy would be lost or rejected on save.
-                    attachmentUploadResult.UploadItem = await ((IContainerLocationItemProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(attachmentToUpdate.LocationInformation)).GetContainerLocationItem(attachmentToUpdate.LocationInformation);
+                    attachmentUploadResult.UploadItem = await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(attachmentToUpdate.LocationInformation).GetContainerLocationItem(attachmentToUpdate.LocationInformation);
                     await attachmentUploadResult.UploadItem.FieldValues["DocLink"].SetValue(emailUploadResult.UploadItem);
 
                     // The save is queued rather than awaited, so the caller owns these tasks and
@@ -214,11 +214,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             await Task.Delay(docLinkUpdateDelay);
 
             //get emailData
-            var emailItem = await ((IContainerLocationItemProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(emailUploadResult.UploadItem.LocationInformation)).GetContainerLocationItem(emailUploadResult.UploadItem.LocationInformation);
+            var emailItem = await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(emailUploadResult.UploadItem.LocationInformation).GetContainerLocationItem(emailUploadResult.UploadItem.LocationInformation);
             foreach (var item in attachmentItems)
             {
                 //get attachment data
-                var attachmentItem = await ((IContainerLocationItemProvider)Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(item.LocationInformation)).GetContainerLocationItem(item.LocationInformation);
+                var attachmentItem = await Globals.ThisAddIn.DataSourceProvider.GetDataSourceByLocationInformation(item.LocationInformation).GetContainerLocationItem(item.LocationInformation);
 
                 // Indexing throws if an attachment item has no DocLink field; unlike the
                 // per-attachment method there is no catch here, so one bad item stops the loop and

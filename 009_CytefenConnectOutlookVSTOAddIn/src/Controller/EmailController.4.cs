@@ -439,9 +439,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 			// The brushes are set through the add-in dispatcher, and Invoke blocks until they are
 			// assigned. This lets the method be called from a background continuation.
 			Globals.ThisAddIn.Dispatcher.Invoke(() => {
-				((IFolderItem)lsd).Background = System.Windows.Application.Current.TryFindResource("AddInFill") as SolidColorBrush;
-				((IFolderItem)lsd).RootFolderInitialsBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("#009895");
-				((IFolderItem)lsd).RecommendationItemBorder = System.Windows.Application.Current.TryFindResource("AddInControlHighLight") as SolidColorBrush;
+				lsd.Background = System.Windows.Application.Current.TryFindResource("AddInFill") as SolidColorBrush;
+				lsd.RootFolderInitialsBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("#009895");
+				lsd.RecommendationItemBorder = System.Windows.Application.Current.TryFindResource("AddInControlHighLight") as SolidColorBrush;
 			});
 
 			return lsd;
@@ -483,8 +483,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller {
 			// The brushes are set through the add-in dispatcher, and Invoke blocks until they are
 			// assigned.
 			Globals.ThisAddIn.Dispatcher.Invoke(() => {
-				((IFolderItem)lsd).Background = Brushes.Transparent;
-				((IFolderItem)lsd).RootFolderInitialsBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("#005798");
+				lsd.Background = Brushes.Transparent;
+				lsd.RootFolderInitialsBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("#005798");
 			});
 
 			return lsd;

@@ -95,7 +95,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._address;
 			set
 			{
-				if(object.Equals((object)this._address, (object)value))
+				if(object.Equals(this._address, value))
 					return;
 				this._address = value;
 				this.SignalPropertyChanged(nameof (Address));
@@ -107,7 +107,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._city;
 			set
 			{
-				if(object.Equals((object)this._city, (object)value))
+				if(object.Equals(this._city, value))
 					return;
 				this._city = value;
 				this.SignalPropertyChanged(nameof (City));
@@ -119,7 +119,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._country;
 			set
 			{
-				if(object.Equals((object)this._country, (object)value))
+				if(object.Equals(this._country, value))
 					return;
 				this._country = value;
 				this.SignalPropertyChanged(nameof (Country));
@@ -131,7 +131,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._postalCode;
 			set
 			{
-				if(object.Equals((object)this._postalCode, (object)value))
+				if(object.Equals(this._postalCode, value))
 					return;
 				this._postalCode = value;
 				this.SignalPropertyChanged(nameof (PostalCode));
@@ -143,7 +143,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._state;
 			set
 			{
-				if(object.Equals((object)this._state, (object)value))
+				if(object.Equals(this._state, value))
 					return;
 				this._state = value;
 				this.SignalPropertyChanged(nameof (State));
@@ -158,7 +158,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._addressId;
 			set
 			{
-				if(object.Equals((object)this._addressId, (object)value))
+				if(object.Equals(this._addressId, value))
 					return;
 				this._addressId = value;
 				this.SignalPropertyChanged(nameof (AddressId));
@@ -170,7 +170,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._roleId;
 			set
 			{
-				if(object.Equals((object)this._roleId, (object)value))
+				if(object.Equals(this._roleId, value))
 					return;
 				this._roleId = value;
 				this.SignalPropertyChanged(nameof (RoleId));
@@ -182,7 +182,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._roleMappingId;
 			set
 			{
-				if(object.Equals((object)this._roleMappingId, (object)value))
+				if(object.Equals(this._roleMappingId, value))
 					return;
 				this._roleMappingId = value;
 				this.SignalPropertyChanged(nameof (RoleMappingId));
@@ -194,7 +194,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._email1;
 			set
 			{
-				if(object.Equals((object)this._email1, (object)value))
+				if(object.Equals(this._email1, value))
 					return;
 				this._email1 = value;
 				this.SignalPropertyChanged(nameof (Email1));
@@ -210,7 +210,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._email1Id;
 			set
 			{
-				if(object.Equals((object)this._email1Id, (object)value))
+				if(object.Equals(this._email1Id, value))
 					return;
 				this._email1Id = value;
 				this.SignalPropertyChanged(nameof (Email1Id));
@@ -222,7 +222,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._email2;
 			set
 			{
-				if(object.Equals((object)this._email2, (object)value))
+				if(object.Equals(this._email2, value))
 					return;
 				this._email2 = value;
 				this.SignalPropertyChanged(nameof (Email2));
@@ -234,7 +234,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._email2Id;
 			set
 			{
-				if(object.Equals((object)this._email2Id, (object)value))
+				if(object.Equals(this._email2Id, value))
 					return;
 				this._email2Id = value;
 				this.SignalPropertyChanged(nameof (Email2Id));
@@ -246,7 +246,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._email3;
 			set
 			{
-				if(object.Equals((object)this._email3, (object)value))
+				if(object.Equals(this._email3, value))
 					return;
 				this._email3 = value;
 				this.SignalPropertyChanged(nameof (Email3));
@@ -258,7 +258,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._email3Id;
 			set
 			{
-				if(object.Equals((object)this._email3Id, (object)value))
+				if(object.Equals(this._email3Id, value))
 					return;
 				this._email3Id = value;
 				this.SignalPropertyChanged(nameof (Email3Id));
@@ -270,7 +270,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._phone1;
 			set
 			{
-				if(object.Equals((object)this._phone1, (object)value))
+				if(object.Equals(this._phone1, value))
 					return;
 				this._phone1 = value;
 				this.SignalPropertyChanged(nameof (Phone1));
@@ -282,7 +282,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._phone1Id;
 			set
 			{
-				if(object.Equals((object)this._phone1Id, (object)value))
+				if(object.Equals(this._phone1Id, value))
 					return;
 				this._phone1Id = value;
 				this.SignalPropertyChanged(nameof (Phone1Id));
@@ -294,7 +294,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._phone2;
 			set
 			{
-				if(object.Equals((object)this._phone2, (object)value))
+				if(object.Equals(this._phone2, value))
 					return;
 				this._phone2 = value;
 				this.SignalPropertyChanged(nameof (Phone2));
@@ -306,7 +306,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._phone2Id;
 			set
 			{
-				if(object.Equals((object)this._phone2Id, (object)value))
+				if(object.Equals(this._phone2Id, value))
 					return;
 				this._phone2Id = value;
 				this.SignalPropertyChanged(nameof (Phone2Id));
@@ -318,7 +318,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._phone3;
 			set
 			{
-				if(object.Equals((object)this._phone3, (object)value))
+				if(object.Equals(this._phone3, value))
 					return;
 				this._phone3 = value;
 				this.SignalPropertyChanged(nameof (Phone3));
@@ -330,7 +330,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._phone3Id;
 			set
 			{
-				if(object.Equals((object)this._phone3Id, (object)value))
+				if(object.Equals(this._phone3Id, value))
 					return;
 				this._phone3Id = value;
 				this.SignalPropertyChanged(nameof (Phone3Id));
@@ -342,7 +342,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._webAddress1;
 			set
 			{
-				if(object.Equals((object)this._webAddress1, (object)value))
+				if(object.Equals(this._webAddress1, value))
 					return;
 				this._webAddress1 = value;
 				this.SignalPropertyChanged(nameof (WebAddress1));
@@ -354,7 +354,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._webAddress1Id;
 			set
 			{
-				if(object.Equals((object)this._webAddress1Id, (object)value))
+				if(object.Equals(this._webAddress1Id, value))
 					return;
 				this._webAddress1Id = value;
 				this.SignalPropertyChanged(nameof (WebAddress1Id));
@@ -366,7 +366,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._webAddress2;
 			set
 			{
-				if(object.Equals((object)this._webAddress2, (object)value))
+				if(object.Equals(this._webAddress2, value))
 					return;
 				this._webAddress2 = value;
 				this.SignalPropertyChanged(nameof (WebAddress2));
@@ -378,7 +378,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._webAddress2Id;
 			set
 			{
-				if(object.Equals((object)this._webAddress2Id, (object)value))
+				if(object.Equals(this._webAddress2Id, value))
 					return;
 				this._webAddress2Id = value;
 				this.SignalPropertyChanged(nameof (WebAddress2Id));
@@ -390,7 +390,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._emailDomain1;
 			set
 			{
-				if(object.Equals((object)this._emailDomain1, (object)value))
+				if(object.Equals(this._emailDomain1, value))
 					return;
 				this._emailDomain1 = value;
 				this.SignalPropertyChanged(nameof (EmailDomain1));
@@ -402,7 +402,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._emailDomain1Id;
 			set
 			{
-				if(object.Equals((object)this._emailDomain1Id, (object)value))
+				if(object.Equals(this._emailDomain1Id, value))
 					return;
 				this._emailDomain1Id = value;
 				this.SignalPropertyChanged(nameof (EmailDomain1Id));
@@ -414,7 +414,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._id;
 			set
 			{
-				if(object.Equals((object)this._id, (object)value))
+				if(object.Equals(this._id, value))
 					return;
 				this._id = value;
 				this.SignalPropertyChanged(nameof (Id));
@@ -426,7 +426,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._companyName;
 			set
 			{
-				if(object.Equals((object)this._companyName, (object)value))
+				if(object.Equals(this._companyName, value))
 					return;
 				this._companyName = value;
 				this.SignalPropertyChanged(nameof (CompanyName));
@@ -438,7 +438,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._organizationNumber;
 			set
 			{
-				if(object.Equals((object)this._organizationNumber, (object)value))
+				if(object.Equals(this._organizationNumber, value))
 					return;
 				this._organizationNumber = value;
 				this.SignalPropertyChanged(nameof (OrganizationNumber));
@@ -453,7 +453,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._parentCompanyId;
 			set
 			{
-				if(object.Equals((object)this._parentCompanyId, (object)value))
+				if(object.Equals(this._parentCompanyId, value))
 					return;
 				this._parentCompanyId = value;
 				this.SignalPropertyChanged(nameof (ParentCompanyId));
@@ -465,7 +465,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._masterStatus;
 			set
 			{
-				if(object.Equals((object)this._masterStatus, (object)value))
+				if(object.Equals(this._masterStatus, value))
 					return;
 				this._masterStatus = value;
 				this.SignalPropertyChanged(nameof (MasterStatus));
@@ -477,7 +477,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._statusId;
 			set
 			{
-				if(object.Equals((object)this._statusId, (object)value))
+				if(object.Equals(this._statusId, value))
 					return;
 				this._statusId = value;
 				this.SignalPropertyChanged(nameof (StatusId));
@@ -489,7 +489,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._notes;
 			set
 			{
-				if(object.Equals((object)this._notes, (object)value))
+				if(object.Equals(this._notes, value))
 					return;
 				this._notes = value;
 				this.SignalPropertyChanged(nameof (Notes));
@@ -501,7 +501,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._textField1;
 			set
 			{
-				if(object.Equals((object)this._textField1, (object)value))
+				if(object.Equals(this._textField1, value))
 					return;
 				this._textField1 = value;
 				this.SignalPropertyChanged(nameof (TextField1));
@@ -513,7 +513,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._textField2;
 			set
 			{
-				if(object.Equals((object)this._textField2, (object)value))
+				if(object.Equals(this._textField2, value))
 					return;
 				this._textField2 = value;
 				this.SignalPropertyChanged(nameof (TextField2));
@@ -525,7 +525,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._textField3;
 			set
 			{
-				if(object.Equals((object)this._textField3, (object)value))
+				if(object.Equals(this._textField3, value))
 					return;
 				this._textField3 = value;
 				this.SignalPropertyChanged(nameof (TextField3));
@@ -537,7 +537,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._textField4;
 			set
 			{
-				if(object.Equals((object)this._textField4, (object)value))
+				if(object.Equals(this._textField4, value))
 					return;
 				this._textField4 = value;
 				this.SignalPropertyChanged(nameof (TextField4));
@@ -549,7 +549,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._textField5;
 			set
 			{
-				if(object.Equals((object)this._textField5, (object)value))
+				if(object.Equals(this._textField5, value))
 					return;
 				this._textField5 = value;
 				this.SignalPropertyChanged(nameof (TextField5));
@@ -565,7 +565,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._numberField1;
 			set
 			{
-				if(object.Equals((object)this._numberField1, (object)value))
+				if(object.Equals(this._numberField1, value))
 					return;
 				this._numberField1 = value;
 				this.SignalPropertyChanged(nameof (NumberField1));
@@ -577,7 +577,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._numberField2;
 			set
 			{
-				if(object.Equals((object)this._numberField2, (object)value))
+				if(object.Equals(this._numberField2, value))
 					return;
 				this._numberField2 = value;
 				this.SignalPropertyChanged(nameof (NumberField2));
@@ -589,7 +589,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._numberField3;
 			set
 			{
-				if(object.Equals((object)this._numberField3, (object)value))
+				if(object.Equals(this._numberField3, value))
 					return;
 				this._numberField3 = value;
 				this.SignalPropertyChanged(nameof (NumberField3));
@@ -601,7 +601,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._numberField4;
 			set
 			{
-				if(object.Equals((object)this._numberField4, (object)value))
+				if(object.Equals(this._numberField4, value))
 					return;
 				this._numberField4 = value;
 				this.SignalPropertyChanged(nameof (NumberField4));
@@ -613,7 +613,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._numberField5;
 			set
 			{
-				if(object.Equals((object)this._numberField5, (object)value))
+				if(object.Equals(this._numberField5, value))
 					return;
 				this._numberField5 = value;
 				this.SignalPropertyChanged(nameof (NumberField5));
@@ -629,7 +629,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._floatField1;
 			set
 			{
-				if(object.Equals((object)this._floatField1, (object)value))
+				if(object.Equals(this._floatField1, value))
 					return;
 				this._floatField1 = value;
 				this.SignalPropertyChanged(nameof (FloatField1));
@@ -641,7 +641,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._floatField2;
 			set
 			{
-				if(object.Equals((object)this._floatField2, (object)value))
+				if(object.Equals(this._floatField2, value))
 					return;
 				this._floatField2 = value;
 				this.SignalPropertyChanged(nameof (FloatField2));
@@ -653,7 +653,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._floatField3;
 			set
 			{
-				if(object.Equals((object)this._floatField3, (object)value))
+				if(object.Equals(this._floatField3, value))
 					return;
 				this._floatField3 = value;
 				this.SignalPropertyChanged(nameof (FloatField3));
@@ -665,7 +665,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._floatField4;
 			set
 			{
-				if(object.Equals((object)this._floatField4, (object)value))
+				if(object.Equals(this._floatField4, value))
 					return;
 				this._floatField4 = value;
 				this.SignalPropertyChanged(nameof (FloatField4));
@@ -677,7 +677,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._floatField5;
 			set
 			{
-				if(object.Equals((object)this._floatField5, (object)value))
+				if(object.Equals(this._floatField5, value))
 					return;
 				this._floatField5 = value;
 				this.SignalPropertyChanged(nameof (FloatField5));
@@ -693,7 +693,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._dateField1;
 			set
 			{
-				if(object.Equals((object)this._dateField1, (object)value))
+				if(object.Equals(this._dateField1, value))
 					return;
 				this._dateField1 = value;
 				this.SignalPropertyChanged(nameof (DateField1));
@@ -705,7 +705,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._dateField2;
 			set
 			{
-				if(object.Equals((object)this._dateField2, (object)value))
+				if(object.Equals(this._dateField2, value))
 					return;
 				this._dateField2 = value;
 				this.SignalPropertyChanged(nameof (DateField2));
@@ -717,7 +717,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._dateField3;
 			set
 			{
-				if(object.Equals((object)this._dateField3, (object)value))
+				if(object.Equals(this._dateField3, value))
 					return;
 				this._dateField3 = value;
 				this.SignalPropertyChanged(nameof (DateField3));
@@ -729,7 +729,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._dateField4;
 			set
 			{
-				if(object.Equals((object)this._dateField4, (object)value))
+				if(object.Equals(this._dateField4, value))
 					return;
 				this._dateField4 = value;
 				this.SignalPropertyChanged(nameof (DateField4));
@@ -741,7 +741,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._dateField5;
 			set
 			{
-				if(object.Equals((object)this._dateField5, (object)value))
+				if(object.Equals(this._dateField5, value))
 					return;
 				this._dateField5 = value;
 				this.SignalPropertyChanged(nameof (DateField5));

@@ -29,7 +29,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._contactName;
 			set
 			{
-				if(object.Equals((object)this._contactName, (object)value))
+				if(object.Equals(this._contactName, value))
 					return;
 				this._contactName = value;
 				this.SignalPropertyChanged(nameof (ContactName));
@@ -41,7 +41,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._emailId;
 			set
 			{
-				if(object.Equals((object)this._emailId, (object)value))
+				if(object.Equals(this._emailId, value))
 					return;
 				this._emailId = value;
 				this.SignalPropertyChanged(nameof (EmailId));
@@ -53,7 +53,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._conversationId;
 			set
 			{
-				if(object.Equals((object)this._conversationId, (object)value))
+				if(object.Equals(this._conversationId, value))
 					return;
 				this._conversationId = value;
 				this.SignalPropertyChanged(nameof (ConversationId));
@@ -69,7 +69,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._sentReceivedDate;
 			set
 			{
-				if(object.Equals((object)this._sentReceivedDate, (object)value))
+				if(object.Equals(this._sentReceivedDate, value))
 					return;
 				this._sentReceivedDate = value;
 				this.SignalPropertyChanged(nameof (SentReceivedDate));
@@ -81,7 +81,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._hasAttachment;
 			set
 			{
-				if(object.Equals((object)this._hasAttachment, (object)value))
+				if(object.Equals(this._hasAttachment, value))
 					return;
 				this._hasAttachment = value;
 				this.SignalPropertyChanged(nameof (HasAttachment));
@@ -93,7 +93,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._documentUrl;
 			set
 			{
-				if(object.Equals((object)this._documentUrl, (object)value))
+				if(object.Equals(this._documentUrl, value))
 					return;
 				this._documentUrl = value;
 				this.SignalPropertyChanged(nameof (DocumentUrl));
@@ -105,7 +105,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._documentType;
 			set
 			{
-				if(object.Equals((object)this._documentType, (object)value))
+				if(object.Equals(this._documentType, value))
 					return;
 				this._documentType = value;
 				this.SignalPropertyChanged(nameof (DocumentType));
@@ -120,7 +120,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._companyId;
 			set
 			{
-				if(object.Equals((object)this._companyId, (object)value))
+				if(object.Equals(this._companyId, value))
 					return;
 				this._companyId = value;
 				this.SignalPropertyChanged(nameof (CompanyId));
@@ -132,7 +132,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._companyName;
 			set
 			{
-				if(object.Equals((object)this._companyName, (object)value))
+				if(object.Equals(this._companyName, value))
 					return;
 				this._companyName = value;
 				this.SignalPropertyChanged(nameof (CompanyName));
@@ -144,7 +144,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._documentName;
 			set
 			{
-				if(object.Equals((object)this._documentName, (object)value))
+				if(object.Equals(this._documentName, value))
 					return;
 				this._documentName = value;
 				this.SignalPropertyChanged(nameof (DocumentName));
@@ -156,7 +156,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._folderUrl;
 			set
 			{
-				if(object.Equals((object)this._folderUrl, (object)value))
+				if(object.Equals(this._folderUrl, value))
 					return;
 				this._folderUrl = value;
 				this.SignalPropertyChanged(nameof (FolderUrl));
@@ -168,7 +168,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._webUrl;
 			set
 			{
-				if(object.Equals((object)this._webUrl, (object)value))
+				if(object.Equals(this._webUrl, value))
 					return;
 				this._webUrl = value;
 				this.SignalPropertyChanged(nameof (WebUrl));
@@ -180,7 +180,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._fileItemGuid;
 			set
 			{
-				if(object.Equals((object)this._fileItemGuid, (object)value))
+				if(object.Equals(this._fileItemGuid, value))
 					return;
 				this._fileItemGuid = value;
 				this.SignalPropertyChanged(nameof (FileItemGuid));
@@ -192,7 +192,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._clientId;
 			set
 			{
-				if(object.Equals((object)this._clientId, (object)value))
+				if(object.Equals(this._clientId, value))
 					return;
 				this._clientId = value;
 				this.SignalPropertyChanged(nameof (ClientId));

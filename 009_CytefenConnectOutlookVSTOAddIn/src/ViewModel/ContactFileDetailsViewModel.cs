@@ -17,7 +17,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._contactFileResults;
 			set
 			{
-				if(object.Equals((object)this._contactFileResults, (object)value))
+				if(object.Equals(this._contactFileResults, value))
 					return;
 				this._contactFileResults = value;
 				this.SignalPropertyChanged(nameof (ContactFileResults));

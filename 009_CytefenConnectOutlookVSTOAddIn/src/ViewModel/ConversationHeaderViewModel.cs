@@ -17,7 +17,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._headerInfoVisibility;
 			set
 			{
-				if(object.Equals((object)this._headerInfoVisibility, (object)value))
+				if(object.Equals(this._headerInfoVisibility, value))
 					return;
 				this._headerInfoVisibility = value;
 				this.SignalPropertyChanged(nameof (HeaderInfoVisibility));
@@ -29,7 +29,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._headerInfo;
 			set
 			{
-				if(object.Equals((object)this._headerInfo, (object)value))
+				if(object.Equals(this._headerInfo, value))
 					return;
 				this._headerInfo = value;
 				this.SignalPropertyChanged(nameof (HeaderInfo));

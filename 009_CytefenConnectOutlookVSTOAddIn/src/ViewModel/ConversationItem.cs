@@ -32,17 +32,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._selected;
 			set
 			{
-				if(object.Equals((object)this._selected, (object)value))
+				if(object.Equals(this._selected, value))
 					return;
 				this._selected = value;
 				// Selected gives a light grey fill with a white border, and unselected the
 				// reverse, so the item keeps its outline either way.
 				this.BackgroundColor = this._selected
-					? new SolidColorBrush(Color.FromRgb((byte)237, (byte)237, (byte)237))
+					? new SolidColorBrush(Color.FromRgb(237, 237, 237))
 					: new SolidColorBrush(Colors.White);
 				this.BorderColor = this._selected
 					? new SolidColorBrush(Colors.White)
-					: new SolidColorBrush(Color.FromRgb((byte)237, (byte)237, (byte)237));
+					: new SolidColorBrush(Color.FromRgb(237, 237, 237));
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._backgroundColor ?? new SolidColorBrush(Colors.White);
 			set
 			{
-				if(object.Equals((object)this._backgroundColor, (object)value))
+				if(object.Equals(this._backgroundColor, value))
 					return;
 				this._backgroundColor = value;
 				this.SignalPropertyChanged(nameof (BackgroundColor));
@@ -63,10 +63,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 		public SolidColorBrush BorderColor
 		{
 			get => this._borderColor ??
-			       new SolidColorBrush(Color.FromRgb((byte)237, (byte)237, (byte)237));
+			       new SolidColorBrush(Color.FromRgb(237, 237, 237));
 			set
 			{
-				if(object.Equals((object)this._borderColor, (object)value))
+				if(object.Equals(this._borderColor, value))
 					return;
 				this._borderColor = value;
 				this.SignalPropertyChanged(nameof (BorderColor));

@@ -22,7 +22,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._type;
 			set
 			{
-				if(object.Equals((object)this._type, (object)value))
+				if(object.Equals(this._type, value))
 					return;
 				this._type = value;
 				this.SignalPropertyChanged(nameof (Type));
@@ -34,7 +34,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._typeWithCount;
 			set
 			{
-				if(object.Equals((object)this._typeWithCount, (object)value))
+				if(object.Equals(this._typeWithCount, value))
 					return;
 				this._typeWithCount = value;
 				this.SignalPropertyChanged(nameof (TypeWithCount));
@@ -46,7 +46,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._isChecked;
 			set
 			{
-				if(object.Equals((object)this._isChecked, (object)value))
+				if(object.Equals(this._isChecked, value))
 					return;
 				this._isChecked = value;
 				this.SignalPropertyChanged(nameof (IsChecked));
@@ -62,7 +62,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._refiners;
 			set
 			{
-				if(object.Equals((object)this._refiners, (object)value))
+				if(object.Equals(this._refiners, value))
 					return;
 				this._refiners = value;
 				this.SignalPropertyChanged(nameof (Refiners));
@@ -74,7 +74,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._refinerName;
 			set
 			{
-				if(object.Equals((object)this._refinerName, (object)value))
+				if(object.Equals(this._refinerName, value))
 					return;
 				this._refinerName = value;
 				this.SignalPropertyChanged(nameof (RefinerName));

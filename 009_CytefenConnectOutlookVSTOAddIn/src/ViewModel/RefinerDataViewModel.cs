@@ -26,7 +26,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._refinerData;
 			set
 			{
-				if(object.Equals((object)this._refinerData, (object)value))
+				if(object.Equals(this._refinerData, value))
 					return;
 				this._refinerData = value;
 				this.SignalPropertyChanged(nameof (RefinerData));
@@ -38,7 +38,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._showMore;
 			set
 			{
-				if(object.Equals((object)this._showMore, (object)value))
+				if(object.Equals(this._showMore, value))
 					return;
 				this._showMore = value;
 				this.SignalPropertyChanged(nameof (ShowMore));
@@ -54,7 +54,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._refinerShowMore;
 			set
 			{
-				if(object.Equals((object)this._refinerShowMore, (object)value))
+				if(object.Equals(this._refinerShowMore, value))
 					return;
 				this._refinerShowMore = value;
 				this.SignalPropertyChanged(nameof (RefinerShowMore));
@@ -66,7 +66,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._refinerShowLess;
 			set
 			{
-				if(object.Equals((object)this._refinerShowLess, (object)value))
+				if(object.Equals(this._refinerShowLess, value))
 					return;
 				this._refinerShowLess = value;
 				this.SignalPropertyChanged(nameof (RefinerShowLess));
@@ -78,7 +78,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._title;
 			set
 			{
-				if(object.Equals((object)this._title, (object)value))
+				if(object.Equals(this._title, value))
 					return;
 				this._title = value;
 				this.SignalPropertyChanged(nameof (Title));
@@ -94,7 +94,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 			get => this._refinerDataAll;
 			set
 			{
-				if(object.Equals((object)this._refinerDataAll, (object)value))
+				if(object.Equals(this._refinerDataAll, value))
 					return;
 				this._refinerDataAll = value;
 				this.SignalPropertyChanged(nameof (RefinerDataAll));

@@ -161,8 +161,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                     IsMultipleSelected = true;
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        HideRecommmendationEvent?.Invoke((object)sender, (System.EventArgs)e);
-                        ShowMultipleLogEmailEvent?.Invoke((object)sender, (System.EventArgs)e);
+                        HideRecommmendationEvent?.Invoke(sender, e);
+                        ShowMultipleLogEmailEvent?.Invoke(sender, e);
                     }));
                 }
                 else
@@ -334,7 +334,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                 // Details are raised first so the following recommendation and log handlers see
                 // the selected mail.
                 this.Dispatcher.Invoke(new Action(() => { ShowSelectedMailDetails(emailLogEventArgs); }));
-                this.Dispatcher.Invoke(new Action(() => { ShowRecommendationEvent?.Invoke((object)this, eventArgs); ShowLogEmailEvent?.Invoke((object)this, eventArgs); }));
+                this.Dispatcher.Invoke(new Action(() => { ShowRecommendationEvent?.Invoke(this, eventArgs); ShowLogEmailEvent?.Invoke(this, eventArgs); }));
                 
             }
         }
@@ -355,7 +355,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         /// <param name="e"></param>
         protected virtual void ShowSelectedMailDetails(EventArgs e)
         {
-            NotificationEmailClickEvent?.Invoke((object)this, e);
+            NotificationEmailClickEvent?.Invoke(this, e);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         /// <param name="e"></param>
         protected virtual void ShowLoggedNotificationMessage(EventArgs e)
         {
-            LoggedNotificationMessageEvent?.Invoke((object)this, e);
+            LoggedNotificationMessageEvent?.Invoke(this, e);
         }
 
         private void UnloggedMailResult_SelectionChanged(object sender, Telerik.Windows.Controls.SelectionChangeEventArgs e)
@@ -415,9 +415,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                     IsMultipleSelected = true;
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        HideRecommmendationEvent?.Invoke((object)sender, (System.EventArgs)e);
-                        ShowMultipleLogEmailEvent?.Invoke((object)sender, (System.EventArgs)e);
-                        EmaiLogSuccessEvent?.Invoke((object)sender, (System.EventArgs)e);
+                        HideRecommmendationEvent?.Invoke(sender, e);
+                        ShowMultipleLogEmailEvent?.Invoke(sender, e);
+                        EmaiLogSuccessEvent?.Invoke(sender, e);
                     }));
                 }
                 else
@@ -427,8 +427,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
                     // raising inside disptacher invoke method to fix date time issue
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        ShowRecommendationEvent?.Invoke((object)sender, (System.EventArgs)e);
-                        ShowLogEmailEvent?.Invoke((object)sender, (System.EventArgs)e);
+                        ShowRecommendationEvent?.Invoke(sender, e);
+                        ShowLogEmailEvent?.Invoke(sender, e);
                         // With a single id the last index is 0, so this is the only selected mail.
                         EventArguments.EmailLogEventArgs emailLogEventArgs = new EventArguments.EmailLogEventArgs(unloggedmailItemId[unloggedmailItemId.Count - 1], true);
                         ShowSelectedMailDetails(emailLogEventArgs);
