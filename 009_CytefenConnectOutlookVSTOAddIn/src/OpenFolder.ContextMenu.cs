@@ -19,7 +19,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 {
     /// <summary>
     /// The right-click menus of the grid (GridContextMenu) and the folder tree (TreeViewContextMenu): their items
-    /// are filled when they open, from the clicked row (CreateFavoriteMenu) or else the defaults (OpenFolder.3), and
+    /// are filled when they open, from the clicked row (CreateFavoriteMenu) or else the defaults (OpenFolder.GridAndTreeData), and
     /// a click hands the menu item on to the action its text names. The grid's selection fills FileLocationPathList,
     /// which the toolbar's buttons act on, and "New folder" (menu item or the button in grdNewFolderMenu) creates a folder.
     /// </summary>

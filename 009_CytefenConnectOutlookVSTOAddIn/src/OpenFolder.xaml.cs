@@ -319,7 +319,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             return fileDetails.Split('/').Last();
         }
-#if false // repeat of TelerikSearchGrid_DragDropCompleted: the one built is OpenFolder.13.xaml.cs (the fuller one: drags the downloaded files out)
+#if false // repeat of TelerikSearchGrid_DragDropCompleted: the one built is OpenFolder.SearchDataAndDrops.cs (the fuller one: drags the downloaded files out)
         private async void TelerikSearchGrid_DragDropCompleted(object sender, DragDropCompletedEventArgs args)
         {
             if (DownloadTaskDragDrop == null)

@@ -93,7 +93,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             List<IUploadStatus> uploadResults = await uploadTask.ConfigureAwait(true);
             // Awaited after this upload finishes so the shared task list is processed with this
             // upload's task already complete.
-#if OLDER_VERSION // left out of the build: drains the send/archive queue (EmailQueueUtility), which exists nowhere and which nothing in this program fills; see ProcessUploadEmailTasksAsync in EmailController.5
+#if OLDER_VERSION // left out of the build: drains the send/archive queue (EmailQueueUtility), which exists nowhere and which nothing in this program fills; see ProcessUploadEmailTasksAsync in EmailController.HistoryAndPinnedFolders
             await ProcessUploadEmailTasksAsync().ConfigureAwait(true);
 #endif
             // Only the first status decides success; an empty or null result, or a first entry

@@ -4,7 +4,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel
 {
     /// <summary>
     /// One entry of the open-folder context menus (folder tree, favourites, grid rows): the text shown and the
-    /// SharePoint addresses the clicked entry acts on (OpenFolder.4/.8/.9 read them from the menu item's DataContext).
+    /// SharePoint addresses the clicked entry acts on (OpenFolder.ItemActionsAndTrees/.8/.9 read them from the menu item's DataContext).
     /// </summary>
     public class TelerikMenuItem
     {

@@ -5,7 +5,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 {
     /// <summary>
     /// The header of a home-screen panel: the expand/collapse icon the pane switches
-    /// (CytefenAdxOlForm.4 sets "Image-Collapse" / "Image-Expand"); the panel's header shows it.
+    /// (CytefenAdxOlForm.ContainerEvents sets "Image-Collapse" / "Image-Expand"); the panel's header shows it.
     /// </summary>
     public class PanelHeaderViewModel : INotifyPropertyChanged
     {

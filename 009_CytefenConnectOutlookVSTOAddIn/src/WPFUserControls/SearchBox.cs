@@ -6,7 +6,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 {
     /// <summary>
     /// The home screen's search box: the search term and the navigate, sort and filter-menu buttons whose
-    /// visibility the container switches (TopBarAndContainer, CytefenAdxOlForm.3).
+    /// visibility the container switches (TopBarAndContainer, CytefenAdxOlForm.NotificationsAndViews).
     /// Written from its callers: the first commit holds no view for it.
     /// </summary>
     public class SearchBox : UserControl

@@ -302,7 +302,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return DefaultValuesContextFactory.Create(contactsToUpdate, emailLoggingData, jobTitlePosition, sender);
         }
 
-#if OLDER_VERSION // left out of the build: an inspector-window version of the overwrite prompt that nothing calls (the built prompt is the overload in EmailController.9); it needs ApplicationControllerHelper and ShowModalPopUpAsync, which exist nowhere
+#if OLDER_VERSION // left out of the build: an inspector-window version of the overwrite prompt that nothing calls (the built prompt is the overload in EmailController.ContactDetailsAndOverwrite); it needs ApplicationControllerHelper and ShowModalPopUpAsync, which exist nowhere
         /// <summary>
         /// Disables the main window's context menu and log button, then shows the overwrite pop-up
         /// for files that already exist. The collection may be null, and then the pop-up gets an

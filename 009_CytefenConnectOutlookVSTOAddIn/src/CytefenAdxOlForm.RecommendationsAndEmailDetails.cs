@@ -333,7 +333,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     }
                 }
 
-#if OLDER_VERSION // left out of the build: the live indexing of an older version (OutlookEmailParser.OutlookEmailParser.ParseOutlookMailItemAsync/GetParsedMailModel, LiveIndexingControlViewModel, ConversationHeaderViewModel.ProcessMailConversationHistory) exists nowhere: 010's parser (EmailParser) only builds log data (GetMailLogDataAsync); the conversation history is read by GetConversationHistory (CytefenAdxOlForm.4) below
+#if OLDER_VERSION // left out of the build: the live indexing of an older version (OutlookEmailParser.OutlookEmailParser.ParseOutlookMailItemAsync/GetParsedMailModel, LiveIndexingControlViewModel, ConversationHeaderViewModel.ProcessMailConversationHistory) exists nowhere: 010's parser (EmailParser) only builds log data (GetMailLogDataAsync); the conversation history is read by GetConversationHistory (CytefenAdxOlForm.ContainerEvents) below
                 if (selectedMail != null)
                 {
                     // Parsing, live indexing and conversation history run as a fire-and-forget
@@ -458,7 +458,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                             mainWindow.ucContainer.LoggedEmailDetailsSubject;
 #endif
                         // The logged mail is the one entry of LoggedSuccessEmailViewModel, as in the older
-                        // GetConversationHistory (CytefenAdxOlForm.6), which then refreshed its case title.
+                        // GetConversationHistory (CytefenAdxOlForm.SelectionAndFileMenus), which then refreshed its case title.
                         LoggedSuccessEmailViewModel.Clear();
                         LoggedSuccessEmailViewModel.Add(loggedEmailViewModel);
                     }));

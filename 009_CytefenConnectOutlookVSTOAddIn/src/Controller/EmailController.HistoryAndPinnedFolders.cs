@@ -632,7 +632,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             return (entryIdList, rowKeyList);
         }
 
-#if OLDER_VERSION // left out of the build: an older version of CreateOrGetContactAsync (EmailController.7, built); it needs EmailBackendHelper and a Contact with Text/LocationPath, which exist nowhere
+#if OLDER_VERSION // left out of the build: an older version of CreateOrGetContactAsync (EmailController.Contacts, built); it needs EmailBackendHelper and a Contact with Text/LocationPath, which exist nowhere
         public static async Task<Contact> AddOrGetContactDetailsAsync(MailItem eMail)
         {
             Contact returnContact = null;
@@ -660,7 +660,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         }
 #endif
 
-#if OLDER_VERSION // left out of the build: an older copy, under another name, of GetContactsFromEmailDataAsync (EmailController.7, the built one; its caller in EmailController.2 now calls that); this one needs EmailBackendHelper, EmailEntity and Cytefen.ServiceModel.DefaultValues, which exist nowhere
+#if OLDER_VERSION // left out of the build: an older copy, under another name, of GetContactsFromEmailDataAsync (EmailController.Contacts, the built one; its caller in EmailController.ProcessUpload now calls that); this one needs EmailBackendHelper, EmailEntity and Cytefen.ServiceModel.DefaultValues, which exist nowhere
         private static async Task<DefaultValuesContext> GetDefaultValuesContextAsync(MailItem mailItem, EmailLoggingData emailLoggingData, bool isCase)
         {
             var entityIds = emailLoggingData?.Entity1Ids;

@@ -36,7 +36,7 @@ namespace Cytefen.Connect.Explorer.Modal
 {
     /// <summary>
     /// The methods the other pieces call and did not hold. Where the add-in's own copy of this screen
-    /// (009 OpenFolder / CytefenAdxOlForm.2) has them, they follow its logic on this screen's fields.
+    /// (009 OpenFolder / CytefenAdxOlForm.Navigation) has them, they follow its logic on this screen's fields.
     /// </summary>
     public partial class CytefenExplorerModal
     {
@@ -626,7 +626,7 @@ namespace Cytefen.Connect.Explorer.Modal
         }
 
         /// <summary>
-        /// The create-folder closure (CytefenExplorerModal.4) reloads the container that the form
+        /// The create-folder closure (CytefenExplorerModal.Closures) reloads the container that the form
         /// state holds.
         /// </summary>
         private Task ReloadOpenFolderItems(bool? getContainer)
@@ -640,7 +640,7 @@ namespace Cytefen.Connect.Explorer.Modal
         }
 
         /// <summary>
-        /// The rename closure (CytefenExplorerModal.4) reloads the open folder, which holds the renamed
+        /// The rename closure (CytefenExplorerModal.Closures) reloads the open folder, which holds the renamed
         /// file or folder.
         /// </summary>
         private Task ReloadOpenFolderItems(SharePointLocationType locationType)
@@ -649,7 +649,7 @@ namespace Cytefen.Connect.Explorer.Modal
         }
 
         /// <summary>
-        /// The search closure of CytefenExplorerModal.4: the screen it shows results on, and whether the
+        /// The search closure of CytefenExplorerModal.Closures: the screen it shows results on, and whether the
         /// search came from the back button.
         /// </summary>
         private sealed partial class SearchViewClosure

@@ -131,7 +131,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         #endregion
 
-#if OLDER_VERSION // left out of the build: an older version of the drop on a logged mail's folder (ExplorerUtilities, ItemUploadController and the drop-folder fields exist nowhere); the built handler for TopBarAndContainer.FolderDrop is GrdRecommendedFolderDrop_OnDrop (CytefenAdxOlForm.8)
+#if OLDER_VERSION // left out of the build: an older version of the drop on a logged mail's folder (ExplorerUtilities, ItemUploadController and the drop-folder fields exist nowhere); the built handler for TopBarAndContainer.FolderDrop is GrdRecommendedFolderDrop_OnDrop (CytefenAdxOlForm.RecommendationsAndEmailDetails)
         async private void LoggedEmailDetails_OnFolderDrop(object sender, System.Windows.DragEventArgs e)
         {
             try
@@ -249,7 +249,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         }
 #endif
 
-#if OLDER_VERSION // left out of the build: an older version of the recommendation-tree upload (ItemUploadController exists nowhere); the built upload for a drop on a suggested folder is GrdRecommendedFolderDrop_OnDrop (CytefenAdxOlForm.13), attached to TopBarAndContainer.TreeViewDrop/TreeViewUploadButtonClick
+#if OLDER_VERSION // left out of the build: an older version of the recommendation-tree upload (ItemUploadController exists nowhere); the built upload for a drop on a suggested folder is GrdRecommendedFolderDrop_OnDrop (CytefenAdxOlForm.QuickAccessClicks), attached to TopBarAndContainer.TreeViewDrop/TreeViewUploadButtonClick
         async private void TreeView_EmailUploadHandler(object sender, EventArgs e)
         {
             try

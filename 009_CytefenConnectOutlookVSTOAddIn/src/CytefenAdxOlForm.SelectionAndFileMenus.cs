@@ -395,7 +395,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
         }
 
-#if OLDER_VERSION // left out of the build: the check box of an upload list that no view has; UploadMailsViewModel (ViewModel/) has no EmailSizeExceeded or other size member, and the open-folder view fills SelectedEmails itself (CytefenAdxOlForm.4)
+#if OLDER_VERSION // left out of the build: the check box of an upload list that no view has; UploadMailsViewModel (ViewModel/) has no EmailSizeExceeded or other size member, and the open-folder view fills SelectedEmails itself (CytefenAdxOlForm.ContainerEvents)
         private void UploadMailsListBox_OnCheckBoxChecked(object sender, RoutedEventArgs e)
         {
             var selectedMail = (sender as System.Windows.Controls.CheckBox)?.DataContext as UploadMailsViewModel;

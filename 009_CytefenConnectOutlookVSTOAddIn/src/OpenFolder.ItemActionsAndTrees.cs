@@ -126,7 +126,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
 
             ModalDialog dialog = null;
-#if OLDER_VERSION // left out of the build: an older delete: SharePointDeletableItem, FileOperations.DeleteFile and a "ContentLibrary" location kind exist nowhere, and DeleteMultipleFiles wants "path|webUrl" entries; the built delete of one file is OpenFolder.7 DeleteFile (below)
+#if OLDER_VERSION // left out of the build: an older delete: SharePointDeletableItem, FileOperations.DeleteFile and a "ContentLibrary" location kind exist nowhere, and DeleteMultipleFiles wants "path|webUrl" entries; the built delete of one file is OpenFolder.ReloadAndDialogs DeleteFile (below)
             var dialogModel = ModalPopUpHelper.ShowDeleteModal(Globals.ThisAddIn.TpControl.CurrentOutlookWindowHandle, fileName, 1, async (parameter) =>
             {
                 dialog?.Close();
@@ -198,7 +198,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private async void DeleteSingleFolder(object sender, RoutedEventArgs e)
         {
-#if OLDER_VERSION // left out of the build: an older folder delete through its own REST recycle-bin calls (ShowDeleteNodeModal, FolderActionType, SlimeMoldEnum, RestApiHelper, LoggerHelper, Severity, SelectedFolderNodeItem exist nowhere) and nothing calls DeleteSingleFolder; the built folder delete is OpenFolder.7 DeleteFolder (FolderOperations.DeleteFolderAsync)
+#if OLDER_VERSION // left out of the build: an older folder delete through its own REST recycle-bin calls (ShowDeleteNodeModal, FolderActionType, SlimeMoldEnum, RestApiHelper, LoggerHelper, Severity, SelectedFolderNodeItem exist nowhere) and nothing calls DeleteSingleFolder; the built folder delete is OpenFolder.ReloadAndDialogs DeleteFolder (FolderOperations.DeleteFolderAsync)
             try
             {
                 Telerik.Windows.RadRoutedEventArgs telerikRoutedEventArgs = e as Telerik.Windows.RadRoutedEventArgs;
@@ -487,7 +487,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         /// <param name="fromNewFolder"></param>
         /// <returns></returns>
-#if false // repeat of ReloadOpenFolderItems(bool): the one built is OpenFolder.7.xaml.cs (its body works with the current form state; same default, so the callers without argument fit)
+#if false // repeat of ReloadOpenFolderItems(bool): the one built is OpenFolder.ReloadAndDialogs.cs (its body works with the current form state; same default, so the callers without argument fit)
         public async Task ReloadOpenFolderItems(bool fromNewFolder = false)
         {
             await this.Dispatcher.InvokeAsync(async () =>
@@ -601,7 +601,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <returns></returns>
         public async Task ReloadOpenFolderItems(SharePointLocationType locationType)
         {
-#if OLDER_VERSION // left out of the build: the older reload that rebuilt breadcrumbs and the quick-access tree around the library (ApplicationContext, GetLocationBreadCrumbNodes, CreateDefaultLocationMenuItems, RestoreLocationTree exist nowhere); the reload below is ReloadOpenFolderItems(bool) in OpenFolder.7
+#if OLDER_VERSION // left out of the build: the older reload that rebuilt breadcrumbs and the quick-access tree around the library (ApplicationContext, GetLocationBreadCrumbNodes, CreateDefaultLocationMenuItems, RestoreLocationTree exist nowhere); the reload below is ReloadOpenFolderItems(bool) in OpenFolder.ReloadAndDialogs
             await this.Dispatcher.InvokeAsync(async () =>
             {
                 if (ApplicationContext.Instance.IsItInOpenFolderMode || this.IsLoaded)
@@ -971,7 +971,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
             if (loadDefault)
             {
-                // The default location menu items: the quick-access groups (OpenFolder.11).
+                // The default location menu items: the quick-access groups (OpenFolder.QuickAccess).
                 LoadQuickAccess();
             }
 #if OLDER_VERSION // left out of the build: an older settings context (hSettingsContext, IfNullSettingsContext) exists nowhere; the pane fills the groups itself after this call (LoadPinned, LoadRecent, LoadTeams, LoadCompanyLinksData, LoadMyLinksData)

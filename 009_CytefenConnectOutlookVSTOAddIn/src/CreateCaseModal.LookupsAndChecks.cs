@@ -215,7 +215,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         private object GetOutlookSession() => Globals.ThisAddIn.Application.Session.MAPIOBJECT;
 
-#if false // repeat of HideLoader/ShowLoader: the ones built are in CreateCaseModal.2.xaml.cs (they go through the Dispatcher; the callers call them off the UI thread after ConfigureAwait(false)); .2's HideLoader also enables the dialog's Create button as this one did
+#if false // repeat of HideLoader/ShowLoader: the ones built are in CreateCaseModal.Search.cs (they go through the Dispatcher; the callers call them off the UI thread after ConfigureAwait(false)); .2's HideLoader also enables the dialog's Create button as this one did
         private void HideLoader()
         {
             ItemGridPanel.Visibility = Visibility.Visible;
