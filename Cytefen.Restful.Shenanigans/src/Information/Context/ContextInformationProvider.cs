@@ -135,7 +135,7 @@ public class ContextInformationProvider : IContextInformationProvider
     {
         var siteCollectionUrl = TryGetSiteCollectionUrlFromUrl(url);
         var targetHostRelativeFolderUrl = new CytefenUrl(url).GetHostRelativeUrl().ToString();
-        var siteHostUrl = siteCollectionUrl.Substring(0, siteCollectionUrl.IndexOf('/', siteCollectionUrl.IndexOf("://", StringComparison.Ordinal) + 3));
+        var siteHostUrl = UrlTools.GetHostUrl(siteCollectionUrl);
         using CytefenHttpClient client = await _clientProvider.GetCytefenHttpClientAsync(siteCollectionUrl).ConfigureAwait(continueOnCapturedContext: false);
         // Starts at the site collection and descends while some subweb url is a prefix of the
         // target, stopping when no deeper web matches.
