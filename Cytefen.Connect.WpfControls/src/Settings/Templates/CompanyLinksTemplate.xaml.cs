@@ -39,7 +39,6 @@ namespace Cytefen.Connect.WpfControls.Settings.Templates
             set { SetValue(ExpandCompanyLinkVisibilityProperty, value); }
         }
 
-        private Visibility _expandCompanyLinkVisibility;
         private readonly CreateCompanyLink _objCreateCompanyLinkWindow;
 
         public CompanyLinksTemplate()
