@@ -124,7 +124,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                                 }
                                 catch (System.Exception ex)
                                 {
-                                    Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath(memberName: nameof(Folder_OnDrop), lineNo: 3465, filePath: @"C:\actions-runner\_work\Cytefen.Connect.ClientSide\Cytefen.Connect.ClientSide\Cytefen.Connect.Outlook.VSTOAddIn\WPFUserControls\OpenFolder.xaml.cs"));
+                                    Logger.LogError(ex, "Something went wrong in {file}", Logger.GetCallingMemberDetailsWithFilePath());
                                 }
                                 if (mailItemN == null)
                                 {
