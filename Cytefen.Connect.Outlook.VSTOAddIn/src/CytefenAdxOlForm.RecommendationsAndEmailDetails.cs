@@ -396,12 +396,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 }
 
                 // A mail with at least one match is marked with a custom message class and saved,
-                // which writes that change back to the Outlook item.
+                // which writes that change back to the Outlook item. This may run on a pool thread
+                // (Task.Run, or after the ConfigureAwait(false) above), so the save goes through
+                // Invoke to Outlook's thread.
                 if (emailMatches != null && emailMatches.Count() > 0)
                 {
                     //set mailitem settings
-                    selectedMail.MessageClass = "IPM.Note.CytefenConnect";
-                    selectedMail.Save();
+                    Invoke(new Action(() =>
+                    {
+                        selectedMail.MessageClass = "IPM.Note.CytefenConnect";
+                        selectedMail.Save();
+                    }));
 
                     HideMetadataParentGrid();
                     var emailMatchResult =
