@@ -891,7 +891,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // same again.
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
-            await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+            await NavigateController.EmptyTreeViewForOpenFolderAsync();
 #endif
 
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
@@ -903,7 +903,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.btnCollapse.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.trvFolderView.Visibility = Visibility.Visible;
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-            ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await NavigateController.GetCompanyLinkBindingModels().ConfigureAwait(false);
+            ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await NavigateController.GetCompanyLinkBindingModels();
 #endif
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = Visibility.Visible;
         }
