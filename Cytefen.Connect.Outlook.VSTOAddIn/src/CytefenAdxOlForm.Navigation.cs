@@ -913,7 +913,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
-            await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+            await NavigateController.EmptyTreeViewForOpenFolderAsync();
 #endif
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
             ShowOpenFolderView(e);
@@ -922,7 +922,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.btnSearchExplorerBack.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.btnCollapse.Visibility = Visibility.Visible;
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-            ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await CytefenCommon.GetFoldersAsTreeViewItemSourceAsync(Resources.CytefenResource.MyLinksKey).ConfigureAwait(false);
+            ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await CytefenCommon.GetFoldersAsTreeViewItemSourceAsync(Resources.CytefenResource.MyLinksKey);
 #endif
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = Visibility.Visible;
         }
