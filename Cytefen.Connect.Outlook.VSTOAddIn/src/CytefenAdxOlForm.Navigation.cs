@@ -684,13 +684,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             // The folder tree is emptied before the grids refresh so the previous folder's nodes
             // are not shown.
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-            await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+            await NavigateController.EmptyTreeViewForOpenFolderAsync();
 #endif
 
             // Refresh the favourite list
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-            await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
-            await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
+            await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView();
+            await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView();
 #endif
 
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
@@ -702,13 +702,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // ShowOpenFolderViewFromNavigateFolder, but without that method's try/catch.
                 if (selectedFolder == null)
                 {
-                    await ShowEmptyOpenFolderView(e).ConfigureAwait(false);
+                    await ShowEmptyOpenFolderView(e);
                     selectedFolder = new CytefenNavigateFolder();
                     selectedFolder.FolderName = "All";
                 }
                 else if (selectedFolder.FolderPath != -1)
                 {
-                    selectedFolder = await mainWindow.ucOpenFolder.FavoritesGridNFM.GetRecentFavoriteOrTeamFolderDetail(selectedFolder.FolderPath).ConfigureAwait(false);
+                    selectedFolder = await mainWindow.ucOpenFolder.FavoritesGridNFM.GetRecentFavoriteOrTeamFolderDetail(selectedFolder.FolderPath);
                     MetaDataController.AddProvidersFromFolder(selectedFolder);
                 }
 
@@ -930,7 +930,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         {
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
             ButtonsNOpenFolderChangesOnFolderNavigate();
-            await NavigateController.EmptyTreeViewForOpenFolderAsync().ConfigureAwait(false);
+            await NavigateController.EmptyTreeViewForOpenFolderAsync();
 #endif
             mainWindow.ucOpenFolder.dragzoneOuter.Visibility = Visibility.Hidden;
             ShowOpenFolderView(e);
@@ -939,7 +939,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             mainWindow.ucOpenFolder.btnCollapse.Visibility = Visibility.Visible;
             mainWindow.ucOpenFolder.trvFolderView.Visibility = Visibility.Visible;
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-            ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await NavigateController.GetTeamsBindingModels().ConfigureAwait(false);
+            ((System.Windows.Controls.TreeView)mainWindow.ucOpenFolder.trvFolderView).ItemsSource = await NavigateController.GetTeamsBindingModels();
 #endif
             mainWindow.ucOpenFolder.StackSearchRefiner.Visibility = Visibility.Visible;
         }
