@@ -397,17 +397,17 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 // The history grid is given "CreatedOn", "LogDate" and "Descending" before the
                 // link grids refresh.
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
+                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending");
 #endif
                 // The six link grids are refreshed one after another, each awaited, in the same
                 // order used by the other open-folder paths.
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
+                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView();
 #endif
 
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
@@ -420,13 +420,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     // created so the metadata calls below still have an object to work with.
                     if (selectedFolder == null)
                     {
-                        await ShowEmptyOpenFolderView(e).ConfigureAwait(false);
+                        await ShowEmptyOpenFolderView(e);
                         selectedFolder = new CytefenNavigateFolder();
                         selectedFolder.FolderName = "All";
                     }
                     else if (selectedFolder.FolderPath != - 1)
                     {
-                        selectedFolder = await mainWindow.ucOpenFolder.FavoritesGridNFM.GetRecentFavoriteOrTeamFolderDetail(selectedFolder.FolderPath).ConfigureAwait(false);
+                        selectedFolder = await mainWindow.ucOpenFolder.FavoritesGridNFM.GetRecentFavoriteOrTeamFolderDetail(selectedFolder.FolderPath);
                         MetaDataController.AddProvidersFromFolder(selectedFolder);
                     }
 
@@ -991,13 +991,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
+                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending");
+                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView();
 #endif
 
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
@@ -1056,13 +1056,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             {
                 mainWindow.ucOpenFolder.Visibility = Visibility.Visible;
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
-                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending").ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView().ConfigureAwait(false);
-                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView().ConfigureAwait(false);
+                await mainWindow.ucOpenFolder.LogHistoryGrid.SortingAndGroupingGrid("CreatedOn", "LogDate", "Descending");
+                await mainWindow.ucOpenFolder.FavoritesGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.RecentGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.CompanylinksGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.MylinksGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.TeamsGridNFM.RefreshGridView();
+                await mainWindow.ucOpenFolder.PinnedGridNFM.RefreshGridView();
 #endif
                 ShowBottomBar();
 #if OLDER_VERSION // left out of the build: older navigation code (ADX folder-select args, CytefenNavigateFolder, MetaDataController, NavigateController, the *GridNFM grids and metadata panels of an earlier pane), which exists nowhere in this program; the open-folder view (OpenFolder.OpenContainer) does this work now
