@@ -113,9 +113,13 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
         }
         private void PreviewMenu_Click(object sender, RoutedEventArgs e)
         {
-            // Direct cast: throws if nothing is selected or the selected row is not a
-            // ContactFileDetails.
+            // With no row selected (the menu opened over the grid before any row was clicked)
+            // there is nothing to preview.
             var selectedItem = (ContactFileDetails)CompanyFilesResults.SelectedItem;
+            if (selectedItem == null)
+            {
+                return;
+            }
             var value = selectedItem.FileItemGuid;
             var allDocumentUrl = selectedItem.DocumentUrl;
             // Extension is the text after the last '.', so "a/b/report.final.docx" gives "docx"; a
