@@ -190,14 +190,19 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
             // Doc.aspx link keyed on the file's item GUID wrapped in encoded braces; used only
             // when the extension mapping yields a non-empty value.
             string getUrlDisplay = _tenantUrl + getExtensionType + relativeUrl + "/_layouts/15/Doc.aspx?sourcedoc=%7B" + value + "%7D&action=interactivepreview";
-            // The preview built here is never added to the visual tree, so setting its source
-            // shows nothing in this panel.
-            PreviewFile modal = new PreviewFile();
+            // The preview goes to the panel's own preview control, laid out and shown as a
+            // double-click does, so closing it restores the width saved here.
+            PreviewFile modal = previewFileView;
             // Every switch branch assigns an empty string, so the library-view link always wins.
             if (string.IsNullOrEmpty(getExtensionType))
             {
                 getUrlDisplay = differentExtUrl;
             }
+            _actualWidth = grdTopBody.ActualWidth;
+            tabControl.Width = 550;
+            scrollViewerVisibility.Width = 350;
+            scrollViewerVisibility.Height = tabControl.ActualHeight;
+            scrollViewerVisibility.Visibility = Visibility.Visible;
             modal.webBrowserPreview.Source = new Uri(getUrlDisplay);
         }
         /// <summary>
