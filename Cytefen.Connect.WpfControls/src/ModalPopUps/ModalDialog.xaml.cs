@@ -69,15 +69,10 @@ namespace Cytefen.Connect.WpfControls.ModalPopUps
             _timer.Stop();
 
             IDialogModel dataContext = this.Root.DataContext as IDialogModel;
-            // CreateCaseModal gets a scroll height taken from the window top; its checks return
-            // early when the primary button is off, which leaves the window hidden.
+            // CreateCaseModal gets a scroll height taken from the window top. Its Create button
+            // is still off while the form loads; the window is placed and shown all the same.
             if (string.Equals(dataContext.UserControl.GetType().Name, "CreateCaseModal", StringComparison.OrdinalIgnoreCase))
             {
-                if (!dataContext.PrimaryButton.IsEnabled)
-                {
-                    return;
-                }
-
                 // Twice the top is about the owner's height, kept at 90%; a top of 500 gives 900,
                 // so MaxHeight is 495.
                 var height = _windowObject.Top * 2 * 0.9;
