@@ -37,7 +37,7 @@ namespace Cytefen.Connect.WpfControls.Settings.CompanyLinkControls
                         return new ValidationResult(false, "Url Cannot be Empty.");
                     }
 
-                    MatchCollection url = Regex.Matches(valueText, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+[.com|.in|.org]+(\[\?%&=]*)?");
+                    MatchCollection url = Regex.Matches(valueText, @"^(http|http(s)?://)?([\w-]+\.)+[\w-]+(:\d+)?([/?#].*)?$");
                     if (url.Count == 0)
                     {
                         return new ValidationResult(false, "Url is not in valid format.");
