@@ -67,10 +67,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.WPFUserControls
 
             var httpUtility = new HttpResponseUtilities(CytefenCommonConstants.ApiName.OutlookAddIn, apiUrl, CytefenConnectContext.Instance.ConnectedCompanyId);
             string serializedResponse = await httpUtility.GetResponseAsStringAsync();
-            // If the body is the JSON literal null, the deserialized list is null and the Count
-            // check throws.
+            // A failed request gives an empty body and the JSON literal null gives null; either
+            // way the list is null and the "No files found." text is shown.
             var allUserDetailsResponse = JsonConvert.DeserializeObject<List<ContactFileDetails>>(serializedResponse);
-            if (allUserDetailsResponse.Count > 0)
+            if (allUserDetailsResponse != null && allUserDetailsResponse.Count > 0)
             {
                 // Replaces the collection instead of clearing it; the grid binds to the view
                 // model's ContactFileResults through the UserControl ancestor.
