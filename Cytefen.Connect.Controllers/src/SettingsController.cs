@@ -334,7 +334,7 @@ namespace Cytefen.Connect.Controllers
                 }
 
                 return ReadSettingTagValueFromSettingsXmlString(
-                    settingString: settingResult.SettingXml,
+                    settingString: settingResult?.SettingXml,
                     tagName: tagName);
             }
             catch
@@ -364,7 +364,7 @@ namespace Cytefen.Connect.Controllers
                 }
 
                 return ReadSettingTagValueFromSettingsXmlString(
-                    settingString: settingResult.SettingXml,
+                    settingString: settingResult?.SettingXml,
                     tagName: tagName);
             }
             catch
@@ -377,13 +377,19 @@ namespace Cytefen.Connect.Controllers
         /// Reads the tag under the &lt;Settings&gt; root. A Value attribute wins over a child
         /// &lt;Value&gt; element. For example, &lt;Settings&gt;&lt;Theme
         /// Value="Dark"/&gt;&lt;/Settings&gt; gives "Dark". If the tag, root or value is missing,
-        /// the result is null. Malformed or null XML throws from XDocument.Parse.
+        /// the result is null, as it is when no settings are stored (null or empty XML). Malformed
+        /// XML throws from XDocument.Parse.
         /// </summary>
         private string ReadSettingTagValueFromSettingsXmlString(string settingString, string tagName)
         {
             try
             {
                 string readValue = null;
+                if (string.IsNullOrWhiteSpace(settingString))
+                {
+                    return null;
+                }
+
                 var settingsElement = XDocument.Parse(settingString)
                     .Element(name: "Settings");
                 var tagElement = settingsElement?.Element(name: tagName);

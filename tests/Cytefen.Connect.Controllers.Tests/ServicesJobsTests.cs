@@ -184,6 +184,14 @@ namespace Cytefen.Connect.Controllers.Tests
         }
 
         [Fact]
+        public void With_no_user_settings_cached_and_the_services_down_a_user_setting_reads_as_its_default()
+        {
+            UserCache.Write(Azure.Base.Configuration.SettingsCacheFileName, "null", "user");
+
+            Assert.False(SignedInServices.WhileDown(() => SettingsController.Instance.GetUserSettingAsync<bool>("EnableAutoUpdate").GetAwaiter().GetResult()));
+        }
+
+        [Fact]
         public async Task Empty_answers_give_no_contact_and_empty_lists()
         {
             Assert.Null(JsonConvert.DeserializeObject<Contact>(await ContactsController.Instance.GetContactAsync("nobody@nowhere.test")));
