@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -439,9 +440,9 @@ namespace Cytefen.Connect.Controllers
                 var response = await httpResponseUtilities.GetResponseAsStringAsync();
                 if (response != null)
                 {
-                    // Replaces every "-1" substring anywhere in the JSON, including inside longer
-                    // numbers or strings; for example, "-12" becomes "02".
-                    response = response.Replace("-1", "0");
+                    // Replaces each JSON number -1 with 0; strings and longer numbers such as -12
+                    // are matched whole and kept as they are.
+                    response = Regex.Replace(response, @"""(?:[^""\\]|\\.)*""|-1(?![\d.eE])", match => match.Value == "-1" ? "0" : match.Value);
                 }
 
                 return JsonConvert.DeserializeObject<GetVersionNoAvailableOnTheCloudResponse>(value: response);
