@@ -42,14 +42,14 @@ namespace Cytefen.Connect.ViewModel.Sorting
         }
 
         /// <summary>
-        /// Copies the dictionary but shares the OrderCriteria objects. AddOrUpdateSortCriteria on
-        /// an existing field of the clone therefore changes the original too.
+        /// Copies the dictionary and each OrderCriteria. AddOrUpdateSortCriteria on an existing
+        /// field of the clone therefore leaves the original unchanged.
         /// </summary>
         public OrderByList Clone()
         {
             return new OrderByList
             {
-                _fieldOrders = _fieldOrders.ToDictionary(pair => pair.Key, pair => pair.Value)
+                _fieldOrders = _fieldOrders.ToDictionary(pair => pair.Key, pair => new OrderCriteria(pair.Value.Field, pair.Value.Order))
             };
         }
     }
