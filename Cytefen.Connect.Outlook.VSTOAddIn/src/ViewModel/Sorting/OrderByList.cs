@@ -66,11 +66,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Sorting
         /// <returns></returns>
         public OrderByList Clone()
         {
-            // Only the dictionary is copied; the OrderCriteria objects are shared, so
-            // AddOrUpdateSortCriteria on an existing field in the clone also changes the original.
+            // Each OrderCriteria is copied too, so AddOrUpdateSortCriteria on an existing field in
+            // the clone leaves the original unchanged.
             return new OrderByList
             {
-                _fieldOrders = _fieldOrders.ToDictionary(k => k.Key, v => v.Value)
+                _fieldOrders = _fieldOrders.ToDictionary(k => k.Key, v => new OrderCriteria(v.Value.Field, v.Value.Order))
             };
         }
     }
