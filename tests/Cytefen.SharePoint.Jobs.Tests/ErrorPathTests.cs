@@ -35,5 +35,14 @@ namespace Cytefen.SharePoint.Jobs.Tests
             Assert.Equal(BaseTypes.UploadStatus.Failed, status.Status);
             Assert.Contains("not permitted", status.Error);
         }
+
+        [Fact]
+        public async Task AnUploadIntoAListThatHoldsNoFilesFails()
+        {
+            var status = await new UploadFile().UploadSingleFileAsync(StandIn.Sales + "/Lists/Customers", "a.txt", Encoding.UTF8.GetBytes("a"));
+
+            Assert.Equal(BaseTypes.UploadStatus.Failed, status.Status);
+            Assert.NotEmpty(status.Error);
+        }
     }
 }

@@ -206,8 +206,8 @@ namespace Cytefen.Connect.Controllers.Utility
                 }
                 try
                 {
-                    // When the item has no File or FileContent field, nothing is saved. The method
-                    // still carries on and reports Created.
+                    // When the item has no File or FileContent field (a list, not a library),
+                    // nothing is saved and the upload fails.
                     if (fileNameField != null && fileContentField != null)
                     {
                         uploadStatus.FileName = fileName;
@@ -216,6 +216,12 @@ namespace Cytefen.Connect.Controllers.Utility
                         await fileNameField.SetValue(fileName);
                         await fileContentField.SetValue(fileContent);
                         await fileItem.SaveHandlerItem(overWrite);
+                    }
+                    else
+                    {
+                        uploadStatus.Status = BaseTypes.UploadStatus.Failed;
+                        uploadStatus.Error = $"{folderUrl} holds no files";
+                        return uploadStatus;
                     }
                 }
                 catch (Exception ex) when (ex.InnerException is HttpRequestExceptionWithCode)

@@ -359,13 +359,20 @@ namespace Cytefen.Connect.Explorer
                     {
                         fileContent = System.IO.File.ReadAllBytes(filePath);
                     }
-                    // If the container exposes no File or FileContent field, nothing is saved. The
-                    // code below still reads GUID and other fields from the unsaved item.
+                    // If the container exposes no File or FileContent field (a list, not a
+                    // library), nothing is saved and the upload fails.
                     if (fileNameValue != null && fileContentField != null)
                     {
                         await fileNameValue.SetValue(fileName);
                         await fileContentField.SetValue(fileContent);
                         await fileItem.SaveHandlerItem(overWrite);
+                    }
+                    else
+                    {
+                        uploadStatus.Status = Cytefen.Connect.DataProvider.Base.BaseTypes.UploadStatus.Failed;
+                        uploadStatus.Error = $"{folderUrl} holds no files";
+                        uploadStatus.FileName = fileName;
+                        return uploadStatus;
                     }
                 }
                 catch (Exception exception) when (exception.InnerException is Cytefen.HttpClients.Exceptions.HttpRequestExceptionWithCode)
