@@ -24,7 +24,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         /// <summary>
         /// Saves <paramref name="fileContent"/> as <paramref name="fileName"/> in the folder and returns the
         /// saved item. The errors of the location layer (file exists, folder path too long, HTTP errors)
-        /// reach the caller.
+        /// reach the caller, as does a folder whose items have no File and FileContent fields (a list).
         /// </summary>
         public static async Task<IContainerLocationItem> UploadAsync(string folderUrl, string fileName, byte[] fileContent, bool overWrite, bool isCase, DefaultValuesContext defaultValuesContext)
         {
@@ -38,6 +38,10 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
             {
                 await fileNameField.SetValue(fileName).ConfigureAwait(false);
                 await fileContentField.SetValue(fileContent).ConfigureAwait(false);
+            }
+            else
+            {
+                throw new InvalidOperationException($"{folderUrl} holds no files");
             }
 
             if (defaultValuesContext != null)
