@@ -264,7 +264,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
         /// <summary>
         /// GET with a JSON Accept header through the shared authenticated client. On any failure it
-        /// logs and returns the exception message as the body, so callers always receive a string.
+        /// logs and returns an empty body, which deserializes to null, so callers always receive a string.
         /// </summary>
         public static async Task<string> GetresultsAsync(string restUrl)
         {
@@ -292,7 +292,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 _logger.LogError(ex, "Something went wrong in {methodName}", "PopulateMailMetadata");
 
 
-                return ex.Message;
+                return string.Empty;
             }
         }
 
@@ -388,8 +388,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
                 var resultString = await GetresultsAsync(resource);
 
-                // The whole reply is deserialized as a list; GetresultsAsync returns the exception
-                // message on failure, and that text is not a JSON list.
+                // The whole reply is deserialized as a list; GetresultsAsync returns an empty body
+                // on failure, which gives null, and the loop below throws into the catch.
                 var singlePageContacts = JsonConvert.DeserializeObject<List<ContactListing>>(resultString);
 
                 foreach (var item in singlePageContacts)
@@ -651,17 +651,23 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     var resultString = await GetresultsAsync(ContactContainer._serviceApiUrl + "/api/contact/getdetails/" + selectdContactId);
                     Contact contactDetailResults = JsonConvert.DeserializeObject<Contact>(resultString);
                     // The files and cases tabs load before the main details are shown, so the
-                    // loader covers all these requests.
-                    await ContactTabContainerControl.LoadFileTabAsync(selectdContactId);
-                    await ContactTabContainerControl.LoadCasesTabAsync(contactDetailResults.ContactUid);
-                    LoadContactDetails(contactDetailResults, isEdited);
+                    // loader covers all these requests. A failed request (null) shows no details.
+                    if (contactDetailResults != null)
+                    {
+                        await ContactTabContainerControl.LoadFileTabAsync(selectdContactId);
+                        await ContactTabContainerControl.LoadCasesTabAsync(contactDetailResults.ContactUid);
+                        LoadContactDetails(contactDetailResults, isEdited);
+                    }
                 }
                 else if (selectedIsCompany == "True")
                 {
                     var resultString = await GetresultsAsync(ContactContainer._serviceApiUrl + "/api/company/getdetails/" + selectdContactId);
                     Company contactDetailResults = JsonConvert.DeserializeObject<Company>(resultString);
-                    await CompanyTabContainerControl.LoadFileTabAsync(selectdContactId);
-                    LoadCompanyDetails(contactDetailResults, isEdited);
+                    if (contactDetailResults != null)
+                    {
+                        await CompanyTabContainerControl.LoadFileTabAsync(selectdContactId);
+                        LoadCompanyDetails(contactDetailResults, isEdited);
+                    }
                 }
             }
             else
@@ -847,7 +853,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
 
 
             ExportContact contactItems = JsonConvert.DeserializeObject<ExportContact>(resultString);
-            GenerateCsv(contactItems);
+            // A failed request (null) exports nothing.
+            if (contactItems != null)
+            {
+                GenerateCsv(contactItems);
+            }
         }
 
         /// <summary>
