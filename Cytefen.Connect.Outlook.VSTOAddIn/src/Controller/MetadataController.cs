@@ -65,8 +65,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
         private static async Task<IUploadStatus> BuildUploadStatusAsync(string folderUrl, string fileName, IContainerLocationItem fileItem, IDataSource dataSource)
         {
             IUploadStatus uploadStatus = new UploadStatus();
-            // Any exception leaves a partly filled status; Status stays at whatever was set last,
-            // possibly its default if the failure came before UploadSuccess.
+            // Any exception leaves a partly filled status, logged and marked CommonException.
             try
             {
                 var locationInformation = fileItem.LocationInformation as SharePointLocationInformation;
@@ -114,9 +113,11 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Controller
                     uploadStatus.Status = BaseTypes.UploadStatus.MissingRequiredData;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                //fallback
+                Logger.LogError(ex, "[MetadataController][BuildUploadStatusAsync] {FileUrl}", uploadStatus.FullUrlToFile);
+                uploadStatus.Status = BaseTypes.UploadStatus.CommonException;
+                uploadStatus.Error = ex.Message;
             }
 
             return uploadStatus;
