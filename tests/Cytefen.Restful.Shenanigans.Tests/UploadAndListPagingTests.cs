@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -7,6 +9,7 @@ using System.Threading.Tasks;
 using Cytefen.Authentication.HttpClientProvider;
 using Cytefen.HttpClients;
 using Cytefen.Restful.Shenanigans.Exceptions;
+using Cytefen.Restful.Shenanigans.Extensions;
 using Cytefen.Restful.Shenanigans.Information.File;
 using Cytefen.Restful.Shenanigans.Information.RenderList;
 using Xunit;
@@ -19,7 +22,7 @@ namespace Cytefen.Restful.Shenanigans.Tests
     /// </summary>
     public class UploadAndListPagingTests
     {
-        private const string Web = "https://contoso.sharepoint.com/sites/s";
+        internal const string Web = "https://contoso.sharepoint.com/sites/s";
 
         [Fact]
         public async Task AChunkedUploadWithoutOverwriteDoesNotTakeOverAnExistingFile()
@@ -46,8 +49,22 @@ namespace Cytefen.Restful.Shenanigans.Tests
             Assert.Equal(new[] { 1, 2, 3 }, page.Items.Concat(next?.Items ?? Array.Empty<Information.Item.ItemInformationWithMetadata>()).Select(i => i.Id));
         }
 
+        [Fact]
+        public async Task AnUploadStreamThatCannotSeekIsReadWhole()
+        {
+            // A decompressing stream, like a network or request body stream, can neither seek nor tell its position.
+            var packed = new MemoryStream();
+            using (var zip = new GZipStream(packed, CompressionMode.Compress, true))
+                zip.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            packed.Position = 0;
+
+            using var body = new GZipStream(packed, CompressionMode.Decompress);
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, await body.ReadAllBytesAsync());
+        }
+
         /// <summary>Answers each request with the JSON the reply function gives, or 400 for null.</summary>
-        private sealed class Server : HttpMessageHandler, IHttpClientProvider
+        internal sealed class Server : HttpMessageHandler, IHttpClientProvider
         {
             private readonly Func<HttpRequestMessage, string> _reply;
 

@@ -27,10 +27,11 @@ namespace Cytefen.Restful.Shenanigans.Extensions
                 return memory.ToArray();
 
             // A seekable stream is rewound so earlier reads do not truncate the result; the
-            // position is left at the end afterwards.
+            // position is left at the end afterwards. An unseekable stream that keeps no position
+            // (a network or request body stream) is read from where it stands.
             if (stream.CanSeek)
                 stream.Seek(0, SeekOrigin.Begin);
-            else if (stream.Position != 0)
+            else if (PositionOrZero(stream) != 0)
                 throw new UnSeekableStreamAlreadyConsumedException(
                     $"{nameof(ReadAllBytesAsync)} cannot read all bytes of a stream that does not support seeking if something else has started to read the stream.");
 
@@ -40,6 +41,12 @@ namespace Cytefen.Restful.Shenanigans.Extensions
                 await stream.CopyToAsync(output).ConfigureAwait(false);
                 return output.ToArray();       
             }     
+        }
+
+        private static long PositionOrZero(Stream stream)
+        {
+            try { return stream.Position; }
+            catch (NotSupportedException) { return 0; }
         }
     }
 }
