@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -524,9 +525,10 @@ public class PermissionOperationProvider
                                                                                                                 null)
     {
         bool allRemoved = true;
-        // Every listed principal is removed one after another. A false result does not stop the
-        // loop, but an exception does. An empty list removes nothing and still reports success.
-        foreach (var permission in securable.PrincipalsInformation)
+        // Every listed principal except the limited-access ones (role None, no effective access)
+        // is removed one after another. A false result does not stop the loop, but an exception
+        // does. An empty list removes nothing and still reports success.
+        foreach (var permission in securable.PrincipalsInformation.Where(p => p.RoleType != SecurableRoleType.None))
         {
             var removed = await RemoveRoleAssignmentWorker(securable,
                                                            permission.Id,
