@@ -31,6 +31,30 @@ namespace Cytefen.Restful.Shenanigans.Tests
             request.RequestUri.AbsolutePath.EndsWith("/_api/contextinfo", StringComparison.OrdinalIgnoreCase);
 
         [Fact]
+        public async Task AWebColumnsChoicesAreRefusedBeforeAnythingIsSent()
+        {
+            var fields = $@"<feed xmlns=""http://www.w3.org/2005/Atom"" xmlns:d=""{D}"" xmlns:m=""{M}""><entry><content type=""application/xml""><m:properties>
+                              <d:Id m:type=""Edm.Guid"">6c1b6f52-7d45-4b8e-9b1a-2f3c4d5e6f70</d:Id><d:InternalName>Status</d:InternalName><d:Title>Status</d:Title>
+                              <d:FieldTypeKind m:type=""Edm.Int32"">6</d:FieldTypeKind><d:TypeAsString>Choice</d:TypeAsString>
+                              <d:SchemaXml>&lt;Field Type=""Choice"" Name=""Status"" /&gt;</d:SchemaXml>
+                            </m:properties></content></entry></feed>";
+            var changes = new List<string>();
+            var server = new Server(request =>
+            {
+                if (IsContextInfo(request)) return ContextInfo;
+                if (request.Method == HttpMethod.Get) return fields;
+                changes.Add(request.RequestUri.ToString());
+                return "{}";
+            });
+
+            var result = await new FieldOperationProvider(new CytefenHttpClientProvider(server, Web))
+                .SetChoiceFieldChoicesAsync("/sites/s", "Status", new[] { "Open", "Closed" });
+
+            Assert.IsType<NotSupportedException>(result.Exception);
+            Assert.Empty(changes);
+        }
+
+        [Fact]
         public async Task ClearingKeepsTheLimitedAccessPrincipals()
         {
             var deleted = new List<string>();

@@ -170,6 +170,13 @@ namespace Cytefen.Restful.Shenanigans.Information.Field
                     ";
                     #endregion
 
+                    // Web columns are refused before anything is sent, and the caller gets a
+                    // failed result.
+                    if (isWebField)
+                    {
+                        throw new NotSupportedException("SetChoiceFieldChoicesAsync does not support updating web fields, since we cannot push changes to lists/subwebs yet");
+                    }
+
                     // A POST with X-HTTP-Method PATCH and If-Match * merges the change and skips
                     // the version check. The form digest is required for write requests.
                     using (var request = new HttpRequestMessage(HttpMethod.Post, url))
@@ -182,13 +189,6 @@ namespace Cytefen.Restful.Shenanigans.Information.Field
                         using (var response = await client.SendAsync(request).ConfigureAwait(false))
                         {
                         }
-                    }
-
-                    // For web columns the update has already been sent by the time this throws,
-                    // and the caller gets a failed result.
-                    if (isWebField)
-                    {
-                        throw new NotSupportedException("SetChoiceFieldChoicesAsync does not support updating web fields, since we cannot push changes to lists/subwebs yet");
                     }
 
                 }
