@@ -122,10 +122,12 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.Solut
 
             var siteListWebInformation = await webOperationProvider.GetWebInformationAsync(cytefenWebProperties.CaseRelativeWebUrl).ConfigureAwait(false);
 
+            // Without a settings file the provider returns null; the solution then gets the Name
+            // structure and no library, as for a file that sets neither.
             var siteSettings = await _siteSettingsProvider.GetSiteSettingsAsync(siteListWebInformation.ServerRelativeUrl).ConfigureAwait(false);
 
             return FolderListSolutionFactory.Create(ClientProvider, CytefenSolutionType.CustomCase, siteListWebInformation.Title, contextInformation.SiteFullUrl,
-                                                    contextInformation.WebFullUrl, listUrl, siteSettings.FolderStructure, siteSettings.DocumentLibraryName, CytefenLogger);
+                                                    contextInformation.WebFullUrl, listUrl, siteSettings?.FolderStructure ?? BalanceFolderStructure.Name, siteSettings?.DocumentLibraryName, CytefenLogger);
         }
     }
 }

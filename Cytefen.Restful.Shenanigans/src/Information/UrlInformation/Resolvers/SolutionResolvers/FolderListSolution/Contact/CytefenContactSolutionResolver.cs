@@ -92,8 +92,9 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.Solut
             // Settings are read from the site list web, not from the site that was asked about.
             var configuration = await _siteSettingsProvider.GetSiteSettingsAsync(siteListWebInformation.ServerRelativeUrl).ConfigureAwait(false);
 
-            // If the settings provider returns null, reading its fields throws here.
-            return FolderListSolutionFactory.Create(ClientProvider, CytefenSolutionType.Contact, siteListWebInformation.Title, listContextInformation.SiteFullUrl, listContextInformation.WebFullUrl, listUrl, configuration.FolderStructure, configuration.DocumentLibraryName, CytefenLogger);
+            // Without a settings file the provider returns null; the solution then gets the Name
+            // structure and no library, as for a file that sets neither.
+            return FolderListSolutionFactory.Create(ClientProvider, CytefenSolutionType.Contact, siteListWebInformation.Title, listContextInformation.SiteFullUrl, listContextInformation.WebFullUrl, listUrl, configuration?.FolderStructure ?? BalanceFolderStructure.Name, configuration?.DocumentLibraryName, CytefenLogger);
         }
     }
 }
