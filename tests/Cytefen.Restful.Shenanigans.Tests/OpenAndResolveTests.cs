@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Cytefen.HttpClients;
+using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.FolderListSolution.Case;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.FolderListSolution.Contact;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.SiteListSolution;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.SiteSettings;
@@ -44,6 +45,10 @@ namespace Cytefen.Restful.Shenanigans.Tests
         [Fact]
         public Task AContactSiteListWebWithoutASettingsFileStillResolves()
             => AssertNameStructuredWithoutLibraryAsync(new CytefenContactSolutionResolver(Tenant(), null, new NoSettingsFile()));
+
+        [Fact]
+        public Task ACaseWebWithoutASettingsFileStillResolves()
+            => AssertNameStructuredWithoutLibraryAsync(new CytefenCaseSolutionResolver(Tenant(), null, new NoSettingsFile()));
 
         /// <summary>What the settings-file providers return when the web has no CytefenSettings/SiteSettings.xml.</summary>
         private sealed class NoSettingsFile : ISiteSettingsProvider

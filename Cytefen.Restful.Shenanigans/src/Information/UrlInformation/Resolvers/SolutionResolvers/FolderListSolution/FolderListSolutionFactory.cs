@@ -13,11 +13,13 @@ namespace Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.Solut
     {
         public static CytefenFolderSolution Create(CytefenHttpClientProvider clientProvider, CytefenSolutionType solutionType, string title, string siteUrl, string webUrl, string locationListUrl, BalanceFolderStructure folderStructure, string libraryName, ILogger? cytefenLogger = null)
         {
-            // Only Case and Contact map to folder solutions; every other solution type, including
-            // a generic one, falls through to the exception.
+            // Only Case (and CustomCase, the type the case resolver asks for) and Contact map to
+            // folder solutions; every other solution type, including a generic one, falls through
+            // to the exception.
             switch (solutionType)
             {
                 case CytefenSolutionType.Case:
+                case CytefenSolutionType.CustomCase:
                     return new CytefenCaseSolution(clientProvider, title, siteUrl, webUrl, locationListUrl, folderStructure, libraryName, cytefenLogger);
                 case CytefenSolutionType.Contact:
                     return new CytefenContactSolution(clientProvider, title, siteUrl, webUrl, locationListUrl, folderStructure, libraryName, cytefenLogger);
