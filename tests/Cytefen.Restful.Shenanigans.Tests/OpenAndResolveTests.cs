@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Cytefen.HttpClients;
+using Cytefen.Restful.Shenanigans.FileOpen.Web;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.FolderListSolution.Case;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.FolderListSolution.Contact;
 using Cytefen.Restful.Shenanigans.Information.UrlInformation.Resolvers.SolutionResolvers.SiteListSolution;
@@ -18,6 +19,14 @@ namespace Cytefen.Restful.Shenanigans.Tests
     /// </summary>
     public class OpenAndResolveTests
     {
+        [Fact]
+        public async Task ACsvFileIsNotOpenedForEditing()
+        {
+            var client = new OfficeWebAppOpenClient(new CytefenHttpClientProvider(new Server(request => null), Web));
+
+            await Assert.ThrowsAsync<NotSupportedException>(() => client.OpenFileAsync(Web + "/Docs/figures.csv"));
+        }
+
         /// <summary>
         /// The web's property bag names the web itself as the site list web (list "Contacts") and as the
         /// case web; the web has no settings file.

@@ -175,8 +175,8 @@ namespace Cytefen.Restful.Shenanigans.FileOpen.Web
                 supportedModes.Add(OpenMode.ReadOnly);
             }
 
-            // The flag is false exactly when the mode list is empty. Callers only read the flag,
-            // not which modes were found.
+            // The flag is false exactly when the mode list is empty. OpenFileAsync also checks the
+            // requested mode against the modes found.
             return (supportedModes.Count > 0, supportedModes.ToArray());
         }
 
@@ -204,9 +204,10 @@ namespace Cytefen.Restful.Shenanigans.FileOpen.Web
         /// <exception cref="System.Exception">Thrown if the client is unable to open the file</exception>
         public async Task OpenFileAsync([NotNull] string fileUrl, OpenMode mode = OpenMode.Edit, ILogger logger = null)
         {
-            // The requested mode is not checked against the supported modes. For example, a pptx
-            // file still passes when ReadOnly is requested.
-            if (!IsFileSupported(fileUrl).Item1) throw new NotSupportedException($"Unable to open file {fileUrl} by mode {mode}");
+            // The requested mode must be one the extension supports. For example, a csv file is
+            // refused in Edit mode and a pptx file in ReadOnly mode.
+            var (supported, supportedModes) = IsFileSupported(fileUrl);
+            if (!supported || !supportedModes.Contains(mode)) throw new NotSupportedException($"Unable to open file {fileUrl} by mode {mode}");
 
 
             // Generate url
