@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Cytefen.Connect.Outlook.VSTOAddIn.Query.Builders;
+using Cytefen.Connect.Outlook.VSTOAddIn.ViewModel.Sorting;
 using Cytefen.LocationData.Abstraction.Location;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query.Criteria;
@@ -43,6 +44,20 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
             Assert.Equal(new[] { true, false }, orderBy.FieldOrders.Select(o => o.Order == Cytefen.LocationData.Query.SortOrder.Ascending));
             Assert.Equal(new[] { "Title" }, CytefenQueryBuilder.GetViewFields(XElement.Parse("<ViewFields><Field Name='Title'/><Field Name='Missing'/></ViewFields>"), Fields).Select(f => f.InternalName));
             Assert.Null(CytefenQueryBuilder.CreateViewFieldsCriteria(XElement.Parse("<ViewFields><Field Name='Missing'/></ViewFields>"), Fields));
+        }
+
+        // The grid's sort order (the add-in's OrderByList, which the Explorer screen also uses).
+        [Fact]
+        public void ChangingAFieldsOrderOnACloneLeavesTheOriginalAsItWas()
+        {
+            var original = new OrderByList();
+            original.AddOrUpdateSortCriteria(Fields["Title"], Cytefen.LocationData.Query.SortOrder.Ascending);
+
+            var clone = original.Clone();
+            clone.AddOrUpdateSortCriteria(Fields["Title"], Cytefen.LocationData.Query.SortOrder.Descending);
+
+            Assert.Equal(Cytefen.LocationData.Query.SortOrder.Ascending, original.FieldOrders.Single().Order);
+            Assert.Equal(Cytefen.LocationData.Query.SortOrder.Descending, clone.FieldOrders.Single().Order);
         }
 
         private sealed class TestField : IField
