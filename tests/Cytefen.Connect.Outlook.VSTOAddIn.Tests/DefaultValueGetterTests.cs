@@ -27,7 +27,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.Tests
             var getter = GetterFactory.CreateGetter(XElement.Parse(
                 "<Conditional><Rule><Values><Value>Other</Value></Values></Rule>" +
                 "<Rule><Conditions><Condition Type='FileExtension' Value='pdf' /><Condition Type='FileExtension' Value='docx' /></Conditions>" +
-                "<Values><Value>Contract</Value></Values></Rule></Conditional>"));
+                "<Values><Value>Contract</Value></Values></Rule>" +
+                "<Rule><Conditions><Condition Type='FileExtension' Value='msg' /></Conditions></Rule></Conditional>"));
 
             Assert.Equal(new[] { "Contract" }, (IEnumerable<string>)await getter.GetValueAsync(context));
         }

@@ -104,8 +104,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn.DefaultValues.Getters
           }
           else
           {
-            // A rule with no Values element sets an empty list, replacing any value chosen so far.
-            conditionalValue = selectedValues;
+            // A rule with no Values element gives an empty list while no value has been chosen; it
+            // never replaces a chosen value.
+            conditionalValue = conditionalValue ?? selectedValues;
           }
         }
       }
