@@ -64,5 +64,13 @@ namespace Cytefen.LocationData.SharePoint.Tests
 
             Assert.Equal("$filter=startswith(Title, 'Sales')", RestQueryBuilder.BuildQuery(query));
         }
+
+        [Fact]
+        public void RestTextValuesKeepAmpersandHashPlusAndPercentInTheQueryString()
+        {
+            Assert.Equal("$filter=Title eq 'R%26D %231%2B2%25'",
+                RestQueryBuilder.BuildQuery(new LocationDataQuery(new FieldFilterCriteria(new TitleField(), FilterOperator.Eq, "R&D #1+2%"))));
+            Assert.Equal("$filter=substringof('Q%26A', Title)", RestQueryBuilder.BuildQuery(new LocationDataQuery(TitleContainsFilter.Create("Q&A"))));
+        }
     }
 }

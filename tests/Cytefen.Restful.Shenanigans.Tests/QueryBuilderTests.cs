@@ -5,6 +5,8 @@ using Cytefen.Restful.Shenanigans.Browsing.List.Query.Builders.CamlBuilder;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Criteria;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Operators;
 using Cytefen.Restful.Shenanigans.Browsing.Search.Query.Builders.SearchBuilder;
+using Cytefen.Restful.Shenanigans.Browsing.Web.Query.Builders.RestBuilder;
+using Cytefen.Restful.Shenanigans.Browsing.Web.Schema;
 using Cytefen.Restful.Shenanigans.Information.Field;
 using Cytefen.Restful.Shenanigans.Information.Search.SearchBuilder;
 using Newtonsoft.Json.Linq;
@@ -67,6 +69,15 @@ namespace Cytefen.Restful.Shenanigans.Tests
             Assert.Equal(new[] { "DocumentType:equals(\"Contract\")" }, request["RefinementFilters"]["results"].Select(t => (string) t));
             Assert.Equal(50, (int) request["RowLimit"]);
             Assert.Equal(0, (int) request["StartRow"]);
+        }
+
+        [Fact]
+        public void WebQueryTextValuesKeepAmpersandHashPlusAndPercentInTheQueryString()
+        {
+            var query = RestQueryBuilder.CreateQuery(WebBrowsingSchemaProvider.GetWebFields(),
+                new FieldFilterCriteria("Title", FilterOperator.Contains, "R&D #1+2%"));
+
+            Assert.Equal("$filter=substringof('R%26D %231%2B2%25', Title)", query);
         }
     }
 }

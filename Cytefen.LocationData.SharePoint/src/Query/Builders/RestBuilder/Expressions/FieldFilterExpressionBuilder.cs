@@ -28,7 +28,7 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
 
             if (criteria.FilterOperator == FilterOperator.BeginsWith)
             {
-                var value = criteria.Value?.ToString()?.Replace("'", "''") ?? "";
+                var value = EscapeValue(criteria.Value?.ToString() ?? "");
                 return OperatorStringLookup[criteria.FilterOperator] + "(" + criteria.Field.InternalName + ", '" + value + "')";
             }
 
@@ -38,13 +38,13 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
         /// <summary>
         /// Contains uses function syntax with the value first and the field second, e.g.
         /// substringof('x', Title). Quotes are doubled so a value like O'Neil stays inside the
-        /// literal.
+        /// literal, and "%", "#", "&amp;" and "+" are percent-encoded so they stay in the query string.
         /// </summary>
         private string CreateContainsFilterExpression(FieldFilterCriteria criteria)
         {
             var contains = OperatorStringLookup[criteria.FilterOperator];
             // A null value becomes an empty literal here.
-            var value = criteria.Value?.ToString()?.Replace("'", "''") ?? "";
+            var value = EscapeValue(criteria.Value?.ToString() ?? "");
 
             return contains + "('" + value + "'" + ", " + criteria.Field.InternalName + ")";
         }
@@ -78,9 +78,14 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
         {
             var op = OperatorStringLookup[criteria.FilterOperator];
             // A null value gives the empty literal ''.
-            var value = "'" + criteria.Value?.ToString()?.Replace("'", "''") + "'";
+            var value = "'" + EscapeValue(criteria.Value?.ToString() ?? "") + "'";
 
             return criteria.Field.InternalName + " " + op + " " + value;
+        }
+
+        private static string EscapeValue(string value)
+        {
+            return value.Replace("'", "''").Replace("%", "%25").Replace("#", "%23").Replace("&", "%26").Replace("+", "%2B");
         }
 
         private string CreateNumberFilterExpression(FieldFilterCriteria criteria)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Cytefen.Restful.Shenanigans.Browsing.Interfaces;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Criteria;
 using Cytefen.Restful.Shenanigans.Browsing.Query.Operators;
+using Cytefen.Restful.Shenanigans.Tools;
 
 namespace Cytefen.Restful.Shenanigans.Browsing.Web.Query.Builders.RestBuilder.Expressions
 {
@@ -66,9 +67,12 @@ namespace Cytefen.Restful.Shenanigans.Browsing.Web.Query.Builders.RestBuilder.Ex
             return $"{op}({criteria.Field}, '{value}')";
         }
 
+        /// <summary>
+        /// Quotes are doubled, and "%", "#", "&amp;" and "+" are percent-encoded so they stay in the query string.
+        /// </summary>
         private static string EscapeLiteral(string value)
         {
-            return value.Replace("'", "''");
+            return value.Replace("'", "''").EncodeCharactersForResourcePath();
         }
 
         private string CreateDefaultFilterExpression(FieldFilterCriteria criteria)
