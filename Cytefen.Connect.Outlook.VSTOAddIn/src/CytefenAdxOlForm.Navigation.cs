@@ -116,10 +116,9 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// <param name="e">Event Data passed by the event</param>
         private void ShowOpenFolderViewFromNavigateFavFolderDoubleClick(object sender, EventArgs e)
         {
-            // This handler shows the loader but does not hide it.
             Globals.ThisAddIn.TpControl.ShowLoader();
             ShowOpenFolderViewFromNavigateFavFolder(e);
-
+            Globals.ThisAddIn.TpControl.HideLoader();
         }
 
         /// <summary>
