@@ -313,7 +313,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 () => CytefenConnectContext.Instance.CurrentUserName,
                 () => Globals.ThisAddIn.Application.Session.MAPIOBJECT);
             
-            var emailData =  await emailParser.GetMailLogDataAsync(OutlookMapiWorkaroundExtensions.CreateMailItemWrapper(mailItem), 15).ConfigureAwait(false);
+            var emailData =  await emailParser.GetMailLogDataAsync(OutlookMapiWorkaroundExtensions.CreateMailItemWrapper(mailItem), 15);
             
             string emailFromDetails = string.Empty;
             string emailFromDetailsContactName = string.Empty;
@@ -328,7 +328,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                     {
                         if (recipient.Type == (int)OlMailRecipientType.olTo)
                         {
-                            (string emailAddress, _, _, string fullName) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(recipient.AddressEntry)).ConfigureAwait(false);
+                            (string emailAddress, _, _, string fullName) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(recipient.AddressEntry));
                             if (!string.IsNullOrEmpty(fullName))
                             {
                                 emailFromDetails = emailAddress;
@@ -341,7 +341,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             }
             else
             {
-                (string emailAddress, _, _, string fullName) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(mailItem.Sender)).ConfigureAwait(false);
+                (string emailAddress, _, _, string fullName) = await emailParser.GetContactDetails(OutlookMapiWorkaroundExtensions.CreateAddressEntryWrapper(mailItem.Sender));
                 emailFromDetailsContactName = fullName;
                 emailFromDetails = emailAddress;
             }
