@@ -227,36 +227,44 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
         /// </summary>
         private async void CatgeoryPanel_OnClick(object sender, System.EventArgs e)
         {
-            // The loader is not hidden if one of the awaited calls throws, because no try/finally
-            // wraps this handler.
             Globals.ThisAddIn.TpControl.ShowLoader();
-            EnableQuickAccessControls();
-
-            if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
-                CytefenResource.Pinned)
+            try
             {
-                await ShowPinned();
-            }
+                EnableQuickAccessControls();
 
-            if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
-                CytefenResource.Recent)
+                if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
+                    CytefenResource.Pinned)
+                {
+                    await ShowPinned();
+                }
+
+                if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
+                    CytefenResource.Recent)
+                {
+                    await ShowRecent();
+                }
+
+                if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
+                    CytefenResource.CompanyLinks)
+                {
+                    ShowCompanylinks();
+                }
+
+                if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
+                    CytefenResource.MyLinks)
+                {
+                    ShowMylinks();
+                }
+            }
+            catch (Exception ex)
             {
-                await ShowRecent();
+                _logger.LogError(ex, "Something went wrong in {methodName}",
+                    nameof(CatgeoryPanel_OnClick));
             }
-
-            if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
-                CytefenResource.CompanyLinks)
+            finally
             {
-                ShowCompanylinks();
+                Globals.ThisAddIn.TpControl.HideLoader();
             }
-
-            if (((System.Windows.Controls.Button)((System.Windows.RoutedEventArgs)e).Source).Content.ToString() ==
-                CytefenResource.MyLinks)
-            {
-                ShowMylinks();
-            }
-
-            Globals.ThisAddIn.TpControl.HideLoader();
         }
 
         #endregion
