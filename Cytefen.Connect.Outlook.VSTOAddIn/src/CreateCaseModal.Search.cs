@@ -634,8 +634,8 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
                 LoggerNew.LogVerbose("[CreateCaseModal][RegisterDataSourcesAndLoadBucketsAsync] creatin load case bucket task");
                 Task<ICaseBucketList> bucketList = LoadCaseBucketAsync();
                 LoggerNew.LogVerbose("[CreateCaseModal][RegisterDataSourcesAndLoadBucketsAsync] waiting for task to finish");
-                // If either task throws, the catch below logs it. The bucket combo box is then
-                // never filled and the loader is not hidden.
+                // If either task throws, the catch below logs it and hides the loader. The bucket
+                // combo box is then never filled, and Create stays disabled.
                 await Task.WhenAll(bucketList, excludedFieldNodes).ConfigureAwait(true);
 
                 this.Dispatcher.Invoke(() =>
@@ -668,6 +668,7 @@ namespace Cytefen.Connect.Outlook.VSTOAddIn
             catch (Exception ex)
             {
                 LoggerNew.LogError(ex, "Something went wrong in method {FileDetails}", LoggerNew.GetCallingMemberDetailsWithFilePath());
+                this.Dispatcher.Invoke(() => LoadingPanel.IsLoading = false);
             }
 
             LoggerNew.LogInformation("Exited {Method}", LoggerNew.GetCallingMemberDetailsWithFilePath());
