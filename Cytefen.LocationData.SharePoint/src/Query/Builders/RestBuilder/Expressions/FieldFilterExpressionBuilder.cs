@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Cytefen.LocationData.Abstraction.Schema.Information;
 using Cytefen.LocationData.Query;
 using Cytefen.LocationData.Query.Criteria;
+using Cytefen.Restful.Shenanigans.Tools;
 
 
 namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
@@ -85,7 +86,7 @@ namespace Cytefen.LocationData.SharePoint.Query.Builders.RestBuilder.Expressions
 
         private static string EscapeValue(string value)
         {
-            return value.Replace("'", "''").Replace("%", "%25").Replace("#", "%23").Replace("&", "%26").Replace("+", "%2B");
+            return value.Replace("'", "''").EncodeCharactersForResourcePath();
         }
 
         private string CreateNumberFilterExpression(FieldFilterCriteria criteria)
